@@ -241,7 +241,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden
             return material;
         }
 
-        internal static GameObject LoadEffect(string name, float lifetime, bool parentToTransform = false, string sound = "")
+        internal static GameObject LoadEffect(string name, float lifetime = 1f, bool parentToTransform = false, string sound = "")
         {
             var effect = Asset.LoadEffect(bundle, name, sound, parentToTransform);
             if (effect)

@@ -22,9 +22,19 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds
         const float blackBladeRange = 30f;
         const float blackBladeDuration = 6f;
         const float electrifiedDuration = 3f;
+        private const float meditationRange = 40f;
+        private const float meditationDrain = 0.2f;
 
         public static BuffDef blackBladeBuff;
         public static BuffDef electrifiedBuff;
+
+        public static float SealDrain(CharacterBody sasuke)
+        {
+            foreach (CharacterBody naruto in Kizuna.Partners(sasuke, "NarutoSageBody"))
+                if ((naruto.corePosition - sasuke.corePosition).sqrMagnitude <= meditationRange * meditationRange
+                    && Kizuna.Check("NarutoSage.Meditating", naruto)) return meditationDrain;
+            return 1f;
+        }
 
         public static void Init(AssetBundle assetBundle)
         {

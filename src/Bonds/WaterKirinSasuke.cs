@@ -5,7 +5,6 @@ using RoR2;
 using RoR2.Projectile;
 using SasukeShippudenMod.Modules;
 using SasukeShippudenMod.Survivors.SasukeShippuden.Components;
-using SasukeShippudenMod.Survivors.SasukeShippuden.OtherStates;
 using UnityEngine;
 
 namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds

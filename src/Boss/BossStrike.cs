@@ -173,7 +173,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss {
         //Deals one blow to every foe the test finds, raising the game's own hit events too, and returns
         //how many were struck; `already` keeps a blow that sweeps over time to one hit per body. The
         //shove each body takes comes from `push`.
-        internal static int Hit(CharacterBody attacker, Func<CharacterBody, bool> inside, float coefficient, Func<CharacterBody, Vector3> push, DamageTypeCombo type, float proc = 1f, HashSet<HealthComponent> already = null, GameObject effect = null) {
+        internal static int Hit(CharacterBody attacker, Func<CharacterBody, bool> inside, float coefficient, Func<CharacterBody, Vector3> push = null, DamageTypeCombo type = default, float proc = 1f, HashSet<HealthComponent> already = null, GameObject effect = null) {
             if (!NetworkServer.active || !attacker) {
                 return 0;
             }

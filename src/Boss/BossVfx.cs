@@ -109,7 +109,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
         public static void Flash(Shape shape, Vector3 at, float size, Color color, float width = 0f) => Warn(shape, at, Vector3.forward, size, 0.04f, color, width, null, 0f);
 
         //his fire: a fireball flown over an arc and bursting where it lands; his shurikens flying down; his spear
-        public static void Fire(Vector3 from, Vector3 to, float flight, float size, float arc)
+        public static void Fire(Vector3 from, Vector3 to, float flight, float size, float arc = 0f)
         {
             // genericUInt holds no sign or fraction, so a negative arc arrives as 0 and an arc of
             // 3.7 arrives as 3.

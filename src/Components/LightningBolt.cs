@@ -16,7 +16,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Components {
     Color color;
     LineRenderer line;
 
-    public static void Create(Vector3 from, Vector3 to, float width, float lifetime, bool pinned, bool dark = false) {
+    public static void Create(Vector3 from, Vector3 to, float width, float lifetime, bool pinned = false, bool dark = false) {
       var material = dark ? SasukeAssets.darkArcMaterial : SasukeAssets.arcMaterial;
       if (!material) return;
       var bolt = new GameObject("SasukeShippudenLightningBolt").AddComponent<LightningBolt>();

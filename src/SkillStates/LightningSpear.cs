@@ -74,7 +74,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
         private bool burst;
 
         public static void Create(Transform hand, Vector3 from, Vector3 to, int heat,
-            float burstRadius, GameObject owner)
+            float burstRadius, GameObject owner = null)
         {
             // Without both materials nothing is made, not even the burst at the blade.
             if (!SasukeAssets.spearCoreMaterial || !SasukeAssets.spearGlowMaterial)

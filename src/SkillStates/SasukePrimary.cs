@@ -3,7 +3,6 @@ using UnityEngine.Networking;
 using EntityStates;
 using RoR2;
 using RoR2.Skills;
-using SasukeShippudenMod.Survivors.SasukeShippuden.Modules;
 using SasukeShippudenMod.Survivors.SasukeShippuden.Components;
 
 namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
