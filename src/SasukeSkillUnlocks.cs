@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using RoR2;
+using RoR2.Achievements;
 using R2API;
 using EntityStates;
 using SasukeShippudenMod.Modules;

@@ -1,0 +1,62 @@
+// Stand-in for the game (RoR2)'s RoR2.BlastAttack: the members the mod calls, not the real library.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.UI;
+using UnityEngine.Rendering;
+using UnityEngine.ResourceManagement.AsyncOperations;
+using TMPro;
+using RoR2;
+using RoR2.Skills;
+using RoR2.Projectile;
+using RoR2.Audio;
+using RoR2.CharacterAI;
+using RoR2.Orbs;
+using RoR2.Achievements;
+using RoR2.UI;
+using RoR2.ExpansionManagement;
+using EntityStates;
+using KinematicCharacterController;
+using R2API;
+using Object = UnityEngine.Object;
+using Random = UnityEngine.Random;
+using DotIndex = RoR2.DotController.DotIndex;
+
+namespace RoR2
+{
+    public partial class BlastAttack
+    {
+        public BlastAttack() { }
+        public GameObject attacker;
+        public AttackerFiltering attackerFiltering;
+        public float baseDamage;
+        public float baseForce;
+        public Vector3 bonusForce;
+        public bool crit;
+        public DamageColorIndex damageColorIndex;
+        public DamageTypeCombo damageType;
+        public FalloffModel falloffModel;
+        public GameObject inflictor;
+        public Vector3 position;
+        public float procCoefficient;
+        public float radius;
+        public TeamIndex teamIndex;
+        public Result Fire() => default;
+        public enum FalloffModel
+        {
+            None = -1,
+        }
+        public partial struct HitPoint
+        {
+            public Vector3 hitPosition;
+        }
+        public partial struct Result
+        {
+            public int hitCount;
+            public HitPoint[] hitPoints;
+        }
+    }
+}

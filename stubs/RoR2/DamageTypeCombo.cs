@@ -1,0 +1,42 @@
+// Stand-in for the game (RoR2)'s RoR2.DamageTypeCombo: the members the mod calls, not the real library.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.UI;
+using UnityEngine.Rendering;
+using UnityEngine.ResourceManagement.AsyncOperations;
+using TMPro;
+using RoR2;
+using RoR2.Skills;
+using RoR2.Projectile;
+using RoR2.Audio;
+using RoR2.CharacterAI;
+using RoR2.Orbs;
+using RoR2.Achievements;
+using RoR2.UI;
+using RoR2.ExpansionManagement;
+using EntityStates;
+using KinematicCharacterController;
+using R2API;
+using Object = UnityEngine.Object;
+using Random = UnityEngine.Random;
+using DotIndex = RoR2.DotController.DotIndex;
+
+namespace RoR2
+{
+    public partial struct DamageTypeCombo
+    {
+        public DamageSource damageSource;
+        public DamageType damageType;
+        public static DamageTypeCombo operator |(DamageTypeCombo a0, DamageType a1) => default;
+        public static implicit operator DamageTypeCombo(DamageType a0) => default;
+        public static DamageTypeCombo Generic { get; set; }
+        public static DamageTypeCombo GenericPrimary { get; set; }
+        public static DamageTypeCombo GenericSecondary { get; set; }
+        public static DamageTypeCombo GenericSpecial { get; set; }
+        public static DamageTypeCombo GenericUtility { get; set; }
+    }
+}

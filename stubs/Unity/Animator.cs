@@ -1,0 +1,41 @@
+// Stand-in for Unity's UnityEngine.Animator: the members the mod calls, not the real library.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.UI;
+using UnityEngine.Rendering;
+using UnityEngine.ResourceManagement.AsyncOperations;
+using TMPro;
+using RoR2;
+using RoR2.Skills;
+using RoR2.Projectile;
+using RoR2.Audio;
+using RoR2.CharacterAI;
+using RoR2.Orbs;
+using RoR2.Achievements;
+using RoR2.UI;
+using RoR2.ExpansionManagement;
+using EntityStates;
+using KinematicCharacterController;
+using R2API;
+using Object = UnityEngine.Object;
+using Random = UnityEngine.Random;
+using DotIndex = RoR2.DotController.DotIndex;
+
+namespace UnityEngine
+{
+    public partial class Animator : Behaviour
+    {
+        public void CrossFadeInFixedTime(string s, float t, int layer) { }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => default;
+        public int GetLayerIndex(string n) => default;
+        public bool HasState(int layer, int hash) => default;
+        public bool IsInTransition(int layer) => default;
+        public AnimatorControllerParameter[] parameters { get; set; }
+        public void SetFloat(string n, float v) { }
+        public static int StringToHash(string n) => default;
+    }
+}

@@ -1,0 +1,39 @@
+// Stand-in for Unity's UnityEngine.Networking.NetworkReader: the members the mod calls, not the real library.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.UI;
+using UnityEngine.Rendering;
+using UnityEngine.ResourceManagement.AsyncOperations;
+using TMPro;
+using RoR2;
+using RoR2.Skills;
+using RoR2.Projectile;
+using RoR2.Audio;
+using RoR2.CharacterAI;
+using RoR2.Orbs;
+using RoR2.Achievements;
+using RoR2.UI;
+using RoR2.ExpansionManagement;
+using EntityStates;
+using KinematicCharacterController;
+using R2API;
+using Object = UnityEngine.Object;
+using Random = UnityEngine.Random;
+using DotIndex = RoR2.DotController.DotIndex;
+
+namespace UnityEngine.Networking
+{
+    public partial class NetworkReader
+    {
+        public bool ReadBoolean() => default;
+        public GameObject ReadGameObject() => default;
+        public int ReadInt32() => default;
+        public float ReadSingle() => default;
+        public string ReadString() => default;
+        public Vector3 ReadVector3() => default;
+    }
+}
