@@ -152,6 +152,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
         static void OnServerEnter(CharacterBody body)
         {
             body.bodyFlags |= CharacterBody.BodyFlags.IgnoreFallDamage;
+            SasukeKizuna.Transformed(body);
         }
 
         static void OnServerExit(CharacterBody body)

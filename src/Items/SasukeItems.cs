@@ -20,6 +20,23 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Items
 
         public static ExplicitPickupDropTable dropTable;
 
+        public static void Init(AssetBundle bundle)
+        {
+            AddTokens();
+            sharingan = CreateItem("SasukeShippudenSharingan", "SHARINGAN", bundle.LoadAsset<Sprite>("texSasukeShippudenSharinganIcon"), SharinganItem.PickupModel());
+            wings = CreateItem("SasukeShippudenSealWings", "WINGS", bundle.LoadAsset<Sprite>("texSasukeShippudenSealWingsIcon"), SealWingsItem.PickupModel());
+            SharinganItem.Init(bundle);
+            SealWingsItem.Init();
+            CharacterBody.onBodyInventoryChangedGlobal += OnInventoryChanged;
+            // The rival's drop: either item, equally likely.
+            dropTable = ScriptableObject.CreateInstance<ExplicitPickupDropTable>();
+            dropTable.pickupEntries = new[]
+            {
+                new ExplicitPickupDropTable.PickupDefEntry { pickupDef = sharingan, pickupWeight = 1f },
+                new ExplicitPickupDropTable.PickupDefEntry { pickupDef = wings, pickupWeight = 1f }
+            };
+        }
+
         private static void OnInventoryChanged(CharacterBody body)
         {
             if (!body || !body.inventory) { return; }

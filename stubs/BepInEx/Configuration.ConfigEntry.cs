@@ -1,34 +1,33 @@
 // Stand-in for BepInEx's BepInEx.Configuration.ConfigEntry<T>: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace BepInEx.Configuration
 {
-    public partial class ConfigEntry<T>
+    // One option of a config file: its section and key, its default and its current value.
+    public class ConfigEntry<T>
     {
+        public ConfigDefinition Definition { get; }
+        public T DefaultValue { get; }
         public T Value { get; set; }
+
+        internal ConfigEntry(ConfigDefinition definition, T defaultValue)
+        {
+            Definition = definition;
+            DefaultValue = defaultValue;
+            Value = defaultValue;
+        }
+    }
+
+    public class ConfigDefinition
+    {
+        public string Section { get; }
+        public string Key { get; }
+
+        public ConfigDefinition(string section, string key)
+        {
+            Section = section;
+            Key = key;
+        }
+
+        public override string ToString() => Section + "." + Key;
     }
 }

@@ -1,35 +1,51 @@
 // Stand-in for BepInEx's BepInEx.Configuration.KeyboardShortcut: the members the mod calls, not the real library.
-using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
+using System.Linq;
 using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace BepInEx.Configuration
 {
-    public partial struct KeyboardShortcut
+    /// <summary>
+    /// A key with optional modifier keys. There is no keyboard here: the host presses a key with
+    /// <see cref="Press"/>, and it counts as pressed for the next tick only (RoR2Application's
+    /// LateUpdate lets it go).
+    /// </summary>
+    public struct KeyboardShortcut
     {
-        public KeyboardShortcut(KeyCode a0, KeyCode[] a1) { }
-        public string ToString() => default;
+        private static readonly HashSet<KeyCode> pressedThisTick = new HashSet<KeyCode>();
+
+        public KeyCode MainKey { get; }
+        public IEnumerable<KeyCode> Modifiers => modifiers ?? Enumerable.Empty<KeyCode>();
+
+        private readonly KeyCode[] modifiers;
+
+        public KeyboardShortcut(KeyCode mainKey, params KeyCode[] modifiers)
+        {
+            MainKey = mainKey;
+            this.modifiers = modifiers ?? new KeyCode[0];
+        }
+
+        // Host input: the key goes down for one tick.
+        public static void Press(KeyCode key)
+        {
+            pressedThisTick.Add(key);
+        }
+
+        internal static void EndTick()
+        {
+            pressedThisTick.Clear();
+        }
+
+        // The main key went down this tick with every modifier.
+        public bool IsDown()
+        {
+            return pressedThisTick.Contains(MainKey) && Modifiers.All(pressedThisTick.Contains);
+        }
+
+        // As BepInEx writes it: the modifiers, then the main key ("LeftShift + X").
+        public override string ToString()
+        {
+            return string.Join(" + ", Modifiers.Select(key => key.ToString()).Concat(new[] { MainKey.ToString() }));
+        }
     }
 }

@@ -1,29 +1,4 @@
 // Stand-in for BepInEx's RoR2BepInExPack.GameAssetPathsBetter: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2BepInExPack
 {
@@ -31,11 +6,11 @@ namespace RoR2BepInExPack
     {
         public partial class RoR2_Base_Common_VFX
         {
-            public const string OmniExplosionVFXQuick_prefab = "";
+            public const string OmniExplosionVFXQuick_prefab = "RoR2/Base/Common/VFX/OmniExplosionVFXQuick.prefab";
         }
         public partial class RoR2_Base_LemurianBruiser
         {
-            public const string LemurianBigFireball_prefab = "";
+            public const string LemurianBigFireball_prefab = "RoR2/Base/LemurianBruiser/LemurianBigFireball.prefab";
         }
     }
 }

@@ -1,38 +1,43 @@
 // Stand-in for the game's EntityStates's EntityStates.BaseCharacterMain: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
 using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
+using UnityEngine;
 
 namespace EntityStates
 {
+    /// <summary>
+    /// A body's main state: which of motor, direction and input bank the body has, the model's
+    /// animator, and the body's velocity measured from its movement each fixed step.
+    /// </summary>
     public partial class BaseCharacterMain : BaseState
     {
-        public Vector3 estimatedVelocity { get; set; }
-        public bool hasCharacterDirection { get; set; }
-        public bool hasCharacterMotor { get; set; }
-        public bool hasInputBank { get; set; }
-        public Animator modelAnimator { get; set; }
+        public bool hasCharacterMotor { get; private set; }
+        public bool hasCharacterDirection { get; private set; }
+        public bool hasInputBank { get; private set; }
+        public bool hasCharacterBody { get; private set; }
+        public bool hasSkillLocator { get; private set; }
+        public Animator modelAnimator { get; private set; }
+        public Vector3 estimatedVelocity { get; private set; }
+
+        private Vector3 previousPosition;
+
+        public override void OnEnter()
+        {
+            base.OnEnter();
+            hasCharacterMotor = characterMotor;
+            hasCharacterDirection = characterDirection;
+            hasInputBank = inputBank;
+            hasCharacterBody = characterBody;
+            hasSkillLocator = skillLocator;
+            modelAnimator = GetModelAnimator();
+            previousPosition = transform.position;
+        }
+
+        public override void FixedUpdate()
+        {
+            base.FixedUpdate();
+            Vector3 position = transform.position;
+            if (Time.fixedDeltaTime > 0f) estimatedVelocity = (position - previousPosition) / Time.fixedDeltaTime;
+            previousPosition = position;
+        }
     }
 }

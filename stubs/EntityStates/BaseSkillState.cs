@@ -1,36 +1,30 @@
 // Stand-in for the game's EntityStates's EntityStates.BaseSkillState: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
 using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace EntityStates
 {
+    /// <summary>
+    /// A state a skill starts. GenericSkill sets <see cref="activatorSkillSlot"/> before OnEnter,
+    /// so the state can tell whether its key is still held.
+    /// </summary>
     public partial class BaseSkillState : BaseState
     {
-        public bool IsKeyDownAuthority() => default;
-        public virtual void OnDeserialize(NetworkReader reader) { }
-        public virtual void OnSerialize(NetworkWriter writer) { }
+        public GenericSkill activatorSkillSlot { get; set; }
+
+        // True while the button of the slot that started this state is down.
+        public bool IsKeyDownAuthority()
+        {
+            InputBankTest bank = inputBank;
+            SkillLocator skills = skillLocator;
+            if (!bank || !skills || !activatorSkillSlot) return false;
+            switch (skills.FindSkillSlot(activatorSkillSlot))
+            {
+                case SkillSlot.Primary: return bank.skill1.down;
+                case SkillSlot.Secondary: return bank.skill2.down;
+                case SkillSlot.Utility: return bank.skill3.down;
+                case SkillSlot.Special: return bank.skill4.down;
+                default: return false;
+            }
+        }
     }
 }

@@ -1,33 +1,20 @@
 // Stand-in for the game's EntityStates's EntityStates.Commando.DeathState: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using UnityEngine;
 using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace EntityStates.Commando
 {
+    // A body's death: nothing interrupts it, and the server removes the body after 4 s.
     public partial class DeathState : global::EntityStates.BaseState
     {
+        public static float bodyPreservationDuration = 4f;
+
+        public override void FixedUpdate()
+        {
+            base.FixedUpdate();
+            if (NetworkServer.active && fixedAge >= bodyPreservationDuration) Destroy(gameObject);
+        }
+
+        public override InterruptPriority GetMinimumInterruptPriority() => InterruptPriority.Death;
     }
 }

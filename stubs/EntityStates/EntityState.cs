@@ -1,63 +1,96 @@
 // Stand-in for the game's EntityStates's EntityStates.EntityState: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
+using RoR2;
 using UnityEngine;
 using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
 using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace EntityStates
 {
+    /// <summary>
+    /// A state run by an EntityStateMachine. The machine sets <see cref="outer"/> before OnEnter;
+    /// the body parts are looked up on the machine's object. The local player hosts, so every
+    /// state has authority. fixedAge and age grow in the base FixedUpdate and Update, which the
+    /// states call first.
+    /// </summary>
     public partial class EntityState
     {
         public EntityStateMachine outer;
-        public virtual void FixedUpdate() { }
-        public AimAnimator GetAimAnimator() => default;
-        public T GetComponent<T>() => default;
-        public virtual InterruptPriority GetMinimumInterruptPriority() => default;
-        public Animator GetModelAnimator() => default;
-        public ChildLocator GetModelChildLocator() => default;
-        public Transform GetModelTransform() => default;
-        public virtual void OnDeserialize(NetworkReader reader) { }
+
+        public float age { get; protected set; }
+        public float fixedAge { get; protected set; }
+
+        public GameObject gameObject => outer ? outer.gameObject : null;
+        public Transform transform => outer ? outer.transform : null;
+        public bool isAuthority => true;
+
+        public CharacterBody characterBody => GetComponent<CharacterBody>();
+        public CharacterDirection characterDirection => GetComponent<CharacterDirection>();
+        public CharacterMotor characterMotor => GetComponent<CharacterMotor>();
+        public HealthComponent healthComponent => GetComponent<HealthComponent>();
+        public InputBankTest inputBank => GetComponent<InputBankTest>();
+        public ModelLocator modelLocator => GetComponent<ModelLocator>();
+        public SkillLocator skillLocator => GetComponent<SkillLocator>();
+
+        public virtual void OnEnter() { }
+
         public virtual void OnExit() { }
+
+        public virtual void FixedUpdate()
+        {
+            fixedAge += Time.fixedDeltaTime;
+        }
+
+        public virtual void Update()
+        {
+            age += Time.deltaTime;
+        }
+
+        public virtual InterruptPriority GetMinimumInterruptPriority() => InterruptPriority.Any;
+
         public virtual void OnSerialize(NetworkWriter writer) { }
-        public void PlayAnimation(string layerName, string animationStateName, string playbackRateParam, float duration, float transition = default) { }
+
+        public virtual void OnDeserialize(NetworkReader reader) { }
+
+        public T GetComponent<T>()
+        {
+            return outer ? outer.GetComponent<T>() : default;
+        }
+
+        public Transform GetModelTransform()
+        {
+            ModelLocator locator = modelLocator;
+            return locator ? locator.modelTransform : null;
+        }
+
+        public ChildLocator GetModelChildLocator()
+        {
+            Transform model = GetModelTransform();
+            return model ? model.GetComponent<ChildLocator>() : null;
+        }
+
+        public Animator GetModelAnimator()
+        {
+            Transform model = GetModelTransform();
+            return model ? model.GetComponent<Animator>() : null;
+        }
+
+        public AimAnimator GetAimAnimator()
+        {
+            Transform model = GetModelTransform();
+            return model ? model.GetComponent<AimAnimator>() : null;
+        }
+
+        // Animation is inert here: there are no clips to play.
+        public void PlayAnimation(string layerName, string animationStateName, string playbackRateParam, float duration, float transition = 0f) { }
+
         public void PlayCrossfade(string layerName, string animationStateName, float crossfadeDuration) { }
+
         public void PlayCrossfade(string layerName, string animationStateName, string playbackRateParam, float duration, float crossfadeDuration) { }
-        public float age { get; set; }
-        public CharacterBody characterBody { get; set; }
-        public CharacterDirection characterDirection { get; set; }
-        public CharacterMotor characterMotor { get; set; }
-        public float fixedAge { get; set; }
-        public GameObject gameObject { get; set; }
-        public HealthComponent healthComponent { get; set; }
-        public InputBankTest inputBank { get; set; }
-        public bool isAuthority { get; set; }
-        public ModelLocator modelLocator { get; set; }
-        public SkillLocator skillLocator { get; set; }
-        public Transform transform { get; set; }
-        public static void Destroy(Object obj, float t) { }
-        public static void Destroy(Object obj) { }
-        public static GameObject Instantiate(GameObject original, Transform parent) => default;
-        public virtual void Update() { }
+
+        public static void Destroy(Object obj, float t) => Object.Destroy(obj, t);
+
+        public static void Destroy(Object obj) => Object.Destroy(obj);
+
+        public static GameObject Instantiate(GameObject original, Transform parent) => Object.Instantiate(original, parent);
     }
 }

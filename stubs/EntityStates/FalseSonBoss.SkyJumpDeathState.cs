@@ -1,34 +1,23 @@
 // Stand-in for the game's EntityStates's EntityStates.FalseSonBoss.SkyJumpDeathState: the members the mod calls, not the real library.
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace EntityStates.FalseSonBoss
 {
+    /// <summary>
+    /// The False Son's death: entering it raises <see cref="falseSonDeathEvent"/>, as the game
+    /// does when the boss falls. A host stands for that death by setting a body's "Body" machine
+    /// to a new SkyJumpDeathState.
+    /// </summary>
     public partial class SkyJumpDeathState : global::EntityStates.BaseState
     {
         public static event Action falseSonDeathEvent;
+
+        public override void OnEnter()
+        {
+            base.OnEnter();
+            falseSonDeathEvent?.Invoke();
+        }
+
+        public override InterruptPriority GetMinimumInterruptPriority() => InterruptPriority.Death;
     }
 }

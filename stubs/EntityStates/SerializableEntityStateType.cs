@@ -1,34 +1,26 @@
 // Stand-in for the game's EntityStates's EntityStates.SerializableEntityStateType: the members the mod calls, not the real library.
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace EntityStates
 {
+    // A state type kept on a prefab; a machine makes a new state of it when it enters it.
     public partial struct SerializableEntityStateType
     {
-        public SerializableEntityStateType(Type a0) { }
+        private Type type;
+
+        public SerializableEntityStateType(Type stateType)
+        {
+            type = stateType != null && typeof(EntityState).IsAssignableFrom(stateType) ? stateType : null;
+        }
+
+        public Type stateType
+        {
+            get => type;
+            set => type = value != null && typeof(EntityState).IsAssignableFrom(value) ? value : null;
+        }
+
+        public string typeName => type != null ? type.FullName : "";
+
+        public override string ToString() => typeName;
     }
 }

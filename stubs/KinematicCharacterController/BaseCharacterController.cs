@@ -27,8 +27,23 @@ using DotIndex = RoR2.DotController.DotIndex;
 
 namespace KinematicCharacterController
 {
-    public partial class BaseCharacterController : global::UnityEngine.MonoBehaviour
+    /// <summary>
+    /// The controller side of the character motor: Motor is the KinematicCharacterMotor on the same
+    /// object, added when missing (the real motor requires one).
+    /// </summary>
+    public partial class BaseCharacterController : global::UnityEngine.Networking.NetworkBehaviour
     {
-        public KinematicCharacterMotor Motor { get; set; }
+        private KinematicCharacterMotor motor;
+
+        public KinematicCharacterMotor Motor
+        {
+            get
+            {
+                if (!motor) motor = GetComponent<KinematicCharacterMotor>();
+                if (!motor) motor = gameObject.AddComponent<KinematicCharacterMotor>();
+                return motor;
+            }
+            set => motor = value;
+        }
     }
 }

@@ -27,15 +27,49 @@ using DotIndex = RoR2.DotController.DotIndex;
 
 namespace KinematicCharacterController
 {
+    /// <summary>
+    /// The capsule and position of a character. The position is the object's transform;
+    /// ForceUnground keeps the character off the ground for a while, which CharacterMotor reads.
+    /// </summary>
     public partial class KinematicCharacterMotor : global::UnityEngine.MonoBehaviour
     {
-        public void ForceUnground(float time = default) { }
-        public CapsuleCollider Capsule { get; set; }
-        public float CurrentCapsuleHeight { get; set; }
-        public float CurrentCapsuleRadius { get; set; }
+        private CapsuleCollider capsule;
+        private float ungroundUntil = float.NegativeInfinity;
+
+        public float CurrentCapsuleRadius { get; set; } = 0.5f;
+        public float CurrentCapsuleHeight { get; set; } = 1.82f;
         public float CurrentCapsuleYOffset { get; set; }
-        public Vector3 TransientPosition { get; set; }
-        public void SetCapsuleDimensions(float radius, float height, float yOffset) { }
-        public void SetPosition(Vector3 position, bool bypassInterpolation = default) { }
+
+        public CapsuleCollider Capsule
+        {
+            get
+            {
+                if (!capsule) capsule = GetComponent<CapsuleCollider>();
+                return capsule ? capsule : null;
+            }
+            set => capsule = value;
+        }
+
+        public Vector3 TransientPosition => transform.position;
+
+        // True while a ForceUnground is in effect.
+        public bool MustUnground() => Time.fixedTime < ungroundUntil;
+
+        public void ForceUnground(float time = 0.1f)
+        {
+            ungroundUntil = Time.fixedTime + time;
+        }
+
+        public void SetCapsuleDimensions(float radius, float height, float yOffset)
+        {
+            CurrentCapsuleRadius = radius;
+            CurrentCapsuleHeight = height;
+            CurrentCapsuleYOffset = yOffset;
+        }
+
+        public void SetPosition(Vector3 position, bool bypassInterpolation = true)
+        {
+            transform.position = position;
+        }
     }
 }

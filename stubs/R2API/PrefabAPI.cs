@@ -27,9 +27,16 @@ using DotIndex = RoR2.DotController.DotIndex;
 
 namespace R2API
 {
+    // InstantiateClone makes a prefab copy of g under the new name: like the game's assets it is never live, and Instantiate of it is.
     public static partial class PrefabAPI
     {
-        public static GameObject InstantiateClone(this GameObject g, string nameToSet, bool registerNetwork) => default;
-        public static GameObject InstantiateClone(this GameObject g, string nameToSet) => default;
+        public static GameObject InstantiateClone(this GameObject g, string nameToSet, bool registerNetwork)
+        {
+            GameObject clone = World.InstantiatePrefab(g);
+            clone.name = nameToSet;
+            return clone;
+        }
+
+        public static GameObject InstantiateClone(this GameObject g, string nameToSet) => InstantiateClone(g, nameToSet, true);
     }
 }

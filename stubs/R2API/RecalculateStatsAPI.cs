@@ -29,7 +29,14 @@ namespace R2API
 {
     public partial class RecalculateStatsAPI
     {
+        // Every handler adds to the one args object before CharacterBody.RecalculateStats reads it.
         public static event StatHookEventHandler GetStatCoefficients;
+
+        internal static void Collect(global::RoR2.CharacterBody body, StatHookEventArgs args)
+        {
+            GetStatCoefficients?.Invoke(body, args);
+        }
+
         public partial class StatHookEventArgs
         {
             public float armorAdd;
@@ -38,6 +45,7 @@ namespace R2API
             public float moveSpeedMultAdd;
             public float moveSpeedReductionMultAdd;
         }
+
         public delegate void StatHookEventHandler(global::RoR2.CharacterBody sender, StatHookEventArgs args);
     }
 }

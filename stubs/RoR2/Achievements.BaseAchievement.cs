@@ -1,36 +1,74 @@
 // Stand-in for the game (RoR2)'s RoR2.Achievements.BaseAchievement: the members the mod calls, not the real library.
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2.Achievements
 {
+    /// <summary>
+    /// An achievement installed for a local user (AchievementManager). With a required body
+    /// (LookUpRequiredBodyIndex), OnBodyRequirementMet runs when the user's body becomes one of
+    /// that kind and OnBodyRequirementBroken when it stops. SetServerTracked(true) installs the
+    /// server tracker named by the attribute; its Grant grants this achievement.
+    /// </summary>
     public abstract partial class BaseAchievement
     {
-        public virtual void OnBodyRequirementBroken() { }
+        public LocalUser localUser;
+        public AchievementDef achievementDef;
+
+        public BodyIndex requiredBodyIndex { get; private set; } = BodyIndex.None;
+        public bool meetsBodyRequirement { get; private set; }
+
+        private BaseServerAchievement serverAchievement;
+
+        public virtual void OnInstall()
+        {
+            requiredBodyIndex = LookUpRequiredBodyIndex();
+            if (requiredBodyIndex == BodyIndex.None || localUser == null) return;
+            localUser.onBodyChanged += HandleBodyChanged;
+            HandleBodyChanged();
+        }
+
+        public virtual void OnUninstall()
+        {
+            if (localUser != null) localUser.onBodyChanged -= HandleBodyChanged;
+            if (meetsBodyRequirement)
+            {
+                meetsBodyRequirement = false;
+                OnBodyRequirementBroken();
+            }
+            SetServerTracked(false);
+        }
+
+        public virtual BodyIndex LookUpRequiredBodyIndex() => BodyIndex.None;
+
         public virtual void OnBodyRequirementMet() { }
-        public void SetServerTracked(bool shouldTrack) { }
+
+        public virtual void OnBodyRequirementBroken() { }
+
+        private void HandleBodyChanged()
+        {
+            CharacterBody body = localUser.cachedBody;
+            bool meets = body && body.bodyIndex == requiredBodyIndex;
+            if (meets == meetsBodyRequirement) return;
+            meetsBodyRequirement = meets;
+            if (meets) OnBodyRequirementMet();
+            else OnBodyRequirementBroken();
+        }
+
+        public void SetServerTracked(bool shouldTrack)
+        {
+            if (shouldTrack && serverAchievement == null && achievementDef != null && achievementDef.serverTrackerType != null)
+            {
+                serverAchievement = (BaseServerAchievement)Activator.CreateInstance(achievementDef.serverTrackerType, true);
+                serverAchievement.achievement = this;
+                serverAchievement.networkUser = localUser != null ? localUser.currentNetworkUser : null;
+                serverAchievement.OnInstall();
+            }
+            else if (!shouldTrack && serverAchievement != null)
+            {
+                BaseServerAchievement leaving = serverAchievement;
+                serverAchievement = null;
+                leaving.OnUninstall();
+            }
+        }
     }
 }

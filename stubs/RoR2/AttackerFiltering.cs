@@ -27,8 +27,10 @@ using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
+    // Whether a blast may strike its own attacker: by default only as friendly fire would allow (never).
     public enum AttackerFiltering
     {
+        Default,
         AlwaysHitSelf,
         NeverHitSelf,
     }

@@ -1,36 +1,61 @@
 // Stand-in for the game (RoR2)'s RoR2.BodyCatalog: the members the mod calls, not the real library.
-using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
-    public partial class BodyCatalog
+    /// <summary>
+    /// Every body prefab by index and by name (the prefab's name), filled when the content packs
+    /// load (ContentManager.LoadContentPacks). A game body served by LegacyResourcesAPI after
+    /// that is added on first load.
+    /// </summary>
+    public static class BodyCatalog
     {
-        public static BodyIndex FindBodyIndex(GameObject bodyObject) => default;
-        public static BodyIndex FindBodyIndex(string bodyName) => default;
-        public static GameObject FindBodyPrefab(string bodyName) => default;
+        private static readonly List<GameObject> bodyPrefabs = new List<GameObject>();
+
+        public static int bodyCount => bodyPrefabs.Count;
+
+        public static IEnumerable<GameObject> allBodyPrefabs => bodyPrefabs;
+
+        internal static void Add(GameObject bodyPrefab)
+        {
+            if (!bodyPrefab || bodyPrefabs.Contains(bodyPrefab)) return;
+            bodyPrefabs.Add(bodyPrefab);
+            CharacterBody body = bodyPrefab.GetComponent<CharacterBody>();
+            if (body) body.bodyIndex = (BodyIndex)(bodyPrefabs.Count - 1);
+        }
+
+        public static BodyIndex FindBodyIndex(string bodyName)
+        {
+            int index = bodyPrefabs.FindIndex(prefab => prefab.name == bodyName);
+            return index >= 0 ? (BodyIndex)index : BodyIndex.None;
+        }
+
+        // A prefab's index, or the index a spawned body carries from its prefab.
+        public static BodyIndex FindBodyIndex(GameObject bodyObject)
+        {
+            if (!bodyObject) return BodyIndex.None;
+            int index = bodyPrefabs.IndexOf(bodyObject);
+            if (index >= 0) return (BodyIndex)index;
+            CharacterBody body = bodyObject.GetComponent<CharacterBody>();
+            return body ? body.bodyIndex : BodyIndex.None;
+        }
+
+        public static GameObject FindBodyPrefab(string bodyName)
+        {
+            return GetBodyPrefab(FindBodyIndex(bodyName));
+        }
+
+        public static GameObject GetBodyPrefab(BodyIndex bodyIndex)
+        {
+            int index = (int)bodyIndex;
+            return index >= 0 && index < bodyPrefabs.Count ? bodyPrefabs[index] : null;
+        }
+
+        public static string GetBodyName(BodyIndex bodyIndex)
+        {
+            GameObject prefab = GetBodyPrefab(bodyIndex);
+            return prefab ? prefab.name : null;
+        }
     }
 }

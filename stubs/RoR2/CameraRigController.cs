@@ -1,43 +1,43 @@
 // Stand-in for the game (RoR2)'s RoR2.CameraRigController: the members the mod calls, not the real library.
-using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
-    public partial class CameraRigController : global::UnityEngine.MonoBehaviour
+    // A player's camera. Inert: nothing is rendered; the fields and the override are stored only.
+    public partial class CameraRigController : MonoBehaviour
     {
-        public bool enableFading;
+        private static readonly List<CameraRigController> instancesList = new List<CameraRigController>();
+
+        public static ReadOnlyCollection<CameraRigController> readOnlyInstancesList { get; } = new ReadOnlyCollection<CameraRigController>(instancesList);
+
+        public bool enableFading = true;
         public Camera sceneCam;
-        public bool IsOverrideCam(ICameraStateProvider cameraStateProvider) => default;
-        public CameraState currentCameraState { get; set; }
-        public bool hasOverride { get; set; }
-        public bool isCutscene { get; set; }
         public GameObject target { get; set; }
         public NetworkUser viewer { get; set; }
-        public void SetOverrideCam(ICameraStateProvider newOverrideCam, float lerpDuration = default) { }
-        public static ReadOnlyCollection<CameraRigController> readOnlyInstancesList { get; set; }
+        public CameraState currentCameraState { get; set; }
+        public bool isCutscene { get; set; }
+
+        private ICameraStateProvider overrideCam;
+
+        public bool hasOverride => overrideCam != null;
+
+        public void SetOverrideCam(ICameraStateProvider newOverrideCam, float lerpDuration = 1f)
+        {
+            overrideCam = newOverrideCam;
+        }
+
+        public bool IsOverrideCam(ICameraStateProvider cameraStateProvider) => overrideCam == cameraStateProvider;
+
+        private void OnEnable()
+        {
+            if (!instancesList.Contains(this)) instancesList.Add(this);
+        }
+
+        private void OnDisable()
+        {
+            instancesList.Remove(this);
+        }
     }
 }

@@ -1,34 +1,40 @@
 // Stand-in for the game (RoR2)'s RoR2.CharacterDeathBehavior: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
 using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
+using UnityEngine;
 
 namespace RoR2
 {
-    public partial class CharacterDeathBehavior : global::UnityEngine.MonoBehaviour
+    /// <summary>
+    /// When its body dies (GlobalEventManager.onCharacterDeathGlobal names it the victim), the
+    /// death machine goes to deathState and the idle machines go idle.
+    /// </summary>
+    public partial class CharacterDeathBehavior : MonoBehaviour
     {
+        public EntityStateMachine deathStateMachine;
         public SerializableEntityStateType deathState;
+        public EntityStateMachine[] idleStateMachine = new EntityStateMachine[0];
+
+        private static bool listening;
+
+        private void Awake()
+        {
+            if (listening) return;
+            listening = true;
+            GlobalEventManager.onCharacterDeathGlobal += report =>
+            {
+                CharacterDeathBehavior behavior = report != null && report.victim ? report.victim.GetComponent<CharacterDeathBehavior>() : null;
+                if (behavior) behavior.OnDeath();
+            };
+        }
+
+        public void OnDeath()
+        {
+            if (deathStateMachine) deathStateMachine.SetNextState(EntityStateMachine.InstantiateState(deathState));
+            if (idleStateMachine == null) return;
+            foreach (EntityStateMachine machine in idleStateMachine)
+            {
+                if (machine) machine.SetNextState(new Idle());
+            }
+        }
     }
 }

@@ -1,37 +1,49 @@
 // Stand-in for the game (RoR2)'s RoR2.CharacterMaster: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using UnityEngine;
 using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
-    public partial class CharacterMaster : global::UnityEngine.Networking.NetworkBehaviour
+    /// <summary>
+    /// The mind behind a body: its body prefab, team and inventory (on the master's object).
+    /// SpawnBody puts a new body of bodyPrefab in the world, on the master's team and linked to it.
+    /// </summary>
+    public partial class CharacterMaster : NetworkBehaviour
     {
-        public CharacterBody GetBody() => default;
-        public MinionOwnership minionOwnership { get; set; }
-        public PlayerCharacterMasterController playerCharacterMasterController { get; set; }
-        public void TrueKill() { }
+        public GameObject bodyPrefab;
+        public TeamIndex teamIndex = TeamIndex.Neutral;
+
+        private GameObject bodyInstanceObject;
+
+        public Inventory inventory => GetComponent<Inventory>();
+        public MinionOwnership minionOwnership => GetComponent<MinionOwnership>();
+        public PlayerCharacterMasterController playerCharacterMasterController => GetComponent<PlayerCharacterMasterController>();
+
+        public GameObject GetBodyObject() => bodyInstanceObject ? bodyInstanceObject : null;
+
+        public CharacterBody GetBody()
+        {
+            CharacterBody body = bodyInstanceObject ? bodyInstanceObject.GetComponent<CharacterBody>() : null;
+            return body ? body : null;
+        }
+
+        public CharacterBody SpawnBody(Vector3 position, Quaternion rotation)
+        {
+            if (!bodyPrefab) return null;
+            bodyInstanceObject = Object.Instantiate(bodyPrefab, position, rotation);
+            CharacterBody body = bodyInstanceObject.GetComponent<CharacterBody>();
+            if (body) body.master = this;
+            TeamComponent team = bodyInstanceObject.GetComponent<TeamComponent>();
+            if (team) team.teamIndex = teamIndex;
+            return body;
+        }
+
+        // Kills the body and removes the master.
+        public void TrueKill()
+        {
+            CharacterBody body = GetBody();
+            if (body && body.healthComponent) body.healthComponent.Suicide();
+            Object.Destroy(gameObject);
+        }
     }
 }

@@ -1,38 +1,23 @@
 // Stand-in for the game (RoR2)'s RoR2.CharacterModel: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
 using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
-    public partial class CharacterModel : global::UnityEngine.MonoBehaviour
+    // Rendering of a body's model: stored data only, nothing is drawn.
+    public partial class CharacterModel : MonoBehaviour
     {
-        public RendererInfo[] baseRendererInfos;
+        public CharacterBody body;
+        public bool autoPopulateLightInfos;
+        public RendererInfo[] baseRendererInfos = new RendererInfo[0];
         public int invisibilityCount;
-        public partial struct RendererInfo
+
+        public struct RendererInfo
         {
+            public Renderer renderer;
+            public Material defaultMaterial;
+            public ShadowCastingMode defaultShadowCastingMode;
+            public bool ignoreOverlays;
         }
     }
 }

@@ -27,12 +27,20 @@ using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
+    // Chat: a broadcast message is recorded in sentMessages, in order, for the host to read.
     public partial class Chat
     {
-        public static void SendBroadcastChat(ChatMessageBase message) { }
+        public static readonly List<ChatMessageBase> sentMessages = new List<ChatMessageBase>();
+
+        public static void SendBroadcastChat(ChatMessageBase message)
+        {
+            if (message != null) sentMessages.Add(message);
+        }
+
         public partial class ChatMessageBase
         {
         }
+
         public partial class SimpleChatMessage : ChatMessageBase
         {
             public SimpleChatMessage() { }

@@ -1,31 +1,37 @@
 // Stand-in for the game (RoR2)'s ChildLocator: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
-public partial class ChildLocator : global::UnityEngine.MonoBehaviour
+/// <summary>
+/// Finds a model's named children. The models here are placeholders without their bones, so a
+/// name that no child under the model carries gets a blank child of that name, made on demand
+/// at the model's origin.
+/// </summary>
+public partial class ChildLocator : MonoBehaviour
 {
-    public Transform FindChild(string childName) => default;
+    public Transform FindChild(string childName)
+    {
+        if (string.IsNullOrEmpty(childName)) return null;
+        Transform found = FindUnder(transform, childName);
+        if (found) return found;
+        GameObject child = new GameObject(childName);
+        child.transform.SetParent(transform, false);
+        return child.transform;
+    }
+
+    public GameObject FindChildGameObject(string childName)
+    {
+        Transform child = FindChild(childName);
+        return child ? child.gameObject : null;
+    }
+
+    private static Transform FindUnder(Transform parent, string childName)
+    {
+        foreach (Transform child in parent)
+        {
+            if (child.name == childName) return child;
+            Transform deeper = FindUnder(child, childName);
+            if (deeper) return deeper;
+        }
+        return null;
+    }
 }

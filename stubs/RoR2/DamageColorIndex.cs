@@ -29,8 +29,8 @@ namespace RoR2
 {
     public enum DamageColorIndex
     {
-        Bleed,
         Default,
+        Bleed,
         Fragile,
         Item,
     }

@@ -27,6 +27,7 @@ using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
+    // One hit on one body. dotIndex is None except on damage-over-time ticks.
     public partial class DamageInfo
     {
         public DamageInfo() { }
@@ -35,11 +36,12 @@ namespace RoR2
         public float damage;
         public DamageColorIndex damageColorIndex;
         public DamageTypeCombo damageType;
+        public DotIndex dotIndex = DotIndex.None;
         public Vector3 force;
         public HurtBox inflictedHurtbox;
         public GameObject inflictor;
         public Vector3 position;
-        public float procCoefficient;
+        public float procCoefficient = 1f;
         public bool rejected;
     }
 }

@@ -27,6 +27,7 @@ using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
+    // What a hit did: the bodies, masters and teams on both sides are read off the DamageInfo and the victim.
     public partial class DamageReport
     {
         public CharacterBody attackerBody;
@@ -38,5 +39,20 @@ namespace RoR2
         public HealthComponent victim;
         public CharacterBody victimBody;
         public TeamIndex victimTeamIndex;
+
+        public DamageReport(DamageInfo damageInfo, HealthComponent victim, float damageDealt, float combinedHealthBeforeDamage)
+        {
+            this.damageInfo = damageInfo;
+            this.victim = victim;
+            this.damageDealt = damageDealt;
+            victimBody = victim ? victim.body : null;
+            victimTeamIndex = victim ? TeamComponent.GetObjectTeam(victim.gameObject) : TeamIndex.None;
+            GameObject attacker = damageInfo.attacker;
+            attackerBody = attacker ? attacker.GetComponent<CharacterBody>() : null;
+            if (!attackerBody) attackerBody = null;
+            attackerMaster = attackerBody ? attackerBody.master : null;
+            attackerTeamIndex = TeamComponent.GetObjectTeam(attacker);
+            dotType = damageInfo.dotIndex;
+        }
     }
 }

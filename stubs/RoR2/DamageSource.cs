@@ -27,11 +27,13 @@ using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
+    // The skill slot a hit came from, with the game's values (NoneSpecified is no bit at all).
     [global::System.Flags] public enum DamageSource
     {
-        NoneSpecified = 1,
-        Primary = 2,
-        Secondary = 4,
-        Utility = 8,
+        NoneSpecified = 0,
+        Primary = 1,
+        Secondary = 2,
+        Utility = 4,
+        Special = 8,
     }
 }

@@ -29,12 +29,12 @@ namespace RoR2
 {
     [global::System.Flags] public enum DamageType
     {
+        Generic = 0,
         BypassArmor = 1,
         BypassBlock = 2,
         DoT = 4,
         FallDamage = 8,
         Freeze2s = 16,
-        Generic = 0,
         IgniteOnHit = 64,
         Silent = 128,
         Stun1s = 256,

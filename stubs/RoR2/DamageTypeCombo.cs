@@ -27,16 +27,35 @@ using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
+    /// <summary>
+    /// A hit's damage flags and skill slot, plus the R2API modded damage types marked on it
+    /// (a bit per reserved type; see R2API.DamageAPI). Copies carry the marks along.
+    /// </summary>
     public partial struct DamageTypeCombo
     {
         public DamageSource damageSource;
         public DamageType damageType;
-        public static DamageTypeCombo operator |(DamageTypeCombo a0, DamageType a1) => default;
-        public static implicit operator DamageTypeCombo(DamageType a0) => default;
-        public static DamageTypeCombo Generic { get; set; }
-        public static DamageTypeCombo GenericPrimary { get; set; }
-        public static DamageTypeCombo GenericSecondary { get; set; }
-        public static DamageTypeCombo GenericSpecial { get; set; }
-        public static DamageTypeCombo GenericUtility { get; set; }
+        internal ulong moddedDamageTypes;
+
+        public DamageTypeCombo(DamageType damageType, DamageSource damageSource)
+        {
+            this.damageType = damageType;
+            this.damageSource = damageSource;
+            moddedDamageTypes = 0;
+        }
+
+        public static DamageTypeCombo operator |(DamageTypeCombo a0, DamageType a1)
+        {
+            a0.damageType |= a1;
+            return a0;
+        }
+
+        public static implicit operator DamageTypeCombo(DamageType a0) => new DamageTypeCombo(a0, DamageSource.NoneSpecified);
+
+        public static DamageTypeCombo Generic => new DamageTypeCombo(DamageType.Generic, DamageSource.NoneSpecified);
+        public static DamageTypeCombo GenericPrimary => new DamageTypeCombo(DamageType.Generic, DamageSource.Primary);
+        public static DamageTypeCombo GenericSecondary => new DamageTypeCombo(DamageType.Generic, DamageSource.Secondary);
+        public static DamageTypeCombo GenericUtility => new DamageTypeCombo(DamageType.Generic, DamageSource.Utility);
+        public static DamageTypeCombo GenericSpecial => new DamageTypeCombo(DamageType.Generic, DamageSource.Special);
     }
 }

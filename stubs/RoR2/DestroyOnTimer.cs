@@ -27,8 +27,16 @@ using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
+    // Destroys its object once duration seconds of fixed steps have passed.
     public partial class DestroyOnTimer : global::UnityEngine.MonoBehaviour
     {
         public float duration;
+        private float age;
+
+        private void FixedUpdate()
+        {
+            age += Time.fixedDeltaTime;
+            if (age >= duration) Destroy(gameObject);
+        }
     }
 }

@@ -27,6 +27,7 @@ using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
+    // What an effect is told when spawned. rootObject (or a networked object) is the object it refers to.
     public partial class EffectData
     {
         public EffectData() { }
@@ -35,11 +36,21 @@ namespace RoR2
         public float genericFloat;
         public uint genericUInt;
         public Vector3 origin;
-        public Quaternion rotation;
-        public float scale;
+        public Quaternion rotation = Quaternion.identity;
+        public float scale = 1f;
         public Vector3 start;
         public GameObject rootObject { get; set; }
-        public GameObject ResolveNetworkedObjectReference() => default;
-        public void SetNetworkedObjectReference(GameObject networkedObject) { }
+        // The transform an effect positions or parents itself at.
+        internal Transform referencedTransform;
+        private GameObject networkedObject;
+
+        public GameObject ResolveNetworkedObjectReference() => networkedObject ? networkedObject : null;
+
+        public void SetNetworkedObjectReference(GameObject networkedObject)
+        {
+            this.networkedObject = networkedObject;
+        }
+
+        public EffectData Clone() => (EffectData)MemberwiseClone();
     }
 }

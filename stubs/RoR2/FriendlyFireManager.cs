@@ -29,6 +29,10 @@ namespace RoR2
 {
     public partial class FriendlyFireManager
     {
-        public static bool ShouldDirectHitProceed(HealthComponent victim, TeamIndex attackerTeamIndex) => default;
+        // Friendly fire is off: a hit goes through only onto an enemy of the attacker's team.
+        public static bool ShouldDirectHitProceed(HealthComponent victim, TeamIndex attackerTeamIndex)
+        {
+            return TeamManager.IsTeamEnemy(TeamComponent.GetObjectTeam(victim.gameObject), attackerTeamIndex);
+        }
     }
 }

@@ -1,40 +1,149 @@
 // Stand-in for the game (RoR2)'s RoR2.GenericSkill: the members the mod calls, not the real library.
-using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
 using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
+using UnityEngine;
 
 namespace RoR2
 {
-    public partial class GenericSkill
+    /// <summary>
+    /// A body's skill slot. It holds a SkillDef (the family's default, or one set with
+    /// SetBaseSkill; a skill override outranks it), its stock and its cooldown, which runs each
+    /// fixed step. ExecuteIfReady starts the def's state on the def's machine.
+    /// </summary>
+    public partial class GenericSkill : MonoBehaviour
     {
-        public bool IsReady() => default;
-        public int maxStock { get; set; }
-        public bool mustKeyPress { get; set; }
-        public SkillDef skillDef { get; set; }
-        public SkillFamily skillFamily { get; set; }
+        public string skillName;
+        public bool hideInCharacterSelect;
+        public SkillFamily _skillFamily;
+
+        public SkillFamily skillFamily => _skillFamily;
+        public SkillDef baseSkill { get; private set; }
+        public SkillDef skillDef { get; private set; }
+        public SkillDef.BaseSkillInstanceData skillInstanceData { get; private set; }
+
         public int stock { get; set; }
-        public void RunRecharge(float dt) { }
+        public float rechargeStopwatch { get; set; }
+
+        public int maxStock => skillDef ? skillDef.GetMaxStock(this) : 1;
+        public float finalRechargeInterval => skillDef ? skillDef.GetRechargeInterval(this) : 0f;
+        public float cooldownRemaining => stock >= maxStock ? 0f : Mathf.Max(0f, finalRechargeInterval - rechargeStopwatch);
+        public bool mustKeyPress => skillDef && skillDef.mustKeyPress;
+        public CharacterBody characterBody => GetComponent<CharacterBody>();
+
+        // The machine the current def's states run on, found by its custom name.
+        public EntityStateMachine stateMachine { get; private set; }
+
+        public enum SkillOverridePriority
+        {
+            Default,
+            Loadout,
+            Upgrade,
+            Replacement,
+            Contextual,
+            Network,
+        }
+
+        private struct SkillOverride
+        {
+            public object source;
+            public SkillDef skillDef;
+            public SkillOverridePriority priority;
+        }
+
+        private List<SkillOverride> skillOverrides;
+
+        private void Awake()
+        {
+            // Runtime data is never shared with the prefab this slot was cloned from.
+            skillOverrides = new List<SkillOverride>();
+            skillDef = null;
+            skillInstanceData = null;
+            stateMachine = null;
+            SetBaseSkill(baseSkill ? baseSkill : skillFamily ? skillFamily.defaultSkillDef : null);
+        }
+
+        private void FixedUpdate()
+        {
+            if (skillDef) skillDef.OnFixedUpdate(this, Time.fixedDeltaTime);
+        }
+
+        public void SetBaseSkill(SkillDef newSkillDef)
+        {
+            baseSkill = newSkillDef;
+            Refresh();
+        }
+
+        // The def from source outranks the base skill while set; the highest priority, then the latest, wins.
+        public void SetSkillOverride(object source, SkillDef skillDef, SkillOverridePriority priority)
+        {
+            if (skillOverrides == null) skillOverrides = new List<SkillOverride>();
+            if (skillOverrides.FindIndex(o => o.source == source && o.skillDef == skillDef && o.priority == priority) >= 0) return;
+            skillOverrides.Add(new SkillOverride { source = source, skillDef = skillDef, priority = priority });
+            Refresh();
+        }
+
+        public void UnsetSkillOverride(object source, SkillDef skillDef, SkillOverridePriority priority)
+        {
+            if (skillOverrides == null) return;
+            int index = skillOverrides.FindIndex(o => o.source == source && o.skillDef == skillDef && o.priority == priority);
+            if (index < 0) return;
+            skillOverrides.RemoveAt(index);
+            Refresh();
+        }
+
+        private void Refresh()
+        {
+            SkillDef wanted = baseSkill;
+            SkillOverridePriority best = SkillOverridePriority.Default;
+            if (skillOverrides != null)
+            {
+                foreach (SkillOverride o in skillOverrides)
+                {
+                    if (o.priority >= best)
+                    {
+                        best = o.priority;
+                        wanted = o.skillDef;
+                    }
+                }
+            }
+            if (wanted == skillDef) return;
+            if (skillDef) skillDef.OnUnassigned(this);
+            skillDef = wanted;
+            skillInstanceData = null;
+            stateMachine = null;
+            if (!skillDef) return;
+            stateMachine = EntityStateMachine.FindByCustomName(gameObject, skillDef.activationStateMachineName);
+            skillInstanceData = skillDef.OnAssigned(this);
+            rechargeStopwatch = 0f;
+            if (skillDef.fullRestockOnAssign || stock > maxStock) stock = maxStock;
+        }
+
+        public bool IsReady() => skillDef && skillDef.IsReady(this);
+
+        public bool CanExecute() => skillDef && skillDef.CanExecute(this);
+
+        public bool ExecuteIfReady()
+        {
+            if (!CanExecute()) return false;
+            skillDef.OnExecute(this);
+            return true;
+        }
+
+        // The cooldown runs while stock is short, except during the skill's own state when the
+        // def waits for the skill to end; a full interval gives back rechargeStock.
+        public void RunRecharge(float dt)
+        {
+            if (!skillDef || stock >= maxStock) return;
+            if (!skillDef.beginSkillCooldownOnSkillEnd || !stateMachine || stateMachine.state == null
+                || stateMachine.state.GetType() != skillDef.activationState.stateType)
+            {
+                rechargeStopwatch += dt;
+            }
+            if (rechargeStopwatch >= finalRechargeInterval)
+            {
+                stock = Mathf.Min(stock + skillDef.GetRechargeStock(this), maxStock);
+                rechargeStopwatch = 0f;
+            }
+        }
     }
 }

@@ -27,8 +27,11 @@ using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
+    // The hurtboxes of a model; mainHurtBox is the one the body is aimed at.
     public partial class HurtBoxGroup : global::UnityEngine.MonoBehaviour
     {
         public HurtBox[] hurtBoxes;
+        public HurtBox mainHurtBox;
+        public int bullseyeCount;
     }
 }

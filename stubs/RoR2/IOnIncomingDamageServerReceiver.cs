@@ -27,7 +27,9 @@ using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
+    // A component on a body that sees each hit before the body's health does and may change or reject it.
     public partial interface IOnIncomingDamageServerReceiver
     {
+        void OnIncomingDamageServer(DamageInfo damageInfo);
     }
 }

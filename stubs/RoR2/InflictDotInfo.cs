@@ -31,7 +31,7 @@ namespace RoR2
     {
         public InflictDotInfo() { }
         public GameObject attackerObject;
-        public float damageMultiplier;
+        public float damageMultiplier = 1f;
         public DotIndex dotIndex;
         public float duration;
         public GameObject victimObject;

@@ -27,8 +27,43 @@ using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
+    /// <summary>
+    /// A master's items, counted by ItemDef. Each change raises onInventoryChanged, then tells the
+    /// bodies that use this inventory (their stats are redone and
+    /// CharacterBody.onBodyInventoryChangedGlobal is raised).
+    /// </summary>
     public partial class Inventory : global::UnityEngine.Networking.NetworkBehaviour
     {
-        public int GetItemCountEffective(ItemDef itemDef) => default;
+        public event Action onInventoryChanged;
+
+        private readonly Dictionary<ItemDef, int> items = new Dictionary<ItemDef, int>();
+
+        public void GiveItem(ItemDef itemDef, int count = 1)
+        {
+            if (!itemDef || count <= 0) return;
+            items[itemDef] = GetItemCount(itemDef) + count;
+            Changed();
+        }
+
+        public void RemoveItem(ItemDef itemDef, int count = 1)
+        {
+            if (!itemDef || count <= 0 || GetItemCount(itemDef) == 0) return;
+            items[itemDef] = Math.Max(0, GetItemCount(itemDef) - count);
+            Changed();
+        }
+
+        public int GetItemCount(ItemDef itemDef) => itemDef && items.TryGetValue(itemDef, out int count) ? count : 0;
+
+        // No item is temporarily disabled here, so this is the plain count.
+        public int GetItemCountEffective(ItemDef itemDef) => GetItemCount(itemDef);
+
+        private void Changed()
+        {
+            onInventoryChanged?.Invoke();
+            foreach (CharacterBody body in new List<CharacterBody>(CharacterBody.readOnlyInstancesList))
+            {
+                if (body && body.inventory == this) body.InventoryChanged();
+            }
+        }
     }
 }

@@ -1,43 +1,23 @@
 // Stand-in for the game (RoR2)'s RoR2.ItemDef: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
 using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
+using UnityEngine;
 
 namespace RoR2
 {
-    public partial class ItemDef : global::UnityEngine.ScriptableObject
+    // An item kind; ItemCatalog gives it its index when the content is loaded.
+    public partial class ItemDef : ScriptableObject
     {
-        public bool canRemove;
-        public string descriptionToken;
-        public bool hidden;
-        public string loreToken;
         public string nameToken;
+        public string pickupToken;
+        public string descriptionToken;
+        public string loreToken;
         public Sprite pickupIconSprite;
         public GameObject pickupModelPrefab;
-        public string pickupToken;
+        public ItemTag[] tags = new ItemTag[0];
+        public bool canRemove = true;
+        public bool hidden;
         public ExpansionDef requiredExpansion;
-        public ItemTag[] tags;
+
+        public ItemIndex itemIndex { get; set; } = ItemIndex.None;
     }
 }

@@ -1,35 +1,69 @@
 // Stand-in for the game (RoR2)'s RoR2.Language: the members the mod calls, not the real library.
-using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
+    /// <summary>
+    /// The game's texts by token, one table per language named as the game names them ("en",
+    /// "es-419"). A token missing in the current language falls back to English, then to the
+    /// token itself. The host switches language with SetCurrentLanguage.
+    /// </summary>
     public partial class Language
     {
-        public static string GetString(string token) => default;
-        public static string currentLanguageName { get; set; }
+        private static readonly Dictionary<string, Language> languagesByName = new Dictionary<string, Language>();
+
+        public readonly string name;
+        private readonly Dictionary<string, string> stringsByToken = new Dictionary<string, string>();
+
+        private Language(string name)
+        {
+            this.name = name;
+        }
+
+        public static Language english { get; } = GetOrCreateLanguage("en");
+        public static Language currentLanguage { get; private set; } = english;
+        public static string currentLanguageName => currentLanguage.name;
+
+        public static Language FindLanguageByName(string languageName)
+        {
+            return languageName != null && languagesByName.TryGetValue(languageName, out Language language) ? language : null;
+        }
+
+        public static Language GetOrCreateLanguage(string languageName)
+        {
+            Language language = FindLanguageByName(languageName);
+            if (language == null)
+            {
+                language = new Language(languageName);
+                languagesByName[languageName] = language;
+            }
+            return language;
+        }
+
+        public static void SetCurrentLanguage(string languageName)
+        {
+            currentLanguage = GetOrCreateLanguage(languageName);
+        }
+
+        public void SetStringByToken(string token, string localizedString)
+        {
+            stringsByToken[token] = localizedString;
+        }
+
+        public bool TokenIsRegistered(string token) => token != null && stringsByToken.ContainsKey(token);
+
+        public string GetLocalizedStringByToken(string token)
+        {
+            if (token == null) return "";
+            if (stringsByToken.TryGetValue(token, out string text)) return text;
+            if (this != english && english.stringsByToken.TryGetValue(token, out text)) return text;
+            return token;
+        }
+
+        public static string GetString(string token) => currentLanguage.GetLocalizedStringByToken(token);
+
+        public static string GetString(string token, string languageName) => GetOrCreateLanguage(languageName).GetLocalizedStringByToken(token);
+
+        public static string GetStringFormatted(string token, params object[] args) => string.Format(GetString(token), args);
     }
 }

@@ -1,29 +1,5 @@
-// Stand-in for the game (RoR2)'s RoR2.LayerIndex: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
+// Stand-in for the game (RoR2)'s RoR2.LayerIndex: the layers the mod names, not the real library.
 using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
@@ -31,8 +7,16 @@ namespace RoR2
     {
         public int intVal;
         public LayerMask mask { get; set; }
-        public static LayerIndex entityPrecise;
-        public static LayerIndex projectile;
-        public static LayerIndex world;
+
+        // The world's ground (y = 0 in the stand-in physics) answers masks that hold layer 11.
+        public static LayerIndex world = Of(11);
+        public static LayerIndex entityPrecise = Of(10);
+        public static LayerIndex ragdoll = Of(13);
+        public static LayerIndex projectile = Of(14);
+
+        static LayerIndex Of(int layer)
+        {
+            return new LayerIndex { intVal = layer, mask = 1 << layer };
+        }
     }
 }

@@ -27,9 +27,20 @@ using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2.Orbs
 {
+    // Something travelling to a target: OrbManager calls Begin when it is added and OnArrival once duration has passed.
     public partial class Orb
     {
         public Vector3 origin;
         public HurtBox target;
+        public float duration;
+        internal float age;
+
+        public virtual void Begin()
+        {
+        }
+
+        public virtual void OnArrival()
+        {
+        }
     }
 }

@@ -27,9 +27,41 @@ using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2.Orbs
 {
+    /// <summary>
+    /// Flies orbs: each arrives (OnArrival) on the first fixed step at least its duration after
+    /// AddOrb. The instance is made on first use, on a GameObject of its own.
+    /// </summary>
     public partial class OrbManager : global::UnityEngine.MonoBehaviour
     {
-        public void AddOrb(Orb orb) { }
-        public static OrbManager instance { get; set; }
+        private static OrbManager instanceField;
+        private readonly List<Orb> orbs = new List<Orb>();
+
+        public static OrbManager instance
+        {
+            get
+            {
+                if (!instanceField) instanceField = new GameObject("OrbManager").AddComponent<OrbManager>();
+                return instanceField;
+            }
+            set => instanceField = value;
+        }
+
+        public void AddOrb(Orb orb)
+        {
+            orb.Begin();
+            orb.age = 0f;
+            orbs.Add(orb);
+        }
+
+        private void FixedUpdate()
+        {
+            foreach (Orb orb in orbs.ToArray())
+            {
+                orb.age += Time.fixedDeltaTime;
+                if (orb.age < orb.duration) continue;
+                orbs.Remove(orb);
+                orb.OnArrival();
+            }
+        }
     }
 }

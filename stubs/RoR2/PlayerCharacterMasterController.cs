@@ -1,35 +1,29 @@
 // Stand-in for the game (RoR2)'s RoR2.PlayerCharacterMasterController: the members the mod calls, not the real library.
-using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
-    public partial class PlayerCharacterMasterController : global::UnityEngine.MonoBehaviour
+    // Marks a master as a player's: the network user who drives it. Every enabled one is listed.
+    public partial class PlayerCharacterMasterController : MonoBehaviour
     {
-        public CharacterMaster master { get; set; }
-        public static ReadOnlyCollection<PlayerCharacterMasterController> instances { get; set; }
+        private static readonly List<PlayerCharacterMasterController> instancesList = new List<PlayerCharacterMasterController>();
+
+        public static ReadOnlyCollection<PlayerCharacterMasterController> instances { get; } = new ReadOnlyCollection<PlayerCharacterMasterController>(instancesList);
+
+        public NetworkUser networkUser;
+
+        public CharacterMaster master => GetComponent<CharacterMaster>();
+
+        private void OnEnable()
+        {
+            if (!instancesList.Contains(this)) instancesList.Add(this);
+        }
+
+        private void OnDisable()
+        {
+            instancesList.Remove(this);
+        }
     }
 }

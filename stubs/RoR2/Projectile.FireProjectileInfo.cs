@@ -27,6 +27,7 @@ using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2.Projectile
 {
+    // What ProjectileManager.FireProjectile needs; speedOverride replaces the prefab's speed once set.
     public partial struct FireProjectileInfo
     {
         public FireProjectileInfo() { }
@@ -36,8 +37,19 @@ namespace RoR2.Projectile
         public GameObject owner;
         public Vector3 position;
         public GameObject projectilePrefab;
-        public Quaternion rotation;
+        public Quaternion rotation = Quaternion.identity;
         public GameObject target;
-        public float speedOverride { get; set; }
+        public bool useSpeedOverride;
+        private float speed;
+
+        public float speedOverride
+        {
+            get => speed;
+            set
+            {
+                useSpeedOverride = true;
+                speed = value;
+            }
+        }
     }
 }

@@ -27,10 +27,13 @@ using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2.Projectile
 {
+    // The damage a projectile carries, set by ProjectileManager.FireProjectile.
     public partial class ProjectileDamage : global::UnityEngine.MonoBehaviour
     {
         public bool crit;
         public float damage;
+        public float force;
+        public DamageColorIndex damageColorIndex;
         public DamageTypeCombo damageType;
     }
 }

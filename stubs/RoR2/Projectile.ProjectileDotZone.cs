@@ -27,7 +27,8 @@ using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2.Projectile
 {
-    public partial class ProjectileDotZone
+    // A lingering damage zone; the mod only removes it from the prefabs it clones.
+    public partial class ProjectileDotZone : global::UnityEngine.MonoBehaviour
     {
     }
 }

@@ -27,8 +27,21 @@ using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2.Projectile
 {
+    // A projectile's look: it follows its projectile (authorityTransform) and goes when the projectile does.
     public partial class ProjectileGhostController : global::UnityEngine.MonoBehaviour
     {
         public bool inheritScaleFromProjectile;
+        public Transform authorityTransform;
+
+        private void Update()
+        {
+            if (!authorityTransform)
+            {
+                Destroy(gameObject);
+                return;
+            }
+            transform.SetPositionAndRotation(authorityTransform.position, authorityTransform.rotation);
+            if (inheritScaleFromProjectile) transform.localScale = authorityTransform.localScale;
+        }
     }
 }

@@ -27,7 +27,33 @@ using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2.Projectile
 {
-    public partial class ProjectileSingleTargetImpact
+    // On striking an enemy it deals the projectile's damage to that one body; any impact then ends the projectile.
+    public partial class ProjectileSingleTargetImpact : global::UnityEngine.MonoBehaviour
     {
+        public GameObject impactEffect;
+
+        internal void OnImpact(HurtBox hurtBox, Vector3 point)
+        {
+            ProjectileDamage damage = GetComponent<ProjectileDamage>();
+            ProjectileController controller = GetComponent<ProjectileController>();
+            if (hurtBox && damage)
+            {
+                hurtBox.healthComponent.TakeHit(new DamageInfo
+                {
+                    attacker = controller ? controller.owner : null,
+                    inflictor = gameObject,
+                    damage = damage.damage,
+                    crit = damage.crit,
+                    force = transform.forward * damage.force,
+                    position = point,
+                    procCoefficient = controller ? controller.procCoefficient : 1f,
+                    damageColorIndex = damage.damageColorIndex,
+                    damageType = damage.damageType,
+                    inflictedHurtbox = hurtBox
+                });
+            }
+            if (impactEffect) EffectManager.SimpleImpactEffect(impactEffect, point, -transform.forward, true);
+            Destroy(gameObject);
+        }
     }
 }

@@ -27,7 +27,9 @@ using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2.Projectile
 {
+    // The transform a projectile steers toward.
     public partial class ProjectileTargetComponent : global::UnityEngine.MonoBehaviour
     {
+        public Transform target;
     }
 }

@@ -1,34 +1,25 @@
 // Stand-in for the game (RoR2)'s RoR2.RegisterAchievementAttribute: the members the mod calls, not the real library.
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
-    public partial class RegisterAchievementAttribute : global::System.Attribute
+    // Marks a BaseAchievement class: AchievementManager finds it in the assemblies that opt in.
+    [AttributeUsage(AttributeTargets.Class)]
+    public class RegisterAchievementAttribute : HG.Reflection.SearchableAttribute
     {
-        public RegisterAchievementAttribute(string a0, string a1, string a2, uint a3, Type a4) { }
+        public readonly string identifier;
+        public readonly string unlockableRewardIdentifier;
+        public readonly string prerequisiteAchievementIdentifier;
+        public readonly uint lunarCoinReward;
+        public readonly Type serverTrackerType;
+
+        public RegisterAchievementAttribute(string identifier, string unlockableRewardIdentifier, string prerequisiteAchievementIdentifier, uint lunarCoinReward, Type serverTrackerType = null)
+        {
+            this.identifier = identifier;
+            this.unlockableRewardIdentifier = unlockableRewardIdentifier;
+            this.prerequisiteAchievementIdentifier = prerequisiteAchievementIdentifier;
+            this.lunarCoinReward = lunarCoinReward;
+            this.serverTrackerType = serverTrackerType;
+        }
     }
 }

@@ -1,36 +1,50 @@
 // Stand-in for the game (RoR2)'s RoR2.RoR2Application: the members the mod calls, not the real library.
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
+using BepInEx.Configuration;
 using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
-    public partial class RoR2Application
+    /// <summary>
+    /// The game's application object, made when the content loads (ContentManager.LoadContentPacks)
+    /// or a run starts. Its fixed step raises onFixedUpdate; its Update follows the local user's
+    /// body and records achievement grants; its LateUpdate lets go the keys pressed for one tick.
+    /// onLoad is raised once the catalogs are built.
+    /// </summary>
+    public partial class RoR2Application : MonoBehaviour
     {
-        public static event Action onFixedUpdate;
+        public static RoR2Application instance { get; private set; }
+
         public static event Action onLoad;
-        public static RoR2Application instance { get; set; }
+        public static event Action onFixedUpdate;
+
+        internal static RoR2Application EnsureInstance()
+        {
+            if (!instance) instance = new GameObject("RoR2Application").AddComponent<RoR2Application>();
+            return instance;
+        }
+
+        internal static void RaiseOnLoad() => onLoad?.Invoke();
+
+        private void Awake()
+        {
+            instance = this;
+        }
+
+        private void FixedUpdate()
+        {
+            onFixedUpdate?.Invoke();
+        }
+
+        private void Update()
+        {
+            LocalUserManager.Update();
+            AchievementManager.Update();
+        }
+
+        private void LateUpdate()
+        {
+            KeyboardShortcut.EndTick();
+        }
     }
 }

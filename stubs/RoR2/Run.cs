@@ -1,36 +1,146 @@
 // Stand-in for the game (RoR2)'s RoR2.Run: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
-    public partial class Run : global::UnityEngine.MonoBehaviour
+    /// <summary>
+    /// A run in progress. Host entry, after ContentManager.LoadContentPacks:
+    /// <c>Run.Start(survivorDef, difficulty)</c> makes the run, the local player (a NetworkUser
+    /// and LocalUser, for whom the achievements are installed), begins a stand-in Stage, and
+    /// spawns the survivor's body for the player's master at the stage's spawn point in its
+    /// preferred initial state (as the game does for a survivor without a drop pod). The player's
+    /// body is then <c>LocalUserManager.GetFirstLocalUser().cachedBody</c> after a tick, or
+    /// <c>PlayerCharacterMasterController.instances[0].master.GetBody()</c> at once.
+    /// <c>Run.instance.BeginGameOver(ending)</c> raises onClientGameOverGlobal with the run's
+    /// report. Starting another run replaces this one and its player's master and body; the
+    /// local user stays, and the achievements installed for it stay installed.
+    /// The difficulty coefficient grows with the run's fixed time and the stages cleared.
+    /// </summary>
+    public partial class Run : MonoBehaviour
     {
-        public float compensatedDifficultyCoefficient { get; set; }
-        public int livingPlayerCount { get; set; }
-        public static Run instance { get; set; }
+        public static Run instance { get; private set; }
+
+        public DifficultyIndex selectedDifficulty = DifficultyIndex.Normal;
+        public int stageClearCount;
+        public float fixedTime;
+
+        private CharacterMaster playerMaster;
+
+        public float difficultyCoefficient { get; private set; } = 1f;
+        public float compensatedDifficultyCoefficient { get; private set; } = 1f;
+
+        public int participatingPlayerCount => PlayerCharacterMasterController.instances.Count;
+
+        public int livingPlayerCount
+        {
+            get
+            {
+                int living = 0;
+                foreach (PlayerCharacterMasterController player in PlayerCharacterMasterController.instances)
+                {
+                    CharacterBody body = player.master ? player.master.GetBody() : null;
+                    if (body && body.healthComponent && body.healthComponent.alive) living++;
+                }
+                return living;
+            }
+        }
+
+        public static Run Start(SurvivorDef survivorDef, DifficultyIndex difficulty = DifficultyIndex.Normal)
+        {
+            RoR2Application.EnsureInstance();
+            // A new run replaces the one in progress, with its player.
+            if (instance) instance.End();
+
+            Run run = new GameObject("Run").AddComponent<Run>();
+            instance = run;
+            run.selectedDifficulty = difficulty;
+            run.RecalculateDifficultyCoefficent();
+
+            // The local player is made once and kept from run to run.
+            LocalUser localUser = LocalUserManager.GetFirstLocalUser();
+            if (localUser == null)
+            {
+                NetworkUser user = new GameObject("NetworkUser").AddComponent<NetworkUser>();
+                user.isLocalPlayer = true;
+                localUser = new LocalUser { currentNetworkUser = user };
+                user.localUser = localUser;
+                LocalUserManager.AddUser(localUser);
+            }
+            NetworkUser networkUser = localUser.currentNetworkUser;
+
+            Stage stage = Stage.Begin();
+
+            GameObject masterObject = new GameObject("PlayerMaster");
+            CharacterMaster master = masterObject.AddComponent<CharacterMaster>();
+            masterObject.AddComponent<Inventory>();
+            masterObject.AddComponent<MinionOwnership>();
+            masterObject.AddComponent<PlayerCharacterMasterController>().networkUser = networkUser;
+            master.bodyPrefab = survivorDef ? survivorDef.bodyPrefab : null;
+            master.teamIndex = TeamIndex.Player;
+            networkUser.master = master;
+            run.playerMaster = master;
+
+            CharacterBody body = master.SpawnBody(stage.spawnPosition, Quaternion.identity);
+            if (body) SetBodyStateToPreferredInitialState(body);
+            return run;
+        }
+
+        private void End()
+        {
+            if (playerMaster)
+            {
+                GameObject bodyObject = playerMaster.GetBodyObject();
+                if (bodyObject) DestroyImmediate(bodyObject);
+                DestroyImmediate(playerMaster.gameObject);
+            }
+            DestroyImmediate(gameObject);
+            instance = null;
+        }
+
+        // The "Body" machine starts (at its Start, once the body's stats are set) in the body's
+        // preferred initial state, when it has one.
+        private static void SetBodyStateToPreferredInitialState(CharacterBody body)
+        {
+            EntityStateMachine machine = EntityStateMachine.FindByCustomName(body.gameObject, "Body");
+            if (machine && body.preferredInitialStateType.stateType != null) machine.initialStateType = body.preferredInitialStateType;
+        }
+
+        private void Awake()
+        {
+            instance = this;
+        }
+
+        private void OnDestroy()
+        {
+            if (instance == this) instance = null;
+        }
+
+        private void FixedUpdate()
+        {
+            fixedTime += Time.fixedDeltaTime;
+            RecalculateDifficultyCoefficent();
+        }
+
+        // As the game: (0.7 + 0.3 p + 0.0506 × scaling × p^0.2 × minutes) × 1.15^stages cleared,
+        // with p players; the compensated one uses p^0.15.
+        private void RecalculateDifficultyCoefficent()
+        {
+            DifficultyDef difficulty = DifficultyCatalog.GetDifficultyDef(selectedDifficulty);
+            float scaling = difficulty != null ? difficulty.scalingValue : 1f;
+            float players = Mathf.Max(1, participatingPlayerCount);
+            float minutes = fixedTime / 60f;
+            float stages = Mathf.Pow(1.15f, stageClearCount);
+            float start = 0.7f + 0.3f * players;
+            difficultyCoefficient = (start + 0.0506f * scaling * Mathf.Pow(players, 0.2f) * minutes) * stages;
+            compensatedDifficultyCoefficient = (start + 0.0506f * scaling * Mathf.Pow(players, 0.15f) * minutes) * stages;
+        }
+
+        // The run ends with this ending; the clients' game-over event carries its report.
+        public void BeginGameOver(GameEndingDef gameEndingDef)
+        {
+            RunReport report = new RunReport { gameEnding = gameEndingDef };
+            report.ruleBook.difficulty = selectedDifficulty;
+            onClientGameOverGlobal?.Invoke(this, report);
+        }
     }
 }

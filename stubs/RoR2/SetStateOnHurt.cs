@@ -1,37 +1,45 @@
 // Stand-in for the game (RoR2)'s RoR2.SetStateOnHurt: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
 using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
+using UnityEngine;
 
 namespace RoR2
 {
-    public partial class SetStateOnHurt : global::UnityEngine.MonoBehaviour
+    /// <summary>
+    /// Stuns its body: the target machine is interrupted (at Pain priority) by a StunState for the
+    /// given time and the idle machines go idle. A hit carrying Stun1s stuns for 1 s.
+    /// </summary>
+    public partial class SetStateOnHurt : MonoBehaviour
     {
-        public bool canBeFrozen;
-        public bool canBeHitStunned;
-        public bool canBeStunned;
-        public static void SetStunOnObject(GameObject target, float duration) { }
+        public EntityStateMachine targetStateMachine;
+        public EntityStateMachine[] idleStateMachine = new EntityStateMachine[0];
+        public bool canBeStunned = true;
+        public bool canBeHitStunned = true;
+        public bool canBeFrozen = true;
+
+        public static void SetStunOnObject(GameObject target, float duration)
+        {
+            SetStateOnHurt setStateOnHurt = target ? target.GetComponent<SetStateOnHurt>() : null;
+            if (setStateOnHurt) setStateOnHurt.SetStun(duration);
+        }
+
+        public void SetStun(float duration)
+        {
+            if (!canBeStunned || !targetStateMachine) return;
+            if (!targetStateMachine.SetInterruptState(new StunState { stunDuration = duration }, InterruptPriority.Pain)) return;
+            if (idleStateMachine == null) return;
+            foreach (EntityStateMachine machine in idleStateMachine)
+            {
+                if (machine) machine.SetNextState(new Idle());
+            }
+        }
+
+        // Called by HealthComponent for each hit it takes.
+        public void OnTakeDamageServer(DamageReport damageReport)
+        {
+            DamageInfo info = damageReport != null ? damageReport.damageInfo : null;
+            HealthComponent victim = damageReport != null ? damageReport.victim : null;
+            if (info == null || !victim || !victim.alive) return;
+            if ((info.damageType.damageType & DamageType.Stun1s) != 0) SetStun(1f);
+        }
     }
 }

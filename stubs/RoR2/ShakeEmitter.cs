@@ -27,8 +27,18 @@ using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
+    // A camera shake: there is no camera, so it only holds what it was made with.
     public partial class ShakeEmitter
     {
-        public static ShakeEmitter CreateSimpleShakeEmitter(Vector3 position, Wave wave, float duration, float radius, bool amplitudeTimeDecay) => default;
+        public Vector3 position;
+        public Wave wave;
+        public float duration;
+        public float radius;
+        public bool amplitudeTimeDecay;
+
+        public static ShakeEmitter CreateSimpleShakeEmitter(Vector3 position, Wave wave, float duration, float radius, bool amplitudeTimeDecay)
+        {
+            return new ShakeEmitter { position = position, wave = wave, duration = duration, radius = radius, amplitudeTimeDecay = amplitudeTimeDecay };
+        }
     }
 }

@@ -1,47 +1,33 @@
 // Stand-in for the game (RoR2)'s RoR2.SkillLocator: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
-    public partial class SkillLocator : global::UnityEngine.MonoBehaviour
+    // Which of the body's GenericSkills fills each slot, and the passive shown beside them.
+    public partial class SkillLocator : MonoBehaviour
     {
-        public PassiveSkill passiveSkill;
         public GenericSkill primary;
         public GenericSkill secondary;
-        public GenericSkill special;
         public GenericSkill utility;
-        public SkillSlot FindSkillSlot(GenericSkill skillComponent) => default;
-        public partial struct PassiveSkill
+        public GenericSkill special;
+        public PassiveSkill passiveSkill;
+
+        public SkillSlot FindSkillSlot(GenericSkill skillComponent)
         {
-            public PassiveSkill() { }
+            if (!skillComponent) return SkillSlot.None;
+            if (skillComponent == primary) return SkillSlot.Primary;
+            if (skillComponent == secondary) return SkillSlot.Secondary;
+            if (skillComponent == utility) return SkillSlot.Utility;
+            if (skillComponent == special) return SkillSlot.Special;
+            return SkillSlot.None;
+        }
+
+        public struct PassiveSkill
+        {
             public bool enabled;
-            public Sprite icon;
-            public string skillDescriptionToken;
             public string skillNameToken;
+            public string skillDescriptionToken;
+            public Sprite icon;
         }
     }
 }

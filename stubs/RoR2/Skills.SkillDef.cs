@@ -1,33 +1,89 @@
 // Stand-in for the game (RoR2)'s RoR2.Skills.SkillDef: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
 using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
+using UnityEngine;
 
 namespace RoR2.Skills
 {
-    public partial class SkillDef : global::UnityEngine.ScriptableObject
+    /// <summary>
+    /// What a skill is: the state it starts on which machine and at what interrupt priority,
+    /// its stock and cooldown. GenericSkill holds one and asks it the questions below.
+    /// </summary>
+    public partial class SkillDef : ScriptableObject
     {
+        public string skillName;
+        public string skillNameToken;
+        public string skillDescriptionToken;
+        public string[] keywordTokens;
+        public Sprite icon;
+
+        public SerializableEntityStateType activationState;
+        public string activationStateMachineName;
+        public InterruptPriority interruptPriority = InterruptPriority.Any;
+
+        public float baseRechargeInterval = 1f;
+        public int baseMaxStock = 1;
+        public int rechargeStock = 1;
+        public int requiredStock = 1;
+        public int stockToConsume = 1;
+
+        public bool resetCooldownTimerOnUse;
+        public bool fullRestockOnAssign = true;
+        public bool dontAllowPastMaxStocks;
+        public bool beginSkillCooldownOnSkillEnd;
+        public bool mustKeyPress;
+        public bool isCombatSkill = true;
+        public bool canceledFromSprinting;
+        public bool cancelSprintingOnActivation = true;
+        public bool forceSprintDuringState;
+
+        // The catalog's index, set when the skill catalog is built.
+        public int skillIndex { get; set; } = -1;
+
+        // Per-slot data a def keeps on the GenericSkill holding it.
+        public class BaseSkillInstanceData
+        {
+        }
+
+        public virtual BaseSkillInstanceData OnAssigned(GenericSkill skillSlot) => null;
+
+        public virtual void OnUnassigned(GenericSkill skillSlot) { }
+
+        public virtual int GetMaxStock(GenericSkill skillSlot) => baseMaxStock;
+
+        public virtual float GetRechargeInterval(GenericSkill skillSlot) => baseRechargeInterval;
+
+        public virtual int GetRechargeStock(GenericSkill skillSlot) => rechargeStock;
+
+        public virtual bool IsReady(GenericSkill skillSlot) => skillSlot.stock >= requiredStock;
+
+        // Ready, and its machine free of a pending state and willing to be interrupted.
+        public virtual bool CanExecute(GenericSkill skillSlot)
+        {
+            EntityStateMachine machine = skillSlot.stateMachine;
+            return IsReady(skillSlot) && machine && !machine.HasPendingState() && machine.CanInterruptState(interruptPriority);
+        }
+
+        public virtual EntityState InstantiateNextState(GenericSkill skillSlot)
+        {
+            EntityState state = EntityStateMachine.InstantiateState(activationState);
+            if (state is BaseSkillState skillState) skillState.activatorSkillSlot = skillSlot;
+            return state;
+        }
+
+        // Starts the state on the skill's machine and spends the stock.
+        public virtual void OnExecute(GenericSkill skillSlot)
+        {
+            skillSlot.stateMachine.SetInterruptState(InstantiateNextState(skillSlot), interruptPriority);
+            CharacterBody body = skillSlot.characterBody;
+            if (cancelSprintingOnActivation && body) body.isSprinting = false;
+            skillSlot.stock -= stockToConsume;
+            if (resetCooldownTimerOnUse) skillSlot.rechargeStopwatch = 0f;
+            if (body) body.OnSkillActivated(skillSlot);
+        }
+
+        public virtual void OnFixedUpdate(GenericSkill skillSlot, float deltaTime)
+        {
+            skillSlot.RunRecharge(deltaTime);
+        }
     }
 }

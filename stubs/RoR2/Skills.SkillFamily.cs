@@ -1,33 +1,24 @@
 // Stand-in for the game (RoR2)'s RoR2.Skills.SkillFamily: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2.Skills
 {
-    public partial class SkillFamily : global::UnityEngine.ScriptableObject
+    // The skills a slot can hold: the loadout picks one variant; the default one is used otherwise.
+    public partial class SkillFamily : ScriptableObject
     {
+        public Variant[] variants = new Variant[0];
+        public uint defaultVariantIndex;
+
+        public SkillDef defaultSkillDef => variants != null && defaultVariantIndex < variants.Length ? variants[defaultVariantIndex].skillDef : null;
+
+        // The catalog's index, set when the skill catalog is built.
+        public int catalogIndex { get; set; } = -1;
+
+        public struct Variant
+        {
+            public SkillDef skillDef;
+            public UnlockableDef unlockableDef;
+            public ViewablesCatalog.Node viewableNode;
+        }
     }
 }

@@ -1,38 +1,56 @@
 // Stand-in for the game (RoR2)'s RoR2.Skills.SteppedSkillDef: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
 using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2.Skills
 {
+    /// <summary>
+    /// A combo skill: each use hands its state the slot's current step (IStepSetter.SetStep)
+    /// before OnEnter, then moves to the next step, cycling through stepCount. While the slot
+    /// could fire but waits longer than stepGraceDuration, the step goes back to 0.
+    /// </summary>
     public partial class SteppedSkillDef : SkillDef
     {
-        public int stepCount;
-        public float stepGraceDuration;
-        public partial interface IStepSetter
+        public int stepCount = 2;
+        public float stepGraceDuration = 0.1f;
+
+        public interface IStepSetter
         {
+            void SetStep(int i);
+        }
+
+        public class InstanceData : BaseSkillInstanceData
+        {
+            public int step;
+            public float stepResetTimer;
+        }
+
+        public override BaseSkillInstanceData OnAssigned(GenericSkill skillSlot) => new InstanceData();
+
+        public override EntityState InstantiateNextState(GenericSkill skillSlot)
+        {
+            EntityState state = base.InstantiateNextState(skillSlot);
+            if (state is IStepSetter stepSetter && skillSlot.skillInstanceData is InstanceData data) stepSetter.SetStep(data.step);
+            return state;
+        }
+
+        public override void OnExecute(GenericSkill skillSlot)
+        {
+            base.OnExecute(skillSlot);
+            if (skillSlot.skillInstanceData is InstanceData data)
+            {
+                data.step++;
+                if (data.step >= stepCount) data.step = 0;
+            }
+        }
+
+        public override void OnFixedUpdate(GenericSkill skillSlot, float deltaTime)
+        {
+            base.OnFixedUpdate(skillSlot, deltaTime);
+            if (!(skillSlot.skillInstanceData is InstanceData data)) return;
+            EntityStateMachine machine = skillSlot.stateMachine;
+            if (machine && !machine.HasPendingState() && machine.CanInterruptState(interruptPriority)) data.stepResetTimer += deltaTime;
+            else data.stepResetTimer = 0f;
+            if (data.stepResetTimer > stepGraceDuration) data.step = 0;
         }
     }
 }

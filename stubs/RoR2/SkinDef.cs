@@ -1,33 +1,22 @@
 // Stand-in for the game (RoR2)'s RoR2.SkinDef: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
-    public partial class SkinDef : global::UnityEngine.ScriptableObject
+    // A skin: the renderers' materials and which children show. Data only; nothing is drawn.
+    public partial class SkinDef : ScriptableObject
     {
+        public string nameToken;
+        public Sprite icon;
+        public UnlockableDef unlockableDef;
+        public GameObject rootObject;
+        public CharacterModel.RendererInfo[] rendererInfos = new CharacterModel.RendererInfo[0];
+        public GameObjectActivation[] gameObjectActivations = new GameObjectActivation[0];
+
+        public struct GameObjectActivation
+        {
+            public GameObject gameObject;
+            public bool shouldActivate;
+        }
     }
 }

@@ -27,6 +27,7 @@ using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
+    // Finds the hurtboxes of living bodies that reach within radius of origin (all are on the entity layer, so mask is not read).
     public partial class SphereSearch
     {
         public SphereSearch() { }
@@ -34,9 +35,37 @@ namespace RoR2
         public Vector3 origin;
         public QueryTriggerInteraction queryTriggerInteraction;
         public float radius;
-        public SphereSearch FilterCandidatesByDistinctHurtBoxEntities() => default;
-        public SphereSearch FilterCandidatesByHurtBoxTeam(TeamMask mask) => default;
-        public void GetHurtBoxes(List<HurtBox> dest) { }
-        public SphereSearch RefreshCandidates() => default;
+
+        private List<HurtBox> candidates = new List<HurtBox>();
+
+        public SphereSearch RefreshCandidates()
+        {
+            candidates = HurtBox.Live().FindAll(box => (box.ClosestPoint(origin) - origin).sqrMagnitude <= radius * radius);
+            return this;
+        }
+
+        public SphereSearch FilterCandidatesByHurtBoxTeam(TeamMask mask)
+        {
+            candidates.RemoveAll(box => !mask.HasTeam(box.teamIndex));
+            return this;
+        }
+
+        // One hurtbox per body.
+        public SphereSearch FilterCandidatesByDistinctHurtBoxEntities()
+        {
+            var seen = new List<HealthComponent>();
+            candidates.RemoveAll(box =>
+            {
+                if (seen.Contains(box.healthComponent)) return true;
+                seen.Add(box.healthComponent);
+                return false;
+            });
+            return this;
+        }
+
+        public void GetHurtBoxes(List<HurtBox> dest)
+        {
+            dest.AddRange(candidates);
+        }
     }
 }

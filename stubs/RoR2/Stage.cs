@@ -1,34 +1,30 @@
 // Stand-in for the game (RoR2)'s RoR2.Stage: the members the mod calls, not the real library.
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
-    public partial class Stage : global::UnityEngine.MonoBehaviour
+    /// <summary>
+    /// The stage being played: a flat ground at y = 0 (the physics stand-in's), with players
+    /// spawning at the origin. Run.Start begins one, raising onServerStageBegin (the local player
+    /// hosts) and then onStageStartGlobal.
+    /// </summary>
+    public partial class Stage : MonoBehaviour
     {
+        public static Stage instance { get; private set; }
+
         public static event Action<Stage> onServerStageBegin;
+        public static event Action<Stage> onStageStartGlobal;
+
+        public Vector3 spawnPosition = Vector3.zero;
+
+        internal static Stage Begin()
+        {
+            if (instance) Destroy(instance.gameObject);
+            instance = new GameObject("Stage").AddComponent<Stage>();
+            onServerStageBegin?.Invoke(instance);
+            onStageStartGlobal?.Invoke(instance);
+            return instance;
+        }
     }
 }

@@ -27,9 +27,15 @@ using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
+    // The team of a body; None until set.
     public partial class TeamComponent : global::UnityEngine.MonoBehaviour
     {
-        public TeamIndex teamIndex { get; set; }
-        public static TeamIndex GetObjectTeam(GameObject gameObject) => default;
+        public TeamIndex teamIndex { get; set; } = TeamIndex.None;
+
+        public static TeamIndex GetObjectTeam(GameObject gameObject)
+        {
+            TeamComponent team = gameObject ? gameObject.GetComponent<TeamComponent>() : null;
+            return team ? team.teamIndex : TeamIndex.None;
+        }
     }
 }

@@ -27,6 +27,7 @@ using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
+    // The team of a projectile or other non-body object.
     public partial class TeamFilter : global::UnityEngine.MonoBehaviour
     {
         public TeamIndex teamIndex { get; set; }

@@ -27,11 +27,12 @@ using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
+    // With the game's values.
     public enum TeamIndex
     {
-        Monster,
-        Neutral,
         None = -1,
-        Player,
+        Neutral = 0,
+        Player = 1,
+        Monster = 2,
     }
 }

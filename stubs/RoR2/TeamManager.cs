@@ -29,6 +29,7 @@ namespace RoR2
 {
     public partial class TeamManager
     {
-        public static bool IsTeamEnemy(TeamIndex a, TeamIndex b) => default;
+        // Different teams are enemies, and a body of no team is everyone's enemy.
+        public static bool IsTeamEnemy(TeamIndex a, TeamIndex b) => a != b || a == TeamIndex.None;
     }
 }

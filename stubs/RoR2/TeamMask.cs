@@ -27,8 +27,36 @@ using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
+    // A set of teams, a bit per team.
     public partial struct TeamMask
     {
-        public static TeamMask GetEnemyTeams(TeamIndex teamIndex) => default;
+        private int bits;
+
+        public static TeamMask all => new TeamMask { bits = (1 << (int)TeamIndex.Neutral) | (1 << (int)TeamIndex.Player) | (1 << (int)TeamIndex.Monster) };
+
+        // Every team but the given one.
+        public static TeamMask GetEnemyTeams(TeamIndex teamIndex)
+        {
+            TeamMask mask = all;
+            mask.RemoveTeam(teamIndex);
+            return mask;
+        }
+
+        internal static TeamMask allButNeutral
+        {
+            get
+            {
+                TeamMask mask = all;
+                mask.RemoveTeam(TeamIndex.Neutral);
+                return mask;
+            }
+        }
+
+        internal void RemoveTeam(TeamIndex teamIndex)
+        {
+            if (teamIndex >= 0) bits &= ~(1 << (int)teamIndex);
+        }
+
+        public bool HasTeam(TeamIndex teamIndex) => teamIndex >= 0 && (bits & (1 << (int)teamIndex)) != 0;
     }
 }

@@ -27,11 +27,22 @@ using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
+    // A material drawn over a model for a while: nothing is drawn, so it only holds its settings.
     public partial class TemporaryOverlayInstance
     {
-        public void AddToCharacterModel(CharacterModel characterModel) { }
-        public void Destroy() { }
+        public GameObject gameObject;
         public bool animateShaderAlpha;
         public Material originalMaterial;
+        public CharacterModel characterModel;
+
+        public void AddToCharacterModel(CharacterModel characterModel)
+        {
+            this.characterModel = characterModel;
+        }
+
+        public void Destroy()
+        {
+            characterModel = null;
+        }
     }
 }

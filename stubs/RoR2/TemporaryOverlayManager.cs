@@ -29,6 +29,9 @@ namespace RoR2
 {
     public partial class TemporaryOverlayManager
     {
-        public static TemporaryOverlayInstance AddOverlay(GameObject instance) => default;
+        public static TemporaryOverlayInstance AddOverlay(GameObject instance)
+        {
+            return new TemporaryOverlayInstance { gameObject = instance };
+        }
     }
 }

@@ -27,11 +27,63 @@ using DotIndex = RoR2.DotController.DotIndex;
 
 namespace RoR2
 {
+    /// <summary>
+    /// The game's helpers. Sounds are not played: each event name asked for is recorded in
+    /// <see cref="playedSounds"/>, in order, for the host to read.
+    /// </summary>
     public partial class Util
     {
-        public static bool CharacterRaycast(GameObject bodyObject, Ray ray, out RaycastHit hitInfo, float maxDistance, LayerMask layerMask, QueryTriggerInteraction q) { hitInfo = default; return default; }
-        public static uint PlayAttackSpeedSound(string soundString, GameObject gameObject, float attackSpeedStat) => default;
-        public static uint PlaySound(string soundString, GameObject gameObject) => default;
-        public static Quaternion QuaternionSafeLookRotation(Vector3 forward) => default;
+        public static readonly List<string> playedSounds = new List<string>();
+
+        public static uint PlaySound(string soundString, GameObject gameObject)
+        {
+            if (string.IsNullOrEmpty(soundString)) return 0;
+            playedSounds.Add(soundString);
+            return (uint)playedSounds.Count;
+        }
+
+        public static uint PlayAttackSpeedSound(string soundString, GameObject gameObject, float attackSpeedStat)
+        {
+            return PlaySound(soundString, gameObject);
+        }
+
+        // LookRotation that gives identity for a zero vector instead of failing.
+        public static Quaternion QuaternionSafeLookRotation(Vector3 forward)
+        {
+            return forward == Vector3.zero ? Quaternion.identity : Quaternion.LookRotation(forward);
+        }
+
+        // A roll of percentChance in 100.
+        public static bool CheckRoll(float percentChance, CharacterMaster effectOriginMaster = null)
+        {
+            return percentChance > 0f && Random.Range(0f, 100f) <= percentChance;
+        }
+
+        public static Vector3 GetCorePosition(GameObject bodyObject)
+        {
+            CharacterBody body = bodyObject ? bodyObject.GetComponent<CharacterBody>() : null;
+            return body ? body.corePosition : (bodyObject ? bodyObject.transform.position : Vector3.zero);
+        }
+
+        // A raycast that passes through the body's own colliders: a hit on them casts on past it.
+        public static bool CharacterRaycast(GameObject bodyObject, Ray ray, out RaycastHit hitInfo, float maxDistance, LayerMask layerMask, QueryTriggerInteraction q)
+        {
+            Vector3 origin = ray.origin;
+            float travelled = 0f;
+            for (int i = 0; i < 8; i++)
+            {
+                if (!Physics.Raycast(origin, ray.direction, out hitInfo, maxDistance - travelled, layerMask, q)) return false;
+                bool own = bodyObject && hitInfo.collider && hitInfo.collider.transform.IsChildOf(bodyObject.transform);
+                if (!own)
+                {
+                    hitInfo.distance += travelled;
+                    return true;
+                }
+                travelled += hitInfo.distance + 0.01f;
+                origin = ray.origin + ray.direction * travelled;
+            }
+            hitInfo = default;
+            return false;
+        }
     }
 }

@@ -1,39 +1,16 @@
 // Stand-in for Unity's TMPro.TMP_Text: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace TMPro
 {
-    public partial class TMP_Text : global::UnityEngine.UI.Graphic
+    // Stored text and settings; nothing is drawn.
+    public partial class TMP_Text : Graphic
     {
         public TextAlignmentOptions alignment { get; set; }
-        public bool enableWordWrapping { get; set; }
+        public bool enableWordWrapping { get; set; } = true;
         public TMP_FontAsset font { get; set; }
-        public float fontSize { get; set; }
+        public float fontSize { get; set; } = 36f;
         public FontStyles fontStyle { get; set; }
-        public string text { get; set; }
+        public string text { get; set; } = "";
     }
 }

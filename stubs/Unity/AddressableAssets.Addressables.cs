@@ -1,34 +1,14 @@
 // Stand-in for Unity's UnityEngine.AddressableAssets.Addressables: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
 using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace UnityEngine.AddressableAssets
 {
+    // Loads one of the game's assets by its address; the game's stand-in assets (RoR2.GameAssets) serve it at once.
     public partial class Addressables
     {
-        public static AsyncOperationHandle<T> LoadAssetAsync<T>(object key) => default;
+        public static AsyncOperationHandle<T> LoadAssetAsync<T>(object key)
+        {
+            return new AsyncOperationHandle<T>(RoR2.GameAssets.Load<T>(key != null ? key.ToString() : null));
+        }
     }
 }

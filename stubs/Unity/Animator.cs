@@ -1,41 +1,54 @@
 // Stand-in for Unity's UnityEngine.Animator: the members the mod calls, not the real library.
-using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
+using System.Linq;
 
 namespace UnityEngine
 {
+    /// <summary>
+    /// Stores what is set and reads it back; nothing animates. There is no controller: it has no
+    /// layers (GetLayerIndex is -1 unless a stand-in put the name in layerIndices), no states
+    /// (HasState is false) and no parameters; the state last crossfaded to on a layer is its
+    /// current state.
+    /// </summary>
     public partial class Animator : Behaviour
     {
-        public void CrossFadeInFixedTime(string s, float t, int layer) { }
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => default;
-        public int GetLayerIndex(string n) => default;
-        public bool HasState(int layer, int hash) => default;
-        public bool IsInTransition(int layer) => default;
-        public AnimatorControllerParameter[] parameters { get; set; }
-        public void SetFloat(string n, float v) { }
-        public static int StringToHash(string n) => default;
+        internal readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+        internal readonly Dictionary<string, int> layerIndices = new Dictionary<string, int>();
+        readonly Dictionary<int, string> currentStates = new Dictionary<int, string>();
+
+        public AnimatorControllerParameter[] parameters { get; set; } = new AnimatorControllerParameter[0];
+
+        public float speed { get; set; } = 1f;
+
+        public void SetFloat(string name, float value) => floats[name] = value;
+
+        public int GetLayerIndex(string layerName) => layerIndices.TryGetValue(layerName, out int index) ? index : -1;
+
+        public bool HasState(int layerIndex, int stateID) => false;
+
+        public bool IsInTransition(int layerIndex) => false;
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            currentStates.TryGetValue(layerIndex, out string state);
+            return new AnimatorStateInfo(state);
+        }
+
+        public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer) => currentStates[layer] = stateName;
+
+        public void PlayInFixedTime(string stateName, int layer, float fixedTime) => currentStates[layer] = stateName;
+
+        public void Play(string stateName, int layer) => currentStates[layer] = stateName;
+
+        // Unity hashes names with CRC32; any stable hash does here.
+        public static int StringToHash(string name)
+        {
+            unchecked
+            {
+                uint hash = 2166136261;
+                foreach (char c in name ?? "") hash = (hash ^ c) * 16777619;
+                return (int)hash;
+            }
+        }
     }
 }

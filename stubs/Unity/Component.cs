@@ -1,42 +1,51 @@
 // Stand-in for Unity's UnityEngine.Component: the members the mod calls, not the real library.
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace UnityEngine
 {
+    // A component belongs to one GameObject; its searches are its GameObject's.
     public partial class Component : Object
     {
-        public T GetComponent<T>() => default;
-        public T GetComponentInChildren<T>() => default;
-        public T GetComponentInChildren<T>(bool includeInactive) => default;
-        public T GetComponentInParent<T>() => default;
-        public T[] GetComponents<T>() => default;
-        public T[] GetComponentsInChildren<T>() => default;
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => default;
-        public GameObject gameObject { get; set; }
-        public Transform transform { get; set; }
+        internal GameObject gameObjectValue;
+
+        public GameObject gameObject => gameObjectValue;
+
+        public Transform transform => gameObjectValue?.transform;
+
+        // A component's name is its GameObject's, as in Unity.
+        public override string name
+        {
+            get => gameObjectValue is null ? base.name : gameObjectValue.name;
+            set
+            {
+                if (gameObjectValue is null) base.name = value;
+                else gameObjectValue.name = value;
+            }
+        }
+
+        public Component GetComponent(Type type) => gameObjectValue.GetComponent(type);
+
+        public T GetComponent<T>() => gameObjectValue.GetComponent<T>();
+
+        public bool TryGetComponent<T>(out T component) => gameObjectValue.TryGetComponent(out component);
+
+        public T[] GetComponents<T>() => gameObjectValue.GetComponents<T>();
+
+        public void GetComponents<T>(List<T> results) => gameObjectValue.GetComponents(results);
+
+        public T GetComponentInChildren<T>() => gameObjectValue.GetComponentInChildren<T>(false);
+
+        public T GetComponentInChildren<T>(bool includeInactive) => gameObjectValue.GetComponentInChildren<T>(includeInactive);
+
+        public T[] GetComponentsInChildren<T>() => gameObjectValue.GetComponentsInChildren<T>(false);
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObjectValue.GetComponentsInChildren<T>(includeInactive);
+
+        public T GetComponentInParent<T>() => gameObjectValue.GetComponentInParent<T>(false);
+
+        public T GetComponentInParent<T>(bool includeInactive) => gameObjectValue.GetComponentInParent<T>(includeInactive);
+
+        public T[] GetComponentsInParent<T>(bool includeInactive = false) => gameObjectValue.GetComponentsInParent<T>(includeInactive);
     }
 }

@@ -1,34 +1,17 @@
 // Stand-in for Unity's UnityEngine.Debug: the members the mod calls, not the real library.
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace UnityEngine
 {
+    // Writes to the console: messages to standard output, warnings and errors to standard error.
     public partial class Debug
     {
-        public static void Log(object m) { }
+        public static void Log(object message) => Console.WriteLine(message);
+
+        public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + message);
+
+        public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
+
+        public static void LogException(Exception exception) => Console.Error.WriteLine("Exception: " + exception);
     }
 }

@@ -1,47 +1,261 @@
 // Stand-in for Unity's UnityEngine.GameObject: the members the mod calls, not the real library.
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace UnityEngine
 {
+    /// <summary>
+    /// A GameObject made with new is live: its MonoBehaviours get their messages from the world
+    /// (World). One whose root is a prefab (isPrefab) is not: see World.
+    /// </summary>
     public partial class GameObject : Object
     {
-        public GameObject(string a0, Type[] a1) { }
-        public GameObject(string a0) { }
-        public T AddComponent<T>() => default;
-        public Component GetComponent(Type t) => default;
-        public T GetComponent<T>() => default;
-        public T GetComponentInChildren<T>(bool includeInactive) => default;
-        public T[] GetComponentsInChildren<T>() => default;
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => default;
-        public bool activeInHierarchy { get; set; }
-        public bool activeSelf { get; set; }
+        internal readonly List<Component> components = new List<Component>();
+
+        // A prefab (an asset, or R2API's InstantiateClone): its hierarchy is never live.
+        internal bool isPrefab;
+
+        bool active = true;
+        Transform transformValue;
+
+        public GameObject() : this("New Game Object")
+        {
+        }
+
+        public GameObject(string name)
+        {
+            this.name = name;
+            transformValue = new Transform();
+            Attach(transformValue);
+            World.Register(this);
+        }
+
+        public GameObject(string name, params Type[] components) : this(name)
+        {
+            foreach (Type type in components) AddComponent(type);
+        }
+
+        public Transform transform => transformValue;
+
+        public GameObject gameObject => this;
+
         public int layer { get; set; }
-        public Transform transform { get; set; }
-        public void SetActive(bool value) { }
-        public static GameObject CreatePrimitive(PrimitiveType type) => default;
+
+        public bool activeSelf => active;
+
+        // False for an object under an inactive parent and for every object of a prefab.
+        public bool activeInHierarchy
+        {
+            get
+            {
+                Transform parent = transformValue.parentValue;
+                return active && (parent is null ? !isPrefab : parent.gameObject.activeInHierarchy);
+            }
+        }
+
+        // Active along the object's own hierarchy, whether or not it is a prefab: what the
+        // component searches go by (so they work on prefabs during setup, as in Unity's assets).
+        internal bool activeInTree
+        {
+            get
+            {
+                Transform parent = transformValue.parentValue;
+                return active && (parent is null || parent.gameObject.activeInTree);
+            }
+        }
+
+        public void SetActive(bool value)
+        {
+            if (active == value) return;
+            active = value;
+            World.Refresh(this);
+        }
+
+        internal void SetActiveQuiet(bool value)
+        {
+            active = value;
+        }
+
+        internal void Attach(Component component)
+        {
+            component.gameObjectValue = this;
+            components.Add(component);
+            if (component is Collider collider) World.colliders.Add(collider);
+        }
+
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+
+        public Component AddComponent(Type componentType)
+        {
+            if (typeof(Transform).IsAssignableFrom(componentType))
+            {
+                // A RectTransform takes the place of the plain Transform, as in Unity.
+                if (componentType == typeof(Transform) || transformValue.GetType() == componentType) return null;
+                return ReplaceTransform(componentType);
+            }
+            var component = (Component)Activator.CreateInstance(componentType, true);
+            Attach(component);
+            World.Refresh(component);
+            return component;
+        }
+
+        internal Transform ReplaceTransform(Type type)
+        {
+            Transform old = transformValue;
+            var replacement = (Transform)Activator.CreateInstance(type, true);
+            replacement.gameObjectValue = this;
+            replacement.localPositionValue = old.localPositionValue;
+            replacement.localRotationValue = old.localRotationValue;
+            replacement.localScaleValue = old.localScaleValue;
+            replacement.parentValue = old.parentValue;
+            if (!(old.parentValue is null))
+            {
+                List<Transform> siblings = old.parentValue.children;
+                siblings[siblings.IndexOf(old)] = replacement;
+            }
+            foreach (Transform child in old.children)
+            {
+                child.parentValue = replacement;
+                replacement.children.Add(child);
+            }
+            old.children.Clear();
+            old.parentValue = null;
+            old.destroyed = true;
+            components[components.IndexOf(old)] = replacement;
+            transformValue = replacement;
+            return replacement;
+        }
+
+        public Component GetComponent(Type type)
+        {
+            foreach (Component c in components)
+            {
+                if (type.IsInstanceOfType(c)) return c;
+            }
+            return null;
+        }
+
+        public T GetComponent<T>()
+        {
+            foreach (Component c in components)
+            {
+                if (c is T t) return t;
+            }
+            return default;
+        }
+
+        public bool TryGetComponent<T>(out T component)
+        {
+            component = GetComponent<T>();
+            return component != null;
+        }
+
+        public T[] GetComponents<T>()
+        {
+            var found = new List<T>();
+            GetComponents(found);
+            return found.ToArray();
+        }
+
+        public void GetComponents<T>(List<T> results)
+        {
+            results.Clear();
+            foreach (Component c in components)
+            {
+                if (c is T t) results.Add(t);
+            }
+        }
+
+        public Component[] GetComponents(Type type)
+        {
+            var found = new List<Component>();
+            foreach (Component c in components)
+            {
+                if (type.IsInstanceOfType(c)) found.Add(c);
+            }
+            return found.ToArray();
+        }
+
+        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
+
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            var found = new List<T>();
+            Collect(this, includeInactive, found, true);
+            return found.Count > 0 ? found[0] : default;
+        }
+
+        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            var found = new List<T>();
+            Collect(this, includeInactive, found, false);
+            return found.ToArray();
+        }
+
+        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
+
+        public T GetComponentInParent<T>(bool includeInactive)
+        {
+            for (Transform t = transformValue; !(t is null); t = t.parentValue)
+            {
+                if (!includeInactive && !t.gameObject.activeInTree) continue;
+                T found = t.gameObject.GetComponent<T>();
+                if (found != null) return found;
+            }
+            return default;
+        }
+
+        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        {
+            var found = new List<T>();
+            for (Transform t = transformValue; !(t is null); t = t.parentValue)
+            {
+                if (!includeInactive && !t.gameObject.activeInTree) continue;
+                found.AddRange(t.gameObject.GetComponents<T>());
+            }
+            return found.ToArray();
+        }
+
+        // Depth first, this object first, as Unity's searches.
+        static bool Collect<T>(GameObject go, bool includeInactive, List<T> found, bool firstOnly)
+        {
+            if (!includeInactive && !go.activeInTree) return false;
+            foreach (Component c in go.components)
+            {
+                if (c is T t)
+                {
+                    found.Add(t);
+                    if (firstOnly) return true;
+                }
+            }
+            foreach (Transform child in go.transformValue.children.ToArray())
+            {
+                if (Collect(child.gameObject, includeInactive, found, firstOnly)) return true;
+            }
+            return false;
+        }
+
+        // A plain primitive: mesh filter, renderer and the matching collider.
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            var go = new GameObject(type.ToString());
+            go.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = type.ToString() };
+            go.AddComponent<MeshRenderer>();
+            if (type == PrimitiveType.Sphere) go.AddComponent<SphereCollider>();
+            else if (type == PrimitiveType.Capsule || type == PrimitiveType.Cylinder) go.AddComponent<CapsuleCollider>();
+            return go;
+        }
+
+        // The first live object of that name.
+        public static GameObject Find(string name)
+        {
+            foreach (GameObject go in World.objects)
+            {
+                if (!go.destroyed && go.name == name && go.activeInHierarchy) return go;
+            }
+            return null;
+        }
     }
 }

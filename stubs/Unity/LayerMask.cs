@@ -1,35 +1,14 @@
 // Stand-in for Unity's UnityEngine.LayerMask: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace UnityEngine
 {
+    // A bit per layer.
     public partial struct LayerMask
     {
-        public static implicit operator LayerMask(int a0) => default;
-        public static implicit operator int(LayerMask a0) => default;
+        public int value { get; set; }
+
+        public static implicit operator LayerMask(int intVal) => new LayerMask { value = intVal };
+
+        public static implicit operator int(LayerMask mask) => mask.value;
     }
 }

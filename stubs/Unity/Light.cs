@@ -1,38 +1,14 @@
 // Stand-in for Unity's UnityEngine.Light: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace UnityEngine
 {
+    // Stored values; nothing is lit.
     public partial class Light : Behaviour
     {
-        public Color color { get; set; }
-        public float intensity { get; set; }
-        public float range { get; set; }
+        public Color color { get; set; } = Color.white;
+        public float intensity { get; set; } = 1f;
+        public float range { get; set; } = 10f;
         public LightShadows shadows { get; set; }
-        public LightType type { get; set; }
+        public LightType type { get; set; } = LightType.Point;
     }
 }

@@ -1,46 +1,42 @@
 // Stand-in for Unity's UnityEngine.LineRenderer: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace UnityEngine
 {
+    // Stores its points and settings; nothing is drawn.
     public partial class LineRenderer : Renderer
     {
+        Vector3[] positions = new Vector3[0];
+
+        public int positionCount
+        {
+            get => positions.Length;
+            set
+            {
+                var resized = new Vector3[Mathf.Max(0, value)];
+                System.Array.Copy(positions, resized, Mathf.Min(positions.Length, resized.Length));
+                positions = resized;
+            }
+        }
+
+        public void SetPosition(int index, Vector3 position) => positions[index] = position;
+
+        public Vector3 GetPosition(int index) => positions[index];
+
+        public void SetPositions(Vector3[] positions)
+        {
+            if (positions.Length > positionCount) positionCount = positions.Length;
+            System.Array.Copy(positions, this.positions, positions.Length);
+        }
+
         public LineAlignment alignment { get; set; }
-        public Gradient colorGradient { get; set; }
-        public Color endColor { get; set; }
+        public Gradient colorGradient { get; set; } = new Gradient();
+        public Color startColor { get; set; } = Color.white;
+        public Color endColor { get; set; } = Color.white;
         public int numCapVertices { get; set; }
         public int numCornerVertices { get; set; }
-        public int positionCount { get; set; }
-        public Color startColor { get; set; }
         public LineTextureMode textureMode { get; set; }
-        public bool useWorldSpace { get; set; }
-        public AnimationCurve widthCurve { get; set; }
-        public float widthMultiplier { get; set; }
-        public void SetPosition(int i, Vector3 p) { }
-        public void SetPositions(Vector3[] p) { }
+        public bool useWorldSpace { get; set; } = true;
+        public AnimationCurve widthCurve { get; set; } = AnimationCurve.Constant(0f, 1f, 1f);
+        public float widthMultiplier { get; set; } = 1f;
     }
 }

@@ -1,44 +1,72 @@
 // Stand-in for Unity's UnityEngine.Material: the members the mod calls, not the real library.
-using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace UnityEngine
 {
+    /// <summary>
+    /// Stores its shader and properties and reads them back; nothing is drawn. A placeholder
+    /// material answers every property (HasProperty is true); one never set reads as its default.
+    /// color is "_Color" and mainTexture "_MainTex", as in Unity.
+    /// </summary>
     public partial class Material : Object
     {
-        public Material(Material a0) { }
-        public Material(Shader a0) { }
-        public Color GetColor(string n) => default;
-        public bool HasProperty(string n) => default;
-        public Color color { get; set; }
-        public Texture mainTexture { get; set; }
-        public int renderQueue { get; set; }
+        readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
+        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+        readonly Dictionary<string, Vector4> vectors = new Dictionary<string, Vector4>();
+        readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
+
+        internal Material()
+        {
+        }
+
+        public Material(Shader shader)
+        {
+            this.shader = shader;
+        }
+
+        public Material(Material source)
+        {
+            name = source.name;
+            shader = source.shader;
+            renderQueue = source.renderQueue;
+            colors = new Dictionary<string, Color>(source.colors);
+            floats = new Dictionary<string, float>(source.floats);
+            vectors = new Dictionary<string, Vector4>(source.vectors);
+            textures = new Dictionary<string, Texture>(source.textures);
+        }
+
         public Shader shader { get; set; }
-        public void SetColor(string n, Color c) { }
-        public void SetFloat(string n, float v) { }
-        public void SetVector(string n, Vector4 v) { }
+
+        public int renderQueue { get; set; } = 2000;
+
+        public Color color
+        {
+            get => GetColor("_Color");
+            set => SetColor("_Color", value);
+        }
+
+        public Texture mainTexture
+        {
+            get => GetTexture("_MainTex");
+            set => SetTexture("_MainTex", value);
+        }
+
+        public bool HasProperty(string name) => true;
+
+        public void SetColor(string name, Color value) => colors[name] = value;
+
+        public Color GetColor(string name) => colors.TryGetValue(name, out Color value) ? value : default;
+
+        public void SetFloat(string name, float value) => floats[name] = value;
+
+        public float GetFloat(string name) => floats.TryGetValue(name, out float value) ? value : 0f;
+
+        public void SetVector(string name, Vector4 value) => vectors[name] = value;
+
+        public Vector4 GetVector(string name) => vectors.TryGetValue(name, out Vector4 value) ? value : default;
+
+        public void SetTexture(string name, Texture value) => textures[name] = value;
+
+        public Texture GetTexture(string name) => textures.TryGetValue(name, out Texture value) ? value : null;
     }
 }

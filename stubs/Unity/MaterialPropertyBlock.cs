@@ -1,36 +1,28 @@
 // Stand-in for Unity's UnityEngine.MaterialPropertyBlock: the members the mod calls, not the real library.
-using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace UnityEngine
 {
+    // Per-renderer property overrides, stored by property id (Shader.PropertyToID).
     public partial class MaterialPropertyBlock
     {
-        public MaterialPropertyBlock() { }
-        public void SetColor(int n, Color c) { }
-        public void SetFloat(int n, float v) { }
+        readonly Dictionary<int, Color> colors = new Dictionary<int, Color>();
+        readonly Dictionary<int, float> floats = new Dictionary<int, float>();
+
+        public MaterialPropertyBlock()
+        {
+        }
+
+        public void SetColor(int nameID, Color value) => colors[nameID] = value;
+
+        public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
+
+        public Color GetColor(int nameID) => colors.TryGetValue(nameID, out Color value) ? value : default;
+
+        public void SetFloat(int nameID, float value) => floats[nameID] = value;
+
+        public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
+
+        public float GetFloat(int nameID) => floats.TryGetValue(nameID, out float value) ? value : 0f;
     }
 }

@@ -1,64 +1,168 @@
 // Stand-in for Unity's UnityEngine.Mathf: the members the mod calls, not the real library.
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace UnityEngine
 {
+    // Unity's rules: RoundToInt rounds half to even, Sign(0) is 1, Lerp clamps t.
     public partial class Mathf
     {
-        public static float Abs(float f) => default;
-        public static float Asin(float f) => default;
-        public static float Atan2(float y, float x) => default;
-        public static int CeilToInt(float f) => default;
-        public static float Clamp(float v, float min, float max) => default;
-        public static int Clamp(int v, int min, int max) => default;
-        public static float Clamp01(float v) => default;
-        public const float Deg2Rad = 0;
-        public const float PI = 0;
-        public const float Rad2Deg = 0;
-        public static float Cos(float f) => default;
-        public static float DeltaAngle(float a, float b) => default;
-        public static float Exp(float p) => default;
-        public static float Floor(float f) => default;
-        public static int FloorToInt(float f) => default;
-        public static float InverseLerp(float a, float b, float v) => default;
-        public static float Lerp(float a, float b, float t) => default;
-        public static float Max(float a, float b) => default;
-        public static int Max(int a, int b) => default;
-        public static float Min(float a, float b) => default;
-        public static int Min(int a, int b) => default;
-        public static float MoveTowards(float c, float t, float d) => default;
-        public static float MoveTowardsAngle(float c, float t, float d) => default;
-        public static float PerlinNoise(float x, float y) => default;
-        public static float Pow(float f, float p) => default;
-        public static float Repeat(float t, float l) => default;
-        public static int RoundToInt(float f) => default;
-        public static float Sign(float f) => default;
-        public static float Sin(float f) => default;
-        public static float SmoothStep(float a, float b, float t) => default;
-        public static float Sqrt(float f) => default;
+        public const float PI = (float)Math.PI;
+        public const float Deg2Rad = PI * 2f / 360f;
+        public const float Rad2Deg = 1f / Deg2Rad;
+        public const float Infinity = float.PositiveInfinity;
+        public const float NegativeInfinity = float.NegativeInfinity;
+        public static readonly float Epsilon = float.Epsilon;
+
+        public static float Abs(float f) => Math.Abs(f);
+        public static int Abs(int value) => Math.Abs(value);
+        public static float Sin(float f) => (float)Math.Sin(f);
+        public static float Cos(float f) => (float)Math.Cos(f);
+        public static float Tan(float f) => (float)Math.Tan(f);
+        public static float Asin(float f) => (float)Math.Asin(f);
+        public static float Acos(float f) => (float)Math.Acos(f);
+        public static float Atan(float f) => (float)Math.Atan(f);
+        public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
+        public static float Sqrt(float f) => (float)Math.Sqrt(f);
+        public static float Pow(float f, float p) => (float)Math.Pow(f, p);
+        public static float Exp(float power) => (float)Math.Exp(power);
+        public static float Log(float f) => (float)Math.Log(f);
+        public static float Log(float f, float p) => (float)Math.Log(f, p);
+        public static float Log10(float f) => (float)Math.Log10(f);
+        public static float Floor(float f) => (float)Math.Floor(f);
+        public static float Ceil(float f) => (float)Math.Ceiling(f);
+        public static float Round(float f) => (float)Math.Round(f);
+        public static int FloorToInt(float f) => (int)Math.Floor(f);
+        public static int CeilToInt(float f) => (int)Math.Ceiling(f);
+        // Math.Round's default is round half to even, as Unity's.
+        public static int RoundToInt(float f) => (int)Math.Round(f);
+        public static float Sign(float f) => f >= 0f ? 1f : -1f;
+
+        public static float Min(float a, float b) => a < b ? a : b;
+        public static int Min(int a, int b) => a < b ? a : b;
+        public static float Max(float a, float b) => a > b ? a : b;
+        public static int Max(int a, int b) => a > b ? a : b;
+
+        public static float Min(params float[] values)
+        {
+            if (values.Length == 0) return 0f;
+            float m = values[0];
+            for (int i = 1; i < values.Length; i++) m = Math.Min(m, values[i]);
+            return m;
+        }
+
+        public static float Max(params float[] values)
+        {
+            if (values.Length == 0) return 0f;
+            float m = values[0];
+            for (int i = 1; i < values.Length; i++) m = Math.Max(m, values[i]);
+            return m;
+        }
+
+        public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
+        public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
+        public static float Clamp01(float value) => value < 0f ? 0f : value > 1f ? 1f : value;
+
+        public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+        public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
+
+        public static float LerpAngle(float a, float b, float t)
+        {
+            float d = Repeat(b - a, 360f);
+            if (d > 180f) d -= 360f;
+            return a + d * Clamp01(t);
+        }
+
+        public static float InverseLerp(float a, float b, float value) => a != b ? Clamp01((value - a) / (b - a)) : 0f;
+
+        public static float MoveTowards(float current, float target, float maxDelta)
+        {
+            if (Math.Abs(target - current) <= maxDelta) return target;
+            return current + Sign(target - current) * maxDelta;
+        }
+
+        public static float MoveTowardsAngle(float current, float target, float maxDelta)
+        {
+            float d = DeltaAngle(current, target);
+            if (-maxDelta < d && d < maxDelta) return target;
+            return MoveTowards(current, current + d, maxDelta);
+        }
+
+        public static float DeltaAngle(float current, float target)
+        {
+            float d = Repeat(target - current, 360f);
+            if (d > 180f) d -= 360f;
+            return d;
+        }
+
+        public static float Repeat(float t, float length) => Clamp(t - (float)Math.Floor(t / length) * length, 0f, length);
+
+        public static float PingPong(float t, float length)
+        {
+            t = Repeat(t, length * 2f);
+            return length - Math.Abs(t - length);
+        }
+
+        public static float SmoothStep(float from, float to, float t)
+        {
+            t = Clamp01(t);
+            t = -2f * t * t * t + 3f * t * t;
+            return to * t + from * (1f - t);
+        }
+
+        public static bool Approximately(float a, float b) => Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
+
+        // Improved Perlin noise on the plane, about 0 to 1 (0.5 on whole coordinates).
+        public static float PerlinNoise(float x, float y)
+        {
+            int xi = (int)Math.Floor(x) & 255;
+            int yi = (int)Math.Floor(y) & 255;
+            float xf = x - (float)Math.Floor(x);
+            float yf = y - (float)Math.Floor(y);
+            float u = Fade(xf);
+            float v = Fade(yf);
+            int aa = Perm[Perm[xi] + yi];
+            int ab = Perm[Perm[xi] + yi + 1];
+            int ba = Perm[Perm[xi + 1] + yi];
+            int bb = Perm[Perm[xi + 1] + yi + 1];
+            float x1 = LerpUnclamped(Grad(aa, xf, yf), Grad(ba, xf - 1f, yf), u);
+            float x2 = LerpUnclamped(Grad(ab, xf, yf - 1f), Grad(bb, xf - 1f, yf - 1f), u);
+            return Clamp01((LerpUnclamped(x1, x2, v) + 1f) * 0.5f);
+        }
+
+        static float Fade(float t) => t * t * t * (t * (t * 6f - 15f) + 10f);
+
+        static float Grad(int hash, float x, float y)
+        {
+            switch (hash & 7)
+            {
+                case 0: return x + y;
+                case 1: return -x + y;
+                case 2: return x - y;
+                case 3: return -x - y;
+                case 4: return x;
+                case 5: return -x;
+                case 6: return y;
+                default: return -y;
+            }
+        }
+
+        static readonly int[] Perm = BuildPermutation();
+
+        static int[] BuildPermutation()
+        {
+            int[] p = new int[512];
+            var random = new System.Random(1337);
+            int[] basis = new int[256];
+            for (int i = 0; i < 256; i++) basis[i] = i;
+            for (int i = 255; i > 0; i--)
+            {
+                int j = random.Next(i + 1);
+                int t = basis[i];
+                basis[i] = basis[j];
+                basis[j] = t;
+            }
+            for (int i = 0; i < 512; i++) p[i] = basis[i & 255];
+            return p;
+        }
     }
 }

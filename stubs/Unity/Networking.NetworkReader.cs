@@ -1,39 +1,49 @@
 // Stand-in for Unity's UnityEngine.Networking.NetworkReader: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
+using System.IO;
+using System.Text;
 
 namespace UnityEngine.Networking
 {
+    // Reads back, in order, what a NetworkWriter wrote.
     public partial class NetworkReader
     {
-        public bool ReadBoolean() => default;
-        public GameObject ReadGameObject() => default;
-        public int ReadInt32() => default;
-        public float ReadSingle() => default;
-        public string ReadString() => default;
-        public Vector3 ReadVector3() => default;
+        readonly BinaryReader reader;
+
+        public NetworkReader(byte[] buffer)
+        {
+            reader = new BinaryReader(new MemoryStream(buffer), Encoding.UTF8);
+        }
+
+        public NetworkReader(NetworkWriter writer) : this(writer.ToArray())
+        {
+        }
+
+        public bool ReadBoolean() => reader.ReadBoolean();
+
+        public byte ReadByte() => reader.ReadByte();
+
+        public int ReadInt32() => reader.ReadInt32();
+
+        public uint ReadUInt32() => reader.ReadUInt32();
+
+        public float ReadSingle() => reader.ReadSingle();
+
+        public string ReadString() => reader.ReadBoolean() ? reader.ReadString() : null;
+
+        public Vector3 ReadVector3() => new Vector3(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
+
+        public Quaternion ReadQuaternion() => new Quaternion(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
+
+        // The object of that id, if it still exists.
+        public GameObject ReadGameObject()
+        {
+            int id = reader.ReadInt32();
+            if (id == 0) return null;
+            foreach (GameObject go in World.objects)
+            {
+                if (go.GetInstanceID() == id) return go;
+            }
+            return null;
+        }
     }
 }

@@ -1,39 +1,60 @@
 // Stand-in for Unity's UnityEngine.Networking.NetworkWriter: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
+using System.IO;
+using System.Text;
 
 namespace UnityEngine.Networking
 {
+    // Writes values into a byte buffer that NetworkReader reads back in the same order. A
+    // GameObject goes as its instance id (0 for none).
     public partial class NetworkWriter
     {
-        public void Write(bool v) { }
-        public void Write(float v) { }
-        public void Write(GameObject v) { }
-        public void Write(int v) { }
-        public void Write(string v) { }
-        public void Write(Vector3 v) { }
+        readonly MemoryStream stream = new MemoryStream();
+        readonly BinaryWriter writer;
+
+        public NetworkWriter()
+        {
+            writer = new BinaryWriter(stream, Encoding.UTF8);
+        }
+
+        public short Position => (short)stream.Position;
+
+        public byte[] ToArray()
+        {
+            writer.Flush();
+            return stream.ToArray();
+        }
+
+        public void Write(bool value) => writer.Write(value);
+
+        public void Write(byte value) => writer.Write(value);
+
+        public void Write(int value) => writer.Write(value);
+
+        public void Write(uint value) => writer.Write(value);
+
+        public void Write(float value) => writer.Write(value);
+
+        public void Write(string value)
+        {
+            writer.Write(value != null);
+            if (value != null) writer.Write(value);
+        }
+
+        public void Write(Vector3 value)
+        {
+            writer.Write(value.x);
+            writer.Write(value.y);
+            writer.Write(value.z);
+        }
+
+        public void Write(Quaternion value)
+        {
+            writer.Write(value.x);
+            writer.Write(value.y);
+            writer.Write(value.z);
+            writer.Write(value.w);
+        }
+
+        public void Write(GameObject value) => writer.Write(value ? value.GetInstanceID() : 0);
     }
 }

@@ -1,49 +1,89 @@
 // Stand-in for Unity's UnityEngine.ParticleSystem: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace UnityEngine
 {
+    /// <summary>
+    /// Stores its settings; no particles. As in Unity, the modules are views: setting a module's
+    /// property writes through to the system.
+    /// </summary>
     public partial class ParticleSystem : Component
     {
-        public EmissionModule emission { get; set; }
-        public MainModule main { get; set; }
-        public void Stop(bool withChildren, ParticleSystemStopBehavior b) { }
+        bool emissionEnabled = true;
+        bool prewarm;
+        MinMaxGradient startColor = new MinMaxGradient(Color.white);
+
+        public bool isPlaying { get; private set; } = true;
+
+        public EmissionModule emission => new EmissionModule(this);
+
+        public MainModule main => new MainModule(this);
+
+        public void Play() => isPlaying = true;
+
+        public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior)
+        {
+            isPlaying = false;
+            if (!withChildren) return;
+            foreach (ParticleSystem child in GetComponentsInChildren<ParticleSystem>(true)) child.isPlaying = false;
+        }
+
         public partial struct EmissionModule
         {
-            public bool enabled { get; set; }
+            readonly ParticleSystem system;
+
+            internal EmissionModule(ParticleSystem system)
+            {
+                this.system = system;
+            }
+
+            public bool enabled
+            {
+                get => system.emissionEnabled;
+                set => system.emissionEnabled = value;
+            }
         }
+
         public partial struct MainModule
         {
-            public bool prewarm { get; set; }
-            public MinMaxGradient startColor { get; set; }
+            readonly ParticleSystem system;
+
+            internal MainModule(ParticleSystem system)
+            {
+                this.system = system;
+            }
+
+            public bool prewarm
+            {
+                get => system.prewarm;
+                set => system.prewarm = value;
+            }
+
+            public MinMaxGradient startColor
+            {
+                get => system.startColor;
+                set => system.startColor = value;
+            }
         }
+
         public partial struct MinMaxGradient
         {
-            public MinMaxGradient(Color a0, Color a1) { }
+            public MinMaxGradient(Color color)
+            {
+                colorMin = color;
+                colorMax = color;
+            }
+
+            public MinMaxGradient(Color min, Color max)
+            {
+                colorMin = min;
+                colorMax = max;
+            }
+
+            public Color colorMin { get; set; }
+            public Color colorMax { get; set; }
+            public Color color => colorMax;
+
+            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
         }
     }
 }

@@ -1,40 +1,259 @@
 // Stand-in for Unity's UnityEngine.Physics: the members the mod calls, not the real library.
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
+using System.Linq;
 
 namespace UnityEngine
 {
+    /// <summary>
+    /// Queries against the colliders that exist: every enabled SphereCollider and CapsuleCollider
+    /// on a live object (World) whose layer is in the mask, plus a flat ground at y = 0 on the
+    /// game's "World" layer (11), which only masks holding that layer see. The ground is
+    /// one-sided: it stops what comes from above. As in Unity, triggers are skipped when asked to
+    /// Ignore them, and a cast or ray does not report a collider it starts inside (SphereCastAll
+    /// reports those at distance 0, point zero, normal against the sweep). Nothing moves here:
+    /// gravity is only read, and is the game's (0, -30, 0).
+    /// </summary>
     public partial class Physics
     {
-        public static Collider[] OverlapCapsule(Vector3 p0, Vector3 p1, float radius, int layerMask, QueryTriggerInteraction q) => default;
-        public static Collider[] OverlapSphere(Vector3 p, float r, int layerMask, QueryTriggerInteraction q) => default;
-        public static Vector3 gravity { get; set; }
-        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask, QueryTriggerInteraction q) { hit = default; return default; }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance, int layerMask, QueryTriggerInteraction q) { hit = default; return default; }
-        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hit, float maxDistance, int layerMask, QueryTriggerInteraction q) { hit = default; return default; }
-        public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance, int layerMask, QueryTriggerInteraction q) => default;
+        public const int IgnoreRaycastLayer = 1 << 2;
+        public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
+        public const int AllLayers = ~0;
+
+        // The game's "World" layer, the ground's.
+        internal const int groundLayer = 11;
+
+        public static Vector3 gravity { get; set; } = new Vector3(0f, -30f, 0f);
+
+        static Collider groundCollider;
+
+        // The collider a ground hit reports: a live object "Ground" on the World layer.
+        internal static Collider ground
+        {
+            get
+            {
+                if (!groundCollider)
+                {
+                    var go = new GameObject("Ground");
+                    go.layer = groundLayer;
+                    groundCollider = go.AddComponent<Collider>();
+                }
+                return groundCollider;
+            }
+        }
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        {
+            return First(Cast(origin, 0f, direction, maxDistance, layerMask, queryTriggerInteraction, false), out hitInfo);
+        }
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        {
+            return Raycast(origin, direction, out _, maxDistance, layerMask, queryTriggerInteraction);
+        }
+
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        {
+            return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
+        }
+
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        {
+            return Cast(origin, 0f, direction, maxDistance, layerMask, queryTriggerInteraction, false).ToArray();
+        }
+
+        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        {
+            return First(Cast(origin, radius, direction, maxDistance, layerMask, queryTriggerInteraction, false), out hitInfo);
+        }
+
+        public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        {
+            return SphereCast(ray.origin, radius, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
+        }
+
+        public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        {
+            return Cast(origin, radius, direction, maxDistance, layerMask, queryTriggerInteraction, true).ToArray();
+        }
+
+        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        {
+            return OverlapCapsule(position, position, radius, layerMask, queryTriggerInteraction);
+        }
+
+        public static Collider[] OverlapCapsule(Vector3 point0, Vector3 point1, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        {
+            var found = new List<Collider>();
+            if (InMask(layerMask, groundLayer) && Mathf.Min(point0.y, point1.y) - radius <= 0f) found.Add(ground);
+            foreach (Collider c in Colliders(layerMask, queryTriggerInteraction))
+            {
+                c.WorldShape(out Vector3 a, out Vector3 b, out float r);
+                if (SegmentDistance(point0, point1, a, b) <= r + radius) found.Add(c);
+            }
+            return found.ToArray();
+        }
+
+        static bool First(List<RaycastHit> hits, out RaycastHit hit)
+        {
+            hit = hits.Count > 0 ? hits[0] : default;
+            return hits.Count > 0;
+        }
+
+        static bool InMask(int mask, int layer) => (mask & (1 << layer)) != 0;
+
+        static IEnumerable<Collider> Colliders(int mask, QueryTriggerInteraction q)
+        {
+            World.colliders.RemoveAll(c => c.destroyed);
+            foreach (Collider c in World.colliders.ToArray())
+            {
+                if (!c.enabled || !c.gameObject.activeInHierarchy || !InMask(mask, c.gameObject.layer)) continue;
+                if (c.isTrigger && q == QueryTriggerInteraction.Ignore) continue;
+                if (!c.WorldShape(out _, out _, out _)) continue;
+                yield return c;
+            }
+        }
+
+        // Sweeps a sphere (a ray when radius is 0), nearest hit first.
+        static List<RaycastHit> Cast(Vector3 origin, float radius, Vector3 direction, float maxDistance, int mask, QueryTriggerInteraction q, bool startOverlaps)
+        {
+            var hits = new List<RaycastHit>();
+            Vector3 dir = direction.normalized;
+            if (dir == Vector3.zero) return hits;
+
+            if (InMask(mask, groundLayer))
+            {
+                if (origin.y < radius && origin.y > -radius)
+                {
+                    if (startOverlaps) hits.Add(new RaycastHit { collider = ground, distance = 0f, point = Vector3.zero, normal = -dir });
+                }
+                else if (origin.y >= radius && dir.y < 0f)
+                {
+                    float t = (origin.y - radius) / -dir.y;
+                    if (t <= maxDistance)
+                    {
+                        Vector3 at = origin + dir * t;
+                        hits.Add(new RaycastHit { collider = ground, distance = t, point = new Vector3(at.x, 0f, at.z), normal = Vector3.up });
+                    }
+                }
+            }
+
+            foreach (Collider c in Colliders(mask, q))
+            {
+                c.WorldShape(out Vector3 a, out Vector3 b, out float r);
+                float reach = r + radius;
+                if ((origin - ClosestOnSegment(origin, a, b)).magnitude <= reach)
+                {
+                    if (startOverlaps) hits.Add(new RaycastHit { collider = c, distance = 0f, point = Vector3.zero, normal = -dir });
+                    continue;
+                }
+                float t = RayCapsule(origin, dir, a, b, reach);
+                if (t < 0f || t > maxDistance) continue;
+                Vector3 center = origin + dir * t;
+                Vector3 core = ClosestOnSegment(center, a, b);
+                Vector3 normal = (center - core).normalized;
+                hits.Add(new RaycastHit { collider = c, distance = t, point = core + normal * r, normal = normal });
+            }
+            return hits.OrderBy(h => h.distance).ToList();
+        }
+
+        internal static Vector3 ClosestOnSegment(Vector3 p, Vector3 a, Vector3 b)
+        {
+            Vector3 ab = b - a;
+            float len = Vector3.Dot(ab, ab);
+            if (len < 1e-12f) return a;
+            return a + ab * Mathf.Clamp01(Vector3.Dot(p - a, ab) / len);
+        }
+
+        // Distance along the unit ray to the capsule a–b of radius r, or -1 when missed.
+        static float RayCapsule(Vector3 ro, Vector3 rd, Vector3 pa, Vector3 pb, float r)
+        {
+            Vector3 ba = pb - pa;
+            float baba = Vector3.Dot(ba, ba);
+            if (baba > 1e-10f)
+            {
+                Vector3 oa = ro - pa;
+                float bard = Vector3.Dot(ba, rd);
+                float baoa = Vector3.Dot(ba, oa);
+                float rdoa = Vector3.Dot(rd, oa);
+                float oaoa = Vector3.Dot(oa, oa);
+                float k = baba - bard * bard;
+                if (k > 1e-8f)
+                {
+                    float m = baba * rdoa - baoa * bard;
+                    float c = baba * oaoa - baoa * baoa - r * r * baba;
+                    float h = m * m - k * c;
+                    if (h >= 0f)
+                    {
+                        float t = (-m - (float)Math.Sqrt(h)) / k;
+                        float y = baoa + t * bard;
+                        if (t >= 0f && y > 0f && y < baba) return t;
+                    }
+                }
+            }
+            float t1 = RaySphere(ro, rd, pa, r);
+            float t2 = baba > 1e-10f ? RaySphere(ro, rd, pb, r) : -1f;
+            if (t1 < 0f) return t2;
+            if (t2 < 0f) return t1;
+            return Math.Min(t1, t2);
+        }
+
+        static float RaySphere(Vector3 ro, Vector3 rd, Vector3 center, float r)
+        {
+            Vector3 oc = ro - center;
+            float b = Vector3.Dot(oc, rd);
+            float c = Vector3.Dot(oc, oc) - r * r;
+            float h = b * b - c;
+            if (h < 0f) return -1f;
+            float t = -b - (float)Math.Sqrt(h);
+            return t >= 0f ? t : -1f;
+        }
+
+        // The shortest distance between the segments p1–q1 and p2–q2.
+        static float SegmentDistance(Vector3 p1, Vector3 q1, Vector3 p2, Vector3 q2)
+        {
+            Vector3 d1 = q1 - p1;
+            Vector3 d2 = q2 - p2;
+            Vector3 r = p1 - p2;
+            float a = Vector3.Dot(d1, d1);
+            float e = Vector3.Dot(d2, d2);
+            float f = Vector3.Dot(d2, r);
+            float s;
+            float t;
+            const float eps = 1e-10f;
+            if (a <= eps && e <= eps) return r.magnitude;
+            if (a <= eps)
+            {
+                s = 0f;
+                t = Mathf.Clamp01(f / e);
+            }
+            else
+            {
+                float c = Vector3.Dot(d1, r);
+                if (e <= eps)
+                {
+                    t = 0f;
+                    s = Mathf.Clamp01(-c / a);
+                }
+                else
+                {
+                    float b = Vector3.Dot(d1, d2);
+                    float denom = a * e - b * b;
+                    s = denom > eps ? Mathf.Clamp01((b * f - c * e) / denom) : 0f;
+                    t = (b * s + f) / e;
+                    if (t < 0f)
+                    {
+                        t = 0f;
+                        s = Mathf.Clamp01(-c / a);
+                    }
+                    else if (t > 1f)
+                    {
+                        t = 1f;
+                        s = Mathf.Clamp01((b - c) / a);
+                    }
+                }
+            }
+            return ((p1 + d1 * s) - (p2 + d2 * t)).magnitude;
+        }
     }
 }

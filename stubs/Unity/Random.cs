@@ -1,39 +1,65 @@
 // Stand-in for Unity's UnityEngine.Random: the members the mod calls, not the real library.
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace UnityEngine
 {
+    // One seedable source (InitState). Range with ints excludes max; with floats includes both ends.
     public partial class Random
     {
-        public static Vector2 insideUnitCircle { get; set; }
-        public static Vector3 insideUnitSphere { get; set; }
-        public static Vector3 onUnitSphere { get; set; }
-        public static float value { get; set; }
-        public static float Range(float min, float max) => default;
-        public static int Range(int min, int max) => default;
+        static System.Random source = new System.Random(0);
+
+        public static void InitState(int seed)
+        {
+            source = new System.Random(seed);
+        }
+
+        // In [0, 1], both ends included.
+        public static float value => (float)(source.Next(0, 16777217) / 16777216.0);
+
+        public static float Range(float minInclusive, float maxInclusive) => minInclusive + (maxInclusive - minInclusive) * value;
+
+        public static int Range(int minInclusive, int maxExclusive)
+        {
+            if (minInclusive == maxExclusive) return minInclusive;
+            if (maxExclusive > minInclusive) return minInclusive + source.Next(maxExclusive - minInclusive);
+            // Unity swaps the ends: (max, min].
+            return minInclusive - source.Next(minInclusive - maxExclusive);
+        }
+
+        public static Vector2 insideUnitCircle
+        {
+            get
+            {
+                while (true)
+                {
+                    var p = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
+                    if (p.sqrMagnitude <= 1f) return p;
+                }
+            }
+        }
+
+        public static Vector3 insideUnitSphere
+        {
+            get
+            {
+                while (true)
+                {
+                    var p = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
+                    if (p.sqrMagnitude <= 1f) return p;
+                }
+            }
+        }
+
+        public static Vector3 onUnitSphere
+        {
+            get
+            {
+                while (true)
+                {
+                    Vector3 p = insideUnitSphere;
+                    if (p.sqrMagnitude > 1e-4f) return p.normalized;
+                }
+            }
+        }
     }
 }

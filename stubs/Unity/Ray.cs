@@ -1,37 +1,28 @@
 // Stand-in for Unity's UnityEngine.Ray: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace UnityEngine
 {
     public partial struct Ray
     {
-        public Ray(Vector3 a0, Vector3 a1) { }
-        public Vector3 GetPoint(float d) => default;
-        public Vector3 direction { get; set; }
+        Vector3 directionValue;
+
+        public Ray(Vector3 origin, Vector3 direction)
+        {
+            this.origin = origin;
+            directionValue = direction.normalized;
+        }
+
         public Vector3 origin { get; set; }
+
+        // Kept normalized, as Unity's.
+        public Vector3 direction
+        {
+            get => directionValue;
+            set => directionValue = value.normalized;
+        }
+
+        public Vector3 GetPoint(float distance) => origin + directionValue * distance;
+
+        public override string ToString() => "Origin: " + origin + ", Dir: " + directionValue;
     }
 }

@@ -1,40 +1,33 @@
 // Stand-in for Unity's UnityEngine.RectTransform: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace UnityEngine
 {
+    /// <summary>
+    /// A transform with a UI rectangle: stored anchors, pivot and size; the rectangle is sizeDelta
+    /// around the pivot (no layout: anchors don't stretch it), in the transform's local space.
+    /// </summary>
     public partial class RectTransform : Transform
     {
-        public void GetWorldCorners(Vector3[] corners) { }
+        internal RectTransform()
+        {
+        }
+
         public Vector2 anchoredPosition { get; set; }
-        public Vector2 anchorMax { get; set; }
-        public Vector2 anchorMin { get; set; }
-        public Vector2 pivot { get; set; }
-        public Rect rect { get; set; }
-        public Vector2 sizeDelta { get; set; }
+        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
+
+        public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
+
+        // Bottom left, top left, top right, bottom right, in world space.
+        public void GetWorldCorners(Vector3[] fourCornersArray)
+        {
+            Rect r = rect;
+            fourCornersArray[0] = TransformPoint(new Vector3(r.xMin, r.yMin, 0f));
+            fourCornersArray[1] = TransformPoint(new Vector3(r.xMin, r.yMax, 0f));
+            fourCornersArray[2] = TransformPoint(new Vector3(r.xMax, r.yMax, 0f));
+            fourCornersArray[3] = TransformPoint(new Vector3(r.xMax, r.yMin, 0f));
+        }
     }
 }

@@ -1,36 +1,28 @@
 // Stand-in for Unity's UnityEngine.SkinnedMeshRenderer: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace UnityEngine
 {
+    // Nothing is skinned: BakeMesh copies the shared mesh as it is (its bind pose).
     public partial class SkinnedMeshRenderer : Renderer
     {
-        public void BakeMesh(Mesh m) { }
-        public Transform[] bones { get; set; }
+        public Transform[] bones { get; set; } = new Transform[0];
+
         public Mesh sharedMesh { get; set; }
+
+        internal override Mesh RenderedMesh => sharedMesh;
+
+        public void BakeMesh(Mesh mesh)
+        {
+            mesh.Clear();
+            if (!sharedMesh) return;
+            mesh.vertices = sharedMesh.vertices;
+            mesh.normals = sharedMesh.normals;
+            mesh.uv = sharedMesh.uv;
+            mesh.colors = sharedMesh.colors;
+            mesh.boneWeights = sharedMesh.boneWeights;
+            mesh.subMeshCount = sharedMesh.subMeshCount;
+            for (int i = 0; i < sharedMesh.subMeshCount; i++) mesh.SetTriangles(sharedMesh.GetTriangles(i), i);
+            mesh.bounds = sharedMesh.bounds;
+        }
     }
 }

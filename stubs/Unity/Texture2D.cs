@@ -1,36 +1,37 @@
 // Stand-in for Unity's UnityEngine.Texture2D: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace UnityEngine
 {
+    // Stores its pixels; nothing is uploaded anywhere.
     public partial class Texture2D : Texture
     {
-        public Texture2D(int a0, int a1, TextureFormat a2, bool a3) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
-        public void SetPixels(Color[] c) { }
+        Color[] pixels;
+
+        internal Texture2D()
+        {
+            pixels = new Color[0];
+        }
+
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
+        {
+        }
+
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+        {
+            this.width = width;
+            this.height = height;
+            format = textureFormat;
+            pixels = new Color[width * height];
+        }
+
+        public TextureFormat format { get; }
+
+        public void SetPixels(Color[] colors) => pixels = (Color[])colors.Clone();
+
+        public Color[] GetPixels() => (Color[])pixels.Clone();
+
+        public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false)
+        {
+        }
     }
 }

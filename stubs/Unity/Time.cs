@@ -1,36 +1,13 @@
 // Stand-in for Unity's UnityEngine.Time: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace UnityEngine
 {
+    // The world's clock: World.Tick advances it one fixed step (1/60 s) at a time, every frame
+    // being one fixed step, so deltaTime is fixedDeltaTime and time is fixedTime.
     public partial class Time
     {
-        public static float deltaTime { get; set; }
-        public static float fixedDeltaTime { get; set; }
+        public static float deltaTime { get; set; } = 1f / 60f;
+        public static float fixedDeltaTime { get; set; } = 1f / 60f;
         public static float fixedTime { get; set; }
         public static float time { get; set; }
         public static float unscaledTime { get; set; }

@@ -1,38 +1,14 @@
 // Stand-in for Unity's UnityEngine.TrailRenderer: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace UnityEngine
 {
+    // Stores its settings; nothing is drawn.
     public partial class TrailRenderer : Renderer
     {
-        public bool emitting { get; set; }
-        public float minVertexDistance { get; set; }
-        public float time { get; set; }
-        public AnimationCurve widthCurve { get; set; }
-        public float widthMultiplier { get; set; }
+        public bool emitting { get; set; } = true;
+        public float minVertexDistance { get; set; } = 0.1f;
+        public float time { get; set; } = 5f;
+        public AnimationCurve widthCurve { get; set; } = AnimationCurve.Constant(0f, 1f, 1f);
+        public float widthMultiplier { get; set; } = 1f;
     }
 }

@@ -1,36 +1,14 @@
 // Stand-in for Unity's UnityEngine.UI.Graphic: the members the mod calls, not the real library.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
 namespace UnityEngine.UI
 {
-    public partial class Graphic : global::UnityEngine.MonoBehaviour
+    // Stored look; nothing is drawn. A graphic lives on a RectTransform, as in Unity.
+    public partial class Graphic : MonoBehaviour
     {
-        public Color color { get; set; }
-        public bool raycastTarget { get; set; }
-        public RectTransform rectTransform { get; set; }
+        public Color color { get; set; } = Color.white;
+
+        public bool raycastTarget { get; set; } = true;
+
+        public RectTransform rectTransform => transform as RectTransform ?? (RectTransform)gameObject.AddComponent(typeof(RectTransform));
     }
 }

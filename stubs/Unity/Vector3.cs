@@ -1,69 +1,192 @@
 // Stand-in for Unity's UnityEngine.Vector3: the members the mod calls, not the real library.
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
+using System.Globalization;
 
 namespace UnityEngine
 {
-    public partial struct Vector3
+    // Unity's rules: == is approximate (|a-b|² < 1e-10) while Equals and GetHashCode are exact
+    // (dictionary keys), and normalized of a vector shorter than 1e-5 is zero.
+    public partial struct Vector3 : IEquatable<Vector3>
     {
-        public Vector3() { }
-        public Vector3(float a0, float a1, float a2) { }
+        public const float kEpsilon = 1e-5f;
+
         public float x;
         public float y;
         public float z;
-        public void Normalize() { }
-        public static Vector3 operator +(Vector3 a0, Vector3 a1) => default;
-        public static Vector3 operator /(Vector3 a0, float a1) => default;
-        public static bool operator ==(Vector3 a0, Vector3 a1) => default;
-        public static bool operator !=(Vector3 a0, Vector3 a1) => default;
-        public static Vector3 operator *(float a0, Vector3 a1) => default;
-        public static Vector3 operator *(Vector3 a0, float a1) => default;
-        public static Vector3 operator -(Vector3 a0, Vector3 a1) => default;
-        public static Vector3 operator -(Vector3 a0) => default;
-        public float magnitude { get; set; }
-        public Vector3 normalized => default;
-        public float sqrMagnitude { get; set; }
-        public static float Angle(Vector3 a, Vector3 b) => default;
-        public static Vector3 Cross(Vector3 a, Vector3 b) => default;
-        public static float Distance(Vector3 a, Vector3 b) => default;
-        public static float Dot(Vector3 a, Vector3 b) => default;
-        public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => default;
-        public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) => default;
-        public static Vector3 Max(Vector3 a, Vector3 b) => default;
-        public static Vector3 Min(Vector3 a, Vector3 b) => default;
-        public static Vector3 MoveTowards(Vector3 a, Vector3 b, float d) => default;
-        public static Vector3 Project(Vector3 v, Vector3 n) => default;
-        public static Vector3 ProjectOnPlane(Vector3 v, Vector3 n) => default;
-        public static Vector3 down { get; set; }
-        public static Vector3 forward { get; set; }
-        public static Vector3 one { get; set; }
-        public static Vector3 right { get; set; }
-        public static Vector3 up { get; set; }
-        public static Vector3 zero { get; set; }
-        public static Vector3 RotateTowards(Vector3 a, Vector3 b, float r, float m) => default;
-        public static Vector3 Slerp(Vector3 a, Vector3 b, float t) => default;
+
+        public Vector3(float x, float y, float z)
+        {
+            this.x = x;
+            this.y = y;
+            this.z = z;
+        }
+
+        public Vector3(float x, float y)
+        {
+            this.x = x;
+            this.y = y;
+            z = 0f;
+        }
+
+        public float this[int index]
+        {
+            get => index == 0 ? x : index == 1 ? y : index == 2 ? z : throw new IndexOutOfRangeException("Invalid Vector3 index!");
+            set
+            {
+                if (index == 0) x = value;
+                else if (index == 1) y = value;
+                else if (index == 2) z = value;
+                else throw new IndexOutOfRangeException("Invalid Vector3 index!");
+            }
+        }
+
+        public static Vector3 zero => new Vector3(0f, 0f, 0f);
+        public static Vector3 one => new Vector3(1f, 1f, 1f);
+        public static Vector3 up => new Vector3(0f, 1f, 0f);
+        public static Vector3 down => new Vector3(0f, -1f, 0f);
+        public static Vector3 left => new Vector3(-1f, 0f, 0f);
+        public static Vector3 right => new Vector3(1f, 0f, 0f);
+        public static Vector3 forward => new Vector3(0f, 0f, 1f);
+        public static Vector3 back => new Vector3(0f, 0f, -1f);
+
+        public float sqrMagnitude => x * x + y * y + z * z;
+        public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
+
+        public Vector3 normalized => Normalize(this);
+
+        public void Normalize()
+        {
+            this = Normalize(this);
+        }
+
+        public static Vector3 Normalize(Vector3 v)
+        {
+            float m = v.magnitude;
+            return m > kEpsilon ? v / m : zero;
+        }
+
+        public void Set(float x, float y, float z)
+        {
+            this.x = x;
+            this.y = y;
+            this.z = z;
+        }
+
+        public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
+
+        public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
+
+        public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
+
+        public static float Magnitude(Vector3 v) => v.magnitude;
+
+        public static float SqrMagnitude(Vector3 v) => v.sqrMagnitude;
+
+        public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
+
+        public static float Angle(Vector3 from, Vector3 to)
+        {
+            float d = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
+            if (d < 1e-15f) return 0f;
+            return (float)Math.Acos(Mathf.Clamp(Dot(from, to) / d, -1f, 1f)) * Mathf.Rad2Deg;
+        }
+
+        public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)
+        {
+            float angle = Angle(from, to);
+            return Dot(axis, Cross(from, to)) < 0f ? -angle : angle;
+        }
+
+        public static Vector3 ClampMagnitude(Vector3 v, float maxLength)
+        {
+            float sq = v.sqrMagnitude;
+            if (sq <= maxLength * maxLength) return v;
+            return v * (maxLength / (float)Math.Sqrt(sq));
+        }
+
+        public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
+
+        public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) => new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
+
+        public static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z));
+
+        public static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z));
+
+        public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
+        {
+            Vector3 d = target - current;
+            float sq = d.sqrMagnitude;
+            if (sq == 0f || (maxDistanceDelta >= 0f && sq <= maxDistanceDelta * maxDistanceDelta)) return target;
+            return current + d / (float)Math.Sqrt(sq) * maxDistanceDelta;
+        }
+
+        public static Vector3 Project(Vector3 v, Vector3 onNormal)
+        {
+            float sq = Dot(onNormal, onNormal);
+            if (sq < Mathf.Epsilon) return zero;
+            return onNormal * (Dot(v, onNormal) / sq);
+        }
+
+        public static Vector3 ProjectOnPlane(Vector3 v, Vector3 planeNormal)
+        {
+            float sq = Dot(planeNormal, planeNormal);
+            if (sq < Mathf.Epsilon) return v;
+            return v - planeNormal * (Dot(v, planeNormal) / sq);
+        }
+
+        public static Vector3 Reflect(Vector3 direction, Vector3 normal) => direction - 2f * Dot(normal, direction) * normal;
+
+        // Turns the direction by at most maxRadiansDelta and changes the length by at most
+        // maxMagnitudeDelta.
+        public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
+        {
+            float from = current.magnitude;
+            float to = target.magnitude;
+            if (from < kEpsilon || to < kEpsilon) return MoveTowards(current, target, maxMagnitudeDelta);
+            Vector3 a = current / from;
+            Vector3 b = target / to;
+            float angle = (float)Math.Acos(Mathf.Clamp(Dot(a, b), -1f, 1f));
+            Vector3 direction = angle <= maxRadiansDelta ? b : Turn(a, b, maxRadiansDelta);
+            return direction * Mathf.MoveTowards(from, to, maxMagnitudeDelta);
+        }
+
+        // Interpolates the direction along the arc and the length linearly.
+        public static Vector3 Slerp(Vector3 a, Vector3 b, float t) => SlerpUnclamped(a, b, Mathf.Clamp01(t));
+
+        public static Vector3 SlerpUnclamped(Vector3 a, Vector3 b, float t)
+        {
+            float from = a.magnitude;
+            float to = b.magnitude;
+            if (from < kEpsilon || to < kEpsilon) return LerpUnclamped(a, b, t);
+            Vector3 da = a / from;
+            Vector3 db = b / to;
+            float angle = (float)Math.Acos(Mathf.Clamp(Dot(da, db), -1f, 1f));
+            return Turn(da, db, angle * t) * (from + (to - from) * t);
+        }
+
+        // Unit vector a turned by radians toward unit vector b.
+        static Vector3 Turn(Vector3 a, Vector3 b, float radians)
+        {
+            Vector3 axis = Cross(a, b);
+            if (axis.sqrMagnitude < 1e-12f)
+            {
+                axis = Cross(a, Math.Abs(a.x) < 0.9f ? right : up);
+            }
+            return Quaternion.AngleAxis(radians * Mathf.Rad2Deg, axis.normalized) * a;
+        }
+
+        public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
+        public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
+        public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
+        public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
+        public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
+        public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
+        public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 9.99999944E-11f;
+        public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
+
+        public bool Equals(Vector3 other) => x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z);
+        public override bool Equals(object other) => other is Vector3 v && Equals(v);
+        public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2);
+        public override string ToString() => "(" + x.ToString("F2", CultureInfo.InvariantCulture) + ", " + y.ToString("F2", CultureInfo.InvariantCulture) + ", " + z.ToString("F2", CultureInfo.InvariantCulture) + ")";
     }
 }

@@ -1,31 +1,27 @@
 // Stand-in for Wwise's AkSoundEngine: the members the mod calls, not the real library.
-using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.UI;
-using UnityEngine.Rendering;
-using UnityEngine.ResourceManagement.AsyncOperations;
-using TMPro;
-using RoR2;
-using RoR2.Skills;
-using RoR2.Projectile;
-using RoR2.Audio;
-using RoR2.CharacterAI;
-using RoR2.Orbs;
-using RoR2.Achievements;
-using RoR2.UI;
-using RoR2.ExpansionManagement;
-using EntityStates;
-using KinematicCharacterController;
-using R2API;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
-using DotIndex = RoR2.DotController.DotIndex;
 
+/// <summary>
+/// No sound is played. What is asked of the sound engine is recorded, in order, for the host
+/// to read: the events posted, the playing ids stopped, the banks loaded.
+/// </summary>
 public partial class AkSoundEngine
 {
-    public static AKRESULT StopPlayingID(uint in_playingID, int in_uTransitionDuration) => default;
+    public static readonly List<string> postedEvents = new List<string>();
+    public static readonly List<uint> stoppedPlayingIds = new List<uint>();
+    public static readonly List<string> loadedBanks = new List<string>();
+
+    // The playing id is the event's place in postedEvents, counted from 1.
+    public static uint PostEvent(string in_pszEventName, GameObject in_gameObjectID)
+    {
+        postedEvents.Add(in_pszEventName);
+        return (uint)postedEvents.Count;
+    }
+
+    public static AKRESULT StopPlayingID(uint in_playingID, int in_uTransitionDuration)
+    {
+        stoppedPlayingIds.Add(in_playingID);
+        return AKRESULT.AK_Success;
+    }
 }

@@ -1,0 +1,55 @@
+// Stand-in for BepInEx's BepInEx.BaseUnityPlugin and its attributes: the plug-in base the loader creates, not the real library.
+using System;
+using System.Reflection;
+using BepInEx.Configuration;
+using BepInEx.Logging;
+using UnityEngine;
+
+namespace BepInEx
+{
+    /// <summary>
+    /// A plug-in: the loader adds it to a GameObject, so its Awake runs. Logger is named after
+    /// the [BepInPlugin] name and Config is the plug-in's options (in memory here); both are
+    /// ready before Awake.
+    /// </summary>
+    public abstract class BaseUnityPlugin : MonoBehaviour
+    {
+        protected ManualLogSource Logger { get; }
+        public ConfigFile Config { get; }
+        public BepInPlugin Info { get; }
+
+        protected BaseUnityPlugin()
+        {
+            Info = GetType().GetCustomAttribute<BepInPlugin>();
+            Logger = new ManualLogSource(Info != null ? Info.Name : GetType().Name);
+            Config = new ConfigFile();
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public class BepInPlugin : Attribute
+    {
+        public string GUID { get; }
+        public string Name { get; }
+        public string Version { get; }
+
+        public BepInPlugin(string GUID, string Name, string Version)
+        {
+            this.GUID = GUID;
+            this.Name = Name;
+            this.Version = Version;
+        }
+    }
+
+    // Another plug-in this one needs; recorded only, the host loads what it loads.
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public class BepInDependency : Attribute
+    {
+        public string DependencyGUID { get; }
+
+        public BepInDependency(string DependencyGUID)
+        {
+            this.DependencyGUID = DependencyGUID;
+        }
+    }
+}

@@ -1,0 +1,35 @@
+// Stand-in for the game (RoR2)'s RoR2.ContentManagement.IContentPackProvider and its step arguments, not the real library.
+using System.Collections;
+
+namespace RoR2.ContentManagement
+{
+    // A mod's content: the game runs the three steps in order and reads the pack from the second.
+    public interface IContentPackProvider
+    {
+        string identifier { get; }
+        IEnumerator LoadStaticContentAsync(LoadStaticContentAsyncArgs args);
+        IEnumerator GenerateContentPackAsync(GetContentPackAsyncArgs args);
+        IEnumerator FinalizeAsync(FinalizeAsyncArgs args);
+    }
+
+    public class LoadStaticContentAsyncArgs
+    {
+        public float progress { get; private set; }
+        public void ReportProgress(float value) => progress = value;
+    }
+
+    public class GetContentPackAsyncArgs
+    {
+        // The pack the provider fills.
+        public ContentPack output = new ContentPack();
+        public int retriesRemaining;
+        public float progress { get; private set; }
+        public void ReportProgress(float value) => progress = value;
+    }
+
+    public class FinalizeAsyncArgs
+    {
+        public float progress { get; private set; }
+        public void ReportProgress(float value) => progress = value;
+    }
+}

@@ -1,0 +1,14 @@
+// Stand-in for the game (RoR2)'s RoR2.RuleBook: only the run's difficulty, not the real library.
+
+namespace RoR2
+{
+    public partial class RuleBook
+    {
+        /// <summary>
+        /// Stand-in storage for the difficulty the run was started on.
+        /// </summary>
+        public DifficultyIndex difficulty = DifficultyIndex.Normal;
+
+        public DifficultyIndex FindDifficulty() => difficulty;
+    }
+}

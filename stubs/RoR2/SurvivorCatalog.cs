@@ -1,0 +1,26 @@
+// Stand-in for the game (RoR2)'s RoR2.SurvivorCatalog: the survivors of character select, not the real library.
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace RoR2
+{
+    // Filled when the content packs load.
+    public static class SurvivorCatalog
+    {
+        private static readonly List<SurvivorDef> survivorDefs = new List<SurvivorDef>();
+
+        public static IEnumerable<SurvivorDef> allSurvivorDefs => survivorDefs;
+
+        internal static void Add(SurvivorDef survivorDef)
+        {
+            if (!survivorDef || survivorDefs.Contains(survivorDef)) return;
+            survivorDef.survivorIndex = survivorDefs.Count;
+            survivorDefs.Add(survivorDef);
+        }
+
+        public static SurvivorDef FindSurvivorDefFromBody(GameObject bodyPrefab)
+        {
+            return survivorDefs.Find(survivorDef => survivorDef.bodyPrefab == bodyPrefab);
+        }
+    }
+}

@@ -1,0 +1,22 @@
+// Stand-in for the game (RoR2)'s RoR2.ViewablesCatalog: the "new" marker nodes of the logbook and loadout, not the real library.
+
+namespace RoR2
+{
+    public static class ViewablesCatalog
+    {
+        // Inert: a name in the tree of things a player has seen.
+        public class Node
+        {
+            public readonly string name;
+            public readonly bool isFolder;
+            public Node parent { get; private set; }
+
+            public Node(string name, bool isFolder, Node parent = null)
+            {
+                this.name = name;
+                this.isFolder = isFolder;
+                this.parent = parent;
+            }
+        }
+    }
+}

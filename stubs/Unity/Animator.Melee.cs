@@ -1,0 +1,9 @@
+// Stand-in for Unity's Animator.GetFloat: reading an animator parameter, not the engine.
+
+namespace UnityEngine
+{
+    public partial class Animator
+    {
+        public float GetFloat(string n) => floats.TryGetValue(n, out float value) ? value : 0f;
+    }
+}
