@@ -1,0 +1,185 @@
+// The hosts' part, and nothing more: what BepInEx, the game and its console do around the plug-in
+// (PLAN.md, steps 1 to 4). The host commands below each call the path the game or a player would.
+using System;
+using System.Linq;
+using System.Text;
+using BepInEx.Configuration;
+using EntityStates;
+using KizunaMod;
+using RoR2;
+using RoR2.CharacterAI;
+using RoR2.ContentManagement;
+using SasukeShippudenMod;
+using SasukeShippudenMod.Forms;
+using SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal;
+using UnityEngine;
+using GameConsole = RoR2.Console;
+
+// The game's console finds the host commands as it finds the mod's.
+[assembly: HG.Reflection.SearchableAttribute.OptIn]
+
+public static class Program
+{
+    public static void Main()
+    {
+        Host.Start();
+        System.Console.WriteLine(Host.Summary());
+        Host.StartRun();
+        System.Console.WriteLine(Host.Describe(Host.player, true));
+        string line;
+        while ((line = System.Console.ReadLine()) != null)
+        {
+            if (line.Trim().Length > 0) Host.Submit(line);
+        }
+    }
+}
+
+public static class Host
+{
+    public static SasukeShippudenPlugin plugin;
+    public static CharacterBody player;
+
+    // Steps 1 and 2: the loader adds the plug-in (its Awake runs), the game loads the content packs.
+    public static void Start()
+    {
+        if (plugin) return;
+        GameObject loader = new GameObject("BepInEx_Manager");
+        plugin = loader.AddComponent<SasukeShippudenPlugin>();
+        ContentManager.LoadContentPacks();
+    }
+
+    // Step 3: a run on a stand-in stage with the survivor as the local player, ticked through the intro.
+    public static CharacterBody StartRun()
+    {
+        SurvivorDef survivor = SurvivorCatalog.allSurvivorDefs.First(def => def.bodyPrefab.name == "SasukeShippudenBody");
+        RoR2.Run.Start(survivor);
+        player = PlayerCharacterMasterController.instances[0].master.GetBody();
+        World.Tick(4f);
+        return player;
+    }
+
+    public static void Submit(string line)
+    {
+        GameConsole.instance.SubmitCmd(null, line);
+    }
+
+    public static string Summary()
+    {
+        ContentPack pack = ContentManager.allLoadedContentPacks.First(p => p.identifier == SasukeShippudenPlugin.MODUID);
+        StringBuilder text = new StringBuilder();
+        foreach (SurvivorDef survivor in pack.survivorDefs)
+        {
+            CharacterBody body = survivor.bodyPrefab.GetComponent<CharacterBody>();
+            text.AppendLine($"Survivor {Language.GetString(body.baseNameToken)} ({Language.GetString(body.subtitleNameToken)}): body {body.name}, "
+                + $"{body.baseMaxHealth} HP, {body.baseRegen} regen, {body.baseArmor} armor, {body.baseDamage} damage, {body.baseMoveSpeed} speed, {body.baseJumpCount} jumps");
+            SkillLocator skills = body.GetComponent<SkillLocator>();
+            foreach (GenericSkill slot in new[] { skills.primary, skills.secondary, skills.utility, skills.special })
+            {
+                text.AppendLine($"  {slot.skillFamily.name}: " + string.Join(", ", slot.skillFamily.variants.Select(v =>
+                    v.skillDef.skillName + (v.unlockableDef ? " (unlocked by " + v.unlockableDef.cachedName + ")" : ""))));
+            }
+            ModelSkinController skins = body.GetComponent<ModelLocator>().modelTransform.GetComponent<ModelSkinController>();
+            text.AppendLine("  Skins: " + string.Join(", ", skins.skins.Select(s => Language.GetString(s.nameToken))));
+        }
+        FormDefinition form = CursedSealContent.definition;
+        text.AppendLine($"Form {Language.GetString(form.nameToken)}: key {form.key.Value}, gauge {form.gaugeMax}, enters at {form.enterThreshold}, skills "
+            + string.Join(", ", new[] { form.primary, form.secondary, form.utility, form.special }.Select(s => s.skillName)));
+        text.AppendLine("Bodies: " + string.Join(", ", pack.bodyPrefabs.Select(b => b.name)));
+        foreach (GameObject master in pack.masterPrefabs)
+        {
+            text.AppendLine($"Master {master.name}: drivers " + string.Join(", ", master.GetComponents<AISkillDriver>().Select(d => d.customName)));
+        }
+        text.AppendLine($"States: {pack.entityStateTypes.Length}; skill defs: {pack.skillDefs.Length}");
+        text.AppendLine("Buffs: " + string.Join(", ", pack.buffDefs.Select(b => b.name)));
+        text.AppendLine("Items: " + string.Join(", ", pack.itemDefs.Select(i => i.name + " (" + Language.GetString(i.nameToken) + ")")));
+        text.AppendLine("Unlockables: " + string.Join(", ", pack.unlockableDefs.Select(u => u.cachedName)));
+        return text.ToString();
+    }
+
+    public static string Describe(CharacterBody body, bool machines)
+    {
+        if (!body) return "(gone)";
+        StringBuilder text = new StringBuilder($"{body.name} [{body.teamComponent.teamIndex}] {body.healthComponent.health:0.##}/{body.healthComponent.fullHealth:0.##} HP");
+        for (int i = 0; i < BuffCatalog.buffCount; i++)
+        {
+            int count = body.GetBuffCount((BuffIndex)i);
+            if (count > 0) text.Append($" {BuffCatalog.GetBuffDef((BuffIndex)i).name}x{count}");
+        }
+        foreach (EntityStateMachine machine in body.GetComponents<EntityStateMachine>())
+        {
+            if (machines || !(machine.state is Idle)) text.Append($" {machine.customName}:{machine.state?.GetType().Name}");
+        }
+        return text.ToString();
+    }
+
+    // KizunaMod's rival roster brings the rival in, 20 m ahead of the player.
+    [ConCommand(commandName = "spawn_rival", helpText = "spawn_rival <id>")]
+    static void SpawnRival(ConCommandArgs args)
+    {
+        CharacterBody rival = KizunaRivals.Spawn(args.GetArgString(0), player.footPosition + player.inputBank.aimDirection * 20f);
+        Debug.Log(rival ? "Rival " + rival.name + " in " + Describe(rival, true) : "No rival " + args.GetArgString(0));
+    }
+
+    // A plain enemy body, the given metres ahead of the player.
+    [ConCommand(commandName = "spawn_enemy", helpText = "spawn_enemy <metres ahead>")]
+    static void SpawnEnemy(ConCommandArgs args)
+    {
+        CharacterBody enemy = SpawnEnemy(args.GetArgFloat(0));
+        World.Step();
+        Debug.Log("Enemy " + Describe(enemy, false));
+    }
+
+    public static CharacterBody SpawnEnemy(float ahead)
+    {
+        Vector3 forward = player.inputBank.aimDirection;
+        CharacterMaster master = new MasterSummon
+        {
+            masterPrefab = LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterMasters/LemurianMaster"),
+            position = player.footPosition + new Vector3(forward.x, 0f, forward.z).normalized * ahead,
+            rotation = Quaternion.identity,
+            teamIndexOverride = TeamIndex.Monster,
+        }.Perform();
+        return master.GetBody();
+    }
+
+    // A player's press of a skill button, held for the given seconds (one tick by default).
+    [ConCommand(commandName = "press", helpText = "press <primary|secondary|utility|special> [seconds held]")]
+    static void Press(ConCommandArgs args)
+    {
+        player.inputBank.Hold(args.GetArgString(0), args.Count > 1 ? args.GetArgFloat(1) : 0f);
+        World.Step();
+        Debug.Log(Describe(player, false));
+    }
+
+    // A keyboard key pressed for one tick, e.g. the form key X.
+    [ConCommand(commandName = "key", helpText = "key <name>")]
+    static void Key(ConCommandArgs args)
+    {
+        KeyboardShortcut.Press((KeyCode)Enum.Parse(typeof(KeyCode), args.GetArgString(0), true));
+        World.Step();
+        Debug.Log(Describe(player, false));
+    }
+
+    // An item picked up by the player.
+    [ConCommand(commandName = "give", helpText = "give <item token> [count]")]
+    static void Give(ConCommandArgs args)
+    {
+        ItemIndex item = ItemCatalog.FindItemIndex(args.GetArgString(0));
+        if (item == ItemIndex.None) throw new ConCommandException("No item " + args.GetArgString(0));
+        player.master.inventory.GiveItem(ItemCatalog.GetItemDef(item), args.Count > 1 ? args.GetArgInt(1) : 1);
+        World.Step();
+        Debug.Log(Describe(player, false));
+    }
+
+    [ConCommand(commandName = "tick", helpText = "tick <seconds>")]
+    static void Tick(ConCommandArgs args)
+    {
+        World.Tick(args.GetArgFloat(0));
+    }
+
+    [ConCommand(commandName = "bodies", helpText = "bodies")]
+    static void Bodies(ConCommandArgs args)
+    {
+        foreach (CharacterBody body in CharacterBody.readOnlyInstancesList) Debug.Log(Describe(body, false));
+    }
+}
