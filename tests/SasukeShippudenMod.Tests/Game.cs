@@ -1,0 +1,44 @@
+// The one test helper: starts the plug-in once through the example's host, as the example does,
+// and gives each test a fresh run with no other bodies about.
+using System.Linq;
+using RoR2;
+using UnityEngine;
+using Xunit;
+
+// The game and the stand-in world are one process-wide state: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SasukeShippudenMod.Tests
+{
+    public static class Game
+    {
+        // A new run with the survivor ticked through his intro; bodies left by earlier tests are gone.
+        public static CharacterBody Fresh()
+        {
+            Host.Start();
+            foreach (CharacterBody body in CharacterBody.readOnlyInstancesList.ToArray())
+            {
+                if (body.master) Object.DestroyImmediate(body.master.gameObject);
+                Object.DestroyImmediate(body.gameObject);
+            }
+            CharacterBody player = Host.StartRun();
+            // No crit rolls, so damage is exactly what the coefficients give.
+            player.baseCrit = 0f;
+            player.RecalculateStats();
+            return player;
+        }
+
+        // A plain enemy on the ground the given metres ahead of the player, after one tick.
+        public static CharacterBody Enemy(float ahead)
+        {
+            CharacterBody enemy = Host.SpawnEnemy(ahead);
+            World.Step();
+            return enemy;
+        }
+
+        public static void Tick(float seconds)
+        {
+            World.Tick(seconds);
+        }
+    }
+}
