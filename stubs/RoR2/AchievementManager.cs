@@ -70,6 +70,17 @@ namespace RoR2
             }
         }
 
+        // Host entry: a fresh user profile with nothing granted. The installed achievements are
+        // uninstalled, the grants forgotten, and every achievement installed again for each local user.
+        public static void NewProfile()
+        {
+            foreach (BaseAchievement achievement in installed.ToArray()) achievement.OnUninstall();
+            installed.Clear();
+            grantedAchievements.Clear();
+            unlockedUnlockables.Clear();
+            foreach (LocalUser localUser in LocalUserManager.readOnlyLocalUsersList) Install(localUser);
+        }
+
         internal static void Update()
         {
             foreach (BaseAchievement achievement in installed.ToArray())

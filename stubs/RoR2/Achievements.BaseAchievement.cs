@@ -47,7 +47,10 @@ namespace RoR2.Achievements
         private void HandleBodyChanged()
         {
             CharacterBody body = localUser.cachedBody;
-            bool meets = body && body.bodyIndex == requiredBodyIndex;
+            // As the game, which goes by the master's last body: a player whose body is gone (dead,
+            // obliterated) still counts as that kind until a body of another kind spawns.
+            if (!body) return;
+            bool meets = body.bodyIndex == requiredBodyIndex;
             if (meets == meetsBodyRequirement) return;
             meetsBodyRequirement = meets;
             if (meets) OnBodyRequirementMet();

@@ -13,6 +13,13 @@ namespace RoR2.CharacterAI
         public float enemyAttentionDuration;
         public bool fullVision;
         public bool neverRetaliateFriendlies;
+
+        // As in the game, each AI gets its own target holder when it wakes.
+        private void Awake()
+        {
+            currentEnemy = new Target();
+        }
+
         public partial class Target
         {
             public HurtBox bestHurtBox { get; set; }

@@ -87,7 +87,15 @@ namespace RoR2.ContentManagement
                 {
                     foreach (FieldInfo field in nested.GetFields(BindingFlags.Public | BindingFlags.Static))
                     {
-                        if (field.FieldType == typeof(T) && field.GetValue(null) is T def) defs.Add(def);
+                        if (field.FieldType != typeof(T)) continue;
+                        // The game's defs exist from the start: one is made, named as its field, where none was set.
+                        if (field.GetValue(null) == null)
+                        {
+                            UnityEngine.ScriptableObject made = UnityEngine.ScriptableObject.CreateInstance(typeof(T));
+                            made.name = field.Name;
+                            field.SetValue(null, made);
+                        }
+                        defs.Add((T)field.GetValue(null));
                     }
                 }
             }

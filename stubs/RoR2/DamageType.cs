@@ -32,7 +32,8 @@ namespace RoR2
         Generic = 0,
         BypassArmor = 1,
         BypassBlock = 2,
-        DoT = 4,
+        // The game's own bit: the mod tests it raw ((1u << 26) in BossMechanics).
+        DoT = 1 << 26,
         FallDamage = 8,
         Freeze2s = 16,
         IgniteOnHit = 64,

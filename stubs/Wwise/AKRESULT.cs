@@ -2,5 +2,6 @@
 
 public enum AKRESULT
 {
-    AK_Success = 1
+    AK_Success = 1,
+    AK_FileNotFound = 66
 }

@@ -1,0 +1,112 @@
+using RoR2;
+using SasukeShippudenMod.Survivors.SasukeShippuden.Items;
+using UnityEngine;
+using Xunit;
+
+namespace SasukeShippudenMod.Tests
+{
+    public class ItemTests
+    {
+        // A blow from the attacker onto the victim, as its attack would land it.
+        internal static void Strike(CharacterBody attacker, CharacterBody victim, float damage)
+        {
+            victim.healthComponent.TakeDamage(new DamageInfo
+            {
+                attacker = attacker.gameObject,
+                inflictor = attacker.gameObject,
+                damage = damage,
+                position = victim.corePosition,
+                procCoefficient = 1f,
+            });
+        }
+
+        // Job 25: the Sharingan reads the next enemy hit (it misses and marks the attacker), then rests 6 s.
+        [Fact]
+        public void SharinganRejectsTheNextEnemyHitOnItsCooldown()
+        {
+            CharacterBody player = Game.Fresh();
+            Host.Submit("give SasukeShippudenSharingan");
+            CharacterBody enemy = Game.Enemy(5f);
+            Assert.True(player.HasBuff(SharinganItem.readyBuff));
+
+            Strike(enemy, player, 30f);
+            Assert.Equal(120f, player.healthComponent.health);
+            Assert.False(player.HasBuff(SharinganItem.readyBuff));
+            Assert.True(enemy.HasBuff(SharinganItem.markBuff));
+
+            // Past the 0.2 s grace the next blow lands (12 armor): 30 × 100 / 112.
+            Game.Tick(0.5f);
+            Strike(enemy, player, 30f);
+            Assert.Equal(120f - 30f * 100f / 112f, player.healthComponent.health, 3);
+            Game.Tick(5.6f);
+            Assert.True(player.HasBuff(SharinganItem.readyBuff));
+        }
+
+        // Job 26: the Wings add two jumps and a quarter more speed.
+        [Fact]
+        public void SealWingsAddTwoJumpsAndAQuarterMoreSpeed()
+        {
+            CharacterBody player = Game.Fresh();
+            Host.Submit("give SasukeShippudenSealWings");
+            Assert.Equal(4, player.maxJumpCount);
+            Assert.Equal(7.5f * 1.25f, player.moveSpeed, 3);
+        }
+    }
+
+    // The Sharingan's levels: what a read does at two and three copies.
+    public class SharinganRuleTests
+    {
+        private static void Strike(CharacterBody attacker, CharacterBody victim, float damage) => ItemTests.Strike(attacker, victim, damage);
+
+        // The mark makes the reader's own hits on the attacker crit.
+        [Fact]
+        public void MarkedAttackerTakesCritsFromTheReader()
+        {
+            CharacterBody player = Game.Fresh();
+            Host.Submit("give SasukeShippudenSharingan");
+            CharacterBody enemy = Game.Enemy(5f);
+            Strike(enemy, player, 30f);
+            float before = enemy.healthComponent.health;
+            Strike(player, enemy, 10f);
+            Assert.Equal(before - 10f * 2f * 100f / (100f + enemy.armor), enemy.healthComponent.health, 3);
+        }
+
+        // Two copies: the blow goes back for 8× the reader's damage (a crit on the marked attacker), and the rest is 4.5 s.
+        [Fact]
+        public void LevelTwoCopiesTheBlowBackAndRestsFourAndAHalfSeconds()
+        {
+            CharacterBody player = Game.Fresh();
+            Host.Submit("give SasukeShippudenSharingan 2");
+            CharacterBody enemy = Game.Enemy(5f);
+            enemy.baseMaxHealth = 1000f;
+            enemy.RecalculateStats();
+            enemy.healthComponent.health = 1000f;
+            Strike(enemy, player, 30f);
+            Assert.Equal(1000f - 12f * 8f * 2f * 100f / (100f + enemy.armor), enemy.healthComponent.health, 2);
+            Game.Tick(4.4f);
+            Assert.False(player.HasBuff(SharinganItem.readyBuff));
+            Game.Tick(0.2f);
+            Assert.True(player.HasBuff(SharinganItem.readyBuff));
+        }
+
+        // Three copies: the attacker is stunned, and everyone's hits on it deal 20% more.
+        [Fact]
+        public void LevelThreeStunsTheAttackerAndExposesItToAll()
+        {
+            CharacterBody player = Game.Fresh();
+            Host.Submit("give SasukeShippudenSharingan 3");
+            CharacterBody enemy = Game.Enemy(5f);
+            CharacterBody ally = Game.Enemy(8f);
+            enemy.baseMaxHealth = 1000f;
+            enemy.RecalculateStats();
+            enemy.healthComponent.health = 1000f;
+            Strike(enemy, player, 30f);
+            World.Step();
+            Assert.Equal("StunState", EntityStateMachine.FindByCustomName(enemy.gameObject, "Body").state.GetType().Name);
+            float before = enemy.healthComponent.health;
+            // Another monster's blow on the marked attacker: no crit, but 1.2×.
+            Strike(ally, enemy, 10f);
+            Assert.Equal(before - 12f * 100f / (100f + enemy.armor), enemy.healthComponent.health, 3);
+        }
+    }
+}

@@ -1,0 +1,164 @@
+using System.Linq;
+using RoR2;
+using RoR2.CharacterAI;
+using RoR2.SurvivorMannequins;
+using SasukeShippudenMod.Modules;
+using UnityEngine;
+using Xunit;
+
+namespace SasukeShippudenMod.Tests
+{
+    public class AITests
+    {
+        // Job 57: the monster master drives a Sasuke body with its skill drivers in priority order.
+        [Fact]
+        public void MonsterMasterDrivesSasukeWithItsSkillDriversInOrder()
+        {
+            CharacterBody player = Game.Fresh();
+            GameObject master = MasterCatalog.FindMasterPrefab("QuaneniaSasukeShippudenMonsterMaster");
+            Assert.Equal(new[]
+            {
+                ("Use Special Kirin", SkillSlot.Special, 0f, 45f),
+                ("Use Secondary Great Fireball", SkillSlot.Secondary, 14f, 32f),
+                ("Use Secondary Fireball", SkillSlot.Secondary, 4f, 14f),
+                ("Use Utility Chidori", SkillSlot.Utility, 8f, 25f),
+                ("Use Primary Kusanagi", SkillSlot.Primary, 0f, 5f),
+                ("Chase", SkillSlot.None, 0f, float.PositiveInfinity),
+            }, master.GetComponents<AISkillDriver>().Select(d => (d.customName, d.skillSlot, d.minDistance, d.maxDistance)));
+
+            CharacterBody sasuke = new MasterSummon
+            {
+                masterPrefab = master,
+                position = player.footPosition + Vector3.forward * 20f,
+                teamIndexOverride = TeamIndex.Monster,
+            }.Perform().GetBody();
+            Assert.Equal(player.bodyIndex, sasuke.bodyIndex);
+            Assert.Equal(TeamIndex.Monster, sasuke.teamComponent.teamIndex);
+        }
+    }
+
+    public class VoiceTests
+    {
+        // The sounds played since the given count.
+        static string[] PlayedSince(int count)
+        {
+            return Util.playedSounds.Skip(count).ToArray();
+        }
+
+        // The playing id of the last of these lines played (ids count played sounds from 1).
+        static uint IdOfLast(string line)
+        {
+            return (uint)(Util.playedSounds.FindLastIndex(sound => sound.StartsWith(line)) + 1);
+        }
+
+        static void Hit(CharacterBody body, float fractionOfHealth)
+        {
+            body.healthComponent.TakeDamage(new DamageInfo
+            {
+                damage = fractionOfHealth * body.healthComponent.fullCombinedHealth,
+                damageType = DamageType.BypassArmor,
+                position = body.corePosition,
+            });
+        }
+
+        // Job 58: a move says its voice line and plays its named sound from the mod's bank.
+        [Fact]
+        public void KirinSaysItsLineAndPlaysItsOwnCastSound()
+        {
+            CharacterBody player = Game.Fresh();
+            int before = Util.playedSounds.Count;
+            player.inputBank.Hold("special", 0f);
+            Game.Tick(0.1f);
+            Assert.Contains("Play_SasukeShippuden_Kirin_0", PlayedSince(before));
+            Assert.Contains("Play_SasukeShippudenSfx_KirinCast_0", PlayedSince(before));
+        }
+
+        // A plain line plays over what the speaker is saying; an exclusive one cuts it (150 ms fade).
+        [Fact]
+        public void ExclusiveLineCutsTheSpeakersLineAndAPlainOnePlaysOver()
+        {
+            CharacterBody player = Game.Fresh();
+            int stopped = AkSoundEngine.stoppedPlayingIds.Count;
+            Hit(player, 0.16f);
+            Game.Tick(0.1f);
+            Assert.Equal(stopped, AkSoundEngine.stoppedPlayingIds.Count);
+
+            uint hurt = IdOfLast("Play_SasukeShippuden_Hurt_");
+            player.inputBank.Hold("special", 0f);
+            Game.Tick(0.1f);
+            Assert.Equal(new[] { hurt }, AkSoundEngine.stoppedPlayingIds.Skip(stopped));
+        }
+
+        // The hurt line needs 15% of full health lost at once, and waits 4 s before the next.
+        [Fact]
+        public void HurtLineNeedsFifteenPercentAtOnceAndHasAFourSecondCooldown()
+        {
+            CharacterBody player = Game.Fresh();
+            int before = Util.playedSounds.Count;
+            Hit(player, 0.14f);
+            Game.Tick(0.1f);
+            Assert.DoesNotContain(PlayedSince(before), sound => sound.StartsWith("Play_SasukeShippuden_Hurt_"));
+
+            Hit(player, 0.16f);
+            Game.Tick(3.8f);
+            Hit(player, 0.16f);
+            Game.Tick(0.1f);
+            Assert.Single(PlayedSince(before), sound => sound.StartsWith("Play_SasukeShippuden_Hurt_"));
+
+            Game.Tick(0.2f);
+            Hit(player, 0.16f);
+            Game.Tick(0.1f);
+            Assert.Equal(2, PlayedSince(before).Count(sound => sound.StartsWith("Play_SasukeShippuden_Hurt_")));
+        }
+
+        [Fact]
+        public void DeathLinePlaysOnce()
+        {
+            CharacterBody player = Game.Fresh();
+            int before = Util.playedSounds.Count;
+            Hit(player, 2f);
+            Game.Tick(1f);
+            Assert.Single(PlayedSince(before), sound => sound == "Play_SasukeShippuden_Death_0");
+        }
+
+        // Without the mod's sfx bank the named sounds fall back to the game's own events.
+        [Fact]
+        public void MissingSfxBankFallsBackToTheGamesEvents()
+        {
+            CharacterBody player = Game.Fresh();
+            AkSoundEngine.missingBanks.Add("SasukeShippuden_Sfx.bnk");
+            try
+            {
+                StormVoice.Init("SasukeShippuden_Voices.bnk", "SasukeShippuden_Sfx.bnk");
+                int before = Util.playedSounds.Count;
+                player.inputBank.Hold("special", 0f);
+                Game.Tick(0.1f);
+                Assert.Contains("Play_mage_m1_cast_lightning", PlayedSince(before));
+                Assert.DoesNotContain("Play_SasukeShippudenSfx_KirinCast_0", PlayedSince(before));
+            }
+            finally
+            {
+                AkSoundEngine.missingBanks.Clear();
+                StormVoice.Init("SasukeShippuden_Voices.bnk", "SasukeShippuden_Sfx.bnk");
+            }
+        }
+
+        // The character-select display says a lobby quote after 0.25 s, unless it stands in
+        // another player's slot.
+        [Fact]
+        public void LobbyQuoteOnTheLocalPlayersDisplayOnly()
+        {
+            Game.Fresh();
+            GameObject display = SurvivorCatalog.allSurvivorDefs.Single(s => s.bodyPrefab.name == "SasukeShippudenBody").displayPrefab;
+            SurvivorMannequinSlotController otherSlot = new GameObject("OtherSlot").AddComponent<SurvivorMannequinSlotController>();
+            otherSlot.networkUser = new GameObject("OtherUser").AddComponent<NetworkUser>();
+            int before = Util.playedSounds.Count;
+            Object.Instantiate(display, otherSlot.transform);
+            Object.Instantiate(display);
+            Game.Tick(0.2f);
+            Assert.Empty(PlayedSince(before));
+            Game.Tick(0.1f);
+            Assert.Single(PlayedSince(before), sound => sound.StartsWith("Play_SasukeShippuden_Lobby_"));
+        }
+    }
+}
