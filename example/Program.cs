@@ -99,7 +99,7 @@ public static class Host
     public static string Describe(CharacterBody body, bool machines)
     {
         if (!body) return "(gone)";
-        StringBuilder text = new StringBuilder($"{body.name} [{body.teamComponent.teamIndex}] {body.healthComponent.health:0.##}/{body.healthComponent.fullHealth:0.##} HP");
+        StringBuilder text = new StringBuilder($"{body.name} [{body.teamComponent.teamIndex}] {body.healthComponent.health:0.##}/{body.healthComponent.fullHealth:0.##} HP, speed {body.moveSpeed:0.##}, {body.maxJumpCount} jumps");
         for (int i = 0; i < BuffCatalog.buffCount; i++)
         {
             int count = body.GetBuffCount((BuffIndex)i);
@@ -117,6 +117,7 @@ public static class Host
     static void SpawnRival(ConCommandArgs args)
     {
         CharacterBody rival = KizunaRivals.Spawn(args.GetArgString(0), player.footPosition + player.inputBank.aimDirection * 20f);
+        World.Step();
         Debug.Log(rival ? "Rival " + rival.name + " in " + Describe(rival, true) : "No rival " + args.GetArgString(0));
     }
 
