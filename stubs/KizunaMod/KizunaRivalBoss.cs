@@ -59,8 +59,14 @@ namespace KizunaMod
                 return;
             }
             float left = Mathf.Max(0f, body.healthComponent.combinedHealth - 1f);
-            // A crit doubles the blow after the receivers run, so its cap is halved.
+            // A crit doubles the blow and his armour scales it after the receivers run (as
+            // HealthComponent does), so its cap is scaled back by the same.
             float multiplier = info.crit ? 2f : 1f;
+            if ((info.damageType.damageType & DamageType.BypassArmor) == 0)
+            {
+                float armor = body.armor;
+                multiplier *= armor >= 0f ? 100f / (100f + armor) : 2f - 100f / (100f - armor);
+            }
             if (info.damage * multiplier < left)
             {
                 return;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using EntityStates;
@@ -60,6 +61,33 @@ namespace SasukeShippudenMod.Tests
             Game.Tick(5f);
         }
 
+        // The player floating 250 m over him, 4 m off his line: on no level of his and with no floor
+        // in 200 m below, out of every reach but Hosenka's.
+        internal static void Hover(CharacterBody player, CharacterBody boss)
+        {
+            CharacterGravityParameters gravity = player.characterMotor.gravityParameters;
+            gravity.channeledAntiGravityGranterCount++;
+            player.characterMotor.gravityParameters = gravity;
+            Place(player, boss, 4f);
+            TeleportHelper.TeleportBody(player, player.footPosition + Vector3.up * 250f);
+        }
+
+        // Each state the rival's Body machine enters over the given seconds (each run before every step), with when.
+        internal static List<(string state, float at)> Watch(CharacterBody boss, float seconds, Action each = null)
+        {
+            List<(string, float)> entered = new List<(string, float)>();
+            EntityState last = Body(boss).state;
+            for (int i = 0; i < seconds * 60f; i++)
+            {
+                each?.Invoke();
+                World.Step();
+                EntityState state = Body(boss).state;
+                if (state != last) entered.Add((state.GetType().Name, Time.fixedTime));
+                last = state;
+            }
+            return entered;
+        }
+
         // What a console line printed.
         internal static string Said(string line)
         {
@@ -112,6 +140,310 @@ namespace SasukeShippudenMod.Tests
             Assert.Same(player, boss.GetComponent<SasukeBossBrain>().Target);
             Game.Tick(0.65f);
             Assert.Equal(120f - Dealt(1.5f), player.healthComponent.health, 3);
+        }
+
+        // Job 29: with the player out of reach, Hosenka (his one open pattern) comes 11.3–14.3 s after he
+        // arrives: one fireball lands on the player's spot (2×), and a heated cloud rises.
+        [Fact]
+        public void RivalsFirstPatternDropsHosenkaOnThePlayer()
+        {
+            CharacterBody player = Game.Fresh();
+            CharacterBody boss = Rival();
+            Hover(player, boss);
+            Assert.False(RunUntil<BossHosenka>(boss, 11.25f));
+            Assert.True(RunUntil<BossHosenka>(boss, 3.1f));
+            // The blast lands at 1.6 s, the burn it lights ticks from 1.8 s.
+            Game.Tick(1.7f);
+            Assert.Equal(120f - Dealt(2f), player.healthComponent.health, 3);
+            Assert.Equal(1, SasukeBossClouds.Count(boss));
+        }
+
+        // Job 30: heated clouds are killable 120 HP bodies over him; his Kirin spends them, each adding
+        // 0.5× to the strike (4× + 2 × 0.5× here).
+        [Fact]
+        public void HisKirinSpendsTheHeatedClouds()
+        {
+            CharacterBody player = Game.Fresh();
+            Sturdy(player);
+            CharacterBody boss = Rival();
+            Game.Tick(4.4f);
+            Host.Submit("ssboss_clouds 2");
+            List<CharacterBody> clouds = SasukeBossClouds.Of(boss).ToList();
+            Assert.All(clouds, cloud => Assert.Equal(120f, cloud.healthComponent.fullHealth));
+            Assert.All(clouds, cloud => Assert.Equal("Heated Cloud", cloud.GetDisplayName()));
+
+            Host.Submit("ssboss_pattern Kirin");
+            Assert.True(RunUntil<BossKirin>(boss, 0.1f));
+            Game.Tick(8.2f);
+            float before = player.healthComponent.health;
+            Game.Tick(0.2f);
+            Assert.Equal(before - Dealt(5f), player.healthComponent.health, 3);
+            Assert.All(clouds, cloud => Assert.False(cloud && cloud.healthComponent.alive));
+        }
+
+        // Job 31: the seal's bar fills over 45 s (his guard bar); full, it gives Level One for 8 s, then
+        // the curse burns him down: paceBoost 2.5 and hits ×1.5.
+        [Fact]
+        public void CurseBarFillsIntoLevelOneThenBurnsHimDown()
+        {
+            CharacterBody player = Game.Fresh();
+            Sturdy(player);
+            CharacterBody boss = Rival();
+            Hover(player, boss);
+            KizunaRivalBoss rival = boss.GetComponent<KizunaRivalBoss>();
+            Game.Tick(9f);
+            Assert.Equal(0.2f, rival.guardFill, 2);
+
+            Assert.True(RunUntil<BossCurseRise>(boss, 40f));
+            Assert.True(SasukeBossMechanics.Cursed(boss));
+            Assert.True(RunUntil<BossCurseBurn>(boss, 15f));
+            World.Step();
+            Assert.False(SasukeBossMechanics.Cursed(boss));
+            Assert.True(SasukeBossMechanics.Down(boss));
+            Assert.Equal(2.5f, rival.paceBoost);
+            float before = boss.healthComponent.health;
+            ItemTests.Strike(player, boss, 100f);
+            Assert.Equal(before - 150f * 100f / 120f, boss.healthComponent.health, 3);
+        }
+
+        // Job 32: the blow that would empty his first bar leaves him at 1 HP and awakens the seal: a 3×
+        // burst in 12 m (no arena), then phase 2, sealed, on a bar 1.1× as long.
+        [Fact]
+        public void EmptyingHisFirstBarAwakensTheSeal()
+        {
+            CharacterBody player = Game.Fresh();
+            CharacterBody boss = Rival();
+            Game.Tick(4.4f);
+            Place(player, boss, 8f);
+            int said = Chat.sentMessages.Count;
+            ItemTests.Strike(player, boss, 100000f);
+            Assert.Equal(1f, boss.healthComponent.health, 3);
+            Assert.True(RunUntil<BossAwaken>(boss, 0.1f));
+
+            Game.Tick(1.75f);
+            Assert.True(SasukeBoss.IsSealed(boss));
+            Assert.Equal(120f - Dealt(3f, true), player.healthComponent.health, 3);
+            Assert.Contains(Chat.sentMessages.Skip(said), m => m is Chat.SimpleChatMessage c && c.baseToken == "QUANENIA_SASUKESHIPPUDEN_BOSS_SWEEP");
+            Assert.True(RunUntil<BossSealMain>(boss, 3.3f));
+            Assert.Equal(2, boss.GetComponent<KizunaRivalBoss>().phase);
+            Assert.Equal(2860f, boss.healthComponent.health, 2);
+        }
+
+        // Job 33: on his second bar, his first pattern under 60% is Kirin: the storm line, and a 4× strike
+        // (sealed) on the player's ground at 8.3 s.
+        [Fact]
+        public void SecondBarKirinStrikesAtSixtyPercent()
+        {
+            CharacterBody player = Game.Fresh();
+            Sturdy(player);
+            CharacterBody boss = Rival();
+            Game.Tick(4.4f);
+            PhaseTwo(boss);
+            Host.Submit("ssboss_hurt 0.5");
+            int said = Chat.sentMessages.Count;
+            Assert.True(RunUntil<BossKirin>(boss, 15f));
+            Assert.Contains(Chat.sentMessages.Skip(said), m => m is Chat.SimpleChatMessage c && c.baseToken == "QUANENIA_SASUKESHIPPUDEN_BOSS_KIRIN");
+            Game.Tick(8.2f);
+            float before = player.healthComponent.health;
+            Game.Tick(0.2f);
+            Assert.Equal(before - Dealt(4f, true), player.healthComponent.health, 3);
+        }
+
+        // A blow on one of his wing boxes.
+        private static void StrikeWing(CharacterBody player, CharacterBody boss, float damage)
+        {
+            HurtBox wing = boss.modelLocator.modelTransform.Find("SasukeBossWingHurtBox0").GetComponent<HurtBox>();
+            Assert.True(wing.enabled);
+            boss.healthComponent.TakeDamage(new DamageInfo
+            {
+                attacker = player.gameObject,
+                inflictor = player.gameObject,
+                damage = damage,
+                position = wing.transform.position,
+                procCoefficient = 1f,
+                inflictedHurtbox = wing,
+            });
+        }
+
+        // Job 34: on his second bar his wings take blows ×1.5; at 6% of his health he crashes, down and
+        // taking ×1.5, until he rises 5.5 s later.
+        [Fact]
+        public void WingBlowsCrashHimDown()
+        {
+            CharacterBody player = Game.Fresh();
+            Sturdy(player);
+            CharacterBody boss = Rival();
+            Game.Tick(4.4f);
+            PhaseTwo(boss);
+            // Sealed armour 15.
+            float before = boss.healthComponent.health;
+            StrikeWing(player, boss, 100f);
+            Assert.Equal(before - 150f * 100f / 115f, boss.healthComponent.health, 3);
+            Assert.False(SasukeBossMechanics.Down(boss));
+
+            // 300 counted passes 6% of 2860.
+            StrikeWing(player, boss, 100f);
+            Assert.True(RunUntil<BossCrash>(boss, 0.1f));
+            World.Step();
+            Assert.True(SasukeBossMechanics.Down(boss));
+            before = boss.healthComponent.health;
+            ItemTests.Strike(player, boss, 100f);
+            Assert.Equal(before - 150f * 100f / 115f, boss.healthComponent.health, 3);
+            Game.Tick(5.5f);
+            Assert.False(SasukeBossMechanics.Down(boss));
+        }
+
+        // Job 35: he pays 120 × the run's difficulty in gold and experience and drops from the Sasuke
+        // table (both items); beaten, his clouds die with him and he leaves in a bolt at 3.9 s.
+        [Fact]
+        public void BeatenRivalLeavesHisRewardsAndGoes()
+        {
+            CharacterBody player = Game.Fresh();
+            CharacterBody boss = Rival();
+            World.Step();
+            DeathRewards rewards = boss.GetComponent<DeathRewards>();
+            Assert.Equal((uint)Mathf.Max(1f, 120f * Run.instance.compensatedDifficultyCoefficient), rewards.goldReward);
+            Assert.Equal(rewards.goldReward, rewards.expReward);
+            Assert.Same(SasukeItems.dropTable, rewards.bossDropTable);
+            Assert.Equal(new[] { SasukeItems.sharingan, SasukeItems.wings }, SasukeItems.dropTable.pickupEntries.Select(e => e.pickupDef));
+
+            Game.Tick(4.4f);
+            PhaseTwo(boss);
+            Host.Submit("ssboss_clouds 2");
+            List<CharacterBody> clouds = SasukeBossClouds.Of(boss).ToList();
+            Host.Submit("ssboss_hurt 1");
+            Assert.True(RunUntil<BossDeath>(boss, 0.1f));
+            Assert.All(clouds, cloud => Assert.False(cloud && cloud.healthComponent.alive));
+            Game.Tick(3.8f);
+            Assert.True(boss);
+            Game.Tick(0.15f);
+            Assert.False(boss);
+        }
+    }
+
+    // The brain's choices: which patterns his gates open, their cooldowns, the curse's rush, the
+    // Kirin thresholds, and whom and how he chases.
+    public class BossBrainRuleTests
+    {
+        private static readonly string[] patterns =
+        {
+            "BossGokakyu", "BossHosenka", "BossKaton", "BossNagashi", "BossChidoriCharge", "BossDaija",
+            "BossDive", "BossSpears", "BossSkyFire", "BossGrab", "BossRiver", "BossGust", "BossKirin",
+        };
+
+        private static List<(string state, float at)> Patterns(CharacterBody boss, float seconds, Action each = null) =>
+            BossTests.Watch(boss, seconds, each).Where(e => patterns.Contains(e.state)).ToList();
+
+        // Out of reach, the others want range (Gokakyu 8 m, Katon 10 m), footing (Charge, Nagashi,
+        // Daija) or wounds: Hosenka alone comes, each time its 12 s cooldown ends.
+        [Fact]
+        public void HosenkaAloneRepeatsOnItsTwelveSecondCooldown()
+        {
+            CharacterBody player = Game.Fresh();
+            CharacterBody boss = BossTests.Rival();
+            BossTests.Sturdy(player);
+            BossTests.Hover(player, boss);
+            List<(string state, float at)> seen = Patterns(boss, 30f);
+            Assert.Equal(new[] { "BossHosenka", "BossHosenka" }, seen.Select(e => e.state));
+            Assert.Equal(12f, seen[1].at - seen[0].at, 1);
+        }
+
+        // Level One drops the cooldowns and Katon's 10 m: Hosenka and Katon take turns (never the same
+        // twice running), Hosenka back well inside its 12 s.
+        [Fact]
+        public void LevelOneLiftsCooldownsAndRange()
+        {
+            CharacterBody player = Game.Fresh();
+            CharacterBody boss = BossTests.Rival();
+            BossTests.Sturdy(player);
+            BossTests.Hover(player, boss);
+            Game.Tick(4.4f);
+            Host.Submit("ssboss_curse 1");
+            List<(string state, float at)> seen = Patterns(boss, 8.8f);
+            Assert.Equal(new[] { "BossHosenka", "BossKaton" }, seen.Take(2).Select(e => e.state).OrderBy(n => n));
+            Assert.Equal(seen[0].state, seen[2].state);
+            Assert.True(seen[2].at - seen[0].at < 12f);
+        }
+
+        // Nagashi opens once he is down to 66% of his health: with the player at his side (too near for
+        // the ranged ones), Hosenka alone at full health, Nagashi first at 60%.
+        [Fact]
+        public void NagashiWaitsForHisWounds()
+        {
+            CharacterBody player = Game.Fresh();
+            // Untouchable, so no blow of his lands to hasten Level One.
+            player.AddBuff(RoR2Content.Buffs.HiddenInvincibility);
+            CharacterBody boss = BossTests.Rival();
+            Game.Tick(4.4f);
+            Action follow = () => BossTests.Place(player, boss, 5f);
+            Assert.Equal(new[] { "BossHosenka" }, Patterns(boss, 16f, follow).Select(e => e.state));
+            Host.Submit("ssboss_hurt 0.4");
+            Assert.Equal("BossNagashi", Patterns(boss, 14f, follow)[0].state);
+        }
+
+        // On his second bar Kirin comes once at 60% and once at 15%: dropping straight under 15% gives
+        // both back to back, then no more.
+        [Fact]
+        public void KirinComesOnceAtSixtyAndOnceAtFifteenPercent()
+        {
+            CharacterBody player = Game.Fresh();
+            BossTests.Sturdy(player);
+            CharacterBody boss = BossTests.Rival();
+            Game.Tick(4.4f);
+            BossTests.PhaseTwo(boss);
+            Host.Submit("ssboss_hurt 0.9");
+            List<string> seen = Patterns(boss, 70f).Select(e => e.state).ToList();
+            Assert.Equal(new[] { "BossKirin", "BossKirin" }, seen.Take(2));
+            Assert.True(seen.Count > 2);
+            Assert.DoesNotContain("BossKirin", seen.Skip(2));
+        }
+
+        // He turns on whoever hurt him most in the last 10 s, over the nearest player, once his pick is
+        // 4 s old.
+        [Fact]
+        public void HeTurnsOnWhoeverHurtHimMost()
+        {
+            CharacterBody player = Game.Fresh();
+            CharacterBody ally = Game.Enemy(3f);
+            ally.teamComponent.teamIndex = TeamIndex.Player;
+            CharacterBody boss = BossTests.Rival();
+            BossTests.Hover(player, boss);
+            Game.Tick(6f);
+            SasukeBossBrain brain = boss.GetComponent<SasukeBossBrain>();
+            Assert.Same(player, brain.Target);
+            ItemTests.Strike(ally, boss, 50f);
+            World.Step();
+            Assert.Same(player, brain.Target);
+            Game.Tick(2.5f);
+            Assert.Same(ally, brain.Target);
+        }
+
+        // A target beyond 30 m for 1.2 s draws a leap that lands beside it: 4× in 7 m.
+        [Fact]
+        public void HeLeapsAfterAFarTarget()
+        {
+            CharacterBody player = Game.Fresh();
+            CharacterBody boss = BossTests.Rival();
+            Game.Tick(4.4f);
+            BossTests.Place(player, boss, 40f);
+            Assert.False(BossTests.RunUntil<BossLeap>(boss, 1.15f));
+            Assert.True(BossTests.RunUntil<BossLeap>(boss, 0.1f));
+            Assert.True(BossTests.RunUntil<BossMain>(boss, 3f));
+            Assert.Equal(120f - BossTests.Dealt(4f), player.healthComponent.health, 3);
+        }
+
+        // A heavy hit (4% of his health within 1.5 s) sends him 9 m aside, when a foe is within 14 m.
+        [Fact]
+        public void AHeavyHitSendsHimAside()
+        {
+            CharacterBody player = Game.Fresh();
+            CharacterBody boss = BossTests.Rival();
+            Game.Tick(4.4f);
+            Host.Submit("ssboss_hurt 0.05");
+            Assert.False(BossTests.RunUntil<BossSidestep>(boss, 0.1f));
+            BossTests.Place(player, boss, 6f);
+            Host.Submit("ssboss_hurt 0.05");
+            Assert.True(BossTests.RunUntil<BossSidestep>(boss, 0.1f));
         }
     }
 }

@@ -38,7 +38,9 @@ namespace SasukeShippudenMod.Tests
             Game.Tick(0.5f);
             Strike(enemy, player, 30f);
             Assert.Equal(120f - 30f * 100f / 112f, player.healthComponent.health, 3);
-            Game.Tick(5.6f);
+            Game.Tick(5.4f);
+            Assert.False(player.HasBuff(SharinganItem.readyBuff));
+            Game.Tick(0.2f);
             Assert.True(player.HasBuff(SharinganItem.readyBuff));
         }
 
@@ -53,7 +55,7 @@ namespace SasukeShippudenMod.Tests
         }
     }
 
-    // The Sharingan's levels: what a read does at two and three copies.
+    // The Sharingan's read: the mark's crits, and what two and three copies add.
     public class SharinganRuleTests
     {
         private static void Strike(CharacterBody attacker, CharacterBody victim, float damage) => ItemTests.Strike(attacker, victim, damage);

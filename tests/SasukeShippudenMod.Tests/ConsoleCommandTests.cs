@@ -1,0 +1,142 @@
+using KizunaMod;
+using RoR2;
+using SasukeShippudenMod.Survivors.SasukeShippuden.Boss;
+using UnityEngine;
+using Xunit;
+
+namespace SasukeShippudenMod.Tests
+{
+    public class ConsoleCommandTests
+    {
+        // Job 36: ssboss_pattern makes his next pattern the one named, whatever its rules: Gust (second
+        // bar, a foe within 10 m) on his first bar, with the player 20 m off.
+        [Fact]
+        public void SsbossPatternForcesHisNextPattern()
+        {
+            CharacterBody player = Game.Fresh();
+            CharacterBody boss = BossTests.Rival();
+            Game.Tick(4.4f);
+            Host.Submit("ssboss_pattern gust");
+            Assert.True(BossTests.RunUntil<BossGust>(boss, 0.1f));
+        }
+
+        // Job 37: ssboss_hurt takes a share of his full health (0.1 by default) as one blow, past his armour.
+        [Fact]
+        public void SsbossHurtTakesATenthOfHisHealth()
+        {
+            Game.Fresh();
+            CharacterBody boss = BossTests.Rival();
+            Game.Tick(4.4f);
+            Host.Submit("ssboss_hurt");
+            Assert.Equal(2340f, boss.healthComponent.health, 2);
+        }
+
+        // Job 38: ssboss_clouds raises heated clouds over him, 3 by default, 30–38 m up.
+        [Fact]
+        public void SsbossCloudsRaisesThreeCloudsOverHim()
+        {
+            Game.Fresh();
+            CharacterBody boss = BossTests.Rival();
+            Game.Tick(4.4f);
+            Assert.Contains("heated clouds: 3", BossTests.Said("ssboss_clouds"));
+            Assert.All(SasukeBossClouds.Of(boss), cloud => Assert.InRange(cloud.transform.position.y - boss.footPosition.y, 30f, 38f));
+        }
+
+        // Job 39: ssboss_curse sets the seal's bar (shown as his guard bar); 1 starts Level One.
+        [Fact]
+        public void SsbossCurseSetsTheSealsBar()
+        {
+            Game.Fresh();
+            CharacterBody boss = BossTests.Rival();
+            Game.Tick(4.4f);
+            Assert.Contains("the seal: 0.50 full", BossTests.Said("ssboss_curse 0.5"));
+            World.Step();
+            Assert.Equal(0.5f, boss.GetComponent<KizunaRivalBoss>().guardFill, 2);
+            Host.Submit("ssboss_curse 1");
+            Assert.True(BossTests.RunUntil<BossCurseRise>(boss, 0.1f));
+            Assert.True(SasukeBossMechanics.Cursed(boss));
+        }
+
+        // Job 40: ssboss_lie keeps the take he lies in after a crash, and how far into it.
+        [Fact]
+        public void SsbossLieKeepsHisLyingTake()
+        {
+            Game.Fresh();
+            try
+            {
+                Host.Submit("ssboss_lie 0.25 Idle");
+                Assert.Contains("he lies at 0.25 of Idle", BossTests.Said("ssboss_lie"));
+            }
+            finally
+            {
+                Host.Submit("ssboss_lie 0.5 Land");
+            }
+        }
+
+        // Job 41: ssboss_wing strikes his wings for a share of his health (bypassing armour); 6% crashes him.
+        [Fact]
+        public void SsbossWingCrashesHimOnHisSecondBar()
+        {
+            CharacterBody player = Game.Fresh();
+            BossTests.Sturdy(player);
+            CharacterBody boss = BossTests.Rival();
+            Game.Tick(4.4f);
+            BossTests.PhaseTwo(boss);
+            float before = boss.healthComponent.health;
+            Host.Submit("ssboss_wing 0.06");
+            Assert.Equal(before - 2860f * 0.06f, boss.healthComponent.health, 2);
+            Assert.True(BossTests.RunUntil<BossCrash>(boss, 0.1f));
+        }
+    }
+
+    // What the commands refuse: an unknown pattern, a curse during Level One, clouds past eight,
+    // wing blows on his first bar.
+    public class ConsoleCommandRuleTests
+    {
+        // An unknown name lists the patterns and forces nothing: he waits for the player as before.
+        [Fact]
+        public void UnknownPatternListsTheNamesAndForcesNothing()
+        {
+            Game.Fresh();
+            CharacterBody boss = BossTests.Rival();
+            Game.Tick(4.4f);
+            Assert.Contains("ssboss_pattern <None|Gokakyu|Hosenka|Nagashi|Charge|Daija|Dive|Spears|SkyFire|Grab|River|Kirin|Katon|Gust>", BossTests.Said("ssboss_pattern Rasengan"));
+            World.Step();
+            World.Step();
+            Assert.IsType<BossMain>(BossTests.Body(boss).state);
+        }
+
+        // During Level One the bar can't be set.
+        [Fact]
+        public void CurseIsLeftAloneDuringLevelOne()
+        {
+            Game.Fresh();
+            CharacterBody boss = BossTests.Rival();
+            Game.Tick(4.4f);
+            Host.Submit("ssboss_curse 1");
+            Game.Tick(1f);
+            Assert.Contains("0.00 full, Level One True", BossTests.Said("ssboss_curse 0.5"));
+        }
+
+        // No more than eight clouds over him.
+        [Fact]
+        public void CloudsStopAtEight()
+        {
+            Game.Fresh();
+            CharacterBody boss = BossTests.Rival();
+            Host.Submit("ssboss_clouds 10");
+            Assert.Equal(8, SasukeBossClouds.Count(boss));
+        }
+
+        // On his first bar his wings take no blow.
+        [Fact]
+        public void WingBlowWaitsForHisSecondBar()
+        {
+            Game.Fresh();
+            CharacterBody boss = BossTests.Rival();
+            Game.Tick(4.4f);
+            Assert.Contains("not his second bar", BossTests.Said("ssboss_wing 0.06"));
+            Assert.Equal(2600f, boss.healthComponent.health);
+        }
+    }
+}
