@@ -1,0 +1,572 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using EntityStates;
+using RoR2;
+using SasukeShippudenMod.Survivors.SasukeShippuden;
+using SasukeShippudenMod.Survivors.SasukeShippuden.Components;
+using SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace SasukeShippudenMod.Tests
+{
+    // The survivor's kit: the spawn intro, the passives and the skills (jobs.md 2 to 14).
+    public class KitTests
+    {
+        // Job 2: the spawn intro hides him, lands Kirin with its bolts, reveals him and flares Chidori.
+        [Fact]
+        public void SpawnIntroLandsKirinAndFlaresChidori()
+        {
+            EffectManager.spawnedEffects.Clear();
+            Util.playedSounds.Clear();
+            int skyBolts = 0;
+            bool hidden = false;
+            Action watch = () =>
+            {
+                skyBolts = Math.Max(skyBolts, Object.FindObjectsOfType<SkyBolt>().Length);
+                hidden |= Host.player && Host.player.HasBuff(RoR2Content.Buffs.HiddenInvincibility);
+            };
+            World.onUpdate += watch;
+            CharacterBody player = Game.Fresh();
+            World.onUpdate -= watch;
+
+            GameObject[] spawned = EffectManager.spawnedEffects.Select(e => e.prefab).ToArray();
+            Assert.Contains(SasukeAssets.kirinDragonEffect, spawned);
+            Assert.Contains(SasukeAssets.kirinStrikeEffect, spawned);
+            Assert.Contains(SasukeAssets.chidoriBurstEffect, spawned);
+            // Four bolts around him and one on him at the strike.
+            Assert.Equal(5, spawned.Count(p => p == SasukeAssets.boltImpactEffect));
+            Assert.True(skyBolts > 0);
+            Assert.Contains(SasukeVoiceLines.Intro[0], Util.playedSounds);
+            Assert.True(hidden);
+            Assert.False(player.HasBuff(RoR2Content.Buffs.HiddenInvincibility));
+            Assert.Equal(0, player.modelLocator.modelTransform.GetComponent<CharacterModel>().invisibilityCount);
+            Assert.Equal(player.maxHealth, player.healthComponent.health);
+        }
+
+        // Job 3: a current-marked blow sends 0.4× lightning to the next enemy and hastens a recharging Kirin by 0.15 s.
+        [Fact]
+        public void CurrentBlowChainsToTheNextEnemyAndHastensKirin()
+        {
+            CharacterBody player = Game.Fresh();
+            // Kirin cast at nothing in reach: it is recharging.
+            player.inputBank.Hold("special", 0f);
+            Game.Tick(0.5f);
+            GenericSkill kirin = player.skillLocator.special;
+            CharacterBody struck = Game.Enemy(3f);
+            CharacterBody next = Game.Enemy(8f);
+            float recharged = kirin.rechargeStopwatch;
+            using (Hits hits = new Hits())
+            {
+                player.inputBank.Hold("primary", 0f);
+                Game.Tick(0.5f);
+                Assert.Equal(Damage(1.6), hits.On(struck));
+                Assert.Equal(Damage(0.4), hits.On(next));
+                Assert.Equal(0.3f, hits.reports.Single(r => r.victimBody == next).damageInfo.procCoefficient);
+            }
+            Assert.Equal(recharged + 0.5f + 0.15f, kirin.rechargeStopwatch, 3);
+        }
+
+        // Job 3: a kill by the thrust's 800 force is shoved a further 2000.
+        [Fact]
+        public void ThrustKillIsShovedFurther()
+        {
+            CharacterBody player = Game.Fresh();
+            // Out of the four blows' reach, inside the thrust's after its lunge.
+            CharacterBody enemy = Game.Enemy(12f);
+            Swing(player, 4);
+            enemy.healthComponent.health = 1f;
+            Vector3 velocity = Vector3.zero;
+            Action<DamageReport> died = r => velocity = r.victimBody.characterMotor.velocity;
+            GlobalEventManager.onCharacterDeathGlobal += died;
+            Swing(player, 1);
+            GlobalEventManager.onCharacterDeathGlobal -= died;
+            // (800 + 2000) / the body's mass of 100.
+            Assert.Equal(28f, velocity.magnitude, 3);
+        }
+
+        // Job 4: a fire-marked hit heats by its proc coefficient; the burn it lights heats 0.2 a tick.
+        [Fact]
+        public void FireballHitHeatsAndItsBurnKeepsHeating()
+        {
+            CharacterBody player = Game.Fresh();
+            Tough(10f);
+            using (Hits hits = new Hits())
+            {
+                player.inputBank.Hold("secondary", 0f);
+                for (int n = 0; n < 120 && hits.reports.Count == 0; n++) World.Step();
+                Assert.Equal(1, HeatOf(player));
+                // Five burn ticks and one or two of the ground fire's, 0.2 each.
+                Game.Tick(1f);
+                Assert.Equal(2, HeatOf(player));
+            }
+        }
+
+        // Job 5: five presses run the four Kusanagi blows and the Chidori-tō thrust, each window at its coefficient.
+        [Fact]
+        public void PrimaryComboRunsFourBlowsAndTheThrust()
+        {
+            CharacterBody player = Game.Fresh();
+            CharacterBody near = Tough(3f);
+            // Stand-in bodies don't collide, so the thrust's 6 m lunge carries him past the near
+            // enemy; this one stands where the lance reaches.
+            CharacterBody far = Tough(12f);
+            Util.playedSounds.Clear();
+            using (Hits hits = new Hits())
+            {
+                Swing(player, 5);
+                Assert.Equal(Damage(1.6, 1, 1, 0.7, 0.7, 1.3, 1.8), hits.On(near, 1f));
+                Assert.Equal(Damage(4.5), hits.On(far, 1f));
+            }
+            // A swing sound for each window of the four blows: 1 + 2 + 3 + 1.
+            Assert.Equal(7, Util.playedSounds.Count(s => SasukeSfx.KusanagiSwing.Contains(s)));
+        }
+
+        // Job 6: in the air a blow lunges at the enemy ahead, holds his fall and strikes 0.9× a window.
+        [Fact]
+        public void AirBlowLungesAtTheEnemyAndHoldsTheFall()
+        {
+            CharacterBody player = Game.Fresh();
+            CharacterBody enemy = Tough(6f);
+            player.inputBank.Hold("jump", 0f);
+            // Falling again, his feet level with the enemy's head.
+            Game.Tick(0.9f);
+            player.inputBank.aimDirection = enemy.corePosition - player.inputBank.aimOrigin;
+            float height = player.footPosition.y;
+            using (Hits hits = new Hits())
+            {
+                player.inputBank.Hold("primary", 0f);
+                Game.Tick(0.45f);
+                Assert.Equal(Damage(0.9, 0.9), hits.On(enemy));
+            }
+            // Held up through the blow: he came down less than a metre.
+            Assert.InRange(player.footPosition.y, height - 1f, height);
+            // 2 m short of the enemy, within the 5 m most.
+            Assert.InRange(player.transform.position.z, 3f, 3.5f);
+        }
+
+        // Job 6: looking steeply down in the air he dives and blasts 3× where he lands.
+        [Fact]
+        public void LookingDownInTheAirDivesAndBlastsOnLanding()
+        {
+            CharacterBody player = Game.Fresh();
+            CharacterBody enemy = Tough(5f);
+            player.inputBank.Hold("jump", 0f);
+            Game.Tick(0.3f);
+            player.inputBank.aimDirection = new Vector3(0f, -0.8f, 0.6f);
+            using (Hits hits = new Hits())
+            {
+                player.inputBank.Hold("primary", 0f);
+                Game.Tick(0.1f);
+                Assert.IsType<KusanagiDive>(Machine(player, "Body").state);
+                Game.Tick(0.5f);
+                Assert.Equal(Damage(3), hits.On(enemy));
+            }
+            Assert.True(player.characterMotor.isGrounded);
+        }
+
+        // Job 7: a tap of Katon throws the fireball: 5× in its blast, force 1500, setting the enemy alight.
+        [Fact]
+        public void KatonTapFiresAFireballThatBurnsTheEnemy()
+        {
+            CharacterBody player = Game.Fresh();
+            CharacterBody enemy = Tough(10f);
+            using (Hits hits = new Hits())
+            {
+                player.inputBank.Hold("secondary", 0f);
+                Game.Tick(0.5f);
+                DamageReport blast = hits.reports.First();
+                Assert.Equal(5f * 12f, blast.damageDealt, 3);
+                Assert.Equal(1500f, blast.damageInfo.force.magnitude, 1);
+                Assert.Equal(DamageSource.Secondary, blast.damageInfo.damageType.damageSource);
+            }
+            Assert.True(enemy.HasBuff(RoR2Content.Buffs.OnFire));
+        }
+
+        // Job 7: holding Katon through the seals (speed halved) throws the Great Fireball: 3× passing, 8× bursting.
+        [Fact]
+        public void KatonHoldThrowsTheGreatFireballThatPassesAndBursts()
+        {
+            CharacterBody player = Game.Fresh();
+            // Passed at 40 m; the burst comes at about 45 m.
+            CharacterBody enemy = Tough(40f);
+            using (Hits hits = new Hits())
+            {
+                player.inputBank.Hold("secondary", 0.5f);
+                Game.Tick(0.3f);
+                Assert.Equal(7.5f / 2f, player.moveSpeed, 3);
+                Game.Tick(2f);
+                Assert.Equal(Damage(0.375 * 8, 8), hits.On(enemy, 1f));
+            }
+        }
+
+        // Job 8: the fireball's blast leaves a ground fire ticking 0.3× six times, each igniting.
+        [Fact]
+        public void FireballLeavesAGroundFireThatTicksSixTimes()
+        {
+            CharacterBody player = Game.Fresh();
+            CharacterBody enemy = Tough(10f);
+            using (Hits hits = new Hits())
+            {
+                player.inputBank.Hold("secondary", 0f);
+                Game.Tick(4f);
+                DamageReport[] ticks = hits.reports.Where(r => r.victimBody == enemy && r.damageInfo.procCoefficient == 0.2f).ToArray();
+                Assert.Equal(Damage(0.3, 0.3, 0.3, 0.3, 0.3, 0.3), ticks.Select(r => Math.Round(r.damageDealt, 2)));
+                Assert.All(ticks, r => Assert.NotEqual(DamageType.Generic, r.damageInfo.damageType.damageType & DamageType.IgniteOnHit));
+            }
+        }
+
+        // Job 9: Chidori rushes about 20 m invincible, 3× with stun to what it crosses, and bursts 2× at its end.
+        [Fact]
+        public void ChidoriRushesThroughAnEnemyAndBursts()
+        {
+            CharacterBody player = Game.Fresh();
+            CharacterBody crossed = Tough(10f);
+            // Past the rush's reach, inside the 4 m burst.
+            CharacterBody atEnd = Tough(24f);
+            using (Hits hits = new Hits())
+            {
+                player.inputBank.Hold("utility", 0f);
+                Game.Tick(0.2f);
+                Assert.True(player.HasBuff(RoR2Content.Buffs.HiddenInvincibility));
+                Game.Tick(0.8f);
+                Assert.Equal(Damage(3), hits.On(crossed, 1f));
+                Assert.Equal(Damage(2), hits.On(atEnd, 1f));
+            }
+            Assert.InRange(player.transform.position.z, 19f, 21f);
+            Assert.False(player.HasBuff(RoR2Content.Buffs.HiddenInvincibility));
+            Assert.Equal(1, player.skillLocator.utility.stock);
+        }
+
+        // Job 10: Manda roots him invincible while the coil pushes 1×, releases at 2.5 s, and covers him 1 s more.
+        [Fact]
+        public void MandaCoilsHimInvincibleThenReleases()
+        {
+            CharacterBody player = Game.Fresh();
+            GenericSkill utility = player.skillLocator.utility;
+            utility.SetBaseSkill(utility.skillFamily.variants.Select(v => v.skillDef).Single(s => s.skillName == "SasukeShippudenManda"));
+            CharacterBody enemy = Tough(4f);
+            EntityStateMachine body = Machine(player, "Body");
+            using (Hits hits = new Hits())
+            {
+                player.inputBank.Hold("utility", 0f);
+                Game.Tick(0.5f);
+                Assert.IsType<KuchiyoseManda>(body.state);
+                Assert.True(player.HasBuff(RoR2Content.Buffs.HiddenInvincibility));
+                // The push's 2400 force drives it out of the 6 m reach of the next ones.
+                Assert.Equal(Damage(1), hits.On(enemy));
+                Assert.Equal(0.5f, hits.reports.Single().damageInfo.procCoefficient);
+            }
+            Game.Tick(2.1f);
+            Assert.IsType<MandaRelease>(body.state);
+            Game.Tick(0.7f);
+            Assert.IsType<SasukeShippudenMain>(body.state);
+            Assert.True(player.HasBuff(RoR2Content.Buffs.HiddenInvincibility));
+            Game.Tick(0.4f);
+            Assert.False(player.HasBuff(RoR2Content.Buffs.HiddenInvincibility));
+        }
+
+        // Job 11: Kirin spends all heat: 30 heat widens the 10× strike to 12 m and drops 15 bolts of 2×.
+        [Fact]
+        public void KirinSpendsHeatOnAWiderStrikeAndBolts()
+        {
+            CharacterBody player = Game.Fresh();
+            CharacterBody aimed = Tough(20f);
+            // 11 m from the strike: outside 9 m, inside 9 + 0.1 × 30.
+            CharacterBody edge = Tough(31f);
+            Heat.Add(player, 30f);
+            int skyBolts = 0;
+            Action watch = () => skyBolts = Math.Max(skyBolts, Object.FindObjectsOfType<SkyBolt>().Length);
+            World.onUpdate += watch;
+            using (Hits hits = new Hits())
+            {
+                player.inputBank.Hold("special", 0f);
+                Game.Tick(0.2f);
+                Assert.Equal(0, HeatOf(player));
+                Game.Tick(4.5f);
+                Assert.Equal(Damage(new[] { 10.0 }.Concat(Enumerable.Repeat(2.0, 15)).ToArray()), hits.On(aimed));
+                Assert.Equal(Damage(10), hits.On(edge));
+            }
+            World.onUpdate -= watch;
+            Assert.True(skyBolts > 0);
+        }
+
+        // Job 12: Eisō pierces 4×, bursts (8 + 0.3 × heat)×, branches 2× per 4 heat to others first; no chains.
+        [Fact]
+        public void EisoSpearBurstsAndBranchesOnHeat()
+        {
+            CharacterBody player = Game.Fresh();
+            player.skillLocator.special.SetBaseSkill(SasukeShippudenSurvivor.eisoSkill);
+            CharacterBody aimed = Tough(20f);
+            CharacterBody aside = Tough(10f);
+            aside.transform.position += Vector3.right * 5f;
+            Heat.Add(player, 8f);
+            using (Hits hits = new Hits())
+            {
+                player.inputBank.Hold("special", 0f);
+                Game.Tick(1f);
+                Assert.Equal(Damage(4, 8 + 0.3 * 8, 2), hits.On(aimed));
+                Assert.Equal(Damage(2), hits.On(aside));
+                Assert.DoesNotContain(hits.reports, r => r.damageInfo.procCoefficient == 0.3f);
+            }
+            Assert.Equal(0, HeatOf(player));
+        }
+
+        // Job 13: jump held in the air against a wall turns his gravity off and climbs at 1.25 × sprint speed.
+        [Fact]
+        public void JumpHeldAgainstAWallClimbsIt()
+        {
+            CharacterBody player = Game.Fresh();
+            // A wall on his left: the near face of a large sphere on the World layer, 0.8 m away.
+            GameObject wall = new GameObject("Wall") { layer = LayerIndex.world.intVal };
+            wall.transform.position = new Vector3(-100.8f, 1.2f, 0f);
+            wall.AddComponent<SphereCollider>().radius = 100f;
+            try
+            {
+                player.inputBank.Hold("jump", 1f);
+                World.Step();
+                player.inputBank.moveVector = Vector3.left;
+                Game.Tick(0.4f);
+                Assert.Equal(1, player.characterMotor.gravityParameters.channeledAntiGravityGranterCount);
+                Assert.Equal(7.5f * 1.45f * 1.25f, player.characterMotor.velocity.y, 2);
+            }
+            finally
+            {
+                Object.DestroyImmediate(wall);
+            }
+        }
+
+        // Job 14: the combo draws the blade trail, lights the blade's current, leaves slash arcs and the thrust's lance.
+        [Fact]
+        public void ComboDrawsTheTrailArcsAndLance()
+        {
+            CharacterBody player = Game.Fresh();
+            Transform model = player.modelLocator.modelTransform;
+            bool trail = false;
+            int arcs = 0, lances = 0;
+            Action watch = () =>
+            {
+                TrailRenderer renderer = model.GetComponentInChildren<TrailRenderer>();
+                trail |= renderer && renderer.emitting && renderer.sharedMaterial == SasukeAssets.bladeTrailMaterial;
+                arcs = Math.Max(arcs, Object.FindObjectsOfType<SlashArc>().Length);
+                lances = Math.Max(lances, Object.FindObjectsOfType<LightningBolt>().Length);
+            };
+            World.onUpdate += watch;
+            Swing(player, 5);
+            World.onUpdate -= watch;
+            Assert.True(trail);
+            Assert.True(arcs > 0);
+            Assert.True(lances > 0);
+            Assert.Contains(model.GetComponentsInChildren<Transform>(), t => t.name == SasukeAssets.bladeCurrentPrefab.name + "(Clone)");
+        }
+
+        // Presses the primary the given times, each time waiting for the blow to end.
+        internal static void Swing(CharacterBody player, int times)
+        {
+            EntityStateMachine weapon = Machine(player, "Weapon");
+            for (int i = 0; i < times; i++)
+            {
+                player.inputBank.Hold("primary", 0f);
+                Game.Tick(0.05f);
+                for (int n = 0; n < 60 && !(weapon.state is Idle); n++) World.Step();
+            }
+        }
+
+        // What the coefficients deal at his base damage of 12, rounded to the hundredth as Hits.On
+        // reports it.
+        internal static double[] Damage(params double[] coefficients)
+        {
+            return coefficients.Select(c => Math.Round(c * 12, 2)).ToArray();
+        }
+
+        // An enemy that outlasts the test's blows.
+        internal static CharacterBody Tough(float ahead)
+        {
+            CharacterBody enemy = Game.Enemy(ahead);
+            enemy.baseMaxHealth = 1000f;
+            enemy.RecalculateStats();
+            enemy.healthComponent.health = enemy.maxHealth;
+            return enemy;
+        }
+
+        internal static int HeatOf(CharacterBody body)
+        {
+            return body.GetBuffCount(SasukeBuffs.heatBuff);
+        }
+
+        internal static EntityStateMachine Machine(CharacterBody body, string name)
+        {
+            return EntityStateMachine.FindByCustomName(body.gameObject, name);
+        }
+    }
+
+    // Which hits heat Sasuke (SasukeShippudenSurvivor.OnServerDamageDealt, Heat).
+    public class HeatSourceTests
+    {
+        // Burn and stronger-burn ticks heat 0.2 each, though damage over time: 7 + 7 ticks make 2.8.
+        [Fact]
+        public void BurnAndStrongerBurnTicksHeatAFifthEach()
+        {
+            CharacterBody player = Game.Fresh();
+            Burn(KitTests.Tough(10f), player, DotController.DotIndex.Burn);
+            Burn(KitTests.Tough(12f), player, DotController.DotIndex.StrongerBurn);
+            Game.Tick(2f);
+            Assert.Equal(2, KitTests.HeatOf(player));
+        }
+
+        // A primary blow on a burning enemy heats by its proc coefficient, though not fire-marked.
+        [Fact]
+        public void BlowOnABurningEnemyHeatsByItsProc()
+        {
+            CharacterBody player = Game.Fresh();
+            CharacterBody enemy = KitTests.Tough(3f);
+            Burn(enemy, enemy, DotController.DotIndex.Burn);
+            KitTests.Swing(player, 1);
+            Assert.Equal(1, KitTests.HeatOf(player));
+        }
+
+        [Fact]
+        public void BlowOnAnEnemyNotBurningDoesNotHeat()
+        {
+            CharacterBody player = Game.Fresh();
+            KitTests.Tough(3f);
+            KitTests.Swing(player, 1);
+            Assert.Equal(0, KitTests.HeatOf(player));
+        }
+
+        // Special-slot hits never heat through a burning enemy: Kirin's 10× strike adds nothing.
+        [Fact]
+        public void SpecialHitOnABurningEnemyDoesNotHeat()
+        {
+            CharacterBody player = Game.Fresh();
+            CharacterBody enemy = KitTests.Tough(20f);
+            Burn(enemy, enemy, DotController.DotIndex.Burn);
+            using (Hits hits = new Hits())
+            {
+                player.inputBank.Hold("special", 0f);
+                Game.Tick(1f);
+                Assert.Equal(KitTests.Damage(10), hits.On(enemy, 1f));
+            }
+            Assert.Equal(0, KitTests.HeatOf(player));
+        }
+
+        // Each stack lasts 20 seconds from when it was gained.
+        [Fact]
+        public void HeatLastsTwentySeconds()
+        {
+            CharacterBody player = Game.Fresh();
+            CharacterBody enemy = KitTests.Tough(3f);
+            Burn(enemy, enemy, DotController.DotIndex.Burn);
+            KitTests.Swing(player, 1);
+            Game.Tick(19.3f);
+            Assert.Equal(1, KitTests.HeatOf(player));
+            Game.Tick(0.4f);
+            Assert.Equal(0, KitTests.HeatOf(player));
+        }
+
+        // A burn of 1.5 s on the victim, dealt by the attacker.
+        static void Burn(CharacterBody victim, CharacterBody attacker, DotController.DotIndex dot)
+        {
+            InflictDotInfo info = new InflictDotInfo
+            {
+                attackerObject = attacker.gameObject,
+                victimObject = victim.gameObject,
+                dotIndex = dot,
+                duration = 1.5f
+            };
+            DotController.InflictDot(ref info);
+        }
+    }
+
+    // Where the blade's current chains (SasukeShippudenSurvivor.Chain).
+    public class ChainTargetTests
+    {
+        // The nearest other enemy, then one bounce on: the struck enemy and the fourth get nothing.
+        [Fact]
+        public void ChainStrikesTwoOthersAndNeverTheStruckEnemy()
+        {
+            CharacterBody player = Game.Fresh();
+            CharacterBody[] row = { KitTests.Tough(3f), KitTests.Tough(6f), KitTests.Tough(9f), KitTests.Tough(12f) };
+            using (Hits hits = new Hits())
+            {
+                KitTests.Swing(player, 1);
+                Assert.Equal(KitTests.Damage(1.6), hits.On(row[0]));
+                Assert.Equal(KitTests.Damage(0.4), hits.On(row[1]));
+                Assert.Equal(KitTests.Damage(0.4), hits.On(row[2]));
+                Assert.Empty(hits.On(row[3]));
+            }
+        }
+
+        // The only other enemy stands 16.5 m from the struck one.
+        [Fact]
+        public void NoChainBeyondFifteenMetres()
+        {
+            CharacterBody player = Game.Fresh();
+            KitTests.Tough(3f);
+            CharacterBody beyond = KitTests.Tough(19.5f);
+            using (Hits hits = new Hits())
+            {
+                KitTests.Swing(player, 1);
+                Assert.Empty(hits.On(beyond));
+            }
+        }
+
+        // Fire hits are not current: the fireball's enemy passes nothing to one 10 m on.
+        [Fact]
+        public void FireHitsDoNotChain()
+        {
+            CharacterBody player = Game.Fresh();
+            KitTests.Tough(10f);
+            CharacterBody next = KitTests.Tough(20f);
+            using (Hits hits = new Hits())
+            {
+                player.inputBank.Hold("secondary", 0f);
+                Game.Tick(1f);
+                Assert.Empty(hits.On(next));
+            }
+        }
+
+        // The chain keeps the slot of the hit that sent it: a Chidori rush's is utility.
+        [Fact]
+        public void ChainKeepsTheSkillSlotOfTheHit()
+        {
+            CharacterBody player = Game.Fresh();
+            KitTests.Tough(10f);
+            CharacterBody aside = KitTests.Tough(10f);
+            aside.transform.position += Vector3.right * 6f;
+            using (Hits hits = new Hits())
+            {
+                player.inputBank.Hold("utility", 0f);
+                Game.Tick(1f);
+                Assert.Equal(KitTests.Damage(0.4), hits.On(aside));
+                Assert.Equal(DamageSource.Utility, hits.reports.Single(r => r.victimBody == aside).damageInfo.damageType.damageSource);
+            }
+        }
+    }
+
+    // The hits dealt while it is in use, as the server reports them.
+    internal sealed class Hits : IDisposable
+    {
+        public readonly List<DamageReport> reports = new List<DamageReport>();
+
+        public Hits()
+        {
+            GlobalEventManager.onServerDamageDealt += reports.Add;
+        }
+
+        // The damage the body took, in order, rounded to the hundredth; only hits of the given
+        // proc coefficient when one is given.
+        public double[] On(CharacterBody victim, float proc = -1f)
+        {
+            return reports.Where(r => r.victimBody == victim && (proc < 0f || r.damageInfo.procCoefficient == proc))
+                .Select(r => Math.Round(r.damageDealt, 2)).ToArray();
+        }
+
+        public void Dispose()
+        {
+            GlobalEventManager.onServerDamageDealt -= reports.Add;
+        }
+    }
+}
