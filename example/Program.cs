@@ -46,6 +46,8 @@ public static class Host
         GameObject loader = new GameObject("BepInEx_Manager");
         plugin = loader.AddComponent<SasukeShippudenPlugin>();
         ContentManager.LoadContentPacks();
+        GlobalEventManager.onServerDamageDealt += report =>
+            Debug.Log($"  {report.attackerBody?.name} hit {report.victimBody?.name} for {report.damageDealt:0.##}");
     }
 
     // Step 3: a run on a stand-in stage with the survivor as the local player, ticked through the intro.
@@ -172,10 +174,13 @@ public static class Host
         Debug.Log(Describe(player, false));
     }
 
+    // The world runs on; the sounds it played are listed.
     [ConCommand(commandName = "tick", helpText = "tick <seconds>")]
     static void Tick(ConCommandArgs args)
     {
+        int heard = Util.playedSounds.Count;
         World.Tick(args.GetArgFloat(0));
+        Debug.Log("  sounds: " + string.Join(", ", Util.playedSounds.Skip(heard)));
     }
 
     [ConCommand(commandName = "bodies", helpText = "bodies")]
