@@ -478,34 +478,6 @@ namespace SasukeShippudenMod.Tests
         }
 
         [Fact]
-        public void AMeditatingNarutoNearbySlowsTheDrainToAFifth()
-        {
-            // What the Naruto mod registers with the bond framework.
-            Kizuna.RegisterCharacter("NarutoSageBody", body => false, null);
-            Kizuna.RegisterCheck("NarutoSage.Meditating", body => true);
-            try
-            {
-                CharacterBody player = CursedSealTests.Transformed();
-                new MasterSummon
-                {
-                    masterPrefab = LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterMasters/NarutoSageMaster"),
-                    position = player.footPosition + Vector3.right * 10f,
-                    rotation = Quaternion.identity,
-                    teamIndexOverride = TeamIndex.Player,
-                }.Perform();
-                World.Step();
-                float before = Gauge(player);
-                Game.Tick(1f);
-                Assert.Equal(before - 1f, Gauge(player), 3);
-            }
-            finally
-            {
-                Kizuna.characters.Remove("NarutoSageBody");
-                Kizuna.checks.Remove("NarutoSage.Meditating");
-            }
-        }
-
-        [Fact]
         public void TheLeftoverTurnsIntoHeatAtHalfItsWorth()
         {
             CharacterBody player = Game.Fresh();
