@@ -24,6 +24,7 @@ public static class Program
     {
         Host.Start();
         System.Console.WriteLine(Host.Summary());
+        Host.CharacterSelect();
         Host.StartRun();
         System.Console.WriteLine(Host.Describe(Host.player, true));
         string line;
@@ -50,19 +51,50 @@ public static class Host
             Debug.Log($"  {report.attackerBody?.name} hit {report.victimBody?.name} for {report.damageDealt:0.##}");
     }
 
-    // Step 3: a run on a stand-in stage with the survivor as the local player, ticked through the intro.
+    static SurvivorDef Survivor() => SurvivorCatalog.allSurvivorDefs.First(def => def.bodyPrefab.name == "SasukeShippudenBody");
+
+    // Step 3, the character select: the survivor's display stands on a mannequin slot for a moment, then goes.
+    public static void CharacterSelect()
+    {
+        GameObject slot = new GameObject("SurvivorMannequinSlot");
+        slot.AddComponent<RoR2.SurvivorMannequins.SurvivorMannequinSlotController>();
+        UnityEngine.Object.Instantiate(Survivor().displayPrefab, slot.transform);
+        World.Tick(0.5f);
+        Debug.Log("Character select: " + Language.GetString(Survivor().displayNameToken));
+        Report();
+        UnityEngine.Object.DestroyImmediate(slot);
+    }
+
+    // Step 3, the game: a run on a stand-in stage with the survivor as the local player; the user ticks.
     public static CharacterBody StartRun()
     {
-        SurvivorDef survivor = SurvivorCatalog.allSurvivorDefs.First(def => def.bodyPrefab.name == "SasukeShippudenBody");
-        RoR2.Run.Start(survivor);
+        RoR2.Run.Start(Survivor());
         player = PlayerCharacterMasterController.instances[0].master.GetBody();
-        World.Tick(4f);
         return player;
     }
 
     public static void Submit(string line)
     {
         GameConsole.instance.SubmitCmd(null, line);
+        Report();
+    }
+
+    // What happened since the last listing: sounds played, chat lines sent, achievements granted.
+    static int heard, chatted, granted;
+    static void Report()
+    {
+        if (Util.playedSounds.Count > heard) Debug.Log("  sounds: " + string.Join(", ", Util.playedSounds.Skip(heard)));
+        foreach (Chat.SimpleChatMessage message in Chat.sentMessages.Skip(chatted).OfType<Chat.SimpleChatMessage>())
+        {
+            Debug.Log("  chat: " + Language.GetString(message.baseToken));
+        }
+        foreach (string achievement in AchievementManager.grantedAchievements.Skip(granted))
+        {
+            Debug.Log($"  achievement {achievement}: unlocks {AchievementManager.GetAchievementDef(achievement).unlockableRewardIdentifier}");
+        }
+        heard = Util.playedSounds.Count;
+        chatted = Chat.sentMessages.Count;
+        granted = AchievementManager.grantedAchievements.Count;
     }
 
     public static string Summary()
@@ -101,7 +133,9 @@ public static class Host
     public static string Describe(CharacterBody body, bool machines)
     {
         if (!body) return "(gone)";
-        StringBuilder text = new StringBuilder($"{body.name} [{body.teamComponent.teamIndex}] {body.healthComponent.health:0.##}/{body.healthComponent.fullHealth:0.##} HP, speed {body.moveSpeed:0.##}, {body.maxJumpCount} jumps");
+        Vector3 at = body.transform.position, velocity = body.characterMotor ? body.characterMotor.velocity : Vector3.zero;
+        StringBuilder text = new StringBuilder($"{body.name} [{body.teamComponent.teamIndex}] {body.healthComponent.health:0.##}/{body.healthComponent.fullHealth:0.##} HP, speed {body.moveSpeed:0.##}, {body.maxJumpCount} jumps, "
+            + $"at ({at.x:0.##}, {at.y:0.##}, {at.z:0.##}) moving ({velocity.x:0.##}, {velocity.y:0.##}, {velocity.z:0.##})");
         for (int i = 0; i < BuffCatalog.buffCount; i++)
         {
             int count = body.GetBuffCount((BuffIndex)i);
@@ -146,7 +180,7 @@ public static class Host
     }
 
     // A player's press of a skill button, held for the given seconds (one tick by default).
-    [ConCommand(commandName = "press", helpText = "press <primary|secondary|utility|special> [seconds held]")]
+    [ConCommand(commandName = "press", helpText = "press <primary|secondary|utility|special|jump|sprint> [seconds held]")]
     static void Press(ConCommandArgs args)
     {
         player.inputBank.Hold(args.GetArgString(0), args.Count > 1 ? args.GetArgFloat(1) : 0f);
@@ -163,8 +197,22 @@ public static class Host
         Debug.Log(Describe(player, false));
     }
 
+    // The player's aim, held until changed.
+    [ConCommand(commandName = "aim", helpText = "aim <x> <y> <z>")]
+    static void Aim(ConCommandArgs args)
+    {
+        player.inputBank.aimDirection = new Vector3(args.GetArgFloat(0), args.GetArgFloat(1), args.GetArgFloat(2));
+    }
+
+    // The movement stick, held until changed; move 0 0 0 lets go.
+    [ConCommand(commandName = "move", helpText = "move <x> <y> <z>")]
+    static void Move(ConCommandArgs args)
+    {
+        player.inputBank.moveVector = new Vector3(args.GetArgFloat(0), args.GetArgFloat(1), args.GetArgFloat(2));
+    }
+
     // An item picked up by the player.
-    [ConCommand(commandName = "give", helpText = "give <item token> [count]")]
+    [ConCommand(commandName = "give", helpText = "give <item name> [count]")]
     static void Give(ConCommandArgs args)
     {
         ItemIndex item = ItemCatalog.FindItemIndex(args.GetArgString(0));
@@ -174,13 +222,11 @@ public static class Host
         Debug.Log(Describe(player, false));
     }
 
-    // The world runs on; the sounds it played are listed.
+    // The world runs on.
     [ConCommand(commandName = "tick", helpText = "tick <seconds>")]
     static void Tick(ConCommandArgs args)
     {
-        int heard = Util.playedSounds.Count;
         World.Tick(args.GetArgFloat(0));
-        Debug.Log("  sounds: " + string.Join(", ", Util.playedSounds.Skip(heard)));
     }
 
     [ConCommand(commandName = "bodies", helpText = "bodies")]

@@ -582,7 +582,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Items
                     baseDamage = body.damage * diveDamage, baseForce = 1500f,
                     procCoefficient = 1f, crit = body.RollCrit(),
                     falloffModel = BlastAttack.FalloffModel.None,
-                    attackerFiltering = AttackerFiltering.AlwaysHitSelf,
+                    attackerFiltering = AttackerFiltering.NeverHitSelf,
                     damageColorIndex = DamageColorIndex.Bleed,
                     damageType = DamageTypeCombo.Generic
                 }.Fire();

@@ -14,7 +14,7 @@ namespace RoR2
     /// marked [ConCommand] in the loaded assemblies marked
     /// [assembly: HG.Reflection.SearchableAttribute.OptIn], found on the first submit. The local
     /// player hosts, so ExecuteOnServer commands run here. An unknown command, or one that
-    /// throws ConCommandException, is reported through Debug.Log.
+    /// throws, is reported through Debug.Log and the game goes on.
     /// </summary>
     public class Console
     {
@@ -40,7 +40,7 @@ namespace RoR2
             {
                 method.Invoke(null, new object[] { args });
             }
-            catch (TargetInvocationException e) when (e.InnerException is ConCommandException)
+            catch (TargetInvocationException e)
             {
                 Debug.Log("Command \"" + name + "\" failed: " + e.InnerException.Message);
             }

@@ -22,6 +22,7 @@ namespace SasukeShippudenMod.Tests
                 Object.DestroyImmediate(body.gameObject);
             }
             CharacterBody player = Host.StartRun();
+            World.Tick(4f);
             // No crit rolls, so damage is exactly what the coefficients give.
             player.baseCrit = 0f;
             player.RecalculateStats();

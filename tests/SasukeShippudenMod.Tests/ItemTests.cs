@@ -53,6 +53,24 @@ namespace SasukeShippudenMod.Tests
             Assert.Equal(4, player.maxJumpCount);
             Assert.Equal(7.5f * 1.25f, player.moveSpeed, 3);
         }
+
+        // Job 26: with three Wings, a dive (jump held, looking down) lands a blast of 20× his damage on the enemy, not on him.
+        [Fact]
+        public void SealWingsDiveBlastsTheEnemyAndSparesHim()
+        {
+            CharacterBody player = Game.Fresh();
+            Host.Submit("give SasukeShippudenSealWings 3");
+            CharacterBody enemy = Game.Enemy(6f);
+            enemy.baseMaxHealth = 1000f;
+            enemy.RecalculateStats();
+            enemy.healthComponent.health = 1000f;
+            Host.Submit("press jump 1");
+            Game.Tick(0.4f);
+            Host.Submit("aim 0 -1 0.1");
+            Game.Tick(2f);
+            Assert.Equal(1000f - 12f * 20f * 100f / (100f + enemy.armor), enemy.healthComponent.health, 2);
+            Assert.Equal(120f, player.healthComponent.health);
+        }
     }
 
     // The Sharingan's read: the mark's crits, and what two and three copies add.
