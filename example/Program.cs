@@ -35,7 +35,7 @@ public static class Program
     }
 }
 
-public static class Host
+public static partial class Host
 {
     public static SasukeShippudenPlugin plugin;
     public static CharacterBody player;
@@ -157,21 +157,21 @@ public static class Host
         Debug.Log(rival ? "Rival " + rival.name + " in " + Describe(rival, true) : "No rival " + args.GetArgString(0));
     }
 
-    // A plain enemy body, the given metres ahead of the player.
-    [ConCommand(commandName = "spawn_enemy", helpText = "spawn_enemy <metres ahead>")]
+    // An enemy of any master the game serves (a Lemurian by default), the given metres ahead of the player.
+    [ConCommand(commandName = "spawn_enemy", helpText = "spawn_enemy <metres ahead> [master name]")]
     static void SpawnEnemy(ConCommandArgs args)
     {
-        CharacterBody enemy = SpawnEnemy(args.GetArgFloat(0));
+        CharacterBody enemy = SpawnEnemy(args.GetArgFloat(0), args.Count > 1 ? args.GetArgString(1) : "LemurianMaster");
         World.Step();
         Debug.Log("Enemy " + Describe(enemy, false));
     }
 
-    public static CharacterBody SpawnEnemy(float ahead)
+    public static CharacterBody SpawnEnemy(float ahead, string masterName = "LemurianMaster")
     {
         Vector3 forward = player.inputBank.aimDirection;
         CharacterMaster master = new MasterSummon
         {
-            masterPrefab = LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterMasters/LemurianMaster"),
+            masterPrefab = MasterCatalog.FindMasterPrefab(masterName) ?? LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterMasters/" + masterName),
             position = player.footPosition + new Vector3(forward.x, 0f, forward.z).normalized * ahead,
             rotation = Quaternion.identity,
             teamIndexOverride = TeamIndex.Monster,
