@@ -8,11 +8,12 @@ namespace RoR2
     /// <c>Run.Start(survivorDef, difficulty)</c> makes the run, the local player (a NetworkUser
     /// and LocalUser, for whom the achievements are installed), begins a stand-in Stage, and
     /// spawns the survivor's body for the player's master at the stage's spawn point in its
-    /// preferred initial state (as the game does for a survivor without a drop pod). The player's
+    /// preferred initial state (as the game does for a survivor without a drop pod), and opens the
+    /// player's HUD (RoR2.UI.HUD.Open). The player's
     /// body is then <c>LocalUserManager.GetFirstLocalUser().cachedBody</c> after a tick, or
     /// <c>PlayerCharacterMasterController.instances[0].master.GetBody()</c> at once.
     /// <c>Run.instance.BeginGameOver(ending)</c> raises onClientGameOverGlobal with the run's
-    /// report. Starting another run replaces this one and its player's master and body; the
+    /// report. Starting another run replaces this one and its player's master, body and HUD; the
     /// local user stays, and the achievements installed for it stay installed.
     /// The difficulty coefficient grows with the run's fixed time and the stages cleared.
     /// </summary>
@@ -25,6 +26,7 @@ namespace RoR2
         public float fixedTime;
 
         private CharacterMaster playerMaster;
+        private RoR2.UI.HUD hud;
 
         public float difficultyCoefficient { get; private set; } = 1f;
         public float compensatedDifficultyCoefficient { get; private set; } = 1f;
@@ -82,6 +84,8 @@ namespace RoR2
 
             CharacterBody body = master.SpawnBody(stage.spawnPosition, Quaternion.identity);
             if (body) SetBodyStateToPreferredInitialState(body);
+            // The local player's HUD, following the player's master.
+            run.hud = RoR2.UI.HUD.Open(master);
             return run;
         }
 
@@ -93,6 +97,7 @@ namespace RoR2
                 if (bodyObject) DestroyImmediate(bodyObject);
                 DestroyImmediate(playerMaster.gameObject);
             }
+            if (hud) DestroyImmediate(hud.gameObject);
             DestroyImmediate(gameObject);
             instance = null;
         }

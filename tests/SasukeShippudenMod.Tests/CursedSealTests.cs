@@ -222,66 +222,32 @@ namespace SasukeShippudenMod.Tests
         }
 
         // Job 22: the HUD's Awake hook adds the form slot above the special: the gauge's percent, the key, greyed
-        // until usable, then a flash and a sound, and a glow while transformed.
+        // until usable, then lit with a flash and a sound, and a glow while transformed.
         [Fact]
         public void HudShowsTheFormSlotAboveTheSpecial()
         {
             CharacterBody player = Game.Fresh();
-            GameObject root = new GameObject("HUDSimple", typeof(RectTransform));
-            try
-            {
-                // The game's HUD: four skill icons in a row, 120 apart; its Awake runs the hooks.
-                HUD hud = root.AddComponent<HUD>();
-                hud.skillIcons = Enumerable.Range(0, 4).Select(i => Icon(root.transform, i)).ToArray();
-                hud.targetBodyObject = player.gameObject;
-                World.Step();
-                Transform slot = root.GetComponentsInChildren<Transform>(true).Single(t => t.name == "FormSlot");
-                // The special's column, its picture 0.75 icon heights above the row.
-                Assert.Equal(new Vector3(360f, 175f, 0f), slot.localPosition);
-                Image picture = slot.Find("IconImage").GetComponent<Image>();
-                Assert.Equal("0", slot.Find("CooldownText").GetComponent<TextMeshProUGUI>().text);
-                Assert.Equal("X", slot.Find("SkillKeyText").GetComponent<TextMeshProUGUI>().text);
-                Assert.NotEqual(Color.white, picture.color);
+            // The run's HUD: four skill icons in a row, 120 apart.
+            Transform slot = HUD.readOnlyInstanceList.Single().GetComponentsInChildren<Transform>(true).Single(t => t.name == "FormSlot");
+            // The special's column, its picture 0.75 icon heights above the row.
+            Assert.Equal(new Vector3(360f, 175f, 0f), slot.localPosition);
+            Image picture = slot.Find("IconImage").GetComponent<Image>();
+            Assert.Equal("0", slot.Find("CooldownText").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal("X", slot.Find("SkillKeyText").GetComponent<TextMeshProUGUI>().text);
+            Assert.NotEqual(Color.white, picture.color);
 
-                FormGauge.Add(player, 30f);
-                World.Step();
-                Assert.Equal("30", slot.Find("CooldownText").GetComponent<TextMeshProUGUI>().text);
-                Assert.Equal(Color.white, picture.color);
-                Assert.True(slot.Find("FlashPanel").gameObject.activeSelf);
-                Assert.Equal("Play_UI_cooldownRefresh", Util.playedSounds.Last());
+            FormGauge.Add(player, 30f);
+            World.Step();
+            Assert.Equal("30", slot.Find("CooldownText").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal(Color.white, picture.color);
+            Assert.True(slot.Find("FlashPanel").gameObject.activeSelf);
+            Assert.Equal("Play_UI_cooldownRefresh", Util.playedSounds.Last());
 
-                KeyboardShortcut.Press(KeyCode.X);
-                Game.Tick(0.7f);
-                Image glow = slot.Find("FormGlow").GetComponent<Image>();
-                Assert.True(glow.enabled);
-                Assert.Equal(0.6f, glow.color.a, 3);
-            }
-            finally
-            {
-                UnityEngine.Object.DestroyImmediate(root);
-            }
-        }
-
-        static SkillIcon Icon(Transform bar, int index)
-        {
-            SkillIcon icon = Part<SkillIcon>(bar, "Skill" + (index + 1));
-            icon.transform.localPosition = new Vector3(120f * index, 0f, 0f);
-            icon.iconImage = Part<Image>(icon.transform, "IconImage");
-            icon.cooldownText = Part<TextMeshProUGUI>(icon.transform, "CooldownText");
-            icon.cooldownRemapPanel = Part<RawImage>(icon.transform, "CooldownPanel");
-            icon.stockText = Part<TextMeshProUGUI>(icon.transform, "StockText");
-            icon.isReadyPanelObject = Part<RectTransform>(icon.transform, "IsReadyPanel").gameObject;
-            icon.flashPanelObject = Part<RectTransform>(icon.transform, "FlashPanel").gameObject;
-            icon.tooltipProvider = icon.gameObject.AddComponent<TooltipProvider>();
-            Part<TextMeshProUGUI>(icon.transform, "SkillKeyText").gameObject.AddComponent<InputBindingDisplayController>();
-            return icon;
-        }
-
-        static T Part<T>(Transform parent, string name) where T : Component
-        {
-            GameObject part = new GameObject(name, typeof(RectTransform));
-            part.transform.SetParent(parent, false);
-            return part.GetComponent<T>() ?? part.AddComponent<T>();
+            KeyboardShortcut.Press(KeyCode.X);
+            Game.Tick(0.7f);
+            Image glow = slot.Find("FormGlow").GetComponent<Image>();
+            Assert.True(glow.enabled);
+            Assert.Equal(0.6f, glow.color.a, 3);
         }
 
         // Job 23: 5% of the damage dealt is experience; the first level (125) gives +4% damage, and the gauge fills

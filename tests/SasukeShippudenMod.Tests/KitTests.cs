@@ -3,10 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using EntityStates;
 using RoR2;
+using RoR2.UI;
 using SasukeShippudenMod.Survivors.SasukeShippuden;
 using SasukeShippudenMod.Survivors.SasukeShippuden.Components;
 using SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -102,6 +105,27 @@ namespace SasukeShippudenMod.Tests
                 Game.Tick(1f);
                 Assert.Equal(2, HeatOf(player));
             }
+        }
+
+        // Job 4: the HUD's Awake hook puts the fire head beside the crosshair: dim without heat, lit with "×N"
+        // and flaring as heat arrives.
+        [Fact]
+        public void HudShowsHeatBesideTheCrosshair()
+        {
+            CharacterBody player = Game.Fresh();
+            Transform head = HUD.readOnlyInstanceList.Single().mainContainer.transform.Find("SasukeNatureHud");
+            Image icon = head.GetComponent<Image>();
+            TextMeshProUGUI label = head.Find("SasukeHeatLabel").GetComponent<TextMeshProUGUI>();
+            Assert.Equal(0.35f, icon.color.a, 3);
+            Assert.Equal("", label.text);
+
+            Heat.Add(player, 3f);
+            World.Step();
+            Assert.Equal(Color.white, icon.color);
+            Assert.Equal("×3", label.text);
+            Assert.Equal(1.6f, head.localScale.x, 3);
+            Game.Tick(0.5f);
+            Assert.Equal(1f, head.localScale.x, 3);
         }
 
         // Job 5: five presses run the four Kusanagi blows and the Chidori-tō thrust, each window at its coefficient.
