@@ -21,7 +21,7 @@ namespace KizunaMod
             public float value;
         }
 
-        // Characters by body name: when they show their form, and the effect spawned as a bond charges.
+        // Characters by body name: when they show their form (null: always ready), and the effect spawned as a bond charges.
         public static readonly Dictionary<string, (Func<CharacterBody, bool> shown, GameObject chargeEffect)> characters =
             new Dictionary<string, (Func<CharacterBody, bool>, GameObject)>();
         // Each character's half of a combo, by combo name and body name.
@@ -49,30 +49,92 @@ namespace KizunaMod
         }
 
         /// <summary>
-        /// The framework begins a bond: this body's registered half of the combo starts on its
-        /// "Body" machine, with the combo's table, its partner and the target on the ground. The
-        /// frame's forward runs level from the body to the target. Returns the part, or null when
-        /// the body has no half of this combo.
+        /// The framework begins a bond of the body's: with a partner about (the nearest living ally
+        /// registered as a character) and both ready (their registered shown test, where they have
+        /// one), each one's registered charge effect is spawned on it, then each one's registered
+        /// half starts on its "Body" machine with the combo's table, on the enemy nearest the body:
+        /// the target is under that enemy, and the frame's forward runs level from the body to it.
+        /// Returns why the bond can't begin, or null once it has.
         /// </summary>
-        public static KizunaPart Begin(string comboName, CharacterBody body, CharacterBody partner, Vector3 target, KizunaCombo combo)
+        public static string Begin(string comboName, CharacterBody body)
         {
-            if (!body || !parts.TryGetValue((comboName, NameOf(body)), out Type type))
+            if (!KizunaCombos.tables.TryGetValue(comboName, out KizunaCombo combo))
             {
-                return null;
+                return "No combo " + comboName;
             }
-            EntityStateMachine machine = EntityStateMachine.FindByCustomName(body.gameObject, "Body");
-            if (!machine)
+            if (!body || !parts.ContainsKey((comboName, NameOf(body))))
             {
-                return null;
+                return "No half of " + comboName + " for this body";
+            }
+            CharacterBody partner = Nearest(body.corePosition,
+                other => other != body && TeamOf(other) == TeamOf(body) && characters.ContainsKey(NameOf(other)));
+            if (!partner)
+            {
+                return "No partner about";
+            }
+            foreach (CharacterBody one in new[] { body, partner })
+            {
+                if (characters.TryGetValue(NameOf(one), out var character) && character.shown != null && !character.shown(one))
+                {
+                    return NameOf(one) + " is not ready";
+                }
+            }
+            CharacterBody enemy = Nearest(body.corePosition, other => IsEnemy(other, body));
+            if (!enemy)
+            {
+                return "No enemy about";
+            }
+            Vector3 target = enemy.footPosition;
+            Vector3 forward = Level(target - body.footPosition, Level(body.transform.forward, Vector3.forward));
+            foreach (CharacterBody one in new[] { body, partner })
+            {
+                if (characters.TryGetValue(NameOf(one), out var character) && character.chargeEffect)
+                {
+                    EffectManager.SpawnEffect(character.chargeEffect, new EffectData { origin = one.corePosition, rootObject = one.gameObject }, true);
+                }
+            }
+            Start(comboName, body, partner, target, forward, combo);
+            Start(comboName, partner, body, target, forward, combo);
+            return null;
+        }
+
+        // This body's registered half of the combo, if it has one, on its "Body" machine.
+        private static void Start(string comboName, CharacterBody body, CharacterBody partner, Vector3 target, Vector3 forward, KizunaCombo combo)
+        {
+            EntityStateMachine machine = EntityStateMachine.FindByCustomName(body.gameObject, "Body");
+            if (!parts.TryGetValue((comboName, NameOf(body)), out Type type) || !machine)
+            {
+                return;
             }
             KizunaPart part = (KizunaPart)Activator.CreateInstance(type);
             part.combo = combo;
             part.target = target;
-            part.forward = Level(target - body.footPosition, Level(body.transform.forward, Vector3.forward));
-            part.right = Vector3.Cross(Vector3.up, part.forward);
+            part.forward = forward;
+            part.right = Vector3.Cross(Vector3.up, forward);
             part.partner = partner;
             machine.SetNextState(part);
-            return part;
+        }
+
+        /// <summary>The living body nearest the point of those the test passes, or null.</summary>
+        internal static CharacterBody Nearest(Vector3 point, Func<CharacterBody, bool> which)
+        {
+            CharacterBody nearest = null;
+            foreach (CharacterBody other in CharacterBody.readOnlyInstancesList)
+            {
+                if (other && other.healthComponent && other.healthComponent.alive && which(other)
+                    && (!nearest || (other.corePosition - point).sqrMagnitude < (nearest.corePosition - point).sqrMagnitude))
+                {
+                    nearest = other;
+                }
+            }
+            return nearest;
+        }
+
+        /// <summary>A body of another team than the body's, neutral bodies aside.</summary>
+        internal static bool IsEnemy(CharacterBody other, CharacterBody body)
+        {
+            TeamIndex team = TeamOf(other);
+            return team != TeamOf(body) && team != TeamIndex.None && team != TeamIndex.Neutral;
         }
 
         public static void On(string signal, Action<Signal> handler)
@@ -212,12 +274,12 @@ namespace KizunaMod
         }
 
         // Characters are known by their body's catalog name.
-        private static string NameOf(CharacterBody body)
+        internal static string NameOf(CharacterBody body)
         {
             return BodyCatalog.GetBodyName(body.bodyIndex);
         }
 
-        private static TeamIndex TeamOf(CharacterBody body)
+        internal static TeamIndex TeamOf(CharacterBody body)
         {
             return body.teamComponent ? body.teamComponent.teamIndex : TeamIndex.None;
         }

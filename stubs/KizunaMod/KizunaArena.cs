@@ -47,6 +47,8 @@ namespace KizunaMod
                 return;
             }
             motor.Motor.ForceUnground(0.2f);
+            // No air control brakes the flight, so it comes down on the spot.
+            motor.disableAirControlUntilCollision = true;
             motor.velocity = (spot - body.footPosition) / flight - Physics.gravity * (0.5f * flight);
         }
     }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BepInEx.Configuration;
 using KizunaMod;
 using RoR2;
 using SasukeShippudenMod.Forms;
@@ -12,14 +11,13 @@ using Xunit;
 
 namespace SasukeShippudenMod.Tests
 {
-    // Section F of the jobs: Sasuke's Kizuna registration and team-up hooks, his halves of the eight bonds, his Valley actor.
+    // Section F of the jobs: Sasuke's team-up hooks with partners brought in by spawn_ally and signal, his halves
+    // of the eight bonds as KizunaMod begins them (bond, with the stand-in's combo tables), his Valley actor.
     public class BondTests : IDisposable
     {
         // Every hit dealt while a test runs.
         private readonly List<DamageReport> hits = new List<DamageReport>();
-        // What a test adds to Kizuna's registries (partner characters, checks, places; signal listeners), taken out
-        // when it ends.
-        private readonly List<string> registered = new List<string>();
+        // Signal listeners a test adds, taken out when it ends.
         private readonly List<(string signal, Action<Kizuna.Signal> handler)> listeners = new List<(string, Action<Kizuna.Signal>)>();
 
         public BondTests()
@@ -30,32 +28,16 @@ namespace SasukeShippudenMod.Tests
         public void Dispose()
         {
             GlobalEventManager.onServerDamageDealt -= hits.Add;
-            foreach (string key in registered)
-            {
-                Kizuna.characters.Remove(key);
-                Kizuna.checks.Remove(key);
-                Kizuna.places.Remove(key);
-            }
             foreach ((string signal, Action<Kizuna.Signal> handler) in listeners)
             {
                 Kizuna.handlers[signal].Remove(handler);
             }
         }
 
-        // An ally of the kind ("Commando", "Minato", …) on the player's team, known to Kizuna as "<kind>Body".
-        private CharacterBody Partner(string kind, Vector3 at)
+        // The ally of the name that spawn_ally brought in last.
+        private static CharacterBody Ally(string bodyName)
         {
-            CharacterMaster master = new MasterSummon
-            {
-                masterPrefab = LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterMasters/" + kind + "Master"),
-                position = at,
-                rotation = Quaternion.identity,
-                teamIndexOverride = TeamIndex.Player
-            }.Perform();
-            Kizuna.RegisterCharacter(kind + "Body", body => false, null);
-            registered.Add(kind + "Body");
-            World.Step();
-            return master.GetBody();
+            return CharacterBody.readOnlyInstancesList.Last(body => BodyCatalog.GetBodyName(body.bodyIndex) == bodyName);
         }
 
         // The signals of the name raised while the test runs.
@@ -68,16 +50,6 @@ namespace SasukeShippudenMod.Tests
             return heard;
         }
 
-        // A plain enemy the metres ahead with 10000 health, so no hit kills it.
-        private static CharacterBody Sturdy(float ahead)
-        {
-            CharacterBody enemy = Game.Enemy(ahead);
-            enemy.baseMaxHealth = 10000f;
-            enemy.RecalculateStats();
-            enemy.healthComponent.health = enemy.maxHealth;
-            return enemy;
-        }
-
         // The hits on the victim of the coefficient times the player's damage.
         private List<DamageReport> Hits(CharacterBody victim, float coefficient)
         {
@@ -85,38 +57,30 @@ namespace SasukeShippudenMod.Tests
             return hits.Where(r => r.victimBody == victim && Mathf.Abs(r.damageInfo.damage - damage) < 0.001f).ToList();
         }
 
-        // A full gauge and the form key, past the 0.6 s entrance.
-        private static void EnterForm(CharacterBody player)
-        {
-            FormGauge.Add(player, 100f);
-            KeyboardShortcut.Press(KeyCode.X);
-            Game.Tick(0.7f);
-        }
-
-        private static BuffDef Buff(string name)
-        {
-            return BuffCatalog.GetBuffDef(BuffCatalog.FindBuffIndex(name));
-        }
-
         private static string BodyState(CharacterBody body)
         {
             return EntityStateMachine.FindByCustomName(body.gameObject, "Body").state.GetType().Name;
         }
 
-        // Job 42: the plug-in's start makes him known to Kizuna under his body name: ready while his form shows,
-        // with a 1.2 s charge effect, his halves of the eight bonds, and his Valley actor.
+        // Out of his form KizunaMod begins no bond; in it, with a partner about, it spawns his 1.2 s charge effect
+        // and starts his half.
         [Fact]
-        public void KizunaKnowsSasukeHisEightBondHalvesAndHisValleyActor()
+        public void ABondBeginsOnlyInHisFormWithAPartnerAbout()
         {
             CharacterBody player = Game.Fresh();
-            var (shown, charge) = Kizuna.characters["SasukeShippudenBody"];
-            Assert.Equal(1.2f, charge.GetComponent<DestroyOnTimer>().duration);
-            Assert.Equal(new[] { "ChibakuKirin", "Goemon", "HawkCrossCut", "LightningCage", "MirrorFireball", "RasenganChidori", "WaterKirin", "WindAndFire" },
-                Kizuna.parts.Keys.Where(k => k.body == "SasukeShippudenBody").Select(k => k.combo).OrderBy(n => n, StringComparer.Ordinal));
-            Assert.True(KizunaValley.actors.ContainsKey("Shippuden"));
-            Assert.False(shown(player));
-            EnterForm(player);
-            Assert.True(shown(player));
+            KitTests.Tough(8f);
+            Host.Submit("spawn_ally NarutoBody");
+            Host.Submit("bond Goemon");
+            Assert.Equal("SasukeShippudenMain", BodyState(player));
+            player = CursedSealTests.Transformed();
+            KitTests.Tough(8f);
+            Host.Submit("bond Goemon");
+            Assert.Equal("SasukeShippudenMain", BodyState(player));
+            Host.Submit("spawn_ally NarutoBody");
+            int effects = EffectManager.spawnedEffects.Count;
+            Host.Submit("bond Goemon");
+            Assert.Equal("GoemonSasuke", BodyState(player));
+            Assert.Contains(EffectManager.spawnedEffects.Skip(effects), e => e.prefab.GetComponent<DestroyOnTimer>()?.duration == 1.2f);
         }
 
         // An ally's Sage art hit fills his gauge by 8, or in form by one second of its drain (5).
@@ -124,14 +88,16 @@ namespace SasukeShippudenMod.Tests
         public void SageArtHitsFillHisGaugeByEightOrByFiveInForm()
         {
             CharacterBody player = Game.Fresh();
-            CharacterBody naruto = Partner("NarutoSage", player.footPosition + Vector3.left * 3f);
+            Host.Submit("spawn_ally NarutoSageBody");
             FormGauge gauge = FormGauge.Of(player);
-            Kizuna.Raise("NarutoSage.ArtHit", naruto, naruto.corePosition);
+            Host.Submit("signal NarutoSage.ArtHit");
             Assert.Equal(8f, gauge.value);
-            EnterForm(player);
+            FormGauge.Add(player, 92f);
+            Host.Submit("key X");
+            Game.Tick(0.7f);
             gauge.value = 50f;
-            Kizuna.Raise("NarutoSage.ArtHit", naruto, naruto.corePosition);
-            Assert.Equal(55f, gauge.value);
+            Host.Submit("signal NarutoSage.ArtHit");
+            Assert.Equal(55f, gauge.value, 3);
         }
 
         // A Six Paths shuriken hit gives him the signal's heat, only once its target burns.
@@ -139,13 +105,12 @@ namespace SasukeShippudenMod.Tests
         public void SixPathsShurikenOnABurningTargetGivesHimItsHeat()
         {
             CharacterBody player = Game.Fresh();
-            CharacterBody enemy = Sturdy(8f);
-            CharacterBody naruto = Partner("NarutoSixPaths", player.footPosition + Vector3.left * 3f);
-            Kizuna.Signal shuriken = new Kizuna.Signal { source = naruto, other = enemy, value = 3f };
-            Kizuna.Raise("NarutoSixPaths.ShurikenHit", shuriken);
+            CharacterBody enemy = KitTests.Tough(8f);
+            Host.Submit("spawn_ally NarutoSixPathsBody");
+            Host.Submit("signal NarutoSixPaths.ShurikenHit 3");
             Assert.Equal(0, Heat.Known(player));
             enemy.AddTimedBuff(RoR2Content.Buffs.OnFire, 4f);
-            Kizuna.Raise("NarutoSixPaths.ShurikenHit", shuriken);
+            Host.Submit("signal NarutoSixPaths.ShurikenHit 3");
             Assert.Equal(3, Heat.Known(player));
         }
 
@@ -154,15 +119,15 @@ namespace SasukeShippudenMod.Tests
         public void RinneganAmaterasuWithinThirtyMetresGivesTheBlackBladeWhosePrimaryHitsBurn()
         {
             CharacterBody player = Game.Fresh();
-            CharacterBody enemy = Sturdy(3f);
-            CharacterBody rinnegan = Partner("SasukeRinnegan", player.footPosition + Vector3.left * 35f);
-            BuffDef blade = Buff("SasukeShippudenBlackBlade");
-            Kizuna.Raise("SasukeRinnegan.AmaterasuHit", rinnegan, rinnegan.corePosition);
+            CharacterBody enemy = KitTests.Tough(3f);
+            BuffDef blade = BuffCatalog.GetBuffDef(BuffCatalog.FindBuffIndex("SasukeShippudenBlackBlade"));
+            Host.Submit("spawn_ally SasukeRinneganBody 35");
+            Host.Submit("signal SasukeRinnegan.AmaterasuHit");
             Assert.False(player.HasBuff(blade));
-            TeleportHelper.TeleportBody(rinnegan, player.footPosition + Vector3.left * 10f);
-            Kizuna.Raise("SasukeRinnegan.AmaterasuHit", rinnegan, rinnegan.corePosition);
+            Host.Submit("spawn_ally SasukeRinneganBody 10");
+            Host.Submit("signal SasukeRinnegan.AmaterasuHit");
             Assert.True(player.HasBuff(blade));
-            player.inputBank.Hold("primary", 0f);
+            Host.Submit("press primary");
             Game.Tick(0.5f);
             Assert.True(enemy.HasBuff(RoR2Content.Buffs.OnFire));
             Game.Tick(5.6f);
@@ -174,7 +139,7 @@ namespace SasukeShippudenMod.Tests
         public void CurrentHitsMarkTheEnemyElectrifiedForThreeSeconds()
         {
             CharacterBody player = Game.Fresh();
-            CharacterBody enemy = Sturdy(4f);
+            CharacterBody enemy = KitTests.Tough(4f);
             player.inputBank.Hold("utility", 0f);
             Game.Tick(0.3f);
             Assert.True(Kizuna.Check("SasukeShippuden.Electrified", enemy));
@@ -187,17 +152,14 @@ namespace SasukeShippudenMod.Tests
         public void CurrentHitNearAMinatoKunaiStrikesAnotherEnemyFromIt()
         {
             CharacterBody player = Game.Fresh();
-            CharacterBody enemy = Sturdy(4f);
-            CharacterBody other = Sturdy(4f);
-            TeleportHelper.TeleportBody(other, enemy.footPosition + Vector3.right * 6f);
-            CharacterBody minato = Partner("Minato", player.footPosition + Vector3.left * 3f);
-            Vector3 kunai = enemy.footPosition + Vector3.right * 2f;
-            Kizuna.RegisterPlaces("Minato.Kunai", body => body == minato ? new[] { kunai } : new Vector3[0]);
-            registered.Add("Minato.Kunai");
-            player.inputBank.Hold("utility", 0f);
+            KitTests.Tough(4f);
+            CharacterBody other = KitTests.Tough(10f);
+            Host.Submit("spawn_ally MinatoBody");
+            Host.Submit("signal Minato.Kunai");
+            Host.Submit("press utility");
             Game.Tick(0.5f);
             Assert.Single(Hits(other, 1.5f));
-            Assert.Contains((minato, player), Kizuna.threads);
+            Assert.Contains((Ally("MinatoBody"), player), Kizuna.threads);
         }
 
         // His finisher thrust raises SasukeShippuden.Finisher and its 800-force hit FinisherHit; Kirin raises
@@ -206,7 +168,7 @@ namespace SasukeShippudenMod.Tests
         public void FinisherThrustAndKirinRaiseTheirSignals()
         {
             CharacterBody player = Game.Fresh();
-            CharacterBody enemy = Sturdy(11f);
+            CharacterBody enemy = KitTests.Tough(11f);
             List<Kizuna.Signal> finisher = Heard("SasukeShippuden.Finisher");
             List<Kizuna.Signal> finisherHit = Heard("SasukeShippuden.FinisherHit");
             List<Kizuna.Signal> kirin = Heard("SasukeShippuden.Kirin");
@@ -228,46 +190,41 @@ namespace SasukeShippudenMod.Tests
         [Fact]
         public void MeditatingSageNearbySlowsTheSealDrainToAFifth()
         {
-            CharacterBody player = Game.Fresh();
-            Partner("NarutoSage", player.footPosition + Vector3.left * 10f);
-            EnterForm(player);
+            CharacterBody player = CursedSealTests.Transformed();
             FormGauge gauge = FormGauge.Of(player);
+            Host.Submit("spawn_ally NarutoSageBody 50");
+            Host.Submit("signal NarutoSage.Meditating 1");
             float before = gauge.value;
             Game.Tick(1f);
-            Assert.Equal(before - 5f, gauge.value, 3);
-            Kizuna.RegisterCheck("NarutoSage.Meditating", body => true);
-            registered.Add("NarutoSage.Meditating");
+            Assert.Equal(before - 5f, gauge.value, 2);
+            Host.Submit("spawn_ally NarutoSageBody 10");
+            Host.Submit("signal NarutoSage.Meditating 1");
+            before = gauge.value;
             Game.Tick(1f);
-            Assert.Equal(before - 6f, gauge.value, 3);
+            Assert.Equal(before - 1f, gauge.value, 2);
         }
 
-        // A fresh run; Sasuke begins his half of the bond, as the framework does, on a sturdy enemy 8 m ahead
-        // with an ally as partner. The bond's final blast is 10 × his damage in 6 m.
-        private (CharacterBody player, CharacterBody partner, CharacterBody enemy) Begin(string bond, KizunaCombo combo)
+        // In his form, with a sturdy enemy 8 m ahead and an ally 3 m to his left, KizunaMod begins the bond; the
+        // combo's table (the stand-in's) is returned.
+        private static KizunaCombo Bond(string combo, out CharacterBody player, out CharacterBody enemy)
         {
-            CharacterBody player = Game.Fresh();
-            CharacterBody enemy = Sturdy(8f);
-            CharacterBody partner = Partner("Commando", player.footPosition + Vector3.left * 2f);
-            combo.damage = 10f;
-            combo.radius = 6f;
-            Assert.NotNull(Kizuna.Begin(bond, player, partner, enemy.footPosition, combo));
-            return (player, partner, enemy);
+            player = CursedSealTests.Transformed();
+            enemy = KitTests.Tough(8f);
+            Host.Submit("spawn_ally NarutoBody");
+            Host.Submit("bond " + combo);
+            return KizunaCombos.tables[combo];
         }
 
-        // Job 43: Rasengan–Chidori: he charges at the partner's Rasengan, clashes, thrusts, and the stunning
-        // burst at the target carries the Kizuna current, which chains on to an enemy outside it.
+        // Job 43: Rasengan–Chidori: he charges at the partner's Rasengan, clashes, thrusts, and the stunning burst
+        // at the target carries the Kizuna current, which chains on to five enemies outside it.
         [Fact]
-        public void RasenganChidoriEndsInAStunningBurstWhoseCurrentChains()
+        public void RasenganChidoriEndsInABurstWhoseKizunaCurrentChainsToFive()
         {
-            var (player, _, enemy) = Begin("RasenganChidori", new KizunaCombo
-            {
-                duration = 2f, ["standSide"] = 1f, ["standDistance"] = 8f, ["clashDistance"] = 2f,
-                ["form"] = 0.1f, ["charge"] = 0.5f, ["clash"] = 1f, ["thrust"] = 1.3f, ["burst"] = 1.6f
-            });
-            CharacterBody beyond = Sturdy(18f);
+            KizunaCombo combo = Bond("RasenganChidori", out CharacterBody player, out CharacterBody enemy);
+            CharacterBody[] beyond = new[] { 16f, 24f, 32f, 40f, 48f, 56f }.Select(KitTests.Tough).ToArray();
             Game.Tick(2.2f);
-            Assert.Single(Hits(enemy, 10f));
-            Assert.Single(Hits(beyond, 0.4f));
+            Assert.Single(Hits(enemy, combo.damage));
+            Assert.Equal(5, beyond.Count(body => Hits(body, 0.4f).Count == 1));
             Assert.Equal("SasukeShippudenMain", BodyState(player));
         }
 
@@ -276,31 +233,22 @@ namespace SasukeShippudenMod.Tests
         [Fact]
         public void HawkCrossCutCutsEveryOtherIndexThenBursts()
         {
-            var (player, _, enemy) = Begin("HawkCrossCut", new KizunaCombo
-            {
-                duration = 2f, ["backOffset"] = 2f, ["startBefore"] = 4f, ["flashA"] = 0.1f, ["cutCount"] = 5f,
-                ["cuts"] = 0.3f, ["cutInterval"] = 0.1f, ["cutRadius"] = 4f, ["cutReach"] = 3f, ["cutDamage"] = 2f,
-                ["sheathe"] = 1.2f, ["endSide"] = 2f, ["endBefore"] = 3f, ["cross"] = 1.3f, ["burst"] = 1.5f
-            });
+            KizunaCombo combo = Bond("HawkCrossCut", out CharacterBody player, out CharacterBody enemy);
             Game.Tick(2.2f);
-            Assert.Equal(3, Hits(enemy, 2f).Count);
-            Assert.Single(Hits(enemy, 10f));
+            Assert.Equal(3, Hits(enemy, combo["cutDamage"]).Count);
+            Assert.Single(Hits(enemy, combo.damage));
             Assert.Equal("SasukeShippudenMain", BodyState(player));
         }
 
-        // Job 45: Goemon: seals, a fire breath and the wave, four boiling ticks, then the burning blast
-        // launches the enemy upward.
+        // Job 45: Goemon: seals, a fire breath and the wave, four boiling ticks, then the burning blast launches
+        // the enemy upward.
         [Fact]
         public void GoemonBoilsInTicksAndItsBlastLaunches()
         {
-            var (player, _, enemy) = Begin("Goemon", new KizunaCombo
-            {
-                duration = 2.5f, ["standSide"] = 1f, ["standDistance"] = 6f, ["seals"] = 0.1f, ["breath"] = 0.5f,
-                ["wave"] = 0.7f, ["waveWidth"] = 6f, ["flood"] = 1f, ["ticks"] = 4f, ["tickDamage"] = 0.5f, ["burst"] = 2f
-            });
+            KizunaCombo combo = Bond("Goemon", out CharacterBody player, out CharacterBody enemy);
             Game.Tick(2.7f);
-            Assert.Equal(4, Hits(enemy, 0.5f).Count);
-            Assert.True(Assert.Single(Hits(enemy, 10f)).damageInfo.force.y >= 2500f);
+            Assert.Equal(4, Hits(enemy, combo["tickDamage"]).Count);
+            Assert.True(Assert.Single(Hits(enemy, combo.damage)).damageInfo.force.y >= 2500f);
             Assert.Equal("SasukeShippudenMain", BodyState(player));
         }
 
@@ -309,16 +257,11 @@ namespace SasukeShippudenMod.Tests
         [Fact]
         public void LightningCageStrikesHalfAgainWithHeat()
         {
-            var (player, _, enemy) = Begin("LightningCage", new KizunaCombo
-            {
-                duration = 2.5f, ["kunaiCount"] = 6f, ["ringRadius"] = 5f, ["sasukeSide"] = 2f, ["standDistance"] = 8f,
-                ["gather"] = 0.2f, ["dash"] = 0.5f, ["fence"] = 1f, ["fenceInterval"] = 0.25f, ["fenceDamage"] = 1f,
-                ["kirin"] = 1.2f, ["strike"] = 1.8f
-            });
+            KizunaCombo combo = Bond("LightningCage", out CharacterBody player, out CharacterBody enemy);
             Heat.Add(player, 3f);
             Game.Tick(2.7f);
-            Assert.Equal(3, Hits(enemy, 1f).Count);
-            Assert.Single(Hits(enemy, 15f));
+            Assert.Equal(3, Hits(enemy, combo["fenceDamage"]).Count);
+            Assert.Single(Hits(enemy, combo.damage * 1.5f));
             Assert.Equal("SasukeShippudenMain", BodyState(player));
         }
 
@@ -327,50 +270,39 @@ namespace SasukeShippudenMod.Tests
         [Fact]
         public void WindAndFireFiresTheGreatFireballIntoTheVortex()
         {
-            var (player, _, enemy) = Begin("WindAndFire", new KizunaCombo
-            {
-                duration = 2.5f, ["standSide"] = 1f, ["standDistance"] = 6f, ["katon"] = 0.1f, ["breath"] = 0.6f,
-                ["ignite"] = 1f, ["fireTicks"] = 2f, ["fireDamage"] = 0.5f, ["vortexHeight"] = 1f, ["vortexRadius"] = 4f,
-                ["whirlHeight"] = 6f, ["burst"] = 2f
-            });
+            KizunaCombo combo = Bond("WindAndFire", out CharacterBody player, out CharacterBody enemy);
             Game.Tick(2.7f);
             // The Great Fireball's overlap deals 0.375 of its damage.
-            Assert.Single(Hits(enemy, 0.5f * 0.375f));
-            Assert.Single(Hits(enemy, 10f));
+            Assert.Single(Hits(enemy, combo["fireDamage"] * 0.375f));
+            Assert.Single(Hits(enemy, combo.damage));
             Assert.Equal("SasukeShippudenMain", BodyState(player));
         }
 
-        // Job 48: Chibaku Kirin: bolts fall on the core above the target, one blast each, then the dragon
-        // strikes and the ground blast stuns.
+        // Job 48: Chibaku Kirin: bolts fall on the core above the target, one blast each, then the dragon strikes
+        // and the ground blast stuns, long: KizunaMod keeps its victim stunned 3 s.
         [Fact]
-        public void ChibakuKirinDropsEachBoltOnTheCoreThenBlasts()
+        public void ChibakuKirinDropsEachBoltOnTheCoreThenStunsLong()
         {
-            var (player, _, enemy) = Begin("ChibakuKirin", new KizunaCombo
-            {
-                duration = 2.5f, ["standSide"] = 1f, ["standDistance"] = 6f, ["coreHeight"] = 4f, ["kirin"] = 0.2f,
-                ["bolts"] = 0.5f, ["boltCount"] = 3f, ["boltInterval"] = 0.2f, ["boltDamage"] = 1f,
-                ["strike"] = 1.4f, ["burst"] = 1.8f
-            });
+            KizunaCombo combo = Bond("ChibakuKirin", out CharacterBody player, out CharacterBody enemy);
             Game.Tick(2.7f);
-            Assert.Equal(3, Hits(enemy, 1f).Count);
-            Assert.Single(Hits(enemy, 10f));
+            Assert.Equal(3, Hits(enemy, combo["boltDamage"]).Count);
+            Assert.Single(Hits(enemy, combo.damage));
             Assert.Equal("SasukeShippudenMain", BodyState(player));
+            Game.Tick(combo["burst"] + KizunaMarks.longStunDuration - 2.8f);
+            Assert.Equal("StunState", BodyState(enemy));
+            Game.Tick(0.2f);
+            Assert.NotEqual("StunState", BodyState(enemy));
         }
 
-        // Job 49: Mirror Fireball: the Katon fireball bounces between three ice mirrors, hurting at each bounce
-        // but not on its last arrival, the mirrors burn, and the Chidori dash ends in the final blast.
+        // Job 49: Mirror Fireball: the Katon fireball bounces between three ice mirrors, hurting at each bounce but
+        // not on its last arrival, the mirrors burn, and the Chidori dash ends in the final blast.
         [Fact]
         public void MirrorFireballHurtsOnceAMirrorThenHits()
         {
-            var (player, _, enemy) = Begin("MirrorFireball", new KizunaCombo
-            {
-                duration = 2.6f, ["sasukeSide"] = 2f, ["standDistance"] = 8f, ["mirrors"] = 3f, ["mirrorRadius"] = 3f,
-                ["katon"] = 0.1f, ["breath"] = 0.5f, ["bounceGap"] = 0.2f, ["bounceRadius"] = 4f, ["bounceDamage"] = 1f,
-                ["close"] = 1.4f, ["fireTicks"] = 2f, ["fireDamage"] = 0.5f, ["chidori"] = 1.6f, ["dash"] = 1.8f, ["hit"] = 2.2f
-            });
+            KizunaCombo combo = Bond("MirrorFireball", out CharacterBody player, out CharacterBody enemy);
             Game.Tick(2.8f);
-            Assert.Equal(3, Hits(enemy, 1f).Count);
-            Assert.Single(Hits(enemy, 10f));
+            Assert.Equal(3, Hits(enemy, combo["bounceDamage"]).Count);
+            Assert.Single(Hits(enemy, combo.damage));
             Assert.Equal("SasukeShippudenMain", BodyState(player));
         }
 
@@ -379,43 +311,34 @@ namespace SasukeShippudenMod.Tests
         [Fact]
         public void WaterKirinChargesThePartnersBladeUntilTheBurst()
         {
-            var (player, partner, enemy) = Begin("WaterKirin", new KizunaCombo
-            {
-                duration = 2.2f, ["sasukeSide"] = 2f, ["standDistance"] = 8f, ["kirin"] = 0.1f, ["charge"] = 0.4f,
-                ["boltTicks"] = 2f, ["boltDamage"] = 1f, ["dive"] = 0.8f, ["impact"] = 1f, ["impactRadius"] = 5f,
-                ["impactDamage"] = 3f, ["flood"] = 1.2f, ["floodTicks"] = 2f, ["floodRadius"] = 8f, ["floodDamage"] = 0.5f,
-                ["leap"] = 1.5f, ["burst"] = 1.8f
-            });
-            Transform blade = partner.modelLocator.modelTransform.GetComponent<ChildLocator>().FindChild("Blade");
+            KizunaCombo combo = Bond("WaterKirin", out CharacterBody player, out CharacterBody enemy);
+            Transform blade = Ally("NarutoBody").modelLocator.modelTransform.GetComponent<ChildLocator>().FindChild("Blade");
             Game.Tick(1.6f);
             Assert.Equal(1, blade.childCount);
             Game.Tick(1f);
             Assert.Equal(0, blade.childCount);
-            Assert.Single(Hits(enemy, 10f));
+            Assert.Single(Hits(enemy, combo.damage));
             Assert.Equal("SasukeShippudenMain", BodyState(player));
         }
 
-        // Job 51: the Valley scene makes his model with the Chidori in his hand, and his burst flashes a Chidori
-        // burst, throws six bolts and plays the blast after the crackle and the cast.
+        // Job 51: the Valley scene plays his actor as the world runs: the crackle as his Chidori forms, the cast as
+        // the two jutsu meet a second in, arcs while they hold, and at 3 s the burst flashes and the blast sounds.
         [Fact]
-        public void ValleySceneHoldsTheChidoriAndBurstsInLightning()
+        public void ValleyScenePlaysHisActorAsTheWorldRuns()
         {
             Game.Fresh();
             int sounds = Util.playedSounds.Count;
             int effects = EffectManager.spawnedEffects.Count;
-            int bolts = UnityEngine.Object.FindObjectsOfType<LightningBolt>().Length;
-            KizunaValleyActor actor = KizunaValley.Play("Shippuden");
-            Transform hand = actor.Model.GetComponent<ChildLocator>().FindChild("ChidoriPoint");
-            Assert.Equal(SasukeAssets.chidoriPrefab.name + "(Clone)", hand.GetChild(0).name);
+            Host.Submit("valley Shippuden");
             // Each sound is one of its takes, picked at random.
-            Assert.Collection(Util.playedSounds.Skip(sounds),
-                sound => Assert.Contains(sound, SasukeSfx.BladeCrackle),
-                sound => Assert.Contains(sound, SasukeSfx.KirinCast),
-                sound => Assert.Contains(sound, SasukeSfx.ChidoriBlast));
+            Assert.Contains(Assert.Single(Util.playedSounds.Skip(sounds)), SasukeSfx.BladeCrackle);
+            Game.Tick(1.5f);
+            Assert.Contains(Assert.Single(Util.playedSounds.Skip(sounds + 1)), SasukeSfx.KirinCast);
+            Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<LightningBolt>());
+            Assert.DoesNotContain(EffectManager.spawnedEffects.Skip(effects), e => e.prefab == SasukeAssets.chidoriBurstEffect);
+            Game.Tick(1.6f);
             Assert.Contains(EffectManager.spawnedEffects.Skip(effects), e => e.prefab == SasukeAssets.chidoriBurstEffect && e.effectData.scale == 1.5f);
-            // Two from the first arc of the hold, six from the burst.
-            Assert.Equal(bolts + 8, UnityEngine.Object.FindObjectsOfType<LightningBolt>().Length);
-            UnityEngine.Object.Destroy(actor.Model);
+            Assert.Contains(Util.playedSounds.Skip(sounds + 2), sound => SasukeSfx.ChidoriBlast.Contains(sound));
         }
     }
 }

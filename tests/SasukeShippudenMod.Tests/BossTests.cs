@@ -181,6 +181,20 @@ namespace SasukeShippudenMod.Tests
             Assert.All(clouds, cloud => Assert.False(cloud && cloud.healthComponent.alive));
         }
 
+        // His River, in the arena KizunaMod holds the fight in: he lands in the water and three pulses, 2× each,
+        // strike the player standing in the river.
+        [Fact]
+        public void RiverPulsesStrikeThePlayerInTheArenasRiver()
+        {
+            CharacterBody player = Game.Fresh();
+            CharacterBody boss = Rival();
+            Game.Tick(4.4f);
+            Host.Submit("ssboss_pattern River");
+            Assert.True(RunUntil<BossRiver>(boss, 0.1f));
+            Game.Tick(5.5f);
+            Assert.Equal(120f - 3f * Dealt(2f), player.healthComponent.health, 3);
+        }
+
         // Job 31: the seal's bar fills over 45 s (his guard bar); full, it gives Level One for 8 s, then
         // the curse burns him down: paceBoost 2.5 and hits ×1.5.
         [Fact]
@@ -206,8 +220,9 @@ namespace SasukeShippudenMod.Tests
             Assert.Equal(before - 150f * 100f / 120f, boss.healthComponent.health, 3);
         }
 
-        // Job 32: the blow that would empty his first bar leaves him at 1 HP and awakens the seal: a 3×
-        // burst in 12 m (no arena), then phase 2, sealed, on a bar 1.1× as long.
+        // Job 32: the blow that would empty his first bar leaves him at 1 HP and awakens the seal: its burst
+        // throws the player, unhurt, off the arena's floor onto the river; then phase 2, sealed, on a
+        // bar 1.1× as long.
         [Fact]
         public void EmptyingHisFirstBarAwakensTheSeal()
         {
@@ -222,9 +237,10 @@ namespace SasukeShippudenMod.Tests
 
             Game.Tick(1.75f);
             Assert.True(SasukeBoss.IsSealed(boss));
-            Assert.Equal(120f - Dealt(3f, true), player.healthComponent.health, 3);
+            Assert.Equal(120f, player.healthComponent.health);
             Assert.Contains(Chat.sentMessages.Skip(said), m => m is Chat.SimpleChatMessage c && c.baseToken == "QUANENIA_SASUKESHIPPUDEN_BOSS_SWEEP");
             Assert.True(RunUntil<BossSealMain>(boss, 3.3f));
+            Assert.False(KizunaArena.current.OnFloor(player.footPosition, 0f));
             Assert.Equal(2, boss.GetComponent<KizunaRivalBoss>().phase);
             Assert.Equal(2860f, boss.healthComponent.health, 2);
         }
@@ -239,6 +255,8 @@ namespace SasukeShippudenMod.Tests
             CharacterBody boss = Rival();
             Game.Tick(4.4f);
             PhaseTwo(boss);
+            // Back on the arena's floor from the river, out of the rim's shelter.
+            TeleportHelper.TeleportBody(player, KizunaArena.current.center + Vector3.back * 10f);
             Host.Submit("ssboss_hurt 0.5");
             int said = Chat.sentMessages.Count;
             Assert.True(RunUntil<BossKirin>(boss, 15f));
