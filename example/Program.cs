@@ -65,10 +65,11 @@ public static partial class Host
         UnityEngine.Object.DestroyImmediate(slot);
     }
 
-    // Step 3, the game: a run on a stand-in stage with the survivor as the local player; the user ticks.
-    public static CharacterBody StartRun()
+    // Step 3, the game: a run on a stand-in stage with the survivor as the local player, on the
+    // lobby's difficulty (Rainstorm unless new_run names another) and loadout; the user ticks.
+    public static CharacterBody StartRun(DifficultyIndex difficulty = DifficultyIndex.Normal)
     {
-        RoR2.Run.Start(Survivor());
+        RoR2.Run.Start(Survivor(), difficulty, loadout);
         player = PlayerCharacterMasterController.instances[0].master.GetBody();
         return player;
     }

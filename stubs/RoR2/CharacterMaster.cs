@@ -6,12 +6,14 @@ namespace RoR2
 {
     /// <summary>
     /// The mind behind a body: its body prefab, team and inventory (on the master's object).
-    /// SpawnBody puts a new body of bodyPrefab in the world, on the master's team and linked to it.
+    /// SpawnBody puts a new body of bodyPrefab in the world, on the master's team and linked to it,
+    /// with the master's loadout when it has one (a player's).
     /// </summary>
     public partial class CharacterMaster : NetworkBehaviour
     {
         public GameObject bodyPrefab;
         public TeamIndex teamIndex = TeamIndex.Neutral;
+        public Loadout loadout;
 
         private GameObject bodyInstanceObject;
 
@@ -33,6 +35,7 @@ namespace RoR2
             bodyInstanceObject = Object.Instantiate(bodyPrefab, position, rotation);
             CharacterBody body = bodyInstanceObject.GetComponent<CharacterBody>();
             if (body) body.master = this;
+            if (body && loadout != null) body.SetLoadoutServer(loadout);
             TeamComponent team = bodyInstanceObject.GetComponent<TeamComponent>();
             if (team) team.teamIndex = teamIndex;
             return body;

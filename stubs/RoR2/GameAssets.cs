@@ -13,7 +13,9 @@ namespace RoR2
     /// <summary>
     /// Serves each game asset asked for by path as a plain object of its kind, made on the first
     /// load and the same object afterwards. The kind comes from the path: a material; a body
-    /// ("CharacterBodies/…", "…Body") with the usual body components; a master ("…Master") with
+    /// ("CharacterBodies/…", "…Body") with the usual body components (the Stone Titan "TitanBody" and
+    /// the False Son "FalseSonBossBody" are champions, and the False Son dies through his
+    /// SkyJumpDeathState, as on the game's last stage); a master ("…Master") with
     /// CharacterMaster and BaseAI driving the matching body; a projectile ("…Projectile…",
     /// "…Fireball…") with the usual projectile components; any other prefab is an effect. Other
     /// kinds of asset are not served (null). Prefabs are World prefabs: they get no messages.
@@ -129,6 +131,8 @@ namespace RoR2
             CharacterDeathBehavior death = root.AddComponent<CharacterDeathBehavior>();
             death.deathStateMachine = bodyMachine;
             death.deathState = new SerializableEntityStateType(typeof(EntityStates.Commando.DeathState));
+            body.isChampion = name == "TitanBody" || name == "FalseSonBossBody";
+            if (name == "FalseSonBossBody") death.deathState = new SerializableEntityStateType(typeof(EntityStates.FalseSonBoss.SkyJumpDeathState));
             death.idleStateMachine = new[] { weaponMachine };
 
             SetStateOnHurt setStateOnHurt = root.AddComponent<SetStateOnHurt>();

@@ -6,11 +6,19 @@ namespace RoR2
     /// <summary>
     /// The game's texts by token, one table per language named as the game names them ("en",
     /// "es-419"). A token missing in the current language falls back to English, then to the
-    /// token itself. The host switches language with SetCurrentLanguage.
+    /// game's own English text (gameStrings), then to the token itself. The host switches language
+    /// with SetCurrentLanguage.
     /// </summary>
     public partial class Language
     {
         private static readonly Dictionary<string, Language> languagesByName = new Dictionary<string, Language>();
+
+        // The game's own texts that the mod names by token.
+        private static readonly Dictionary<string, string> gameStrings = new Dictionary<string, string>
+        {
+            ["DEFAULT_SKIN"] = "Default",
+            ["KEYWORD_AGILE"] = "<style=cKeywordName>Agile</style><style=cSub>The skill can be used while sprinting.</style>",
+        };
 
         public readonly string name;
         private readonly Dictionary<string, string> stringsByToken = new Dictionary<string, string>();
@@ -57,6 +65,7 @@ namespace RoR2
             if (token == null) return "";
             if (stringsByToken.TryGetValue(token, out string text)) return text;
             if (this != english && english.stringsByToken.TryGetValue(token, out text)) return text;
+            if (gameStrings.TryGetValue(token, out text)) return text;
             return token;
         }
 

@@ -1,19 +1,23 @@
 // Stand-in for the game (RoR2)'s RoR2.Run: the members the mod calls, not the real library.
+using System.Linq;
 using UnityEngine;
 
 namespace RoR2
 {
     /// <summary>
     /// A run in progress. Host entry, after ContentManager.LoadContentPacks:
-    /// <c>Run.Start(survivorDef, difficulty)</c> makes the run, the local player (a NetworkUser
+    /// <c>Run.Start(survivorDef, difficulty, loadout)</c> makes the run, the local player (a NetworkUser
     /// and LocalUser, for whom the achievements are installed), begins a stand-in Stage, and
-    /// spawns the survivor's body for the player's master at the stage's spawn point in its
-    /// preferred initial state (as the game does for a survivor without a drop pod). The player's
-    /// body is then <c>LocalUserManager.GetFirstLocalUser().cachedBody</c> after a tick, or
-    /// <c>PlayerCharacterMasterController.instances[0].master.GetBody()</c> at once.
-    /// <c>Run.instance.BeginGameOver(ending)</c> raises onClientGameOverGlobal with the run's
-    /// report. Starting another run replaces this one and its player's master and body; the
-    /// local user stays, and the achievements installed for it stay installed.
+    /// spawns the survivor's body for the player's master (with a copy of the loadout) at the
+    /// stage's spawn point in its preferred initial state (as the game does for a survivor without
+    /// a drop pod). The player's body is then <c>LocalUserManager.GetFirstLocalUser().cachedBody</c>
+    /// after a tick, or <c>PlayerCharacterMasterController.instances[0].master.GetBody()</c> at once.
+    /// <c>Run.instance.BeginGameOver(ending)</c> ends the run once: it raises onClientGameOverGlobal
+    /// with the run's report. <c>Run.instance.AdvanceStage()</c> moves on as the teleporter does:
+    /// the stage's bodies and the masters that aren't players' go, the next stage begins (its
+    /// events raised) and each player's body spawns there anew. Starting another run replaces this
+    /// one, its stage's bodies and its player's master; the local user stays, and the achievements
+    /// installed for it stay installed.
     /// The difficulty coefficient grows with the run's fixed time and the stages cleared.
     /// </summary>
     public partial class Run : MonoBehaviour
@@ -23,6 +27,7 @@ namespace RoR2
         public DifficultyIndex selectedDifficulty = DifficultyIndex.Normal;
         public int stageClearCount;
         public float fixedTime;
+        public bool isGameOverServer { get; private set; }
 
         private CharacterMaster playerMaster;
 
@@ -45,7 +50,7 @@ namespace RoR2
             }
         }
 
-        public static Run Start(SurvivorDef survivorDef, DifficultyIndex difficulty = DifficultyIndex.Normal)
+        public static Run Start(SurvivorDef survivorDef, DifficultyIndex difficulty = DifficultyIndex.Normal, Loadout loadout = null)
         {
             RoR2Application.EnsureInstance();
             // A new run replaces the one in progress, with its player.
@@ -77,6 +82,7 @@ namespace RoR2
             masterObject.AddComponent<PlayerCharacterMasterController>().networkUser = networkUser;
             master.bodyPrefab = survivorDef ? survivorDef.bodyPrefab : null;
             master.teamIndex = TeamIndex.Player;
+            master.loadout = loadout != null ? loadout.Clone() : null;
             networkUser.master = master;
             run.playerMaster = master;
 
@@ -87,14 +93,33 @@ namespace RoR2
 
         private void End()
         {
-            if (playerMaster)
-            {
-                GameObject bodyObject = playerMaster.GetBodyObject();
-                if (bodyObject) DestroyImmediate(bodyObject);
-                DestroyImmediate(playerMaster.gameObject);
-            }
+            ClearStage();
+            if (playerMaster) DestroyImmediate(playerMaster.gameObject);
             DestroyImmediate(gameObject);
             instance = null;
+        }
+
+        // The teleporter's end of the stage: the next one begins and each player spawns there.
+        public void AdvanceStage()
+        {
+            stageClearCount++;
+            ClearStage();
+            Stage stage = Stage.Begin();
+            foreach (PlayerCharacterMasterController player in PlayerCharacterMasterController.instances)
+            {
+                CharacterBody body = player.master.SpawnBody(stage.spawnPosition, Quaternion.identity);
+                if (body) SetBodyStateToPreferredInitialState(body);
+            }
+        }
+
+        // The stage's bodies go with it, and the masters of all but the players.
+        private static void ClearStage()
+        {
+            foreach (CharacterBody body in CharacterBody.readOnlyInstancesList.ToArray())
+            {
+                if (body.master && !body.master.playerCharacterMasterController) DestroyImmediate(body.master.gameObject);
+                DestroyImmediate(body.gameObject);
+            }
         }
 
         // The "Body" machine starts (at its Start, once the body's stats are set) in the body's
@@ -135,9 +160,11 @@ namespace RoR2
             compensatedDifficultyCoefficient = (start + 0.0506f * scaling * Mathf.Pow(players, 0.15f) * minutes) * stages;
         }
 
-        // The run ends with this ending; the clients' game-over event carries its report.
+        // The run ends, once, with this ending; the clients' game-over event carries its report.
         public void BeginGameOver(GameEndingDef gameEndingDef)
         {
+            if (isGameOverServer) return;
+            isGameOverServer = true;
             RunReport report = new RunReport { gameEnding = gameEndingDef };
             report.ruleBook.difficulty = selectedDifficulty;
             onClientGameOverGlobal?.Invoke(this, report);

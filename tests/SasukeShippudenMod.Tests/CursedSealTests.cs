@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using BepInEx.Configuration;
 using EntityStates;
@@ -337,20 +336,10 @@ namespace SasukeShippudenMod.Tests
             player.inputBank.Hold("special", 0f);
             Game.Tick(4f);
 
-            StringWriter log = new StringWriter();
-            TextWriter console = System.Console.Out;
-            System.Console.SetOut(log);
-            try
-            {
-                Host.StartRun();
-            }
-            finally
-            {
-                System.Console.SetOut(console);
-            }
-            Assert.Contains("Sasuke (Shippuden): ", log.ToString());
-            Assert.Contains(" Heat Special 24 (", log.ToString());
-            Assert.Contains("heat cashed: Kirin 1x, 2 heat (avg 2.0), 1 bolts; cold 0x;", log.ToString());
+            string log = BossTests.Said("next_stage");
+            Assert.Contains("Sasuke (Shippuden): ", log);
+            Assert.Contains(" Heat Special 24 (", log);
+            Assert.Contains("heat cashed: Kirin 1x, 2 heat (avg 2.0), 1 bolts; cold 0x;", log);
         }
 
         // Job 59: hit-stop freezes the victim's animator for a moment on a hit from him, then lets it go.

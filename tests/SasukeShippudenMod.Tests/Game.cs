@@ -12,10 +12,12 @@ namespace SasukeShippudenMod.Tests
 {
     public static class Game
     {
-        // A new run with the survivor ticked through his intro; bodies left by earlier tests are gone.
+        // A new run with the survivor ticked through his intro, on the lobby's default loadout;
+        // bodies left by earlier tests are gone.
         public static CharacterBody Fresh()
         {
             Host.Start();
+            Host.loadout = new Loadout();
             foreach (CharacterBody body in CharacterBody.readOnlyInstancesList.ToArray())
             {
                 if (body.master) Object.DestroyImmediate(body.master.gameObject);

@@ -26,14 +26,28 @@ namespace SasukeShippudenMod.Tests
                 ("Chase", SkillSlot.None, 0f, float.PositiveInfinity),
             }, master.GetComponents<AISkillDriver>().Select(d => (d.customName, d.skillSlot, d.minDistance, d.maxDistance)));
 
-            CharacterBody sasuke = new MasterSummon
-            {
-                masterPrefab = master,
-                position = player.footPosition + Vector3.forward * 20f,
-                teamIndexOverride = TeamIndex.Monster,
-            }.Perform().GetBody();
+            CharacterBody sasuke = Host.SpawnEnemy(20f, "QuaneniaSasukeShippudenMonsterMaster");
             Assert.Equal(player.bodyIndex, sasuke.bodyIndex);
             Assert.Equal(TeamIndex.Monster, sasuke.teamComponent.teamIndex);
+        }
+    }
+
+    public class LanguageTests
+    {
+        // The game's language setting: the survivor's texts shown afterwards are the Spanish ones.
+        [Fact]
+        public void SpanishSettingShowsTheSurvivorsSpanishTexts()
+        {
+            Game.Fresh();
+            Host.Submit("language es-419");
+            try
+            {
+                Assert.Contains("Sasuke (Shippuden), El vengador;", BossTests.Said("new_run"));
+            }
+            finally
+            {
+                Host.Submit("language en");
+            }
         }
     }
 

@@ -1,10 +1,10 @@
 using System.Linq;
 using BepInEx.Configuration;
-using EntityStates.FalseSonBoss;
 using RoR2;
 using SasukeShippudenMod.Forms;
 using SasukeShippudenMod.Survivors.SasukeShippuden.Components;
 using SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal;
+using SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates;
 using UnityEngine;
 using Xunit;
 
@@ -36,8 +36,7 @@ namespace SasukeShippudenMod.Tests
         [Fact]
         public void HebiSkinTransformsIntoTheHebiSeal()
         {
-            CharacterBody player = Game.Fresh();
-            player.skinIndex = 2;
+            CharacterBody player = UnlockTests.WearHebi();
             FormGauge.Add(player, 100f);
             KeyboardShortcut.Press(KeyCode.X);
             Game.Tick(1f);
@@ -63,31 +62,41 @@ namespace SasukeShippudenMod.Tests
             return player;
         }
 
-        static GameEndingDef Win()
+        // The model's outfit children that show.
+        static string[] Worn(CharacterBody player)
         {
-            GameEndingDef ending = ScriptableObject.CreateInstance<GameEndingDef>();
-            ending.isWin = true;
-            return ending;
+            ChildLocator children = player.modelLocator.modelTransform.GetComponent<ChildLocator>();
+            return new[] { "SasukeShippudenBody", "SasukeSkinBody", "SasukeSkinHebi" }.Where(name => children.FindChild(name).gameObject.activeSelf).ToArray();
         }
 
-        // Job 53: beating the game on Monsoon as Sasuke unlocks Naruto's Outfit.
+        // The lobby's next run, ticked through the intro.
+        static CharacterBody NewRun(string command = "new_run")
+        {
+            Host.Submit(command);
+            Game.Tick(4f);
+            return Host.player;
+        }
+
+        // Job 53: beating the game on Monsoon as Sasuke unlocks Naruto's Outfit, which the lobby
+        // then lets him wear.
         [Fact]
         public void MonsoonWinUnlocksNarutosOutfit()
         {
             Start();
-            Run.instance.selectedDifficulty = DifficultyIndex.Hard;
-            Run.instance.BeginGameOver(Win());
-            Game.Tick(0.1f);
+            Host.Submit("new_run monsoon");
+            Host.Submit("game_over win");
             Assert.Equal(new[] { "Skins.Quanenia.SasukeShippuden.Mastery" }, AchievementManager.unlockedUnlockables);
+            Host.Submit("loadout skin 1");
+            Assert.Equal(new[] { "SasukeSkinBody" }, Worn(NewRun()));
         }
 
         // Obliteration takes the body first and ends the run a moment later; it still counts.
         [Fact]
         public void ObliteratingOnMonsoonUnlocksNarutosOutfitAfterTheBodyIsGone()
         {
-            CharacterBody player = Start();
-            Run.instance.selectedDifficulty = DifficultyIndex.Hard;
-            Object.Destroy(player.gameObject);
+            Start();
+            Host.Submit("new_run monsoon");
+            Object.Destroy(Host.player.gameObject);
             Game.Tick(1f);
             Run.instance.BeginGameOver(RoR2Content.GameEndings.ObliterationEnding);
             Game.Tick(0.1f);
@@ -98,34 +107,50 @@ namespace SasukeShippudenMod.Tests
         public void AWinOnRainstormOrALossOnMonsoonUnlocksNothing()
         {
             Start();
-            Run.instance.BeginGameOver(Win());
-            Run.instance.selectedDifficulty = DifficultyIndex.Hard;
-            Run.instance.BeginGameOver(ScriptableObject.CreateInstance<GameEndingDef>());
-            Game.Tick(0.1f);
+            Host.Submit("new_run monsoon");
+            Host.Submit("game_over lose");
+            Host.Submit("new_run rainstorm");
+            Host.Submit("game_over win");
             Assert.Empty(AchievementManager.unlockedUnlockables);
+            Assert.Contains("Naruto's Outfit is locked", BossTests.Said("loadout skin 1"));
+        }
+
+        // Unlocks Hebi by the False Son's death and starts a run wearing it, through the lobby.
+        internal static CharacterBody WearHebi()
+        {
+            CharacterBody player = Start();
+            Kill(Host.SpawnEnemy(20f, "FalseSonBossMaster"), player);
+            Game.Tick(0.1f);
+            Host.Submit("loadout skin 2");
+            return NewRun();
         }
 
         // Job 54: the False Son's death, while Sasuke is tracked, unlocks Hebi.
         [Fact]
         public void FalseSonsDeathUnlocksHebi()
         {
-            Start();
-            CharacterBody falseSon = Game.Enemy(20f);
-            EntityStateMachine.FindByCustomName(falseSon.gameObject, "Body").SetNextState(new SkyJumpDeathState());
-            Game.Tick(0.1f);
+            CharacterBody player = WearHebi();
             Assert.Equal(new[] { "Skins.Quanenia.SasukeShippuden.FalseSon" }, AchievementManager.unlockedUnlockables);
+            Assert.Equal(new[] { "SasukeSkinHebi" }, Worn(player));
         }
 
-        // Job 55: a Kirin that cashes 50 heat unlocks Chidori Eisō, the special's second variant.
+        // Job 55: a Kirin that cashes 50 heat unlocks Chidori Eisō, which the lobby then lets him
+        // take as his special.
         [Fact]
         public void KirinCashingFiftyHeatUnlocksEiso()
         {
             CharacterBody player = Start();
+            Assert.Contains("Chidori Eisō is locked", BossTests.Said("loadout special 1"));
             Heat.Add(player, 50f);
             player.inputBank.Hold("special", 0f);
             Game.Tick(0.5f);
             Assert.Equal(new[] { "Skills.Quanenia.SasukeShippuden.Eiso" }, AchievementManager.unlockedUnlockables);
-            Assert.Equal("Skills.Quanenia.SasukeShippuden.Eiso", player.skillLocator.special.skillFamily.variants[1].unlockableDef.cachedName);
+
+            Host.Submit("loadout special 1");
+            NewRun();
+            Game.Enemy(10f);
+            Host.Submit("press special");
+            Assert.IsType<ChidoriEiso>(EntityStateMachine.FindByCustomName(Host.player.gameObject, "Weapon").state);
         }
 
         [Fact]
@@ -139,23 +164,26 @@ namespace SasukeShippudenMod.Tests
             Assert.Empty(AchievementManager.unlockedUnlockables);
         }
 
-        // Job 56: killing a champion while transformed unlocks Kuchiyose Daija (Manda), the
-        // utility's second variant.
+        // Job 56: killing a champion while transformed unlocks Kuchiyose Daija (Manda), which the
+        // lobby then lets him take as his utility.
         [Fact]
         public void KillingAChampionWhileTransformedUnlocksManda()
         {
             CharacterBody player = Start();
             FormGauge.Add(player, 100f);
-            KeyboardShortcut.Press(KeyCode.X);
+            Host.Submit("key X");
             Game.Tick(1f);
             Assert.True(CursedSealContent.IsTransformed(player));
 
-            CharacterBody champion = Game.Enemy(2f);
-            champion.isChampion = true;
-            Kill(champion, player);
+            Kill(Host.SpawnEnemy(2f, "TitanMaster"), player);
             Game.Tick(0.1f);
             Assert.Equal(new[] { "Skills.Quanenia.SasukeShippuden.Manda" }, AchievementManager.unlockedUnlockables);
-            Assert.Equal("Skills.Quanenia.SasukeShippuden.Manda", player.skillLocator.utility.skillFamily.variants[1].unlockableDef.cachedName);
+
+            Host.Submit("loadout utility 1");
+            NewRun();
+            Host.Submit("press utility");
+            Game.Tick(0.1f);
+            Assert.IsType<KuchiyoseManda>(EntityStateMachine.FindByCustomName(Host.player.gameObject, "Body").state);
         }
 
         [Fact]
