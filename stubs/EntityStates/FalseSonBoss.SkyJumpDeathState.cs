@@ -5,8 +5,8 @@ namespace EntityStates.FalseSonBoss
 {
     /// <summary>
     /// The False Son's death: entering it raises <see cref="falseSonDeathEvent"/>, as the game
-    /// does when the boss falls. A host stands for that death by setting a body's "Body" machine
-    /// to a new SkyJumpDeathState.
+    /// does when the boss falls. It is the death state of the False Son body the game's assets
+    /// serve (FalseSonBossBody).
     /// </summary>
     public partial class SkyJumpDeathState : global::EntityStates.BaseState
     {

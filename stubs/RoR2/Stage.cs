@@ -6,8 +6,8 @@ namespace RoR2
 {
     /// <summary>
     /// The stage being played: a flat ground at y = 0 (the physics stand-in's), with players
-    /// spawning at the origin. Run.Start begins one, raising onServerStageBegin (the local player
-    /// hosts) and then onStageStartGlobal.
+    /// spawning at the origin. Run.Start and Run.AdvanceStage begin one, raising onServerStageBegin
+    /// (the local player hosts) and then onStageStartGlobal.
     /// </summary>
     public partial class Stage : MonoBehaviour
     {

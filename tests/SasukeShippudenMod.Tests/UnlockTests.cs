@@ -70,9 +70,9 @@ namespace SasukeShippudenMod.Tests
         }
 
         // The lobby's next run, ticked through the intro.
-        static CharacterBody NewRun(string command = "new_run")
+        static CharacterBody NewRun()
         {
-            Host.Submit(command);
+            Host.Submit("new_run");
             Game.Tick(4f);
             return Host.player;
         }
