@@ -145,6 +145,20 @@ public static partial class Host
         {
             if (machines || !(machine.state is Idle)) text.Append($" {machine.customName}:{machine.state?.GetType().Name}");
         }
+        // What the model's animator plays, layer by layer.
+        Animator animator = body.modelLocator && body.modelLocator.modelTransform ? body.modelLocator.modelTransform.GetComponent<Animator>() : null;
+        if (animator) text.Append(string.Concat(animator.playing.Select(layer => $" [{layer.Key}: {layer.Value}]")));
+        // A player's gold, the team's experience and the items held.
+        CharacterMaster master = body.master;
+        if (master && master.playerCharacterMasterController)
+        {
+            text.Append($", {master.money} gold, {TeamManager.instance.GetTeamExperience(master.teamIndex)} xp");
+            for (int i = 0; i < ItemCatalog.itemCount; i++)
+            {
+                int count = master.inventory.GetItemCount(ItemCatalog.GetItemDef((ItemIndex)i));
+                if (count > 0) text.Append($" {ItemCatalog.GetItemDef((ItemIndex)i).name}x{count}");
+            }
+        }
         return text.ToString();
     }
 

@@ -1,5 +1,6 @@
 // Stand-in for BepInEx's BepInEx.BaseUnityPlugin and its attributes: the plug-in base the loader creates, not the real library.
 using System;
+using System.IO;
 using System.Reflection;
 using BepInEx.Configuration;
 using BepInEx.Logging;
@@ -9,8 +10,8 @@ namespace BepInEx
 {
     /// <summary>
     /// A plug-in: the loader adds it to a GameObject, so its Awake runs. Logger is named after
-    /// the [BepInPlugin] name and Config is the plug-in's options (in memory here); both are
-    /// ready before Awake.
+    /// the [BepInPlugin] name and Config is the plug-in's options in BepInEx/config/&lt;GUID&gt;.cfg
+    /// (the BepInEx folder is in the working directory here); both are ready before Awake.
     /// </summary>
     public abstract class BaseUnityPlugin : MonoBehaviour
     {
@@ -22,7 +23,7 @@ namespace BepInEx
         {
             Info = GetType().GetCustomAttribute<BepInPlugin>();
             Logger = new ManualLogSource(Info != null ? Info.Name : GetType().Name);
-            Config = new ConfigFile();
+            Config = new ConfigFile(Path.Combine("BepInEx", "config", (Info != null ? Info.GUID : GetType().Name) + ".cfg"), true, Info);
         }
     }
 

@@ -1,4 +1,5 @@
 // Stand-in for BepInEx's BepInEx.Configuration.KeyboardShortcut: the members the mod calls, not the real library.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -46,6 +47,27 @@ namespace BepInEx.Configuration
         public override string ToString()
         {
             return string.Join(" + ", Modifiers.Select(key => key.ToString()).Concat(new[] { MainKey.ToString() }));
+        }
+
+        // As the config file holds it: the main key, then the modifiers ("X + LeftShift").
+        internal string Serialize()
+        {
+            return string.Join(" + ", new[] { MainKey }.Concat(Modifiers).Select(key => key.ToString()));
+        }
+
+        // A file's text back into a shortcut; false if a key has no such name.
+        internal static bool TryDeserialize(string text, out KeyboardShortcut shortcut)
+        {
+            shortcut = default;
+            List<KeyCode> keys = new List<KeyCode>();
+            foreach (string name in text.Split(new[] { '+', ' ' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                if (!Enum.TryParse(name, true, out KeyCode key)) return false;
+                keys.Add(key);
+            }
+            if (keys.Count == 0) return false;
+            shortcut = new KeyboardShortcut(keys[0], keys.Skip(1).ToArray());
+            return true;
         }
     }
 }

@@ -80,12 +80,24 @@ namespace EntityStates
             return model ? model.GetComponent<AimAnimator>() : null;
         }
 
-        // Animation is inert here: there are no clips to play.
-        public void PlayAnimation(string layerName, string animationStateName, string playbackRateParam, float duration, float transition = 0f) { }
+        // The state plays on that layer of the model's animator, which records it. The placeholder
+        // clips have no length to fit to a duration, so the rate parameter is left as it is.
+        public void PlayAnimation(string layerName, string animationStateName, string playbackRateParam, float duration, float transition = 0f)
+        {
+            Animator animator = GetModelAnimator();
+            if (animator) animator.PlayInFixedTime(animationStateName, animator.GetLayerIndex(layerName), 0f);
+        }
 
-        public void PlayCrossfade(string layerName, string animationStateName, float crossfadeDuration) { }
+        public void PlayCrossfade(string layerName, string animationStateName, float crossfadeDuration)
+        {
+            Animator animator = GetModelAnimator();
+            if (animator) animator.CrossFadeInFixedTime(animationStateName, crossfadeDuration, animator.GetLayerIndex(layerName));
+        }
 
-        public void PlayCrossfade(string layerName, string animationStateName, string playbackRateParam, float duration, float crossfadeDuration) { }
+        public void PlayCrossfade(string layerName, string animationStateName, string playbackRateParam, float duration, float crossfadeDuration)
+        {
+            PlayCrossfade(layerName, animationStateName, crossfadeDuration);
+        }
 
         public static void Destroy(Object obj, float t) => Object.Destroy(obj, t);
 

@@ -3,7 +3,8 @@ using UnityEngine;
 
 namespace RoR2.CharacterAI
 {
-    // One rule of a monster's AI. Inert data: no AI runs here.
+    // One rule of a monster's AI: when BaseAI may choose it, and what it then does. The defaults
+    // are the game's: no range limit, no override of the choice interval, no cap on choices.
     public partial class AISkillDriver : MonoBehaviour
     {
         public bool activationRequiresAimConfirmation;
@@ -12,18 +13,22 @@ namespace RoR2.CharacterAI
         public AimType aimType;
         public ButtonPressType buttonPressType;
         public string customName;
-        public float driverUpdateTimerOverride;
-        public float maxDistance;
-        public int maxTimesSelected;
+        public float driverUpdateTimerOverride = -1f;
+        public float maxDistance = float.PositiveInfinity;
+        public int maxTimesSelected = -1;
         public float minDistance;
-        public float moveInputScale;
+        public float moveInputScale = 1f;
         public MovementType movementType;
         public TargetType moveTargetType;
         public bool requireSkillReady;
         public bool selectionRequiresAimTarget;
         public bool selectionRequiresOnGround;
         public bool selectionRequiresTargetLoS;
-        public SkillSlot skillSlot;
+        public SkillSlot skillSlot = SkillSlot.None;
+
+        // How often BaseAI has chosen this driver afresh.
+        internal int timesSelected;
+
         public enum AimType
         {
             AtMoveTarget,

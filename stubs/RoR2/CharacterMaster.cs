@@ -5,13 +5,14 @@ using UnityEngine.Networking;
 namespace RoR2
 {
     /// <summary>
-    /// The mind behind a body: its body prefab, team and inventory (on the master's object).
+    /// The mind behind a body: its body prefab, team, money and inventory (on the master's object).
     /// SpawnBody puts a new body of bodyPrefab in the world, on the master's team and linked to it.
     /// </summary>
     public partial class CharacterMaster : NetworkBehaviour
     {
         public GameObject bodyPrefab;
         public TeamIndex teamIndex = TeamIndex.Neutral;
+        public uint money;
 
         private GameObject bodyInstanceObject;
 

@@ -12,7 +12,8 @@ namespace RoR2
 {
     /// <summary>
     /// Serves each game asset asked for by path as a plain object of its kind, made on the first
-    /// load and the same object afterwards. The kind comes from the path: a material; a body
+    /// load and the same object afterwards. The kind comes from the path: a material (with a
+    /// blank shader) or a blank shader, as the type asked for says; a body
     /// ("CharacterBodies/…", "…Body") with the usual body components; a master ("…Master") with
     /// CharacterMaster and BaseAI driving the matching body; a projectile ("…Projectile…",
     /// "…Fireball…") with the usual projectile components; any other prefab is an effect. Other
@@ -39,7 +40,8 @@ namespace RoR2
             if (string.IsNullOrEmpty(path)) return null;
             if (loaded.TryGetValue(path, out Object asset) && asset) return asset;
             string name = System.IO.Path.GetFileNameWithoutExtension(path);
-            if (type == typeof(Material)) asset = new Material((Shader)null);
+            if (type == typeof(Material)) asset = new Material();
+            else if (type == typeof(Shader)) asset = new Shader();
             else if (type == typeof(GameObject)) asset = Prefab(path, name);
             else return null;
             asset.name = name;

@@ -4,7 +4,9 @@ using RoR2;
 
 namespace RoR2
 {
+    // A table that drops a pickup when rolled (DeathRewards rolls a boss's).
     public partial class PickupDropTable : global::UnityEngine.ScriptableObject
     {
+        internal virtual Object GenerateDrop() => null;
     }
 }

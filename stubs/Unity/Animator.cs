@@ -5,16 +5,22 @@ using System.Linq;
 namespace UnityEngine
 {
     /// <summary>
-    /// Stores what is set and reads it back; nothing animates. There is no controller: it has no
-    /// layers (GetLayerIndex is -1 unless a stand-in put the name in layerIndices), no states
-    /// (HasState is false) and no parameters; the state last crossfaded to on a layer is its
-    /// current state.
+    /// Stores what is set and reads it back; nothing animates. Its controller is a placeholder
+    /// (the art is blank): it answers every layer asked for (GetLayerIndex gives each new name the
+    /// next index), has every state (HasState is true) and lists no parameters. It records what
+    /// plays: the state last played or crossfaded to on a layer is that layer's current state
+    /// (<see cref="playing"/>, by layer name).
     /// </summary>
     public partial class Animator : Behaviour
     {
         internal readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        internal readonly Dictionary<string, int> layerIndices = new Dictionary<string, int>();
+        readonly Dictionary<string, int> layerIndices = new Dictionary<string, int>();
         readonly Dictionary<int, string> currentStates = new Dictionary<int, string>();
+
+        // Host view: each layer that has played something, by name, with its current state.
+        public IEnumerable<KeyValuePair<string, string>> playing =>
+            layerIndices.Where(layer => currentStates.ContainsKey(layer.Value))
+                .Select(layer => new KeyValuePair<string, string>(layer.Key, currentStates[layer.Value]));
 
         public AnimatorControllerParameter[] parameters { get; set; } = new AnimatorControllerParameter[0];
 
@@ -22,9 +28,17 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) => floats[name] = value;
 
-        public int GetLayerIndex(string layerName) => layerIndices.TryGetValue(layerName, out int index) ? index : -1;
+        public int GetLayerIndex(string layerName)
+        {
+            if (!layerIndices.TryGetValue(layerName, out int index))
+            {
+                index = layerIndices.Count;
+                layerIndices[layerName] = index;
+            }
+            return index;
+        }
 
-        public bool HasState(int layerIndex, int stateID) => false;
+        public bool HasState(int layerIndex, int stateID) => true;
 
         public bool IsInTransition(int layerIndex) => false;
 

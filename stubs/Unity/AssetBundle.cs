@@ -12,7 +12,7 @@ namespace UnityEngine
     /// Animator and a ChildLocator, as the bundle's models have (the bundle can't tell a model from
     /// an effect; both are inert on an effect); a component type yields that component on such a
     /// prefab; a ScriptableObject type a new instance; anything else (Material, Sprite, Texture,
-    /// Mesh...) a new blank object.
+    /// Mesh...) a new blank object (a material with a blank shader).
     /// </summary>
     public partial class AssetBundle : Object
     {

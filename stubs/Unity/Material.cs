@@ -6,7 +6,8 @@ namespace UnityEngine
     /// <summary>
     /// Stores its shader and properties and reads them back; nothing is drawn. A placeholder
     /// material answers every property (HasProperty is true); one never set reads as its default.
-    /// color is "_Color" and mainTexture "_MainTex", as in Unity.
+    /// color is "_Color" and mainTexture "_MainTex", as in Unity. Every real material has a
+    /// shader, so a placeholder one carries a blank shader.
     /// </summary>
     public partial class Material : Object
     {
@@ -17,6 +18,7 @@ namespace UnityEngine
 
         internal Material()
         {
+            shader = new Shader();
         }
 
         public Material(Shader shader)

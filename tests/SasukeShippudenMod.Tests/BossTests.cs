@@ -294,7 +294,8 @@ namespace SasukeShippudenMod.Tests
         }
 
         // Job 35: he pays 120 × the run's difficulty in gold and experience and drops from the Sasuke
-        // table (both items); beaten, his clouds die with him and he leaves in a bolt at 3.9 s.
+        // table (both items): beaten, the player gets the gold, his team the experience and the
+        // player one of the items; his clouds die with him and he leaves in a bolt at 3.9 s.
         [Fact]
         public void BeatenRivalLeavesHisRewardsAndGoes()
         {
@@ -311,7 +312,11 @@ namespace SasukeShippudenMod.Tests
             PhaseTwo(boss);
             Host.Submit("ssboss_clouds 2");
             List<CharacterBody> clouds = SasukeBossClouds.Of(boss).ToList();
+            ulong experience = TeamManager.instance.GetTeamExperience(TeamIndex.Player);
             Host.Submit("ssboss_hurt 1");
+            Assert.Equal(rewards.goldReward, player.master.money);
+            Assert.Equal(experience + rewards.expReward, TeamManager.instance.GetTeamExperience(TeamIndex.Player));
+            Assert.Equal(1, player.inventory.GetItemCount(SasukeItems.sharingan) + player.inventory.GetItemCount(SasukeItems.wings));
             Assert.True(RunUntil<BossDeath>(boss, 0.1f));
             Assert.All(clouds, cloud => Assert.False(cloud && cloud.healthComponent.alive));
             Game.Tick(3.8f);
@@ -418,14 +423,15 @@ namespace SasukeShippudenMod.Tests
             Assert.Same(ally, brain.Target);
         }
 
-        // A target beyond 30 m for 1.2 s draws a leap that lands beside it: 4× in 7 m.
+        // A target beyond 30 m for 1.2 s draws a leap that lands beside it: 4× in 7 m. He walks
+        // toward it meanwhile, 13 m/s, so it starts 60 m off.
         [Fact]
         public void HeLeapsAfterAFarTarget()
         {
             CharacterBody player = Game.Fresh();
             CharacterBody boss = BossTests.Rival();
             Game.Tick(4.4f);
-            BossTests.Place(player, boss, 40f);
+            BossTests.Place(player, boss, 60f);
             Assert.False(BossTests.RunUntil<BossLeap>(boss, 1.15f));
             Assert.True(BossTests.RunUntil<BossLeap>(boss, 0.1f));
             Assert.True(BossTests.RunUntil<BossMain>(boss, 3f));

@@ -57,15 +57,22 @@ namespace SasukeShippudenMod.Tests
             Assert.True(SasukeBossMechanics.Cursed(boss));
         }
 
-        // Job 40: ssboss_lie keeps the take he lies in after a crash, and how far into it.
+        // Job 40: ssboss_lie sets the take he lies in after a crash: crashed by his wings, his model
+        // plays it once he is down.
         [Fact]
         public void SsbossLieKeepsHisLyingTake()
         {
             Game.Fresh();
+            CharacterBody boss = BossTests.Rival();
+            Game.Tick(4.4f);
+            BossTests.PhaseTwo(boss);
             try
             {
-                Host.Submit("ssboss_lie 0.25 Idle");
-                Assert.Contains("he lies at 0.25 of Idle", BossTests.Said("ssboss_lie"));
+                Assert.Contains("he lies at 0.25 of Idle", BossTests.Said("ssboss_lie 0.25 Idle"));
+                Host.Submit("ssboss_wing 0.06");
+                Game.Tick(1f);
+                Animator animator = boss.modelLocator.modelTransform.GetComponent<Animator>();
+                Assert.True(animator.GetCurrentAnimatorStateInfo(animator.GetLayerIndex("FullBody, Override")).IsName("Idle"));
             }
             finally
             {

@@ -301,27 +301,31 @@ namespace SasukeShippudenMod.Tests
             Assert.Equal(6f * 1.0125f, FormGauge.Of(player).value, 3);
         }
 
-        // Job 24: the "Cursed Seal / Form key" option defaults to X; rebound, the new key wakes the seal and X no longer does.
+        // Job 24: the "Cursed Seal / Form key" option is written to the plug-in's config file as X;
+        // edited there to F, F wakes the seal and X no longer does.
         [Fact]
-        public void FormKeyOptionDefaultsToXAndRebinds()
+        public void FormKeyIsReadFromTheConfigFile()
         {
             CharacterBody player = Game.Fresh();
-            ConfigEntry<KeyboardShortcut> option = Host.plugin.Config.Bind("Cursed Seal", "Form key", new KeyboardShortcut(KeyCode.None), "");
-            Assert.Equal(KeyCode.X, option.DefaultValue.MainKey);
+            string path = Host.plugin.Config.ConfigFilePath;
+            string defaults = File.ReadAllText(path);
+            Assert.Contains("Form key = X", defaults);
             FormGauge.Add(player, 50f);
-            option.Value = new KeyboardShortcut(KeyCode.Z);
+            File.WriteAllText(path, defaults.Replace("Form key = X", "Form key = F"));
             try
             {
-                KeyboardShortcut.Press(KeyCode.X);
+                Host.plugin.Config.Reload();
+                Host.Submit("key X");
                 Game.Tick(0.5f);
                 Assert.False(InForm(player));
-                KeyboardShortcut.Press(KeyCode.Z);
+                Host.Submit("key F");
                 Game.Tick(0.5f);
                 Assert.True(InForm(player));
             }
             finally
             {
-                option.Value = option.DefaultValue;
+                File.WriteAllText(path, defaults);
+                Host.plugin.Config.Reload();
             }
         }
 

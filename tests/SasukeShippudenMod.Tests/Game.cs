@@ -1,5 +1,6 @@
 // The one test helper: starts the plug-in once through the example's host, as the example does,
 // and gives each test a fresh run with no other bodies about.
+using System.IO;
 using System.Linq;
 using RoR2;
 using UnityEngine;
@@ -15,6 +16,16 @@ namespace SasukeShippudenMod.Tests
         // A new run with the survivor ticked through his intro; bodies left by earlier tests are gone.
         public static CharacterBody Fresh()
         {
+            if (!Host.plugin)
+            {
+                // The plug-in keeps its options in BepInEx/config under the working directory: the
+                // tests run in an emptied folder of their own, so they start from the defaults and
+                // never touch a user's file.
+                string folder = Path.Combine(System.AppContext.BaseDirectory, "game");
+                if (Directory.Exists(folder)) Directory.Delete(folder, true);
+                Directory.CreateDirectory(folder);
+                Directory.SetCurrentDirectory(folder);
+            }
             Host.Start();
             foreach (CharacterBody body in CharacterBody.readOnlyInstancesList.ToArray())
             {

@@ -35,6 +35,21 @@ namespace SasukeShippudenMod.Tests
             Assert.Equal(player.bodyIndex, sasuke.bodyIndex);
             Assert.Equal(TeamIndex.Monster, sasuke.teamComponent.teamIndex);
         }
+
+        // Spawned 12 m off, the monster Sasuke's AI takes his first driver that holds, Kirin, and
+        // his skills hit the player.
+        [Fact]
+        public void MonsterSasukeFightsThePlayerWithHisSkills()
+        {
+            CharacterBody player = Game.Fresh();
+            player.baseMaxHealth = 10000f;
+            player.RecalculateStats();
+            player.healthComponent.health = player.maxHealth;
+            CharacterBody sasuke = Host.SpawnEnemy(12f, "QuaneniaSasukeShippudenMonsterMaster");
+            Game.Tick(5f);
+            Assert.Equal(0, sasuke.skillLocator.special.stock);
+            Assert.True(player.healthComponent.health < player.maxHealth);
+        }
     }
 
     public class VoiceTests
