@@ -5,7 +5,7 @@ using UnityEngine.Networking;
 namespace RoR2
 {
     /// <summary>
-    /// The mind behind a body: its body prefab, team and inventory (on the master's object).
+    /// The mind behind a body: its body prefab, team, money and inventory (on the master's object).
     /// SpawnBody puts a new body of bodyPrefab in the world, on the master's team and linked to it,
     /// with the master's loadout when it has one (a player's).
     /// </summary>
@@ -14,6 +14,7 @@ namespace RoR2
         public GameObject bodyPrefab;
         public TeamIndex teamIndex = TeamIndex.Neutral;
         public Loadout loadout;
+        public uint money;
 
         private GameObject bodyInstanceObject;
 
