@@ -6,7 +6,8 @@ namespace KinematicCharacterController
 {
     /// <summary>
     /// The capsule and position of a character. The position is the object's transform;
-    /// ForceUnground keeps the character off the ground for a while, which CharacterMotor reads.
+    /// SetCapsuleDimensions sizes the body's CapsuleCollider too. ForceUnground keeps the
+    /// character off the ground for a while, which CharacterMotor reads.
     /// </summary>
     public partial class KinematicCharacterMotor : global::UnityEngine.MonoBehaviour
     {
@@ -42,6 +43,10 @@ namespace KinematicCharacterController
             CurrentCapsuleRadius = radius;
             CurrentCapsuleHeight = height;
             CurrentCapsuleYOffset = yOffset;
+            if (!Capsule) return;
+            Capsule.radius = radius;
+            Capsule.height = height;
+            Capsule.center = new Vector3(0f, yOffset, 0f);
         }
 
         public void SetPosition(Vector3 position, bool bypassInterpolation = true)

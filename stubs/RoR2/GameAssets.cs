@@ -13,8 +13,8 @@ namespace RoR2
     /// <summary>
     /// Serves each game asset asked for by path as a plain object of its kind, made on the first
     /// load and the same object afterwards. The kind comes from the path: a material; a body
-    /// ("CharacterBodies/…", "…Body") with the usual body components; a master ("…Master") with
-    /// CharacterMaster and BaseAI driving the matching body; a projectile ("…Projectile…",
+    /// ("CharacterBodies/…", "…Body") with the usual body components (a wisp flies); a master
+    /// ("…Master") with CharacterMaster and BaseAI driving the matching body; a projectile ("…Projectile…",
     /// "…Fireball…") with the usual projectile components; any other prefab is an effect. Other
     /// kinds of asset are not served (null). Prefabs are World prefabs: they get no messages.
     /// </summary>
@@ -61,9 +61,10 @@ namespace RoR2
             return World.CreatePrefab(name);
         }
 
-        // A body as the game's are built: stats, health, team, inputs, motor and direction, a
-        // model under its model base with a hurtbox, the "Body" and "Weapon" machines, four skill
-        // slots, death and stun handling. Bodies loaded after the catalogs are built join BodyCatalog.
+        // A body as the game's are built: stats, health, team, inputs, its capsule on the body
+        // layer, motor (a rigidbody for the wisps, which fly) and direction, a model under its
+        // model base with a hurtbox, the "Body" and "Weapon" machines, four skill slots, death and
+        // stun handling. Bodies loaded after the catalogs are built join BodyCatalog.
         private static GameObject Body(string name)
         {
             GameObject root = NewPrefab(name);
@@ -84,8 +85,21 @@ namespace RoR2
             health.body = body;
             root.AddComponent<TeamComponent>();
             root.AddComponent<InputBankTest>();
-            root.AddComponent<KinematicCharacterMotor>();
-            root.AddComponent<CharacterMotor>();
+            CapsuleCollider capsule = root.AddComponent<CapsuleCollider>();
+            root.layer = LayerIndex.body.intVal;
+            if (name.Contains("Wisp"))
+            {
+                capsule.radius = 0.5f;
+                capsule.height = 1f;
+                root.AddComponent<Rigidbody>();
+            }
+            else
+            {
+                KinematicCharacterMotor motor = root.AddComponent<KinematicCharacterMotor>();
+                motor.Capsule = capsule;
+                motor.SetCapsuleDimensions(0.5f, 1.82f, 0f);
+                root.AddComponent<CharacterMotor>();
+            }
             root.AddComponent<CharacterDirection>();
 
             GameObject modelBase = new GameObject("ModelBase");

@@ -21,6 +21,7 @@ namespace UnityEngine
         // The point of the collider nearest to position (position itself when inside).
         public Vector3 ClosestPoint(Vector3 position)
         {
+            if (this is BoxCollider box) return box.Nearest(position);
             if (!WorldShape(out Vector3 a, out Vector3 b, out float radius)) return position;
             Vector3 core = Physics.ClosestOnSegment(position, a, b);
             Vector3 away = position - core;

@@ -6,13 +6,14 @@ using System.Linq;
 namespace UnityEngine
 {
     /// <summary>
-    /// Queries against the colliders that exist: every enabled SphereCollider and CapsuleCollider
-    /// on a live object (World) whose layer is in the mask, plus a flat ground at y = 0 on the
+    /// Queries against the colliders that exist: every enabled SphereCollider, CapsuleCollider and
+    /// BoxCollider on a live object (World) whose layer is in the mask, plus a flat ground at y = 0 on the
     /// game's "World" layer (11), which only masks holding that layer see. The ground is
     /// one-sided: it stops what comes from above. As in Unity, triggers are skipped when asked to
     /// Ignore them, and a cast or ray does not report a collider it starts inside (SphereCastAll
     /// reports those at distance 0, point zero, normal against the sweep). Nothing moves here:
-    /// gravity is only read, and is the game's (0, -30, 0).
+    /// gravity is only read, and is the game's (0, -30, 0); Penetration tells the character motor
+    /// how to push a capsule back out of a collider.
     /// </summary>
     public partial class Physics
     {
@@ -88,6 +89,11 @@ namespace UnityEngine
             if (InMask(layerMask, groundLayer) && Mathf.Min(point0.y, point1.y) - radius <= 0f) found.Add(ground);
             foreach (Collider c in Colliders(layerMask, queryTriggerInteraction))
             {
+                if (c is BoxCollider box)
+                {
+                    if ((BoxSegment(box, point0, point1, out Vector3 on) - on).magnitude <= radius) found.Add(c);
+                    continue;
+                }
                 c.WorldShape(out Vector3 a, out Vector3 b, out float r);
                 if (SegmentDistance(point0, point1, a, b) <= r + radius) found.Add(c);
             }
@@ -109,7 +115,7 @@ namespace UnityEngine
             {
                 if (!c.enabled || !c.gameObject.activeInHierarchy || !InMask(mask, c.gameObject.layer)) continue;
                 if (c.isTrigger && q == QueryTriggerInteraction.Ignore) continue;
-                if (!c.WorldShape(out _, out _, out _)) continue;
+                if (!(c is BoxCollider) && !c.WorldShape(out _, out _, out _)) continue;
                 yield return c;
             }
         }
@@ -140,6 +146,15 @@ namespace UnityEngine
 
             foreach (Collider c in Colliders(mask, q))
             {
+                if (c is BoxCollider box)
+                {
+                    if ((origin - box.Nearest(origin)).magnitude <= radius)
+                    {
+                        if (startOverlaps) hits.Add(new RaycastHit { collider = c, distance = 0f, point = Vector3.zero, normal = -dir });
+                    }
+                    else if (BoxCast(box, origin, radius, dir, maxDistance, out RaycastHit boxHit)) hits.Add(boxHit);
+                    continue;
+                }
                 c.WorldShape(out Vector3 a, out Vector3 b, out float r);
                 float reach = r + radius;
                 if ((origin - ClosestOnSegment(origin, a, b)).magnitude <= reach)
@@ -155,6 +170,108 @@ namespace UnityEngine
                 hits.Add(new RaycastHit { collider = c, distance = t, point = core + normal * r, normal = normal });
             }
             return hits.OrderBy(h => h.distance).ToList();
+        }
+
+        // A sphere (a ray when radius is 0) swept from outside the box: the box grown by the
+        // radius gives where to start, then the sphere is stepped on by its gap to the box.
+        static bool BoxCast(BoxCollider box, Vector3 origin, float radius, Vector3 dir, float maxDistance, out RaycastHit hit)
+        {
+            hit = default;
+            box.Frame(out Vector3 middle, out Quaternion turn, out Vector3 half);
+            Quaternion back = Quaternion.Inverse(turn);
+            Vector3 o = back * (origin - middle);
+            Vector3 d = back * dir;
+            float enter = float.NegativeInfinity, leave = float.PositiveInfinity;
+            int axis = 0;
+            for (int i = 0; i < 3; i++)
+            {
+                float h = half[i] + radius;
+                if (Math.Abs(d[i]) < 1e-8f)
+                {
+                    if (Math.Abs(o[i]) > h) return false;
+                    continue;
+                }
+                float t1 = (-h - o[i]) / d[i];
+                float t2 = (h - o[i]) / d[i];
+                if (t1 > t2)
+                {
+                    float swap = t1;
+                    t1 = t2;
+                    t2 = swap;
+                }
+                if (t1 > enter)
+                {
+                    enter = t1;
+                    axis = i;
+                }
+                leave = Math.Min(leave, t2);
+            }
+            if (enter > leave || leave < 0f) return false;
+            float t = Math.Max(enter, 0f);
+            for (int n = 0; n < 32; n++)
+            {
+                if (t > maxDistance || t > leave) return false;
+                Vector3 at = origin + dir * t;
+                Vector3 onBox = box.Nearest(at);
+                float gap = (at - onBox).magnitude - radius;
+                if (gap < 1e-4f)
+                {
+                    Vector3 face = Vector3.zero;
+                    face[axis] = d[axis] > 0f ? -1f : 1f;
+                    Vector3 normal = radius > 0f ? (at - onBox).normalized : turn * face;
+                    hit = new RaycastHit { collider = box, distance = t, point = onBox, normal = normal };
+                    return true;
+                }
+                t += gap;
+            }
+            return false;
+        }
+
+        // The point of the box nearest to the segment a–b (onSegment: the segment's nearest),
+        // found by projecting from one onto the other in turn.
+        static Vector3 BoxSegment(BoxCollider box, Vector3 a, Vector3 b, out Vector3 onSegment)
+        {
+            onSegment = (a + b) * 0.5f;
+            Vector3 onBox = box.Nearest(onSegment);
+            for (int i = 0; i < 16; i++)
+            {
+                onSegment = ClosestOnSegment(onBox, a, b);
+                Vector3 next = box.Nearest(onSegment);
+                if ((next - onBox).sqrMagnitude < 1e-10f) break;
+                onBox = next;
+            }
+            return onBox;
+        }
+
+        // How deep the capsule a–b of the given radius sinks into the collider, and the way out
+        // (false when it does not, or when the cores cross and no way out can be told).
+        internal static bool Penetration(Vector3 a, Vector3 b, float radius, Collider c, out Vector3 direction, out float distance)
+        {
+            direction = Vector3.zero;
+            distance = 0f;
+            Vector3 mine, theirs;
+            float reach = radius;
+            if (c is BoxCollider box)
+            {
+                theirs = BoxSegment(box, a, b, out mine);
+                if ((mine - theirs).sqrMagnitude < 1e-10f)
+                {
+                    direction = box.Face(mine, out float deep);
+                    distance = radius + deep;
+                    return true;
+                }
+            }
+            else if (c.WorldShape(out Vector3 ca, out Vector3 cb, out float r))
+            {
+                Closest(a, b, ca, cb, out mine, out theirs);
+                reach += r;
+                if ((mine - theirs).sqrMagnitude < 1e-10f) return false;
+            }
+            else return false;
+            Vector3 gap = mine - theirs;
+            direction = gap.normalized;
+            distance = reach - gap.magnitude;
+            return distance > 0f;
         }
 
         internal static Vector3 ClosestOnSegment(Vector3 p, Vector3 a, Vector3 b)
@@ -212,6 +329,13 @@ namespace UnityEngine
         // The shortest distance between the segments p1–q1 and p2–q2.
         static float SegmentDistance(Vector3 p1, Vector3 q1, Vector3 p2, Vector3 q2)
         {
+            Closest(p1, q1, p2, q2, out Vector3 c1, out Vector3 c2);
+            return (c1 - c2).magnitude;
+        }
+
+        // The nearest points of the segments p1–q1 (c1) and p2–q2 (c2).
+        static void Closest(Vector3 p1, Vector3 q1, Vector3 p2, Vector3 q2, out Vector3 c1, out Vector3 c2)
+        {
             Vector3 d1 = q1 - p1;
             Vector3 d2 = q2 - p2;
             Vector3 r = p1 - p2;
@@ -221,7 +345,12 @@ namespace UnityEngine
             float s;
             float t;
             const float eps = 1e-10f;
-            if (a <= eps && e <= eps) return r.magnitude;
+            if (a <= eps && e <= eps)
+            {
+                c1 = p1;
+                c2 = p2;
+                return;
+            }
             if (a <= eps)
             {
                 s = 0f;
@@ -253,7 +382,8 @@ namespace UnityEngine
                     }
                 }
             }
-            return ((p1 + d1 * s) - (p2 + d2 * t)).magnitude;
+            c1 = p1 + d1 * s;
+            c2 = p2 + d2 * t;
         }
     }
 }

@@ -175,6 +175,8 @@ namespace SasukeShippudenMod.Tests
         {
             CharacterBody player = Game.Fresh();
             CharacterBody enemy = Sturdy(4f);
+            // Beside the rush's line, so the rush passes it and its end burst does not mark it again.
+            enemy.transform.position += Vector3.right * 1.5f;
             player.inputBank.Hold("utility", 0f);
             Game.Tick(0.3f);
             Assert.True(Kizuna.Check("SasukeShippuden.Electrified", enemy));

@@ -158,6 +158,8 @@ namespace SasukeShippudenMod.Tests
         {
             CharacterBody player = Transformed();
             CharacterBody enemy = Sturdy(Game.Enemy(3f));
+            // Beside his line: a body in it would block the dash.
+            enemy.transform.position += Vector3.right * 1.5f;
             Vector3 start = player.transform.position;
             player.inputBank.Hold("utility", 0f);
             Game.Tick(0.1f);

@@ -104,21 +104,18 @@ namespace SasukeShippudenMod.Tests
             }
         }
 
-        // Job 5: five presses run the four Kusanagi blows and the Chidori-tō thrust, each window at its coefficient.
+        // Job 5: five presses run the four Kusanagi blows and the Chidori-tō thrust, each window at
+        // its coefficient, all on a lone Lemurian 3 m ahead: his lunges stop at its body.
         [Fact]
         public void PrimaryComboRunsFourBlowsAndTheThrust()
         {
             CharacterBody player = Game.Fresh();
-            CharacterBody near = Tough(3f);
-            // Stand-in bodies don't collide, so the thrust's 6 m lunge carries him past the near
-            // enemy; this one stands where the lance reaches.
-            CharacterBody far = Tough(12f);
+            CharacterBody enemy = Game.Enemy(3f);
             Util.playedSounds.Clear();
             using (Hits hits = new Hits())
             {
                 Swing(player, 5);
-                Assert.Equal(Damage(1.6, 1, 1, 0.7, 0.7, 1.3, 1.8), hits.On(near, 1f));
-                Assert.Equal(Damage(4.5), hits.On(far, 1f));
+                Assert.Equal(Damage(1.6, 1, 1, 0.7, 0.7, 1.3, 1.8, 4.5), hits.On(enemy, 1f));
             }
             // A swing sound for each window of the four blows: 1 + 2 + 3 + 1.
             Assert.Equal(7, Util.playedSounds.Count(s => SasukeSfx.KusanagiSwing.Contains(s)));
@@ -223,7 +220,9 @@ namespace SasukeShippudenMod.Tests
         public void ChidoriRushesThroughAnEnemyAndBursts()
         {
             CharacterBody player = Game.Fresh();
+            // Beside his line: a body in it would stop him.
             CharacterBody crossed = Tough(10f);
+            crossed.transform.position += Vector3.right * 1.5f;
             // Past the rush's reach, inside the 4 m burst.
             CharacterBody atEnd = Tough(24f);
             using (Hits hits = new Hits())
@@ -533,9 +532,10 @@ namespace SasukeShippudenMod.Tests
         public void ChainKeepsTheSkillSlotOfTheHit()
         {
             CharacterBody player = Game.Fresh();
-            KitTests.Tough(10f);
+            // Beside his line: a body in it would stop him, and the burst on it would chain again.
+            KitTests.Tough(10f).transform.position += Vector3.right * 1.5f;
             CharacterBody aside = KitTests.Tough(10f);
-            aside.transform.position += Vector3.right * 6f;
+            aside.transform.position += Vector3.right * 7.5f;
             using (Hits hits = new Hits())
             {
                 player.inputBank.Hold("utility", 0f);
