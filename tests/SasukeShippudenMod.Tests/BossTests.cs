@@ -34,13 +34,14 @@ namespace SasukeShippudenMod.Tests
             player.healthComponent.health = player.maxHealth;
         }
 
-        // The player on the ground the given metres from the rival, on the side he stood.
+        // The player on the ground the given metres from the rival, on the side he stood: on the
+        // arena's floor within its rim, in the river past it.
         internal static void Place(CharacterBody player, CharacterBody boss, float metres)
         {
             Vector3 under = new Vector3(boss.footPosition.x, 0f, boss.footPosition.z);
             Vector3 away = player.footPosition - under;
             away.y = 0f;
-            TeleportHelper.TeleportBody(player, under + away.normalized * metres);
+            TeleportHelper.TeleportBody(player, Kizuna.Ground(under + away.normalized * metres, 100f, 1f));
         }
 
         // Steps until the rival's Body machine runs a T, at most the given seconds; false if it never did.
@@ -181,18 +182,31 @@ namespace SasukeShippudenMod.Tests
             Assert.All(clouds, cloud => Assert.False(cloud && cloud.healthComponent.alive));
         }
 
-        // His River, in the arena KizunaMod holds the fight in: he lands in the water and three pulses, 2× each,
-        // strike the player standing in the river.
+        // His River, in the arena KizunaMod holds the fight in: with the player on the arena's floor he
+        // strikes the ground under himself and no pulse reaches the player; with the player walked off
+        // the floor's rim into the river below, he lands in the water and three pulses, 2× each, strike him.
         [Fact]
         public void RiverPulsesStrikeThePlayerInTheArenasRiver()
         {
             CharacterBody player = Game.Fresh();
+            Sturdy(player);
             CharacterBody boss = Rival();
             Game.Tick(4.4f);
             Host.Submit("ssboss_pattern River");
             Assert.True(RunUntil<BossRiver>(boss, 0.1f));
             Game.Tick(5.5f);
-            Assert.Equal(120f - 3f * Dealt(2f), player.healthComponent.health, 3);
+            Assert.Equal(player.maxHealth, player.healthComponent.health);
+
+            // 20 m from the arena's centre, 10 m from its rim behind him.
+            Host.Submit("move 0 0 -1");
+            Game.Tick(2.2f);
+            Host.Submit("move 0 0 0");
+            Assert.False(KizunaArena.current.OnFloor(player.footPosition, 0f));
+            Host.Submit("ssboss_pattern River");
+            Assert.True(RunUntil<BossRiver>(boss, 0.1f));
+            float before = player.healthComponent.health;
+            Game.Tick(5.5f);
+            Assert.Equal(before - 3f * Dealt(2f), player.healthComponent.health, 3);
         }
 
         // Job 31: the seal's bar fills over 45 s (his guard bar); full, it gives Level One for 8 s, then
