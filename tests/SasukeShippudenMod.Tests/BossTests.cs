@@ -199,13 +199,13 @@ namespace SasukeShippudenMod.Tests
 
             // 20 m from the arena's centre, 10 m from its rim behind him.
             Host.Submit("move 0 0 -1");
-            Game.Tick(2.2f);
+            Game.Tick(2.5f);
             Host.Submit("move 0 0 0");
             Assert.False(KizunaArena.current.OnFloor(player.footPosition, 0f));
             Host.Submit("ssboss_pattern River");
             Assert.True(RunUntil<BossRiver>(boss, 0.1f));
             float before = player.healthComponent.health;
-            Game.Tick(5.5f);
+            Game.Tick(5.6f);
             Assert.Equal(before - 3f * Dealt(2f), player.healthComponent.health, 3);
         }
 
