@@ -6,12 +6,12 @@ namespace UnityEngine
     // Bytes 0-255; converts to and from Color (0-1) both ways, as in Unity.
     public partial struct Color32
     {
-        public byte r;
-        public byte g;
-        public byte b;
-        public byte a;
+        private byte r;
+        private byte g;
+        private byte b;
+        private byte a;
 
-        public Color32(byte r, byte g, byte b, byte a)
+        private Color32(byte r, byte g, byte b, byte a)
         {
             this.r = r;
             this.g = g;
@@ -24,7 +24,5 @@ namespace UnityEngine
         public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
 
         static byte ToByte(float f) => (byte)Math.Round(Mathf.Clamp01(f) * 255f);
-
-        public override string ToString() => "RGBA(" + r + ", " + g + ", " + b + ", " + a + ")";
     }
 }

@@ -4,8 +4,8 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     /// <summary>
-    /// Stores its shader and properties and reads them back; nothing is drawn. A placeholder
-    /// material answers every property (HasProperty is true); one never set reads as its default.
+    /// Stores its shader and properties and reads them back; nothing is drawn. It has a property
+    /// once one of that name is set (a placeholder has none); one never set reads as its default.
     /// color is "_Color" and mainTexture "_MainTex", as in Unity. Every real material has a
     /// shader, so a placeholder one carries a blank shader.
     /// </summary>
@@ -53,7 +53,7 @@ namespace UnityEngine
             set => SetTexture("_MainTex", value);
         }
 
-        public bool HasProperty(string name) => true;
+        public bool HasProperty(string name) => colors.ContainsKey(name) || floats.ContainsKey(name) || vectors.ContainsKey(name) || textures.ContainsKey(name);
 
         public void SetColor(string name, Color value) => colors[name] = value;
 
@@ -61,11 +61,7 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) => floats[name] = value;
 
-        public float GetFloat(string name) => floats.TryGetValue(name, out float value) ? value : 0f;
-
         public void SetVector(string name, Vector4 value) => vectors[name] = value;
-
-        public Vector4 GetVector(string name) => vectors.TryGetValue(name, out Vector4 value) ? value : default;
 
         public void SetTexture(string name, Texture value) => textures[name] = value;
 

@@ -15,14 +15,6 @@ namespace UnityEngine
 
         public void SetColor(int nameID, Color value) => colors[nameID] = value;
 
-        public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
-
-        public Color GetColor(int nameID) => colors.TryGetValue(nameID, out Color value) ? value : default;
-
         public void SetFloat(int nameID, float value) => floats[nameID] = value;
-
-        public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
-
-        public float GetFloat(int nameID) => floats.TryGetValue(nameID, out float value) ? value : 0f;
     }
 }

@@ -9,28 +9,18 @@ namespace UnityEngine
         public const float PI = (float)Math.PI;
         public const float Deg2Rad = PI * 2f / 360f;
         public const float Rad2Deg = 1f / Deg2Rad;
-        public const float Infinity = float.PositiveInfinity;
-        public const float NegativeInfinity = float.NegativeInfinity;
-        public static readonly float Epsilon = float.Epsilon;
+        internal const float Infinity = float.PositiveInfinity;
+        internal const float Epsilon = float.Epsilon;
 
         public static float Abs(float f) => Math.Abs(f);
-        public static int Abs(int value) => Math.Abs(value);
         public static float Sin(float f) => (float)Math.Sin(f);
         public static float Cos(float f) => (float)Math.Cos(f);
-        public static float Tan(float f) => (float)Math.Tan(f);
         public static float Asin(float f) => (float)Math.Asin(f);
-        public static float Acos(float f) => (float)Math.Acos(f);
-        public static float Atan(float f) => (float)Math.Atan(f);
         public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
         public static float Sqrt(float f) => (float)Math.Sqrt(f);
         public static float Pow(float f, float p) => (float)Math.Pow(f, p);
         public static float Exp(float power) => (float)Math.Exp(power);
-        public static float Log(float f) => (float)Math.Log(f);
-        public static float Log(float f, float p) => (float)Math.Log(f, p);
-        public static float Log10(float f) => (float)Math.Log10(f);
         public static float Floor(float f) => (float)Math.Floor(f);
-        public static float Ceil(float f) => (float)Math.Ceiling(f);
-        public static float Round(float f) => (float)Math.Round(f);
         public static int FloorToInt(float f) => (int)Math.Floor(f);
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);
         // Math.Round's default is round half to even, as Unity's.
@@ -42,35 +32,12 @@ namespace UnityEngine
         public static float Max(float a, float b) => a > b ? a : b;
         public static int Max(int a, int b) => a > b ? a : b;
 
-        public static float Min(params float[] values)
-        {
-            if (values.Length == 0) return 0f;
-            float m = values[0];
-            for (int i = 1; i < values.Length; i++) m = Math.Min(m, values[i]);
-            return m;
-        }
-
-        public static float Max(params float[] values)
-        {
-            if (values.Length == 0) return 0f;
-            float m = values[0];
-            for (int i = 1; i < values.Length; i++) m = Math.Max(m, values[i]);
-            return m;
-        }
-
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
         public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
         public static float Clamp01(float value) => value < 0f ? 0f : value > 1f ? 1f : value;
 
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-        public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
-
-        public static float LerpAngle(float a, float b, float t)
-        {
-            float d = Repeat(b - a, 360f);
-            if (d > 180f) d -= 360f;
-            return a + d * Clamp01(t);
-        }
+        internal static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
 
         public static float InverseLerp(float a, float b, float value) => a != b ? Clamp01((value - a) / (b - a)) : 0f;
 
@@ -96,12 +63,6 @@ namespace UnityEngine
 
         public static float Repeat(float t, float length) => Clamp(t - (float)Math.Floor(t / length) * length, 0f, length);
 
-        public static float PingPong(float t, float length)
-        {
-            t = Repeat(t, length * 2f);
-            return length - Math.Abs(t - length);
-        }
-
         public static float SmoothStep(float from, float to, float t)
         {
             t = Clamp01(t);
@@ -109,60 +70,7 @@ namespace UnityEngine
             return to * t + from * (1f - t);
         }
 
-        public static bool Approximately(float a, float b) => Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
-
-        // Improved Perlin noise on the plane, about 0 to 1 (0.5 on whole coordinates).
-        public static float PerlinNoise(float x, float y)
-        {
-            int xi = (int)Math.Floor(x) & 255;
-            int yi = (int)Math.Floor(y) & 255;
-            float xf = x - (float)Math.Floor(x);
-            float yf = y - (float)Math.Floor(y);
-            float u = Fade(xf);
-            float v = Fade(yf);
-            int aa = Perm[Perm[xi] + yi];
-            int ab = Perm[Perm[xi] + yi + 1];
-            int ba = Perm[Perm[xi + 1] + yi];
-            int bb = Perm[Perm[xi + 1] + yi + 1];
-            float x1 = LerpUnclamped(Grad(aa, xf, yf), Grad(ba, xf - 1f, yf), u);
-            float x2 = LerpUnclamped(Grad(ab, xf, yf - 1f), Grad(bb, xf - 1f, yf - 1f), u);
-            return Clamp01((LerpUnclamped(x1, x2, v) + 1f) * 0.5f);
-        }
-
-        static float Fade(float t) => t * t * t * (t * (t * 6f - 15f) + 10f);
-
-        static float Grad(int hash, float x, float y)
-        {
-            switch (hash & 7)
-            {
-                case 0: return x + y;
-                case 1: return -x + y;
-                case 2: return x - y;
-                case 3: return -x - y;
-                case 4: return x;
-                case 5: return -x;
-                case 6: return y;
-                default: return -y;
-            }
-        }
-
-        static readonly int[] Perm = BuildPermutation();
-
-        static int[] BuildPermutation()
-        {
-            int[] p = new int[512];
-            var random = new System.Random(1337);
-            int[] basis = new int[256];
-            for (int i = 0; i < 256; i++) basis[i] = i;
-            for (int i = 255; i > 0; i--)
-            {
-                int j = random.Next(i + 1);
-                int t = basis[i];
-                basis[i] = basis[j];
-                basis[j] = t;
-            }
-            for (int i = 0; i < 512; i++) p[i] = basis[i & 255];
-            return p;
-        }
+        // A smooth wobble between 0 and 1 over the plane: enough for the mod's flickering lights.
+        public static float PerlinNoise(float x, float y) => 0.5f + 0.25f * (float)(Math.Sin(1.7 * x + 2.3 * y) + Math.Sin(3.1 * x - 1.3 * y));
     }
 }

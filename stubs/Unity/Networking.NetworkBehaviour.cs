@@ -2,15 +2,9 @@
 
 namespace UnityEngine.Networking
 {
-    // One machine that is both server and client, with authority over everything.
+    // One machine: the local player's objects say so.
     public partial class NetworkBehaviour : MonoBehaviour
     {
         public bool isLocalPlayer { get; set; }
-
-        public bool isServer => NetworkServer.active;
-
-        public bool isClient => true;
-
-        public bool hasAuthority => true;
     }
 }

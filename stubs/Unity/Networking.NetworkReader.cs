@@ -4,35 +4,27 @@ using System.Text;
 
 namespace UnityEngine.Networking
 {
-    // Reads back, in order, what a NetworkWriter wrote.
+    // Reads back, in order, what a NetworkWriter wrote. Nothing here sends a state to another
+    // machine, so nothing calls the mod's OnSerialize and OnDeserialize; the pair stays usable.
     public partial class NetworkReader
     {
         readonly BinaryReader reader;
 
-        public NetworkReader(byte[] buffer)
+        internal NetworkReader(NetworkWriter writer)
         {
-            reader = new BinaryReader(new MemoryStream(buffer), Encoding.UTF8);
-        }
-
-        public NetworkReader(NetworkWriter writer) : this(writer.ToArray())
-        {
+            writer.writer.Flush();
+            reader = new BinaryReader(new MemoryStream(((MemoryStream)writer.writer.BaseStream).ToArray()), Encoding.UTF8);
         }
 
         public bool ReadBoolean() => reader.ReadBoolean();
 
-        public byte ReadByte() => reader.ReadByte();
-
         public int ReadInt32() => reader.ReadInt32();
-
-        public uint ReadUInt32() => reader.ReadUInt32();
 
         public float ReadSingle() => reader.ReadSingle();
 
         public string ReadString() => reader.ReadBoolean() ? reader.ReadString() : null;
 
         public Vector3 ReadVector3() => new Vector3(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
-
-        public Quaternion ReadQuaternion() => new Quaternion(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
 
         // The object of that id, if it still exists.
         public GameObject ReadGameObject()

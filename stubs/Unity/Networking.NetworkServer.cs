@@ -6,10 +6,5 @@ namespace UnityEngine.Networking
     public partial class NetworkServer
     {
         public static bool active { get; set; } = true;
-
-        // Nothing to send anywhere: the object is already in the one world.
-        public static void Spawn(GameObject obj)
-        {
-        }
     }
 }

@@ -8,29 +8,11 @@ namespace UnityEngine.Networking
     // GameObject goes as its instance id (0 for none).
     public partial class NetworkWriter
     {
-        readonly MemoryStream stream = new MemoryStream();
-        readonly BinaryWriter writer;
-
-        public NetworkWriter()
-        {
-            writer = new BinaryWriter(stream, Encoding.UTF8);
-        }
-
-        public short Position => (short)stream.Position;
-
-        public byte[] ToArray()
-        {
-            writer.Flush();
-            return stream.ToArray();
-        }
+        internal readonly BinaryWriter writer = new BinaryWriter(new MemoryStream(), Encoding.UTF8);
 
         public void Write(bool value) => writer.Write(value);
 
-        public void Write(byte value) => writer.Write(value);
-
         public void Write(int value) => writer.Write(value);
-
-        public void Write(uint value) => writer.Write(value);
 
         public void Write(float value) => writer.Write(value);
 
@@ -45,14 +27,6 @@ namespace UnityEngine.Networking
             writer.Write(value.x);
             writer.Write(value.y);
             writer.Write(value.z);
-        }
-
-        public void Write(Quaternion value)
-        {
-            writer.Write(value.x);
-            writer.Write(value.y);
-            writer.Write(value.z);
-            writer.Write(value.w);
         }
 
         public void Write(GameObject value) => writer.Write(value ? value.GetInstanceID() : 0);

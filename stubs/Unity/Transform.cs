@@ -1,4 +1,5 @@
 // Stand-in for Unity's UnityEngine.Transform: the members the mod calls, not the real library.
+// childCount is read outside the stand-ins only by the tests, to see what hangs on a partner's blade.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -40,12 +41,6 @@ namespace UnityEngine
             set => localScaleValue = value;
         }
 
-        public Vector3 localEulerAngles
-        {
-            get => localRotationValue.eulerAngles;
-            set => localRotationValue = Quaternion.Euler(value);
-        }
-
         public Vector3 position
         {
             get => parentValue is null ? localPositionValue : parentValue.TransformPoint(localPositionValue);
@@ -58,12 +53,6 @@ namespace UnityEngine
             set => localRotationValue = (parentValue is null ? value : Quaternion.Inverse(parentValue.rotation) * value).normalized;
         }
 
-        public Vector3 eulerAngles
-        {
-            get => rotation.eulerAngles;
-            set => rotation = Quaternion.Euler(value);
-        }
-
         public Vector3 lossyScale => parentValue is null ? localScaleValue : Vector3.Scale(parentValue.lossyScale, localScaleValue);
 
         public Vector3 forward
@@ -72,19 +61,7 @@ namespace UnityEngine
             set => rotation = Quaternion.LookRotation(value);
         }
 
-        public Vector3 right
-        {
-            get => rotation * Vector3.right;
-            set => rotation = Quaternion.FromToRotation(Vector3.right, value);
-        }
-
-        public Vector3 up
-        {
-            get => rotation * Vector3.up;
-            set => rotation = Quaternion.FromToRotation(Vector3.up, value);
-        }
-
-        public Matrix4x4 localToWorldMatrix
+        internal Matrix4x4 localToWorldMatrix
         {
             get
             {
@@ -99,14 +76,6 @@ namespace UnityEngine
 
         public Vector3 InverseTransformPoint(Vector3 position) => worldToLocalMatrix.MultiplyPoint3x4(position);
 
-        public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-
-        public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
-
-        public Vector3 TransformVector(Vector3 vector) => localToWorldMatrix.MultiplyVector(vector);
-
-        public Vector3 InverseTransformVector(Vector3 vector) => worldToLocalMatrix.MultiplyVector(vector);
-
         public void GetPositionAndRotation(out Vector3 position, out Quaternion rotation)
         {
             position = this.position;
@@ -119,62 +88,19 @@ namespace UnityEngine
             this.rotation = rotation;
         }
 
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self)
-        {
-            position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-        }
-
+        // The mod turns transforms in their own space only.
         public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
         {
-            Quaternion turn = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) localRotation = localRotationValue * turn;
-            else rotation = turn * rotation;
+            localRotation = localRotationValue * Quaternion.Euler(eulers);
         }
 
         public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self) => Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
-
-        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
-        {
-            if (relativeTo == Space.Self) localRotation = localRotationValue * Quaternion.AngleAxis(angle, axis);
-            else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-        }
-
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion turn = Quaternion.AngleAxis(angle, axis);
-            position = point + turn * (position - point);
-            rotation = turn * rotation;
-        }
-
-        public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-
-        public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
-
-        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
-
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-        {
-            Vector3 direction = worldPosition - position;
-            if (direction.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(direction, worldUp);
-        }
 
         public Transform parent
         {
             get => parentValue;
             set => SetParent(value, true);
         }
-
-        public Transform root
-        {
-            get
-            {
-                Transform t = this;
-                while (!(t.parentValue is null)) t = t.parentValue;
-                return t;
-            }
-        }
-
-        public void SetParent(Transform parent) => SetParent(parent, true);
 
         // worldPositionStays keeps the world position, rotation and scale; otherwise the local
         // values stay and the world ones follow the new parent.
@@ -209,7 +135,7 @@ namespace UnityEngine
 
         public int childCount => children.Count;
 
-        public Transform GetChild(int index) => children[index];
+        internal Transform GetChild(int index) => children[index];
 
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
@@ -222,10 +148,6 @@ namespace UnityEngine
             siblings.Remove(this);
             siblings.Insert(Mathf.Clamp(index, 0, siblings.Count), this);
         }
-
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
         // True for the transform itself too, as in Unity.
         public bool IsChildOf(Transform parent)
