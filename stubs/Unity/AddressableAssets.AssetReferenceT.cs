@@ -2,14 +2,11 @@
 
 namespace UnityEngine.AddressableAssets
 {
-    // A reference to an asset by its address, stored only.
+    // A reference to an asset by its address; the mod only blanks one, so nothing is kept.
     public partial class AssetReferenceT<T>
     {
         public AssetReferenceT(string guid)
         {
-            AssetGUID = guid;
         }
-
-        public string AssetGUID { get; }
     }
 }

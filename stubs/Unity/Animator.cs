@@ -50,9 +50,7 @@ namespace UnityEngine
 
         public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer) => currentStates[layer] = stateName;
 
-        public void PlayInFixedTime(string stateName, int layer, float fixedTime) => currentStates[layer] = stateName;
-
-        public void Play(string stateName, int layer) => currentStates[layer] = stateName;
+        internal void PlayInFixedTime(string stateName, int layer, float fixedTime) => currentStates[layer] = stateName;
 
         // Unity hashes names with CRC32; any stable hash does here.
         public static int StringToHash(string name)

@@ -37,17 +37,13 @@ namespace UnityEngine
 
         public T LoadAsset<T>(string name) where T : Object => (T)LoadAsset(name, typeof(T));
 
-        public Object LoadAsset(string name, Type type)
+        private Object LoadAsset(string name, Type type)
         {
             string key = type.FullName + ":" + name;
             if (assets.TryGetValue(key, out Object asset) && asset) return asset;
             asset = Placeholder(name, type);
             assets[key] = asset;
             return asset;
-        }
-
-        public void Unload(bool unloadAllLoadedObjects)
-        {
         }
 
         static Object Placeholder(string name, Type type)

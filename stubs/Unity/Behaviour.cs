@@ -17,7 +17,5 @@ namespace UnityEngine
                 World.Refresh(this);
             }
         }
-
-        public bool isActiveAndEnabled => enabledValue && !(gameObjectValue is null) && gameObjectValue.activeInHierarchy;
     }
 }

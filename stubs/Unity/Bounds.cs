@@ -11,41 +11,19 @@ namespace UnityEngine
             extents = size * 0.5f;
         }
 
-        public Vector3 center { get; set; }
+        internal Vector3 center { get; private set; }
 
-        public Vector3 extents { get; set; }
+        internal Vector3 extents { get; private set; }
 
-        public Vector3 size
+        public Vector3 max => center + extents;
+
+        // Grows the box just enough to take in the point.
+        internal void Encapsulate(Vector3 point)
         {
-            get => extents * 2f;
-            set => extents = value * 0.5f;
-        }
-
-        public Vector3 min
-        {
-            get => center - extents;
-            set => SetMinMax(value, max);
-        }
-
-        public Vector3 max
-        {
-            get => center + extents;
-            set => SetMinMax(min, value);
-        }
-
-        public void SetMinMax(Vector3 min, Vector3 max)
-        {
-            extents = (max - min) * 0.5f;
-            center = min + extents;
-        }
-
-        public void Encapsulate(Vector3 point) => SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
-
-        public bool Contains(Vector3 point)
-        {
-            Vector3 lo = min;
-            Vector3 hi = max;
-            return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
+            Vector3 low = Vector3.Min(center - extents, point);
+            Vector3 high = Vector3.Max(max, point);
+            extents = (high - low) * 0.5f;
+            center = low + extents;
         }
     }
 }

@@ -5,14 +5,12 @@ namespace UnityEngine
     // A box turned with its object, its size scaled by the object's scale (Physics).
     public partial class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
-
         public Vector3 size { get; set; } = Vector3.one;
 
         // The box in world space: its centre, turn and half extents.
         internal void Frame(out Vector3 middle, out Quaternion turn, out Vector3 half)
         {
-            middle = transform.TransformPoint(center);
+            middle = transform.position;
             turn = transform.rotation;
             Vector3 s = transform.lossyScale;
             half = new Vector3(Mathf.Abs(size.x * s.x), Mathf.Abs(size.y * s.y), Mathf.Abs(size.z * s.z)) * 0.5f;

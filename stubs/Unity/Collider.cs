@@ -7,8 +7,6 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
 
-        public bool isTrigger { get; set; }
-
         // The shape in world space as a capsule: the segment a–b swept by radius (a sphere when
         // a = b). False for a collider without a shape here (the ground is handled by Physics).
         internal virtual bool WorldShape(out Vector3 a, out Vector3 b, out float radius)
@@ -19,7 +17,7 @@ namespace UnityEngine
         }
 
         // The point of the collider nearest to position (position itself when inside).
-        public Vector3 ClosestPoint(Vector3 position)
+        internal Vector3 ClosestPoint(Vector3 position)
         {
             if (this is BoxCollider box) return box.Nearest(position);
             if (!WorldShape(out Vector3 a, out Vector3 b, out float radius)) return position;

@@ -1,6 +1,4 @@
 // Stand-in for Unity's UnityEngine.Component: the members the mod calls, not the real library.
-using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -24,15 +22,9 @@ namespace UnityEngine
             }
         }
 
-        public Component GetComponent(Type type) => gameObjectValue.GetComponent(type);
-
         public T GetComponent<T>() => gameObjectValue.GetComponent<T>();
 
-        public bool TryGetComponent<T>(out T component) => gameObjectValue.TryGetComponent(out component);
-
         public T[] GetComponents<T>() => gameObjectValue.GetComponents<T>();
-
-        public void GetComponents<T>(List<T> results) => gameObjectValue.GetComponents(results);
 
         public T GetComponentInChildren<T>() => gameObjectValue.GetComponentInChildren<T>(false);
 
@@ -43,9 +35,5 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObjectValue.GetComponentsInChildren<T>(includeInactive);
 
         public T GetComponentInParent<T>() => gameObjectValue.GetComponentInParent<T>(false);
-
-        public T GetComponentInParent<T>(bool includeInactive) => gameObjectValue.GetComponentInParent<T>(includeInactive);
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => gameObjectValue.GetComponentsInParent<T>(includeInactive);
     }
 }

@@ -3,15 +3,11 @@ using System;
 
 namespace UnityEngine
 {
-    // Writes to the console: messages to standard output, warnings and errors to standard error.
+    // Writes to the console: messages to standard output, exceptions to standard error.
     public partial class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
 
-        public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + message);
-
-        public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
-
-        public static void LogException(Exception exception) => Console.Error.WriteLine("Exception: " + exception);
+        internal static void LogException(Exception exception) => Console.Error.WriteLine("Exception: " + exception);
     }
 }

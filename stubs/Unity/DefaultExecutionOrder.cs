@@ -12,6 +12,6 @@ namespace UnityEngine
             this.order = order;
         }
 
-        public int order { get; }
+        internal int order { get; }
     }
 }

@@ -18,10 +18,6 @@ namespace UnityEngine
         bool active = true;
         Transform transformValue;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -36,8 +32,6 @@ namespace UnityEngine
         }
 
         public Transform transform => transformValue;
-
-        public GameObject gameObject => this;
 
         public int layer { get; set; }
 
@@ -85,7 +79,7 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
-        public Component AddComponent(Type componentType)
+        internal Component AddComponent(Type componentType)
         {
             if (typeof(Transform).IsAssignableFrom(componentType))
             {
@@ -144,39 +138,15 @@ namespace UnityEngine
             return default;
         }
 
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>()
         {
             var found = new List<T>();
-            GetComponents(found);
-            return found.ToArray();
-        }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
             foreach (Component c in components)
             {
-                if (c is T t) results.Add(t);
-            }
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            var found = new List<Component>();
-            foreach (Component c in components)
-            {
-                if (type.IsInstanceOfType(c)) found.Add(c);
+                if (c is T t) found.Add(t);
             }
             return found.ToArray();
         }
-
-        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
         public T GetComponentInChildren<T>(bool includeInactive)
         {
@@ -194,9 +164,7 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
-
-        public T GetComponentInParent<T>(bool includeInactive)
+        internal T GetComponentInParent<T>(bool includeInactive)
         {
             for (Transform t = transformValue; !(t is null); t = t.parentValue)
             {
@@ -205,17 +173,6 @@ namespace UnityEngine
                 if (found != null) return found;
             }
             return default;
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var found = new List<T>();
-            for (Transform t = transformValue; !(t is null); t = t.parentValue)
-            {
-                if (!includeInactive && !t.gameObject.activeInTree) continue;
-                found.AddRange(t.gameObject.GetComponents<T>());
-            }
-            return found.ToArray();
         }
 
         // Depth first, this object first, as Unity's searches.
@@ -237,25 +194,14 @@ namespace UnityEngine
             return false;
         }
 
-        // A plain primitive: mesh filter, renderer and the matching collider.
+        // A plain primitive (the mod makes spheres): mesh filter, renderer and a sphere collider.
         public static GameObject CreatePrimitive(PrimitiveType type)
         {
             var go = new GameObject(type.ToString());
             go.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = type.ToString() };
             go.AddComponent<MeshRenderer>();
-            if (type == PrimitiveType.Sphere) go.AddComponent<SphereCollider>();
-            else if (type == PrimitiveType.Capsule || type == PrimitiveType.Cylinder) go.AddComponent<CapsuleCollider>();
+            go.AddComponent<SphereCollider>();
             return go;
-        }
-
-        // The first live object of that name.
-        public static GameObject Find(string name)
-        {
-            foreach (GameObject go in World.objects)
-            {
-                if (!go.destroyed && go.name == name && go.activeInHierarchy) return go;
-            }
-            return null;
         }
     }
 }

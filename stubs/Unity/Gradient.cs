@@ -9,9 +9,9 @@ namespace UnityEngine
         {
         }
 
-        public GradientColorKey[] colorKeys { get; set; } = new GradientColorKey[0];
+        private GradientColorKey[] colorKeys = new GradientColorKey[0];
 
-        public GradientAlphaKey[] alphaKeys { get; set; } = new GradientAlphaKey[0];
+        private GradientAlphaKey[] alphaKeys = new GradientAlphaKey[0];
 
         public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
         {

@@ -4,8 +4,8 @@ namespace UnityEngine
 {
     public partial struct GradientAlphaKey
     {
-        public float alpha;
-        public float time;
+        private readonly float alpha;
+        private readonly float time;
 
         public GradientAlphaKey(float alpha, float time)
         {

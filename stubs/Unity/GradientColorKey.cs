@@ -4,8 +4,8 @@ namespace UnityEngine
 {
     public partial struct GradientColorKey
     {
-        public Color color;
-        public float time;
+        private readonly Color color;
+        private readonly float time;
 
         public GradientColorKey(Color col, float time)
         {

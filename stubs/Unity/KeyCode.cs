@@ -2,7 +2,8 @@
 
 namespace UnityEngine
 {
-    // Unity's key codes for the usual keys.
+    // Unity's key codes for the usual keys: the keys a player can bind in the config file or press
+    // with the example's key command, both found by name (KeyboardShortcut, Host).
     public enum KeyCode
     {
         None = 0,

@@ -5,7 +5,7 @@ namespace UnityEngine
     // A bit per layer.
     public partial struct LayerMask
     {
-        public int value { get; set; }
+        private int value;
 
         public static implicit operator LayerMask(int intVal) => new LayerMask { value = intVal };
 

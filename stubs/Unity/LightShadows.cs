@@ -5,7 +5,5 @@ namespace UnityEngine
     public enum LightShadows
     {
         None = 0,
-        Hard = 1,
-        Soft = 2,
     }
 }

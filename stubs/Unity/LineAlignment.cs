@@ -5,6 +5,5 @@ namespace UnityEngine
     public enum LineAlignment
     {
         View = 0,
-        TransformZ = 1,
     }
 }

@@ -20,8 +20,6 @@ namespace UnityEngine
 
         public void SetPosition(int index, Vector3 position) => positions[index] = position;
 
-        public Vector3 GetPosition(int index) => positions[index];
-
         public void SetPositions(Vector3[] positions)
         {
             if (positions.Length > positionCount) positionCount = positions.Length;

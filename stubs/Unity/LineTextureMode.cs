@@ -5,6 +5,5 @@ namespace UnityEngine
     public enum LineTextureMode
     {
         Stretch = 0,
-        Tile = 1,
     }
 }

@@ -91,7 +91,7 @@ namespace UnityEngine
         {
         }
 
-        public void Clear()
+        internal void Clear()
         {
             verticesValue = new Vector3[0];
             normalsValue = new Vector3[0];

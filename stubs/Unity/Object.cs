@@ -1,4 +1,5 @@
 // Stand-in for Unity's UnityEngine.Object: the members the mod calls, not the real library.
+// FindObjectsOfType only the tests call, to find what a skill left in the world.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -27,7 +28,7 @@ namespace UnityEngine
             set => nameValue = value ?? "";
         }
 
-        public int GetInstanceID() => instanceId;
+        internal int GetInstanceID() => instanceId;
 
         public static bool operator ==(Object a, Object b)
         {
@@ -49,8 +50,6 @@ namespace UnityEngine
 
         public override int GetHashCode() => instanceId;
 
-        public override string ToString() => name + " (" + GetType().FullName + ")";
-
         public static void Destroy(Object obj) => Destroy(obj, 0f);
 
         public static void Destroy(Object obj, float t)
@@ -63,14 +62,8 @@ namespace UnityEngine
 
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => World.DestroyNow(obj);
 
-        public static void DontDestroyOnLoad(Object target)
-        {
-        }
-
         // The live components of type T in the world (not prefabs, not inactive).
         public static T[] FindObjectsOfType<T>() where T : Object => World.FindLive<T>().ToArray();
-
-        public static T FindObjectOfType<T>() where T : Object => World.FindLive<T>().FirstOrDefault();
 
         public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false, null, null, false);
 
@@ -81,12 +74,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, null, true, position, rotation, false);
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Clone(original, parent, true, position, rotation, false);
-
-        public static Object Instantiate(Object original) => Clone(original, null, false, null, null, false);
-
-        public static Object Instantiate(Object original, Transform parent, bool worldPositionStays) => Clone(original, parent, worldPositionStays, null, null, false);
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, null, true, position, rotation, false);
 
         /// <summary>
         /// The clone of a GameObject (or of a component's GameObject, returning the clone's

@@ -10,15 +10,12 @@ namespace UnityEngine
     {
         bool emissionEnabled = true;
         bool prewarm;
-        MinMaxGradient startColor = new MinMaxGradient(Color.white);
-
-        public bool isPlaying { get; private set; } = true;
+        MinMaxGradient startColor = new MinMaxGradient(Color.white, Color.white);
+        bool isPlaying = true;
 
         public EmissionModule emission => new EmissionModule(this);
 
         public MainModule main => new MainModule(this);
-
-        public void Play() => isPlaying = true;
 
         public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior)
         {
@@ -67,23 +64,14 @@ namespace UnityEngine
 
         public partial struct MinMaxGradient
         {
-            public MinMaxGradient(Color color)
-            {
-                colorMin = color;
-                colorMax = color;
-            }
+            private readonly Color colorMin;
+            private readonly Color colorMax;
 
             public MinMaxGradient(Color min, Color max)
             {
                 colorMin = min;
                 colorMax = max;
             }
-
-            public Color colorMin { get; set; }
-            public Color colorMax { get; set; }
-            public Color color => colorMax;
-
-            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
         }
     }
 }

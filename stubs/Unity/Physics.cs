@@ -9,17 +9,17 @@ namespace UnityEngine
     /// Queries against the colliders that exist: every enabled SphereCollider, CapsuleCollider and
     /// BoxCollider on a live object (World) whose layer is in the mask, plus a flat ground at y = 0 on the
     /// game's "World" layer (11), which only masks holding that layer see. The ground is
-    /// one-sided: it stops what comes from above. As in Unity, triggers are skipped when asked to
-    /// Ignore them, and a cast or ray does not report a collider it starts inside (SphereCastAll
+    /// one-sided: it stops what comes from above. As in Unity, a cast or ray does not report a
+    /// collider it starts inside (SphereCastAll
     /// reports those at distance 0, point zero, normal against the sweep). Nothing moves here:
     /// gravity is only read, and is the game's (0, -30, 0); Penetration tells the character motor
     /// how to push a capsule back out of a collider.
     /// </summary>
     public partial class Physics
     {
-        public const int IgnoreRaycastLayer = 1 << 2;
-        public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
+        private const int IgnoreRaycastLayer = 1 << 2;
+        private const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
+        private const int AllLayers = ~0;
 
         // The game's "World" layer, the ground's.
         internal const int groundLayer = 11;
@@ -45,10 +45,10 @@ namespace UnityEngine
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
-            return First(Cast(origin, 0f, direction, maxDistance, layerMask, queryTriggerInteraction, false), out hitInfo);
+            return First(Cast(origin, 0f, direction, maxDistance, layerMask, false), out hitInfo);
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        internal static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             return Raycast(origin, direction, out _, maxDistance, layerMask, queryTriggerInteraction);
         }
@@ -58,24 +58,14 @@ namespace UnityEngine
             return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
         }
 
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return Cast(origin, 0f, direction, maxDistance, layerMask, queryTriggerInteraction, false).ToArray();
-        }
-
         public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
-            return First(Cast(origin, radius, direction, maxDistance, layerMask, queryTriggerInteraction, false), out hitInfo);
-        }
-
-        public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return SphereCast(ray.origin, radius, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
+            return First(Cast(origin, radius, direction, maxDistance, layerMask, false), out hitInfo);
         }
 
         public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
-            return Cast(origin, radius, direction, maxDistance, layerMask, queryTriggerInteraction, true).ToArray();
+            return Cast(origin, radius, direction, maxDistance, layerMask, true).ToArray();
         }
 
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
@@ -87,7 +77,7 @@ namespace UnityEngine
         {
             var found = new List<Collider>();
             if (InMask(layerMask, groundLayer) && Mathf.Min(point0.y, point1.y) - radius <= 0f) found.Add(ground);
-            foreach (Collider c in Colliders(layerMask, queryTriggerInteraction))
+            foreach (Collider c in Colliders(layerMask))
             {
                 if (c is BoxCollider box)
                 {
@@ -108,20 +98,19 @@ namespace UnityEngine
 
         static bool InMask(int mask, int layer) => (mask & (1 << layer)) != 0;
 
-        static IEnumerable<Collider> Colliders(int mask, QueryTriggerInteraction q)
+        static IEnumerable<Collider> Colliders(int mask)
         {
             World.colliders.RemoveAll(c => c.destroyed);
             foreach (Collider c in World.colliders.ToArray())
             {
                 if (!c.enabled || !c.gameObject.activeInHierarchy || !InMask(mask, c.gameObject.layer)) continue;
-                if (c.isTrigger && q == QueryTriggerInteraction.Ignore) continue;
                 if (!(c is BoxCollider) && !c.WorldShape(out _, out _, out _)) continue;
                 yield return c;
             }
         }
 
         // Sweeps a sphere (a ray when radius is 0), nearest hit first.
-        static List<RaycastHit> Cast(Vector3 origin, float radius, Vector3 direction, float maxDistance, int mask, QueryTriggerInteraction q, bool startOverlaps)
+        static List<RaycastHit> Cast(Vector3 origin, float radius, Vector3 direction, float maxDistance, int mask, bool startOverlaps)
         {
             var hits = new List<RaycastHit>();
             Vector3 dir = direction.normalized;
@@ -144,7 +133,7 @@ namespace UnityEngine
                 }
             }
 
-            foreach (Collider c in Colliders(mask, q))
+            foreach (Collider c in Colliders(mask))
             {
                 if (c is BoxCollider box)
                 {

@@ -3,15 +3,10 @@ using System;
 
 namespace UnityEngine
 {
-    // One seedable source (InitState). Range with ints excludes max; with floats includes both ends.
+    // One source, seeded alike each start. Range with ints excludes max; with floats includes both ends.
     public partial class Random
     {
-        static System.Random source = new System.Random(0);
-
-        public static void InitState(int seed)
-        {
-            source = new System.Random(seed);
-        }
+        static readonly System.Random source = new System.Random(0);
 
         // In [0, 1], both ends included.
         public static float value => (float)(source.Next(0, 16777217) / 16777216.0);

@@ -22,7 +22,5 @@ namespace UnityEngine
         }
 
         public Vector3 GetPoint(float distance) => origin + directionValue * distance;
-
-        public override string ToString() => "Origin: " + origin + ", Dir: " + directionValue;
     }
 }

@@ -8,7 +8,5 @@ namespace UnityEngine
         public float distance { get; set; }
         public Vector3 normal { get; set; }
         public Vector3 point { get; set; }
-
-        public Transform transform => collider ? collider.transform : null;
     }
 }

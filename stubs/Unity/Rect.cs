@@ -4,9 +4,9 @@ namespace UnityEngine
 {
     public partial struct Rect
     {
-        public float x;
-        public float y;
-        public float width;
+        private float x;
+        private float y;
+        private float width;
         public float height;
 
         public Rect(float x, float y, float width, float height)
@@ -17,14 +17,9 @@ namespace UnityEngine
             this.height = height;
         }
 
-        public Vector2 position => new Vector2(x, y);
-        public Vector2 size => new Vector2(width, height);
-        public Vector2 center => new Vector2(x + width / 2f, y + height / 2f);
-        public float xMin => x;
-        public float yMin => y;
-        public float xMax => x + width;
-        public float yMax => y + height;
-
-        public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
+        internal float xMin => x;
+        internal float yMin => y;
+        internal float xMax => x + width;
+        internal float yMax => y + height;
     }
 }

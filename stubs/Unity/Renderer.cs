@@ -3,7 +3,7 @@
 namespace UnityEngine
 {
     /// <summary>
-    /// Stores its materials and settings; nothing is drawn. material/materials are the shared ones
+    /// Stores its materials and settings; nothing is drawn. materials are the shared ones
     /// (no per-renderer copies). bounds is the world box of the renderer's mesh (a MeshFilter's,
     /// or a skinned renderer's), or a point at the object's position without one.
     /// </summary>
@@ -23,12 +23,6 @@ namespace UnityEngine
         {
             get => sharedMaterials.Length > 0 ? sharedMaterials[0] : null;
             set => sharedMaterials = new[] { value };
-        }
-
-        public Material material
-        {
-            get => sharedMaterial;
-            set => sharedMaterial = value;
         }
 
         public Material[] materials

@@ -4,7 +4,6 @@ namespace UnityEngine.Rendering
 {
     public enum BlendMode
     {
-        Zero = 0,
         One = 1,
         SrcAlpha = 5,
         OneMinusSrcAlpha = 10,

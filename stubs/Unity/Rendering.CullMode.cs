@@ -5,7 +5,6 @@ namespace UnityEngine.Rendering
     public enum CullMode
     {
         Off = 0,
-        Front = 1,
         Back = 2,
     }
 }

@@ -5,13 +5,13 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
     // A load that is already done: its result is ready.
     public partial struct AsyncOperationHandle<T>
     {
-        public T Result { get; }
+        private readonly T result;
 
-        public AsyncOperationHandle(T result)
+        internal AsyncOperationHandle(T result)
         {
-            Result = result;
+            this.result = result;
         }
 
-        public T WaitForCompletion() => Result;
+        public T WaitForCompletion() => result;
     }
 }

@@ -12,23 +12,12 @@ namespace UnityEngine
             pixels = new Color[0];
         }
 
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
-        {
-        }
-
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
-            this.width = width;
-            this.height = height;
-            format = textureFormat;
             pixels = new Color[width * height];
         }
 
-        public TextureFormat format { get; }
-
         public void SetPixels(Color[] colors) => pixels = (Color[])colors.Clone();
-
-        public Color[] GetPixels() => (Color[])pixels.Clone();
 
         public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false)
         {

@@ -1,4 +1,5 @@
 // Stand-in for Unity's player loop (not a Unity type): the world the stand-in objects live in and its tick.
+// onUpdate only the tests watch, to sample what a skill has in the world frame by frame.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,11 +27,11 @@ namespace UnityEngine
     ///   [DefaultExecutionOrder] and then by when each behaviour woke;
     /// - OnDestroy: on destruction, if it had woken (after OnDisable).
     /// ScriptableObject.CreateInstance sends Awake and OnEnable. A message that throws is logged
-    /// (Debug.LogException) and kept in <see cref="exceptions"/>, and the world goes on, as Unity does.
+    /// (Debug.LogException), and the world goes on, as Unity does.
     ///
     /// The clock. One frame is one fixed step of Time.fixedDeltaTime (1/60 s): each step advances
     /// Time.time, fixedTime and unscaledTime together, with deltaTime = fixedDeltaTime, then sends
-    /// FixedUpdate, raises <see cref="onFixedUpdate"/>, sends Update, raises <see cref="onUpdate"/>,
+    /// FixedUpdate, sends Update, raises <see cref="onUpdate"/>,
     /// sends LateUpdate, and at the end of the frame destroys what Object.Destroy asked for
     /// whose delay has run out.
     /// </summary>
@@ -50,12 +51,6 @@ namespace UnityEngine
         static double clock;
         static double owed;
         static bool stepping;
-
-        /// <summary>Exceptions thrown by messages, in order (each was also logged).</summary>
-        public static readonly List<Exception> exceptions = new List<Exception>();
-
-        /// <summary>Raised each step after the behaviours' FixedUpdate: for stand-in systems that step with physics.</summary>
-        public static event Action onFixedUpdate;
 
         /// <summary>Raised each frame after the behaviours' Update, before LateUpdate.</summary>
         public static event Action onUpdate;
@@ -90,7 +85,6 @@ namespace UnityEngine
                 Time.unscaledTime = (float)clock;
 
                 foreach (MonoBehaviour b in Ticking()) Run(b, "FixedUpdate");
-                Raise(onFixedUpdate);
                 foreach (MonoBehaviour b in Ticking()) Run(b, "Update");
                 Raise(onUpdate);
                 foreach (MonoBehaviour b in Ticking()) Run(b, "LateUpdate");
@@ -103,7 +97,7 @@ namespace UnityEngine
         }
 
         /// <summary>A new, empty prefab GameObject: its components get no messages.</summary>
-        public static GameObject CreatePrefab(string name)
+        internal static GameObject CreatePrefab(string name)
         {
             var go = new GameObject(name);
             go.isPrefab = true;
@@ -111,7 +105,7 @@ namespace UnityEngine
         }
 
         /// <summary>A prefab copy of the original (see Object.Instantiate), made without any message.</summary>
-        public static GameObject InstantiatePrefab(GameObject original)
+        internal static GameObject InstantiatePrefab(GameObject original)
         {
             return (GameObject)Object.Clone(original, null, false, null, null, true);
         }
@@ -296,7 +290,7 @@ namespace UnityEngine
         static readonly Dictionary<Type, int> orders = new Dictionary<Type, int>();
 
         /// <summary>Sends a Unity message (a parameterless method of that name) to the object, if its class has one.</summary>
-        public static void Send(Object target, string message)
+        internal static void Send(Object target, string message)
         {
             MethodInfo method = FindMessage(target.GetType(), message);
             if (method == null) return;
@@ -338,7 +332,6 @@ namespace UnityEngine
 
         static void Report(Exception e)
         {
-            exceptions.Add(e);
             Debug.LogException(e);
         }
     }
