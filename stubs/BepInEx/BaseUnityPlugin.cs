@@ -17,22 +17,21 @@ namespace BepInEx
     {
         protected ManualLogSource Logger { get; }
         public ConfigFile Config { get; }
-        public BepInPlugin Info { get; }
 
         protected BaseUnityPlugin()
         {
-            Info = GetType().GetCustomAttribute<BepInPlugin>();
-            Logger = new ManualLogSource(Info != null ? Info.Name : GetType().Name);
-            Config = new ConfigFile(Path.Combine("BepInEx", "config", (Info != null ? Info.GUID : GetType().Name) + ".cfg"), true, Info);
+            BepInPlugin info = GetType().GetCustomAttribute<BepInPlugin>();
+            Logger = new ManualLogSource(info != null ? info.Name : GetType().Name);
+            Config = new ConfigFile(Path.Combine("BepInEx", "config", (info != null ? info.GUID : GetType().Name) + ".cfg"), true, info);
         }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
     public class BepInPlugin : Attribute
     {
-        public string GUID { get; }
-        public string Name { get; }
-        public string Version { get; }
+        internal string GUID { get; }
+        internal string Name { get; }
+        internal string Version { get; }
 
         public BepInPlugin(string GUID, string Name, string Version)
         {
@@ -42,15 +41,12 @@ namespace BepInEx
         }
     }
 
-    // Another plug-in this one needs; recorded only, the host loads what it loads.
+    // Another plug-in this one needs; nothing kept, the host loads what it loads.
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class BepInDependency : Attribute
     {
-        public string DependencyGUID { get; }
-
         public BepInDependency(string DependencyGUID)
         {
-            this.DependencyGUID = DependencyGUID;
         }
     }
 }

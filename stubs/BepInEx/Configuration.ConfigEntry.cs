@@ -6,12 +6,12 @@ namespace BepInEx.Configuration
     // One option of a config file: its section and key, its description, its default and its current value.
     public class ConfigEntry<T> : ConfigEntryBase
     {
-        public T DefaultValue { get; }
+        private readonly T defaultValue;
         public T Value { get; set; }
 
         internal ConfigEntry(ConfigDefinition definition, T defaultValue, string description) : base(definition, typeof(T), description)
         {
-            DefaultValue = defaultValue;
+            this.defaultValue = defaultValue;
             Value = defaultValue;
         }
 
@@ -21,15 +21,15 @@ namespace BepInEx.Configuration
             set => Value = (T)value;
         }
 
-        internal override object BoxedDefault => DefaultValue;
+        internal override object BoxedDefault => defaultValue;
     }
 
     // What the config file needs of an entry of any type.
     public abstract class ConfigEntryBase
     {
-        public ConfigDefinition Definition { get; }
-        public Type SettingType { get; }
-        public string Description { get; }
+        internal ConfigDefinition Definition { get; }
+        internal Type SettingType { get; }
+        internal string Description { get; }
 
         internal ConfigEntryBase(ConfigDefinition definition, Type settingType, string description)
         {
@@ -43,17 +43,15 @@ namespace BepInEx.Configuration
         internal abstract object BoxedDefault { get; }
     }
 
-    public class ConfigDefinition
+    internal class ConfigDefinition
     {
-        public string Section { get; }
-        public string Key { get; }
+        internal string Section { get; }
+        internal string Key { get; }
 
-        public ConfigDefinition(string section, string key)
+        internal ConfigDefinition(string section, string key)
         {
             Section = section;
             Key = key;
         }
-
-        public override string ToString() => Section + "." + Key;
     }
 }

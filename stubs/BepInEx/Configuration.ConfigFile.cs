@@ -1,4 +1,5 @@
 // Stand-in for BepInEx's BepInEx.Configuration.ConfigFile: a plug-in's options in its .cfg file, not the real library.
+// ConfigFilePath and Reload only the tests call: they edit the file and read it again, as a restart would.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -25,7 +26,7 @@ namespace BepInEx.Configuration
 
         public string ConfigFilePath { get; }
 
-        public ConfigFile(string configPath, bool saveOnInit, BepInPlugin ownerMetadata)
+        internal ConfigFile(string configPath, bool saveOnInit, BepInPlugin ownerMetadata)
         {
             ConfigFilePath = Path.GetFullPath(configPath);
             owner = ownerMetadata;
@@ -72,7 +73,7 @@ namespace BepInEx.Configuration
         }
 
         // Writes every bound entry, by section, with its description, type and default.
-        public void Save()
+        private void Save()
         {
             StringBuilder file = new StringBuilder();
             if (owner != null)

@@ -15,8 +15,8 @@ namespace BepInEx.Configuration
     {
         private static readonly HashSet<KeyCode> pressedThisTick = new HashSet<KeyCode>();
 
-        public KeyCode MainKey { get; }
-        public IEnumerable<KeyCode> Modifiers => modifiers ?? Enumerable.Empty<KeyCode>();
+        private KeyCode MainKey { get; }
+        private IEnumerable<KeyCode> Modifiers => modifiers ?? Enumerable.Empty<KeyCode>();
 
         private readonly KeyCode[] modifiers;
 

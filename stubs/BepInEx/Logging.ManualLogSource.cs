@@ -6,9 +6,9 @@ namespace BepInEx.Logging
     // Lines as BepInEx's console writes them: "[Info   :SourceName] message".
     public class ManualLogSource
     {
-        public string SourceName { get; }
+        private readonly string SourceName;
 
-        public ManualLogSource(string sourceName)
+        internal ManualLogSource(string sourceName)
         {
             SourceName = sourceName;
         }
@@ -18,8 +18,6 @@ namespace BepInEx.Logging
         public void LogWarning(object data) => Write("Warning", data);
 
         public void LogError(object data) => Write("Error", data);
-
-        public void LogDebug(object data) => Write("Debug", data);
 
         private void Write(string level, object data)
         {

@@ -13,8 +13,8 @@ namespace EntityStates
         public bool hasCharacterMotor { get; private set; }
         public bool hasCharacterDirection { get; private set; }
         public bool hasInputBank { get; private set; }
-        public bool hasCharacterBody { get; private set; }
-        public bool hasSkillLocator { get; private set; }
+        internal bool hasCharacterBody { get; private set; }
+        internal bool hasSkillLocator { get; private set; }
         public Animator modelAnimator { get; private set; }
         public Vector3 estimatedVelocity { get; private set; }
 

@@ -9,7 +9,7 @@ namespace EntityStates
     /// </summary>
     public partial class BaseSkillState : BaseState
     {
-        public GenericSkill activatorSkillSlot { get; set; }
+        internal GenericSkill activatorSkillSlot { get; set; }
 
         // True while the button of the slot that started this state is down.
         public bool IsKeyDownAuthority()

@@ -7,7 +7,7 @@ namespace EntityStates.Commando
     // A body's death: nothing interrupts it, and the server removes the body after 4 s.
     public partial class DeathState : global::EntityStates.BaseState
     {
-        public static float bodyPreservationDuration = 4f;
+        private const float bodyPreservationDuration = 4f;
 
         public override void FixedUpdate()
         {

@@ -13,14 +13,10 @@ namespace EntityStates
             type = stateType != null && typeof(EntityState).IsAssignableFrom(stateType) ? stateType : null;
         }
 
-        public Type stateType
+        internal Type stateType
         {
             get => type;
             set => type = value != null && typeof(EntityState).IsAssignableFrom(value) ? value : null;
         }
-
-        public string typeName => type != null ? type.FullName : "";
-
-        public override string ToString() => typeName;
     }
 }

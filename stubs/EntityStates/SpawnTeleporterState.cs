@@ -5,7 +5,7 @@ namespace EntityStates
     // A body arriving by teleporter: it stands for a few seconds, then goes to its main state.
     public partial class SpawnTeleporterState : BaseState
     {
-        public static float duration = 4f;
+        private const float duration = 4f;
 
         public override void FixedUpdate()
         {

@@ -3,9 +3,9 @@
 namespace EntityStates
 {
     // Set by SetStateOnHurt: the body does nothing for stunDuration, then returns to its main state.
-    public class StunState : BaseState
+    internal class StunState : BaseState
     {
-        public float stunDuration = 0.35f;
+        internal float stunDuration = 0.35f;
 
         public override void FixedUpdate()
         {

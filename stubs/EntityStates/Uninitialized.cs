@@ -3,7 +3,7 @@
 namespace EntityStates
 {
     // Held from a machine's Awake until its Start enters the initial state.
-    public class Uninitialized : EntityState
+    internal class Uninitialized : EntityState
     {
     }
 }

@@ -3,8 +3,8 @@ namespace HG.BlendableTypes
 {
     public partial struct BlendableFloat
     {
-        public float value;
-        public float alpha;
+        private float value;
+        private float alpha;
 
         public static implicit operator BlendableFloat(float value) => new BlendableFloat { value = value, alpha = 1f };
     }

@@ -5,8 +5,8 @@ namespace HG.BlendableTypes
 {
     public partial struct BlendableVector3
     {
-        public Vector3 value;
-        public float alpha;
+        private Vector3 value;
+        private float alpha;
 
         public static implicit operator BlendableVector3(Vector3 value) => new BlendableVector3 { value = value, alpha = 1f };
     }

@@ -31,7 +31,7 @@ namespace KinematicCharacterController
         public Vector3 TransientPosition => transform.position;
 
         // True while a ForceUnground is in effect.
-        public bool MustUnground() => Time.fixedTime < ungroundUntil;
+        internal bool MustUnground() => Time.fixedTime < ungroundUntil;
 
         public void ForceUnground(float time = 0.1f)
         {

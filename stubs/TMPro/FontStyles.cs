@@ -6,7 +6,6 @@ namespace TMPro
     [Flags]
     public enum FontStyles
     {
-        Normal = 0,
         Bold = 1,
     }
 }

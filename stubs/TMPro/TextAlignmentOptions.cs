@@ -4,7 +4,6 @@ namespace TMPro
 {
     public enum TextAlignmentOptions
     {
-        TopLeft = 257,
         MidlineLeft = 4097,
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for Unity's UnityEngine.Vector3: the members the mod calls, not the real library.
 // left and back only the tests use.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -155,6 +154,5 @@ namespace UnityEngine
         public bool Equals(Vector3 other) => x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z);
         public override bool Equals(object other) => other is Vector3 v && Equals(v);
         public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2);
-        public override string ToString() => "(" + x.ToString("F2", CultureInfo.InvariantCulture) + ", " + y.ToString("F2", CultureInfo.InvariantCulture) + ", " + z.ToString("F2", CultureInfo.InvariantCulture) + ")";
     }
 }

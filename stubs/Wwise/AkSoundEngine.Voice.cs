@@ -1,4 +1,5 @@
 // Stand-in for Wwise's AkSoundEngine bank loading: the members StormVoice calls, not the real library.
+// missingBanks only the tests fill, to play an install without a bank.
 using System.Collections.Generic;
 
 public partial class AkSoundEngine
@@ -20,7 +21,6 @@ public partial class AkSoundEngine
             out_bankID = 0;
             return AKRESULT.AK_FileNotFound;
         }
-        loadedBanks.Add(in_pszString);
         out_bankID = (uint)in_pszString.GetHashCode();
         return AKRESULT.AK_Success;
     }
