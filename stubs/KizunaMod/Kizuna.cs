@@ -1,4 +1,5 @@
 // Stand-in for the KizunaMod framework's Kizuna hub: registries, signals, checks, partners and helpers, not the real framework.
+// handlers and threads only the tests read besides the stand-ins: to drop a listener they added, and to see a link thread drawn.
 using System;
 using System.Collections.Generic;
 using RoR2;
@@ -8,7 +9,7 @@ namespace KizunaMod
 {
     /// <summary>
     /// The bond hub that character mods share: who takes part, their halves of each combo, named
-    /// signals, checks, prefabs, places and anchors they publish to each other.
+    /// signals, checks, prefabs and places they publish to each other.
     /// </summary>
     public static partial class Kizuna
     {
@@ -22,20 +23,19 @@ namespace KizunaMod
         }
 
         // Characters by body name: when they show their form (null: always ready), and the effect spawned as a bond charges.
-        public static readonly Dictionary<string, (Func<CharacterBody, bool> shown, GameObject chargeEffect)> characters =
+        internal static readonly Dictionary<string, (Func<CharacterBody, bool> shown, GameObject chargeEffect)> characters =
             new Dictionary<string, (Func<CharacterBody, bool>, GameObject)>();
         // Each character's half of a combo, by combo name and body name.
-        public static readonly Dictionary<(string combo, string body), Type> parts = new Dictionary<(string, string), Type>();
+        private static readonly Dictionary<(string combo, string body), Type> parts = new Dictionary<(string, string), Type>();
         public static readonly Dictionary<string, List<Action<Signal>>> handlers = new Dictionary<string, List<Action<Signal>>>();
-        public static readonly Dictionary<string, Func<CharacterBody, bool>> checks = new Dictionary<string, Func<CharacterBody, bool>>();
-        public static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
-        public static readonly Dictionary<string, Func<CharacterBody, IEnumerable<Vector3>>> places =
+        internal static readonly Dictionary<string, Func<CharacterBody, bool>> checks = new Dictionary<string, Func<CharacterBody, bool>>();
+        private static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+        internal static readonly Dictionary<string, Func<CharacterBody, IEnumerable<Vector3>>> places =
             new Dictionary<string, Func<CharacterBody, IEnumerable<Vector3>>>();
-        public static readonly Dictionary<string, Func<GameObject, Transform>> anchors = new Dictionary<string, Func<GameObject, Transform>>();
 
         // Visual only: the link threads drawn and the buff-bound visuals asked for, recorded.
         public static readonly List<(CharacterBody from, CharacterBody to)> threads = new List<(CharacterBody, CharacterBody)>();
-        public static readonly List<(BuffDef buff, Func<GameObject> prefab, string childName, float scale)> shows =
+        private static readonly List<(BuffDef buff, Func<GameObject> prefab, string childName, float scale)> shows =
             new List<(BuffDef, Func<GameObject>, string, float)>();
 
         public static void RegisterCharacter(string bodyName, Func<CharacterBody, bool> shown, GameObject chargeEffect)
@@ -187,7 +187,7 @@ namespace KizunaMod
         }
 
         /// <summary>Another mod publishes positions it keeps for a body (kunai, mists).</summary>
-        public static void RegisterPlaces(string key, Func<CharacterBody, IEnumerable<Vector3>> find)
+        internal static void RegisterPlaces(string key, Func<CharacterBody, IEnumerable<Vector3>> find)
         {
             places[key] = find;
         }
@@ -201,19 +201,13 @@ namespace KizunaMod
             return find(owner);
         }
 
-        /// <summary>Another mod publishes a named transform it keeps on its bodies (a dragon).</summary>
-        public static void RegisterAnchor(string name, Func<GameObject, Transform> find)
-        {
-            anchors[name] = find;
-        }
-
+        /// <summary>
+        /// A named transform another mod keeps on its bodies (a dragon); the partners here
+        /// (KizunaAllies) are plain bodies that keep none.
+        /// </summary>
         public static Transform Anchor(GameObject owner, string name)
         {
-            if (!owner || !anchors.TryGetValue(name, out Func<GameObject, Transform> find))
-            {
-                return null;
-            }
-            return find(owner);
+            return null;
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ namespace KizunaMod
     public static partial class KizunaAllies
     {
         // What each ally has set on, under its mod's name for it, with where the ally stood then.
-        public static readonly Dictionary<(CharacterBody ally, string key), Vector3> marks =
+        private static readonly Dictionary<(CharacterBody ally, string key), Vector3> marks =
             new Dictionary<(CharacterBody, string), Vector3>();
 
         /// <summary>

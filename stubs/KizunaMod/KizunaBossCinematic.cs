@@ -1,4 +1,5 @@
 // Stand-in for the KizunaMod framework's KizunaBossCinematic: a rival's camera moments, recorded, not the real framework.
+// playing only the tests read, to see which moment runs.
 using System.Collections.Generic;
 using RoR2;
 using UnityEngine;

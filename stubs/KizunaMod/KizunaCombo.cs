@@ -1,4 +1,5 @@
 // Stand-in for the KizunaMod framework's KizunaCombo: a running combo's table of values, not the real framework.
+// damage the tests read too, to pick out the final blast's hits.
 using System.Collections.Generic;
 
 namespace KizunaMod
@@ -10,7 +11,7 @@ namespace KizunaMod
     /// </summary>
     public partial class KizunaCombo
     {
-        public readonly Dictionary<string, float> values = new Dictionary<string, float>();
+        private readonly Dictionary<string, float> values = new Dictionary<string, float>();
         /// <summary>The final blast's radius.</summary>
         public float radius;
         /// <summary>The whole combo's length; each part ends when it is up.</summary>

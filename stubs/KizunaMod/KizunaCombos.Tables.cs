@@ -1,4 +1,5 @@
 // Stand-in for the KizunaMod framework's combo data: one table per combo, not the real framework's.
+// tables the tests read too, for the values a bond's hits should carry.
 // The values are this stand-in's own, chosen from what each part reads: times in seconds from the
 // part's start, distances in metres, counts, damage coefficients of the player's damage, the final
 // blast's radius and the combo's length. They are not the real framework's numbers.

@@ -25,7 +25,7 @@ namespace KizunaMod
         /// <summary>Kizuna's own item tier: the items put in it are recorded.</summary>
         public static partial class KizunaTier
         {
-            public static readonly List<ItemDef> items = new List<ItemDef>();
+            private static readonly List<ItemDef> items = new List<ItemDef>();
 
             public static void Assign(ItemDef item)
             {

@@ -6,10 +6,10 @@ namespace KizunaMod
     /// <summary>A leap from one spot to another over an arc, timed by its length.</summary>
     public partial struct KizunaLeap
     {
-        public Vector3 from;
-        public Vector3 to;
+        private Vector3 from;
+        private Vector3 to;
         /// <summary>How far the arc rises over the straight line at its middle.</summary>
-        public float height;
+        private float height;
 
         public float Duration { get; private set; }
 

@@ -1,4 +1,5 @@
 // Stand-in for the KizunaMod framework's KizunaMarks: damage tags for combo blasts, not the real framework.
+// longStunDuration the tests read too, to time a long stun.
 using EntityStates;
 using R2API;
 using RoR2;

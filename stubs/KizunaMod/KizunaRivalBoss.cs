@@ -1,4 +1,5 @@
 // Stand-in for the KizunaMod framework's KizunaRivalBoss: a rival's two health bars and guard bar, not the real framework.
+// guardFill only the tests read, to see the guard bar the mod shows.
 using System;
 using EntityStates;
 using RoR2;
@@ -29,7 +30,7 @@ namespace KizunaMod
 
         // The guard bar under his health bar, as last set: fill 0 to 1, -1 hidden.
         public float guardFill = -1f;
-        public Color guardColor;
+        private Color guardColor;
 
         private CharacterBody body;
         private float changeStarted;

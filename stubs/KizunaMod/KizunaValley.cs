@@ -10,7 +10,7 @@ namespace KizunaMod
     public static partial class KizunaValley
     {
         // By id: the flag given at registration (its meaning isn't known from the callers) and the actor's maker.
-        public static readonly Dictionary<string, (bool flag, Func<KizunaValleyActor> factory)> actors =
+        internal static readonly Dictionary<string, (bool flag, Func<KizunaValleyActor> factory)> actors =
             new Dictionary<string, (bool, Func<KizunaValleyActor>)>();
 
         public static void Register(string id, bool flag, Func<KizunaValleyActor> factory)
