@@ -1,4 +1,5 @@
 // Stand-in for the game (RoR2)'s RoR2.AchievementManager and AchievementDef: finding, installing and granting achievements, not the real library.
+// NewProfile only the tests call, to start from a profile with nothing earned.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -9,12 +10,10 @@ namespace RoR2
     // One [RegisterAchievement] class as found.
     public class AchievementDef
     {
-        public string identifier;
+        internal string identifier;
         public string unlockableRewardIdentifier;
-        public string prerequisiteAchievementIdentifier;
-        public uint lunarCoinReward;
-        public Type type;
-        public Type serverTrackerType;
+        internal Type type;
+        internal Type serverTrackerType;
     }
 
     /// <summary>
@@ -29,8 +28,6 @@ namespace RoR2
     {
         private static readonly List<AchievementDef> achievementDefs = new List<AchievementDef>();
         private static readonly List<BaseAchievement> installed = new List<BaseAchievement>();
-
-        public static IReadOnlyList<AchievementDef> allAchievementDefs => achievementDefs;
 
         // Identifiers of the granted achievements and names of the unlocked unlockables, in order.
         public static readonly List<string> grantedAchievements = new List<string>();
@@ -49,8 +46,6 @@ namespace RoR2
                 {
                     identifier = attribute.identifier,
                     unlockableRewardIdentifier = attribute.unlockableRewardIdentifier,
-                    prerequisiteAchievementIdentifier = attribute.prerequisiteAchievementIdentifier,
-                    lunarCoinReward = attribute.lunarCoinReward,
                     type = type,
                     serverTrackerType = attribute.serverTrackerType
                 });

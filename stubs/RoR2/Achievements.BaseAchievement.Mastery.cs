@@ -7,7 +7,7 @@ namespace RoR2.Achievements
         /// <summary>
         /// Stand-in record: set once the achievement has been granted.
         /// </summary>
-        public bool granted;
+        internal bool granted;
 
         public void Grant()
         {

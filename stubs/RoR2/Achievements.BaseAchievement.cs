@@ -11,15 +11,15 @@ namespace RoR2.Achievements
     /// </summary>
     public abstract partial class BaseAchievement
     {
-        public LocalUser localUser;
-        public AchievementDef achievementDef;
+        internal LocalUser localUser;
+        internal AchievementDef achievementDef;
 
-        public BodyIndex requiredBodyIndex { get; private set; } = BodyIndex.None;
-        public bool meetsBodyRequirement { get; private set; }
+        private BodyIndex requiredBodyIndex = BodyIndex.None;
+        private bool meetsBodyRequirement;
 
         private BaseServerAchievement serverAchievement;
 
-        public virtual void OnInstall()
+        internal void OnInstall()
         {
             requiredBodyIndex = LookUpRequiredBodyIndex();
             if (requiredBodyIndex == BodyIndex.None || localUser == null) return;
@@ -27,7 +27,7 @@ namespace RoR2.Achievements
             HandleBodyChanged();
         }
 
-        public virtual void OnUninstall()
+        internal void OnUninstall()
         {
             if (localUser != null) localUser.onBodyChanged -= HandleBodyChanged;
             if (meetsBodyRequirement)

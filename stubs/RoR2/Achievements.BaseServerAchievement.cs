@@ -6,7 +6,7 @@ namespace RoR2.Achievements
     public abstract partial class BaseServerAchievement
     {
         public NetworkUser networkUser;
-        public BaseAchievement achievement;
+        internal BaseAchievement achievement;
 
         public virtual void OnInstall() { }
 

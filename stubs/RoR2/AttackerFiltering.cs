@@ -3,11 +3,9 @@ using RoR2;
 
 namespace RoR2
 {
-    // Whether a blast may strike its own attacker: by default only as friendly fire would allow (never).
+    // Whether a blast may strike its own attacker: never here, the only choice the mod makes.
     public enum AttackerFiltering
     {
-        Default,
-        AlwaysHitSelf,
         NeverHitSelf,
     }
 }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace RoR2.Audio
 {
     // Filled when the content packs load.
-    public static class NetworkSoundEventCatalog
+    internal static class NetworkSoundEventCatalog
     {
         private static readonly List<NetworkSoundEventDef> defs = new List<NetworkSoundEventDef>();
 
@@ -15,7 +15,7 @@ namespace RoR2.Audio
             defs.Add(def);
         }
 
-        public static string GetEventNameFromNetworkIndex(NetworkSoundEventIndex index)
+        internal static string GetEventNameFromNetworkIndex(NetworkSoundEventIndex index)
         {
             int i = (int)index;
             return i >= 0 && i < defs.Count ? defs[i].eventName : null;

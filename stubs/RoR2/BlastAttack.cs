@@ -7,8 +7,7 @@ namespace RoR2
 {
     /// <summary>
     /// A sphere of damage. Fire strikes each living body once, through its hurtbox nearest to
-    /// position within radius: enemies of teamIndex, and the attacker itself only with
-    /// AttackerFiltering.AlwaysHitSelf. Each hit takes baseDamage pushed out from the centre by
+    /// position within radius: enemies of teamIndex, never the attacker itself. Each hit takes baseDamage pushed out from the centre by
     /// baseForce plus bonusForce, with the attack's crit, proc coefficient and damageType (modded
     /// marks included).
     /// </summary>
@@ -44,9 +43,9 @@ namespace RoR2
                 HealthComponent victim = box.healthComponent;
                 if (struck.Contains(victim)) continue;
                 bool self = attacker && victim.gameObject == attacker;
-                if (self ? attackerFiltering != AttackerFiltering.AlwaysHitSelf : !FriendlyFireManager.ShouldDirectHitProceed(victim, teamIndex)) continue;
+                if (self || !FriendlyFireManager.ShouldDirectHitProceed(victim, teamIndex)) continue;
                 struck.Add(victim);
-                points.Add(new HitPoint { hurtBox = box, hitPosition = point, distanceSqr = distanceSqr });
+                points.Add(new HitPoint { hurtBox = box, hitPosition = point });
             }
             foreach (HitPoint point in points)
             {
@@ -76,9 +75,8 @@ namespace RoR2
 
         public partial struct HitPoint
         {
-            public HurtBox hurtBox;
+            internal HurtBox hurtBox;
             public Vector3 hitPosition;
-            public float distanceSqr;
         }
 
         public partial struct Result

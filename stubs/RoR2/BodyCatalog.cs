@@ -13,10 +13,6 @@ namespace RoR2
     {
         private static readonly List<GameObject> bodyPrefabs = new List<GameObject>();
 
-        public static int bodyCount => bodyPrefabs.Count;
-
-        public static IEnumerable<GameObject> allBodyPrefabs => bodyPrefabs;
-
         internal static void Add(GameObject bodyPrefab)
         {
             if (!bodyPrefab || bodyPrefabs.Contains(bodyPrefab)) return;
@@ -46,7 +42,7 @@ namespace RoR2
             return GetBodyPrefab(FindBodyIndex(bodyName));
         }
 
-        public static GameObject GetBodyPrefab(BodyIndex bodyIndex)
+        private static GameObject GetBodyPrefab(BodyIndex bodyIndex)
         {
             int index = (int)bodyIndex;
             return index >= 0 && index < bodyPrefabs.Count ? bodyPrefabs[index] : null;

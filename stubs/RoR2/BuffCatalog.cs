@@ -1,4 +1,5 @@
 // Stand-in for the game (RoR2)'s RoR2.BuffCatalog: every buff by index, not the real library.
+// FindBuffIndex only the tests call, to look a buff up by name.
 using System.Collections.Generic;
 
 namespace RoR2

@@ -60,7 +60,6 @@ namespace RoR2
 
         public enum SortMode
         {
-            None,
             Distance,
             Angle,
         }

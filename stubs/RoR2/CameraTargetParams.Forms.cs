@@ -1,4 +1,4 @@
-// Stand-in for the game (RoR2)'s RoR2.CameraTargetParams: the camera overrides asked of a body, kept to be read back, not the real library.
+// Stand-in for the game (RoR2)'s RoR2.CameraTargetParams: the camera overrides asked of a body, stored only, not the real library.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -14,12 +14,11 @@ namespace RoR2
 
         public struct CameraParamsOverrideHandle
         {
-            public object target;
-            public bool isValid => target != null;
+            internal object target;
         }
 
         // The overrides in force, oldest first (no camera here: they are only stored).
-        public readonly List<CameraParamsOverrideRequest> overrides = new List<CameraParamsOverrideRequest>();
+        private readonly List<CameraParamsOverrideRequest> overrides = new List<CameraParamsOverrideRequest>();
         private readonly List<object> handles = new List<object>();
 
         public CameraParamsOverrideHandle AddParamsOverride(CameraParamsOverrideRequest request, float transitionDuration = 0.2f)

@@ -8,7 +8,7 @@ namespace RoR2
         public static event Action<CharacterBody> onBodyInventoryChangedGlobal;
 
         // The game runs this when the body's inventory changes (an item given or taken).
-        public void OnInventoryChanged()
+        internal void OnInventoryChanged()
         {
             onBodyInventoryChangedGlobal?.Invoke(this);
         }

@@ -6,7 +6,7 @@ namespace RoR2
     {
         // The skin index the model's skin controller applies at its Start, and each slot's picked
         // variant as the slot's base skill (slots by their index among the body's GenericSkills).
-        public void SetLoadoutServer(Loadout loadout)
+        internal void SetLoadoutServer(Loadout loadout)
         {
             skinIndex = loadout.bodyLoadoutManager.GetSkinIndex(bodyIndex);
             GenericSkill[] slots = gameObject.GetComponents<GenericSkill>();

@@ -1,4 +1,5 @@
 // Stand-in for the game (RoR2)'s RoR2.CharacterBody: the members the mod calls, not the real library.
+// baseCrit and RecalculateStats the tests also use, to rule out crits; maxHealth and armor they read to check stats.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -16,7 +17,8 @@ namespace RoR2
     /// GetStatCoefficients each time RecalculateStats runs (at Awake and Start, and on the fixed
     /// step after a buff, item or sprint change). Buffs are counted by BuffIndex (a def
     /// BuffCatalog has not indexed is ignored); timed buffs count down on the fixed step. The
-    /// body's parts are found on its own object.
+    /// body's parts are found on its own object. Nothing levels a body up here, nor changes its
+    /// attack speed, acceleration or jump power.
     /// </summary>
     public partial class CharacterBody : global::UnityEngine.Networking.NetworkBehaviour
     {
@@ -26,19 +28,14 @@ namespace RoR2
         // Every enabled body in the world, in the order they were enabled.
         public static ReadOnlyCollection<CharacterBody> readOnlyInstancesList => instancesView;
 
-        public static event Action<CharacterBody> onBodyStartGlobal;
-
         public event Action<GenericSkill> onSkillActivatedServer;
 
         public float baseArmor;
-        public float baseAttackSpeed = 1f;
         public float baseCrit = 1f;
         public float baseDamage;
         public int baseJumpCount = 1;
-        public float baseJumpPower = 15f;
         public float baseMaxHealth;
         public float baseMoveSpeed;
-        public float baseAcceleration = 80f;
         public string baseNameToken;
         public float baseRegen;
         public BodyFlags bodyFlags;
@@ -53,20 +50,19 @@ namespace RoR2
         public GameObject preferredPodPrefab;
         public float sprintingSpeedMultiplier = 1.45f;
         public string subtitleNameToken;
-        // Where aim rays start; the body's own position when unset.
-        public Transform aimOriginTransform;
+
+        private readonly float level = 1f;
 
         // The stats RecalculateStats writes.
-        public float level { get; set; } = 1f;
         public float maxHealth { get; set; }
         public float damage { get; set; }
-        public float attackSpeed { get; set; } = 1f;
-        public float crit { get; set; }
+        internal float attackSpeed { get; } = 1f;
+        private float crit;
         public float armor { get; set; }
         public float moveSpeed { get; set; }
-        public float acceleration { get; set; }
+        internal float acceleration { get; } = 80f;
         public int maxJumpCount { get; set; } = 1;
-        public float jumpPower { get; set; }
+        internal float jumpPower { get; } = 15f;
 
         private readonly Dictionary<BuffIndex, int> buffs = new Dictionary<BuffIndex, int>();
         private readonly List<TimedBuff> timedBuffs = new List<TimedBuff>();
@@ -80,7 +76,6 @@ namespace RoR2
         private SkillLocator skillField;
         private InputBankTest inputField;
         private CharacterMotor motorField;
-        private CharacterDirection directionField;
         private ModelLocator modelField;
 
         private class TimedBuff
@@ -132,7 +127,6 @@ namespace RoR2
         public SkillLocator skillLocator { get => Part(ref skillField); set => skillField = value; }
         public InputBankTest inputBank { get => Part(ref inputField); set => inputField = value; }
         public CharacterMotor characterMotor { get => Part(ref motorField); set => motorField = value; }
-        public CharacterDirection characterDirection { get => Part(ref directionField); set => directionField = value; }
         public ModelLocator modelLocator { get => Part(ref modelField); set => modelField = value; }
 
         // The first hurtbox of the model's group, else any hurtbox under the body.
@@ -163,7 +157,8 @@ namespace RoR2
             }
         }
 
-        public Vector3 aimOrigin => aimOriginTransform ? aimOriginTransform.position : transform.position;
+        // Aim rays start at the body's own position.
+        public Vector3 aimOrigin => transform.position;
 
         public float radius
         {
@@ -202,7 +197,6 @@ namespace RoR2
         {
             RecalculateStats();
             if (inventory) InventoryChanged();
-            onBodyStartGlobal?.Invoke(this);
         }
 
         private void FixedUpdate()
@@ -235,14 +229,11 @@ namespace RoR2
             float oldMaxHealth = maxHealth;
             maxHealth = baseMaxHealth + levelMaxHealth * levels;
             damage = (baseDamage + levelDamage * levels) * (1f + args.damageMultAdd);
-            attackSpeed = baseAttackSpeed;
             crit = baseCrit;
             armor = baseArmor + levelArmor * levels + args.armorAdd;
             moveSpeed = (baseMoveSpeed + levelMoveSpeed * levels) * (1f + args.moveSpeedMultAdd) / (1f + args.moveSpeedReductionMultAdd);
             if (isSprinting) moveSpeed *= sprintingSpeedMultiplier;
-            acceleration = baseAcceleration;
             maxJumpCount = baseJumpCount + args.jumpCountAdd;
-            jumpPower = baseJumpPower;
 
             HealthComponent health = healthComponent;
             if (!health) return;
@@ -264,7 +255,7 @@ namespace RoR2
         public bool RollCrit() => Util.CheckRoll(crit, master);
 
         // The game calls this when one of the body's skills fires.
-        public void OnSkillActivated(GenericSkill skill)
+        internal void OnSkillActivated(GenericSkill skill)
         {
             onSkillActivatedServer?.Invoke(skill);
         }
@@ -274,7 +265,7 @@ namespace RoR2
             if (buffDef) AddBuff(buffDef.buffIndex);
         }
 
-        public void AddBuff(BuffIndex buffType)
+        private void AddBuff(BuffIndex buffType)
         {
             SetBuffCount(buffType, GetBuffCount(buffType) + 1);
         }
@@ -284,7 +275,7 @@ namespace RoR2
             if (buffDef) RemoveBuff(buffDef.buffIndex);
         }
 
-        public void RemoveBuff(BuffIndex buffType)
+        private void RemoveBuff(BuffIndex buffType)
         {
             SetBuffCount(buffType, GetBuffCount(buffType) - 1);
         }
@@ -305,8 +296,6 @@ namespace RoR2
 
         public bool HasBuff(BuffDef buffDef) => GetBuffCount(buffDef) > 0;
 
-        public bool HasBuff(BuffIndex buffType) => GetBuffCount(buffType) > 0;
-
         // A buff that does not stack, already running on a timer, has the timer raised to the new
         // duration instead; a stacking buff gets one more timed stack.
         public void AddTimedBuff(BuffDef buffDef, float duration)
@@ -325,7 +314,7 @@ namespace RoR2
             AddBuff(buffDef.buffIndex);
         }
 
-        public void AddTimedBuff(BuffIndex buffType, float duration)
+        private void AddTimedBuff(BuffIndex buffType, float duration)
         {
             AddTimedBuff(BuffCatalog.GetBuffDef(buffType), duration);
         }
@@ -374,7 +363,6 @@ namespace RoR2
 
         [global::System.Flags] public enum BodyFlags
         {
-            None = 0,
             IgnoreFallDamage = 1,
             ImmuneToExecutes = 2,
         }

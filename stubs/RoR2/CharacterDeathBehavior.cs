@@ -27,7 +27,7 @@ namespace RoR2
             };
         }
 
-        public void OnDeath()
+        private void OnDeath()
         {
             if (deathStateMachine) deathStateMachine.SetNextState(EntityStateMachine.InstantiateState(deathState));
             if (idleStateMachine == null) return;

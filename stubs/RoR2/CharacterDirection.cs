@@ -6,15 +6,13 @@ using RoR2.CharacterAI;
 namespace RoR2
 {
     /// <summary>
-    /// The way a body faces, as a yaw turning targetTransform (the model base when unset, else
-    /// the model). forward sets it at once; each fixed step it turns toward moveVector at
+    /// The way a body faces, as a yaw turning the model base (else the model). forward sets it at once; each fixed step it turns toward moveVector at
     /// turnSpeed degrees a second.
     /// </summary>
     public partial class CharacterDirection : global::UnityEngine.MonoBehaviour
     {
         public Vector3 moveVector;
         public float turnSpeed = 720f;
-        public Transform targetTransform;
         public Animator modelAnimator;
 
         private float yaw;
@@ -51,7 +49,6 @@ namespace RoR2
 
         private Transform Target()
         {
-            if (targetTransform) return targetTransform;
             ModelLocator locator = GetComponent<ModelLocator>();
             if (!locator) return null;
             return locator.modelBaseTransform ? locator.modelBaseTransform : (locator.modelTransform ? locator.modelTransform : null);

@@ -13,7 +13,7 @@ namespace RoR2
     {
         public GameObject bodyPrefab;
         public TeamIndex teamIndex = TeamIndex.Neutral;
-        public Loadout loadout;
+        internal Loadout loadout;
         public uint money;
 
         private GameObject bodyInstanceObject;
@@ -22,7 +22,7 @@ namespace RoR2
         public MinionOwnership minionOwnership => GetComponent<MinionOwnership>();
         public PlayerCharacterMasterController playerCharacterMasterController => GetComponent<PlayerCharacterMasterController>();
 
-        public GameObject GetBodyObject() => bodyInstanceObject ? bodyInstanceObject : null;
+        internal GameObject GetBodyObject() => bodyInstanceObject ? bodyInstanceObject : null;
 
         public CharacterBody GetBody()
         {
@@ -30,7 +30,7 @@ namespace RoR2
             return body ? body : null;
         }
 
-        public CharacterBody SpawnBody(Vector3 position, Quaternion rotation)
+        internal CharacterBody SpawnBody(Vector3 position, Quaternion rotation)
         {
             if (!bodyPrefab) return null;
             bodyInstanceObject = Object.Instantiate(bodyPrefab, position, rotation);

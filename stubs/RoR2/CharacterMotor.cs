@@ -20,19 +20,19 @@ namespace RoR2
         public float mass = 100f;
         public Vector3 rootMotion;
         public Vector3 velocity;
-        public int jumpCount;
-        public bool disableAirControlUntilCollision;
+        internal int jumpCount;
+        internal bool disableAirControlUntilCollision;
 
         private CharacterBody body;
 
         public float capsuleRadius => Motor.CurrentCapsuleRadius;
-        public float capsuleHeight => Motor.CurrentCapsuleHeight;
+        internal float capsuleHeight => Motor.CurrentCapsuleHeight;
         public CharacterGravityParameters gravityParameters { get; set; }
         public bool isGrounded { get; set; }
         public Vector3 moveDirection { get; set; }
 
         // velocity += force / mass; an upward push lifts the body off the ground.
-        public void ApplyForce(Vector3 force, bool alwaysApply = false, bool disableAirControlUntilCollision = false)
+        internal void ApplyForce(Vector3 force, bool alwaysApply = false, bool disableAirControlUntilCollision = false)
         {
             velocity += force / Mathf.Max(mass, 1f);
             if (force.y > 0f) Motor.ForceUnground();

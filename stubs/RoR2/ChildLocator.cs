@@ -18,12 +18,6 @@ public partial class ChildLocator : MonoBehaviour
         return child.transform;
     }
 
-    public GameObject FindChildGameObject(string childName)
-    {
-        Transform child = FindChild(childName);
-        return child ? child.gameObject : null;
-    }
-
     private static Transform FindUnder(Transform parent, string childName)
     {
         foreach (Transform child in parent)

@@ -4,22 +4,16 @@ using System.Globalization;
 
 namespace RoR2
 {
-    // A command's words after its name, and who sent it. A missing or unreadable argument throws ConCommandException.
+    // A command's words after its name. A missing or unreadable argument throws ConCommandException.
     public struct ConCommandArgs
     {
-        public List<string> userArgs;
-        public NetworkUser sender;
-        public string commandName;
+        internal List<string> userArgs;
 
         public int Count => userArgs != null ? userArgs.Count : 0;
 
         public string this[int i] => userArgs[i];
 
-        public CharacterMaster senderMaster => sender ? sender.master : null;
-
-        public CharacterBody senderBody => sender ? sender.GetCurrentBody() : null;
-
-        public void CheckArgumentCount(int count)
+        private void CheckArgumentCount(int count)
         {
             if (Count < count) throw new ConCommandException(count + " argument(s) required, " + Count + " argument(s) provided.");
         }
@@ -42,14 +36,6 @@ namespace RoR2
             if (!float.TryParse(GetArgString(index), NumberStyles.Float, CultureInfo.InvariantCulture, out float value))
                 throw new ConCommandException("Argument " + index + " must be a number.");
             return value;
-        }
-
-        public bool GetArgBool(int index)
-        {
-            string text = GetArgString(index);
-            if (int.TryParse(text, out int number)) return number != 0;
-            if (bool.TryParse(text, out bool value)) return value;
-            throw new ConCommandException("Argument " + index + " must be a boolean.");
         }
     }
 

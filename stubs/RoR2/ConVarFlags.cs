@@ -7,7 +7,6 @@ namespace RoR2
     [Flags]
     public enum ConVarFlags
     {
-        None = 0,
         ExecuteOnServer = 1,
     }
 }

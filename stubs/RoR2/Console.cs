@@ -35,7 +35,7 @@ namespace RoR2
                 Debug.Log("Command \"" + name + "\" not found.");
                 return;
             }
-            ConCommandArgs args = new ConCommandArgs { sender = sender, commandName = name, userArgs = words };
+            ConCommandArgs args = new ConCommandArgs { userArgs = words };
             try
             {
                 method.Invoke(null, new object[] { args });

@@ -61,8 +61,6 @@ namespace RoR2.ContentManagement
             foreach (var buffDef in pack.buffDefs) BuffCatalog.Add(buffDef);
             foreach (var itemDef in pack.itemDefs) ItemCatalog.Add(itemDef);
             foreach (var survivorDef in pack.survivorDefs) SurvivorCatalog.Add(survivorDef);
-            foreach (var unlockableDef in pack.unlockableDefs) UnlockableCatalog.Add(unlockableDef);
-            foreach (var effectDef in pack.effectDefs) EffectCatalog.Add(effectDef);
             foreach (var soundDef in pack.networkSoundEventDefs) NetworkSoundEventCatalog.Add(soundDef);
         }
 

@@ -43,40 +43,22 @@ namespace RoR2.ContentManagement
         }
     }
 
-    // Assets of one kind in the order added, each findable by its name.
+    // Assets of one kind in the order added.
     public class NamedAssetCollection<T> : IEnumerable<T>
     {
         private readonly List<T> assets = new List<T>();
 
         public int Length => assets.Count;
 
-        public T this[int index] => assets[index];
-
         public void Add(T[] newAssets)
         {
             if (newAssets != null) assets.AddRange(newAssets);
         }
 
-        public void CopyTo(NamedAssetCollection<T> dest)
+        internal void CopyTo(NamedAssetCollection<T> dest)
         {
             dest.assets.Clear();
             dest.assets.AddRange(assets);
-        }
-
-        public T Find(string assetName)
-        {
-            return assets.Find(asset => NameOf(asset) == assetName);
-        }
-
-        public static string NameOf(T asset)
-        {
-            switch (asset)
-            {
-                case Type type: return type.FullName;
-                case EffectDef effectDef: return effectDef.prefabName;
-                case UnityEngine.Object obj: return obj ? obj.name : null;
-                default: return asset?.ToString();
-            }
         }
 
         public IEnumerator<T> GetEnumerator() => assets.GetEnumerator();

@@ -14,7 +14,7 @@ namespace RoR2.ContentManagement
 
     public class LoadStaticContentAsyncArgs
     {
-        public float progress { get; private set; }
+        private float progress;
         public void ReportProgress(float value) => progress = value;
     }
 
@@ -22,14 +22,13 @@ namespace RoR2.ContentManagement
     {
         // The pack the provider fills.
         public ContentPack output = new ContentPack();
-        public int retriesRemaining;
-        public float progress { get; private set; }
+        private float progress;
         public void ReportProgress(float value) => progress = value;
     }
 
     public class FinalizeAsyncArgs
     {
-        public float progress { get; private set; }
+        private float progress;
         public void ReportProgress(float value) => progress = value;
     }
 }

@@ -14,7 +14,7 @@ namespace RoR2
         public float damage;
         public DamageColorIndex damageColorIndex;
         public DamageTypeCombo damageType;
-        public DotIndex dotIndex = DotIndex.None;
+        internal DotIndex dotIndex = DotIndex.None;
         public Vector3 force;
         public HurtBox inflictedHurtbox;
         public GameObject inflictor;

@@ -18,7 +18,7 @@ namespace RoR2
         public CharacterBody victimBody;
         public TeamIndex victimTeamIndex;
 
-        public DamageReport(DamageInfo damageInfo, HealthComponent victim, float damageDealt, float combinedHealthBeforeDamage)
+        internal DamageReport(DamageInfo damageInfo, HealthComponent victim, float damageDealt, float combinedHealthBeforeDamage)
         {
             this.damageInfo = damageInfo;
             this.victim = victim;

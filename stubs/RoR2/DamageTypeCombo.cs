@@ -13,7 +13,7 @@ namespace RoR2
         public DamageType damageType;
         internal ulong moddedDamageTypes;
 
-        public DamageTypeCombo(DamageType damageType, DamageSource damageSource)
+        private DamageTypeCombo(DamageType damageType, DamageSource damageSource)
         {
             this.damageType = damageType;
             this.damageSource = damageSource;

@@ -28,6 +28,6 @@ namespace RoR2
             this.networkedObject = networkedObject;
         }
 
-        public EffectData Clone() => (EffectData)MemberwiseClone();
+        internal EffectData Clone() => (EffectData)MemberwiseClone();
     }
 }

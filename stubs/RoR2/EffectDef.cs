@@ -7,17 +7,11 @@ namespace RoR2
     // An effect prefab as the effect catalog holds it.
     public partial class EffectDef
     {
-        public GameObject prefab;
-
-        public EffectDef()
-        {
-        }
+        private readonly GameObject prefab;
 
         public EffectDef(GameObject effectPrefab)
         {
             prefab = effectPrefab;
         }
-
-        public string prefabName => prefab ? prefab.name : null;
     }
 }

@@ -1,4 +1,5 @@
 // Stand-in for the game (RoR2)'s RoR2.EffectManager: the members the mod calls, not the real library.
+// spawnedEffects only the tests read, to see which effects a skill spawned and with what data.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -11,21 +12,18 @@ namespace RoR2
     /// <summary>
     /// Spawns effects: each call is recorded in <see cref="spawnedEffects"/> (in order) and the
     /// prefab is instantiated at the data's origin and rotation, its EffectComponent given a copy of
-    /// the data, so the prefab's own components run. Network sound events are recorded in
-    /// <see cref="soundEvents"/>, and their event names (from NetworkSoundEventCatalog) are played
-    /// through Util.PlaySound, so they appear in Util.playedSounds too.
+    /// the data, so the prefab's own components run. Network sound events play their event names
+    /// (from NetworkSoundEventCatalog) through Util.PlaySound, so they appear in Util.playedSounds.
     /// </summary>
     public partial class EffectManager
     {
         public static readonly List<SpawnedEffect> spawnedEffects = new List<SpawnedEffect>();
-        public static readonly List<NetworkSoundEventIndex> soundEvents = new List<NetworkSoundEventIndex>();
 
-        // One spawn: the prefab, a copy of the data it was given, and the instance made from it.
+        // One spawn: the prefab and a copy of the data it was given.
         public class SpawnedEffect
         {
             public GameObject prefab;
             public EffectData effectData;
-            public GameObject instance;
         }
 
         public static void SpawnEffect(GameObject effectPrefab, EffectData effectData, bool transmit)
@@ -35,7 +33,7 @@ namespace RoR2
             GameObject instance = Object.Instantiate(effectPrefab, effectData.origin, effectData.rotation);
             EffectComponent component = instance.GetComponent<EffectComponent>();
             if (component) component.effectData = effectData.Clone();
-            spawnedEffects.Add(new SpawnedEffect { prefab = effectPrefab, effectData = effectData.Clone(), instance = instance });
+            spawnedEffects.Add(new SpawnedEffect { prefab = effectPrefab, effectData = effectData.Clone() });
         }
 
         // At the muzzle child of obj's model, else at obj; the effect follows the muzzle if it parents itself.
@@ -51,14 +49,13 @@ namespace RoR2
             SpawnEffect(effectPrefab, data, transmit);
         }
 
-        public static void SimpleImpactEffect(GameObject effectPrefab, Vector3 hitPos, Vector3 normal, bool transmit)
+        internal static void SimpleImpactEffect(GameObject effectPrefab, Vector3 hitPos, Vector3 normal, bool transmit)
         {
             SpawnEffect(effectPrefab, new EffectData { origin = hitPos, rotation = Util.QuaternionSafeLookRotation(normal) }, transmit);
         }
 
         public static void SimpleSoundEffect(NetworkSoundEventIndex soundEventIndex, Vector3 soundPosition, bool transmit)
         {
-            soundEvents.Add(soundEventIndex);
             Util.PlaySound(NetworkSoundEventCatalog.GetEventNameFromNetworkIndex(soundEventIndex), null);
         }
     }

@@ -9,8 +9,6 @@ namespace RoR2
     {
         private static readonly List<GameObject> masterPrefabs = new List<GameObject>();
 
-        public static IEnumerable<GameObject> allMasters => masterPrefabs;
-
         internal static void Add(GameObject masterPrefab)
         {
             if (masterPrefab && !masterPrefabs.Contains(masterPrefab)) masterPrefabs.Add(masterPrefab);

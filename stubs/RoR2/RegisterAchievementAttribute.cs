@@ -7,18 +7,14 @@ namespace RoR2
     [AttributeUsage(AttributeTargets.Class)]
     public class RegisterAchievementAttribute : HG.Reflection.SearchableAttribute
     {
-        public readonly string identifier;
-        public readonly string unlockableRewardIdentifier;
-        public readonly string prerequisiteAchievementIdentifier;
-        public readonly uint lunarCoinReward;
-        public readonly Type serverTrackerType;
+        internal readonly string identifier;
+        internal readonly string unlockableRewardIdentifier;
+        internal readonly Type serverTrackerType;
 
         public RegisterAchievementAttribute(string identifier, string unlockableRewardIdentifier, string prerequisiteAchievementIdentifier, uint lunarCoinReward, Type serverTrackerType = null)
         {
             this.identifier = identifier;
             this.unlockableRewardIdentifier = unlockableRewardIdentifier;
-            this.prerequisiteAchievementIdentifier = prerequisiteAchievementIdentifier;
-            this.lunarCoinReward = lunarCoinReward;
             this.serverTrackerType = serverTrackerType;
         }
     }

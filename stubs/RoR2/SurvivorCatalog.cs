@@ -1,6 +1,5 @@
 // Stand-in for the game (RoR2)'s RoR2.SurvivorCatalog: the survivors of character select, not the real library.
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace RoR2
 {
@@ -14,13 +13,7 @@ namespace RoR2
         internal static void Add(SurvivorDef survivorDef)
         {
             if (!survivorDef || survivorDefs.Contains(survivorDef)) return;
-            survivorDef.survivorIndex = survivorDefs.Count;
             survivorDefs.Add(survivorDef);
-        }
-
-        public static SurvivorDef FindSurvivorDefFromBody(GameObject bodyPrefab)
-        {
-            return survivorDefs.Find(survivorDef => survivorDef.bodyPrefab == bodyPrefab);
         }
     }
 }

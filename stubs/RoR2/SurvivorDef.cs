@@ -15,8 +15,5 @@ namespace RoR2
         public string mainEndingEscapeFailureFlavorToken;
         public float desiredSortPosition;
         public UnlockableDef unlockableDef;
-        public bool hidden;
-
-        public int survivorIndex { get; set; } = -1;
     }
 }

@@ -9,8 +9,5 @@ namespace RoR2
         public string cachedName;
         public string nameToken;
         public Sprite achievementIcon;
-        public bool hidden;
-
-        public int index { get; set; } = -1;
     }
 }
