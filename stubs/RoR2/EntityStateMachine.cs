@@ -82,7 +82,7 @@ namespace RoR2
         }
 
         // Only if the current (or pending) state allows an interrupt of this priority.
-        public bool CanInterruptState(InterruptPriority interruptPriority)
+        internal bool CanInterruptState(InterruptPriority interruptPriority)
         {
             EntityState current = nextState ?? state;
             return current == null || current.GetMinimumInterruptPriority() <= interruptPriority;
@@ -99,7 +99,7 @@ namespace RoR2
 
         public bool IsInMainState() => state != null && mainStateType.stateType != null && state.GetType() == mainStateType.stateType;
 
-        public static EntityState InstantiateState(SerializableEntityStateType stateType)
+        internal static EntityState InstantiateState(SerializableEntityStateType stateType)
         {
             Type type = stateType.stateType;
             return type != null ? (EntityState)Activator.CreateInstance(type) : null;

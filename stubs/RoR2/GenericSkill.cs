@@ -1,4 +1,5 @@
 // Stand-in for the game (RoR2)'s RoR2.GenericSkill: the members the mod calls, not the real library.
+// SetBaseSkill and rechargeStopwatch the tests use too, to put a variant in a slot and to read its cooldown.
 using System.Collections.Generic;
 using RoR2.Skills;
 using UnityEngine;
@@ -17,30 +18,26 @@ namespace RoR2
         public SkillFamily _skillFamily;
 
         public SkillFamily skillFamily => _skillFamily;
-        public SkillDef baseSkill { get; private set; }
+        private SkillDef baseSkill;
         public SkillDef skillDef { get; private set; }
-        public SkillDef.BaseSkillInstanceData skillInstanceData { get; private set; }
+        internal SkillDef.BaseSkillInstanceData skillInstanceData { get; private set; }
 
         public int stock { get; set; }
         public float rechargeStopwatch { get; set; }
 
         public int maxStock => skillDef ? skillDef.GetMaxStock(this) : 1;
-        public float finalRechargeInterval => skillDef ? skillDef.GetRechargeInterval(this) : 0f;
-        public float cooldownRemaining => stock >= maxStock ? 0f : Mathf.Max(0f, finalRechargeInterval - rechargeStopwatch);
+        private float finalRechargeInterval => skillDef ? skillDef.GetRechargeInterval(this) : 0f;
         public bool mustKeyPress => skillDef && skillDef.mustKeyPress;
-        public CharacterBody characterBody => GetComponent<CharacterBody>();
+        internal CharacterBody characterBody => GetComponent<CharacterBody>();
 
         // The machine the current def's states run on, found by its custom name.
-        public EntityStateMachine stateMachine { get; private set; }
+        internal EntityStateMachine stateMachine { get; private set; }
 
+        // A slot's own skill, and the one override kind the mod sets, which outranks it.
         public enum SkillOverridePriority
         {
             Default,
-            Loadout,
-            Upgrade,
-            Replacement,
             Contextual,
-            Network,
         }
 
         private struct SkillOverride
@@ -120,9 +117,9 @@ namespace RoR2
 
         public bool IsReady() => skillDef && skillDef.IsReady(this);
 
-        public bool CanExecute() => skillDef && skillDef.CanExecute(this);
+        private bool CanExecute() => skillDef && skillDef.CanExecute(this);
 
-        public bool ExecuteIfReady()
+        internal bool ExecuteIfReady()
         {
             if (!CanExecute()) return false;
             skillDef.OnExecute(this);

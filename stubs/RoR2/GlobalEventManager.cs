@@ -17,12 +17,12 @@ namespace RoR2
         public static event Action<DamageReport> onCharacterDeathGlobal;
         public static event Action<DamageReport> onServerDamageDealt;
 
-        public static void ServerDamageDealt(DamageReport damageReport)
+        internal static void ServerDamageDealt(DamageReport damageReport)
         {
             onServerDamageDealt?.Invoke(damageReport);
         }
 
-        public void OnCharacterDeath(DamageReport damageReport)
+        internal void OnCharacterDeath(DamageReport damageReport)
         {
             onCharacterDeathGlobal?.Invoke(damageReport);
         }

@@ -90,17 +90,8 @@ namespace RoR2
             if (motor) motor.ApplyForce(force, alwaysApply, disableAirControlUntilCollision);
         }
 
-        // Raises health by amount, up to full; returns what was healed.
-        public float Heal(float amount, ProcChainMask procChainMask, bool nonRegen = true)
-        {
-            if (!alive || amount <= 0f) return 0f;
-            float before = health;
-            health = Mathf.Min(health + amount, fullHealth);
-            return health - before;
-        }
-
         // Health to zero at once, with onCharacterDeathGlobal raised; no damage is dealt.
-        public void Suicide(GameObject killerOverride = null, GameObject inflictorOverride = null, DamageTypeCombo damageType = default)
+        internal void Suicide(GameObject killerOverride = null, GameObject inflictorOverride = null, DamageTypeCombo damageType = default)
         {
             if (!alive) return;
             float before = combinedHealth;

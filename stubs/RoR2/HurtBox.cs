@@ -22,7 +22,7 @@ namespace RoR2
 
         private static readonly List<HurtBox> enabledList = new List<HurtBox>();
 
-        public TeamIndex teamIndex => healthComponent ? TeamComponent.GetObjectTeam(healthComponent.gameObject) : TeamIndex.None;
+        internal TeamIndex teamIndex => healthComponent ? TeamComponent.GetObjectTeam(healthComponent.gameObject) : TeamIndex.None;
 
         private void OnEnable()
         {

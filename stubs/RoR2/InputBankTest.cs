@@ -1,4 +1,5 @@
 // Stand-in for the game (RoR2)'s RoR2.InputBankTest: the members the mod calls, not the real library.
+// aimOrigin only the tests read, to aim the player at an enemy.
 using UnityEngine;
 
 namespace RoR2
@@ -85,14 +86,13 @@ namespace RoR2
         public struct ButtonState
         {
             public bool down;
-            public bool wasDown;
+            private bool wasDown;
             public bool hasPressBeenClaimed;
 
-            public bool justPressed => down && !wasDown;
-            public bool justReleased => !down && wasDown;
+            internal bool justPressed => down && !wasDown;
 
             // A claimed press stays claimed until the button is let go.
-            public void PushState(bool newState)
+            internal void PushState(bool newState)
             {
                 hasPressBeenClaimed &= newState;
                 wasDown = down;

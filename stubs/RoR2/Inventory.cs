@@ -1,5 +1,4 @@
 // Stand-in for the game (RoR2)'s RoR2.Inventory: the members the mod calls, not the real library.
-using System;
 using System.Collections.Generic;
 using UnityEngine.Networking;
 using RoR2;
@@ -7,27 +6,17 @@ using RoR2;
 namespace RoR2
 {
     /// <summary>
-    /// A master's items, counted by ItemDef. Each change raises onInventoryChanged, then tells the
-    /// bodies that use this inventory (their stats are redone and
+    /// A master's items, counted by ItemDef. Each change tells the bodies that use this inventory (their stats are redone and
     /// CharacterBody.onBodyInventoryChangedGlobal is raised).
     /// </summary>
     public partial class Inventory : global::UnityEngine.Networking.NetworkBehaviour
     {
-        public event Action onInventoryChanged;
-
         private readonly Dictionary<ItemDef, int> items = new Dictionary<ItemDef, int>();
 
         public void GiveItem(ItemDef itemDef, int count = 1)
         {
             if (!itemDef || count <= 0) return;
             items[itemDef] = GetItemCount(itemDef) + count;
-            Changed();
-        }
-
-        public void RemoveItem(ItemDef itemDef, int count = 1)
-        {
-            if (!itemDef || count <= 0 || GetItemCount(itemDef) == 0) return;
-            items[itemDef] = Math.Max(0, GetItemCount(itemDef) - count);
             Changed();
         }
 
@@ -38,7 +27,6 @@ namespace RoR2
 
         private void Changed()
         {
-            onInventoryChanged?.Invoke();
             foreach (CharacterBody body in new List<CharacterBody>(CharacterBody.readOnlyInstancesList))
             {
                 if (body && body.inventory == this) body.InventoryChanged();

@@ -13,7 +13,6 @@ namespace RoR2
         internal static void Add(ItemDef itemDef)
         {
             if (!itemDef || itemDefs.Contains(itemDef)) return;
-            itemDef.itemIndex = (ItemIndex)itemDefs.Count;
             itemDefs.Add(itemDef);
         }
 

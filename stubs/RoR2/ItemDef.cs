@@ -17,7 +17,5 @@ namespace RoR2
         public bool canRemove = true;
         public bool hidden;
         public ExpansionDef requiredExpansion;
-
-        public ItemIndex itemIndex { get; set; } = ItemIndex.None;
     }
 }

@@ -20,7 +20,7 @@ namespace RoR2
             ["KEYWORD_AGILE"] = "<style=cKeywordName>Agile</style><style=cSub>The skill can be used while sprinting.</style>",
         };
 
-        public readonly string name;
+        private readonly string name;
         private readonly Dictionary<string, string> stringsByToken = new Dictionary<string, string>();
 
         private Language(string name)
@@ -28,8 +28,8 @@ namespace RoR2
             this.name = name;
         }
 
-        public static Language english { get; } = GetOrCreateLanguage("en");
-        public static Language currentLanguage { get; private set; } = english;
+        internal static Language english { get; } = GetOrCreateLanguage("en");
+        private static Language currentLanguage = english;
         public static string currentLanguageName => currentLanguage.name;
 
         public static Language FindLanguageByName(string languageName)
@@ -37,7 +37,7 @@ namespace RoR2
             return languageName != null && languagesByName.TryGetValue(languageName, out Language language) ? language : null;
         }
 
-        public static Language GetOrCreateLanguage(string languageName)
+        internal static Language GetOrCreateLanguage(string languageName)
         {
             Language language = FindLanguageByName(languageName);
             if (language == null)
@@ -53,14 +53,12 @@ namespace RoR2
             currentLanguage = GetOrCreateLanguage(languageName);
         }
 
-        public void SetStringByToken(string token, string localizedString)
+        internal void SetStringByToken(string token, string localizedString)
         {
             stringsByToken[token] = localizedString;
         }
 
-        public bool TokenIsRegistered(string token) => token != null && stringsByToken.ContainsKey(token);
-
-        public string GetLocalizedStringByToken(string token)
+        private string GetLocalizedStringByToken(string token)
         {
             if (token == null) return "";
             if (stringsByToken.TryGetValue(token, out string text)) return text;
@@ -70,9 +68,5 @@ namespace RoR2
         }
 
         public static string GetString(string token) => currentLanguage.GetLocalizedStringByToken(token);
-
-        public static string GetString(string token, string languageName) => GetOrCreateLanguage(languageName).GetLocalizedStringByToken(token);
-
-        public static string GetStringFormatted(string token, params object[] args) => string.Format(GetString(token), args);
     }
 }

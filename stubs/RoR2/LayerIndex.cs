@@ -11,7 +11,7 @@ namespace RoR2
         // The world's ground (y = 0 in the stand-in physics) answers masks that hold layer 11.
         public static LayerIndex world = Of(11);
         // The bodies' own capsules, which block other bodies' motors (CharacterMotor).
-        public static LayerIndex body = Of(8);
+        internal static LayerIndex body = Of(8);
         public static LayerIndex entityPrecise = Of(10);
         public static LayerIndex ragdoll = Of(13);
         public static LayerIndex projectile = Of(14);

@@ -12,7 +12,7 @@ namespace RoR2
     {
         public readonly BodyLoadoutManager bodyLoadoutManager = new BodyLoadoutManager();
 
-        public Loadout Clone()
+        internal Loadout Clone()
         {
             Loadout copy = new Loadout();
             foreach (KeyValuePair<(BodyIndex, int), uint> pick in bodyLoadoutManager.skillVariants) copy.bodyLoadoutManager.skillVariants.Add(pick.Key, pick.Value);
@@ -25,11 +25,11 @@ namespace RoR2
             internal readonly Dictionary<(BodyIndex, int), uint> skillVariants = new Dictionary<(BodyIndex, int), uint>();
             internal readonly Dictionary<BodyIndex, uint> skins = new Dictionary<BodyIndex, uint>();
 
-            public uint GetSkillVariant(BodyIndex bodyIndex, int skillSlot) => skillVariants.TryGetValue((bodyIndex, skillSlot), out uint variant) ? variant : 0u;
+            internal uint GetSkillVariant(BodyIndex bodyIndex, int skillSlot) => skillVariants.TryGetValue((bodyIndex, skillSlot), out uint variant) ? variant : 0u;
 
             public void SetSkillVariant(BodyIndex bodyIndex, int skillSlot, uint skillVariant) => skillVariants[(bodyIndex, skillSlot)] = skillVariant;
 
-            public uint GetSkinIndex(BodyIndex bodyIndex) => skins.TryGetValue(bodyIndex, out uint skin) ? skin : 0u;
+            internal uint GetSkinIndex(BodyIndex bodyIndex) => skins.TryGetValue(bodyIndex, out uint skin) ? skin : 0u;
 
             public void SetSkinIndex(BodyIndex bodyIndex, uint skinIndex) => skins[bodyIndex] = skinIndex;
         }

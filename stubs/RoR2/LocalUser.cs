@@ -10,11 +10,10 @@ namespace RoR2
     /// network user drives and raises onBodyChanged when that body changes (spawned, replaced,
     /// destroyed).
     /// </summary>
-    public class LocalUser
+    internal class LocalUser
     {
         public NetworkUser currentNetworkUser;
         public CharacterBody cachedBody { get; private set; }
-        public CharacterMaster cachedMaster => currentNetworkUser ? currentNetworkUser.master : null;
 
         public event Action onBodyChanged;
 
@@ -27,7 +26,7 @@ namespace RoR2
         }
     }
 
-    public static class LocalUserManager
+    internal static class LocalUserManager
     {
         private static readonly List<LocalUser> localUsersList = new List<LocalUser>();
 

@@ -4,12 +4,10 @@ using UnityEngine;
 namespace RoR2
 {
     // The skins a model can wear. At its Start, a body's model puts on the body's skin (its
-    // skinIndex, from the loadout); ApplySkin puts on a skin (SkinDef.Apply) and remembers it.
+    // skinIndex, from the loadout), through SkinDef.Apply.
     public partial class ModelSkinController : MonoBehaviour
     {
         public SkinDef[] skins = new SkinDef[0];
-
-        public int currentSkinIndex { get; private set; } = -1;
 
         private void Start()
         {
@@ -17,10 +15,9 @@ namespace RoR2
             if (model && model.body) ApplySkin((int)model.body.skinIndex);
         }
 
-        public void ApplySkin(int skinIndex)
+        private void ApplySkin(int skinIndex)
         {
             if (skins == null || skinIndex < 0 || skinIndex >= skins.Length) return;
-            currentSkinIndex = skinIndex;
             if (skins[skinIndex]) skins[skinIndex].Apply(gameObject);
         }
     }

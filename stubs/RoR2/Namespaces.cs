@@ -1,21 +1,21 @@
 // Stand-in for RoR2 and R2API namespaces the mod imports but takes nothing from: one empty type each, so the usings resolve.
 namespace RoR2.Networking
 {
-    public static class NetworkManagerSystem
+    internal static class NetworkManagerSystem
     {
     }
 }
 
 namespace RoR2.HudOverlay
 {
-    public static class HudOverlayManager
+    internal static class HudOverlayManager
     {
     }
 }
 
 namespace R2API.Utils
 {
-    public static class CommandHelper
+    internal static class CommandHelper
     {
     }
 }

@@ -6,7 +6,7 @@ namespace RoR2
     // A connected player: the host's one local player here (isLocalPlayer), and the master it drives.
     public partial class NetworkUser : NetworkBehaviour
     {
-        public LocalUser localUser;
+        internal LocalUser localUser;
         public CharacterMaster master;
 
         public CharacterBody GetCurrentBody() => master ? master.GetBody() : null;

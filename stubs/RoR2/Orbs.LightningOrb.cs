@@ -26,12 +26,12 @@ namespace RoR2.Orbs
         public float range = 20f;
         public TeamIndex teamIndex;
 
-        public override void Begin()
+        internal override void Begin()
         {
             duration = 0.1f;
         }
 
-        public override void OnArrival()
+        internal override void OnArrival()
         {
             if (!target) return;
             HealthComponent victim = target.healthComponent;

@@ -10,14 +10,14 @@ namespace RoR2.Orbs
     {
         public Vector3 origin;
         public HurtBox target;
-        public float duration;
+        internal float duration;
         internal float age;
 
-        public virtual void Begin()
+        internal virtual void Begin()
         {
         }
 
-        public virtual void OnArrival()
+        internal virtual void OnArrival()
         {
         }
     }

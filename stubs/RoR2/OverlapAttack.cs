@@ -68,7 +68,7 @@ namespace RoR2
         }
 
         // Lets every body be struck again.
-        public void ResetIgnoredHealthComponents()
+        internal void ResetIgnoredHealthComponents()
         {
             ignoredHealthComponentList.Clear();
         }

@@ -12,7 +12,7 @@ namespace RoR2
 
         public static ReadOnlyCollection<PlayerCharacterMasterController> instances { get; } = new ReadOnlyCollection<PlayerCharacterMasterController>(instancesList);
 
-        public NetworkUser networkUser;
+        internal NetworkUser networkUser;
 
         public CharacterMaster master => GetComponent<CharacterMaster>();
 

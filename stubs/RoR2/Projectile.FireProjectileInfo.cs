@@ -16,7 +16,7 @@ namespace RoR2.Projectile
         public GameObject projectilePrefab;
         public Quaternion rotation = Quaternion.identity;
         public GameObject target;
-        public bool useSpeedOverride;
+        internal bool useSpeedOverride;
         private float speed;
 
         public float speedOverride

@@ -19,8 +19,7 @@ namespace RoR2.Projectile
     {
         public GameObject ghostPrefab;
         public GameObject owner;
-        public float procCoefficient = 1f;
-        public ProjectileGhostController ghost;
+        internal float procCoefficient = 1f;
 
         private Vector3 last;
 
@@ -33,7 +32,7 @@ namespace RoR2.Projectile
         {
             if (!ghostPrefab) return;
             GameObject ghostObject = Object.Instantiate(ghostPrefab, transform.position, transform.rotation);
-            ghost = ghostObject.GetComponent<ProjectileGhostController>();
+            ProjectileGhostController ghost = ghostObject.GetComponent<ProjectileGhostController>();
             if (ghost) ghost.authorityTransform = transform;
         }
 

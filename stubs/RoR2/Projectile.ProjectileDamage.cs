@@ -10,8 +10,8 @@ namespace RoR2.Projectile
     {
         public bool crit;
         public float damage;
-        public float force;
-        public DamageColorIndex damageColorIndex;
+        internal float force;
+        internal DamageColorIndex damageColorIndex;
         public DamageTypeCombo damageType;
     }
 }

@@ -8,7 +8,7 @@ namespace RoR2.Projectile
     public partial class ProjectileGhostController : global::UnityEngine.MonoBehaviour
     {
         public bool inheritScaleFromProjectile;
-        public Transform authorityTransform;
+        internal Transform authorityTransform;
 
         private void Update()
         {

@@ -8,8 +8,6 @@ namespace RoR2.Projectile
     // On striking an enemy it deals the projectile's damage to that one body; any impact then ends the projectile.
     public partial class ProjectileSingleTargetImpact : global::UnityEngine.MonoBehaviour
     {
-        public GameObject impactEffect;
-
         internal void OnImpact(HurtBox hurtBox, Vector3 point)
         {
             ProjectileDamage damage = GetComponent<ProjectileDamage>();
@@ -30,7 +28,6 @@ namespace RoR2.Projectile
                     inflictedHurtbox = hurtBox
                 });
             }
-            if (impactEffect) EffectManager.SimpleImpactEffect(impactEffect, point, -transform.forward, true);
             Destroy(gameObject);
         }
     }

@@ -7,6 +7,6 @@ namespace RoR2.Projectile
     // The transform a projectile steers toward.
     public partial class ProjectileTargetComponent : global::UnityEngine.MonoBehaviour
     {
-        public Transform target;
+        internal Transform target;
     }
 }

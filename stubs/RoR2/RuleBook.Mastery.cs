@@ -7,7 +7,7 @@ namespace RoR2
         /// <summary>
         /// Stand-in storage for the difficulty the run was started on.
         /// </summary>
-        public DifficultyIndex difficulty = DifficultyIndex.Normal;
+        internal DifficultyIndex difficulty = DifficultyIndex.Normal;
 
         public DifficultyIndex FindDifficulty() => difficulty;
     }

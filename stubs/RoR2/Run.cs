@@ -19,7 +19,6 @@ namespace RoR2
     /// events raised) and each player's body spawns there anew. Starting another run replaces this
     /// one, its stage's bodies, its player's master and HUD; the local user stays, and the
     /// achievements installed for it stay installed.
-    /// The difficulty coefficient grows with the run's fixed time and the stages cleared.
     /// </summary>
     public partial class Run : MonoBehaviour
     {
@@ -27,16 +26,15 @@ namespace RoR2
 
         public DifficultyIndex selectedDifficulty = DifficultyIndex.Normal;
         public int stageClearCount;
-        public float fixedTime;
-        public bool isGameOverServer { get; private set; }
 
+        private float fixedTime;
+        private bool isGameOverServer;
         private CharacterMaster playerMaster;
         private RoR2.UI.HUD hud;
 
-        public float difficultyCoefficient { get; private set; } = 1f;
-        public float compensatedDifficultyCoefficient { get; private set; } = 1f;
-
-        public int participatingPlayerCount => PlayerCharacterMasterController.instances.Count;
+        // What the rival's rewards scale by: 1 as the run starts, a tenth more for each minute
+        // played and a half more for each stage cleared.
+        public float compensatedDifficultyCoefficient => 1f + fixedTime / 600f + 0.5f * stageClearCount;
 
         public int livingPlayerCount
         {
@@ -61,7 +59,6 @@ namespace RoR2
             Run run = new GameObject("Run").AddComponent<Run>();
             instance = run;
             run.selectedDifficulty = difficulty;
-            run.RecalculateDifficultyCoefficent();
 
             // The local player is made once and kept from run to run.
             LocalUser localUser = LocalUserManager.GetFirstLocalUser();
@@ -148,21 +145,6 @@ namespace RoR2
         private void FixedUpdate()
         {
             fixedTime += Time.fixedDeltaTime;
-            RecalculateDifficultyCoefficent();
-        }
-
-        // As the game: (0.7 + 0.3 p + 0.0506 × scaling × p^0.2 × minutes) × 1.15^stages cleared,
-        // with p players; the compensated one uses p^0.15.
-        private void RecalculateDifficultyCoefficent()
-        {
-            DifficultyDef difficulty = DifficultyCatalog.GetDifficultyDef(selectedDifficulty);
-            float scaling = difficulty != null ? difficulty.scalingValue : 1f;
-            float players = Mathf.Max(1, participatingPlayerCount);
-            float minutes = fixedTime / 60f;
-            float stages = Mathf.Pow(1.15f, stageClearCount);
-            float start = 0.7f + 0.3f * players;
-            difficultyCoefficient = (start + 0.0506f * scaling * Mathf.Pow(players, 0.2f) * minutes) * stages;
-            compensatedDifficultyCoefficient = (start + 0.0506f * scaling * Mathf.Pow(players, 0.15f) * minutes) * stages;
         }
 
         // The run ends, once, with this ending; the clients' game-over event carries its report.

@@ -22,7 +22,7 @@ namespace RoR2
             if (setStateOnHurt) setStateOnHurt.SetStun(duration);
         }
 
-        public void SetStun(float duration)
+        private void SetStun(float duration)
         {
             if (!canBeStunned || !targetStateMachine) return;
             if (!targetStateMachine.SetInterruptState(new StunState { stunDuration = duration }, InterruptPriority.Pain)) return;
@@ -34,7 +34,7 @@ namespace RoR2
         }
 
         // Called by HealthComponent for each hit it takes.
-        public void OnTakeDamageServer(DamageReport damageReport)
+        internal void OnTakeDamageServer(DamageReport damageReport)
         {
             DamageInfo info = damageReport != null ? damageReport.damageInfo : null;
             HealthComponent victim = damageReport != null ? damageReport.victim : null;

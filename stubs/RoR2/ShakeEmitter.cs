@@ -7,11 +7,11 @@ namespace RoR2
     // A camera shake: there is no camera, so it only holds what it was made with.
     public partial class ShakeEmitter
     {
-        public Vector3 position;
-        public Wave wave;
-        public float duration;
-        public float radius;
-        public bool amplitudeTimeDecay;
+        private Vector3 position;
+        private Wave wave;
+        private float duration;
+        private float radius;
+        private bool amplitudeTimeDecay;
 
         public static ShakeEmitter CreateSimpleShakeEmitter(Vector3 position, Wave wave, float duration, float radius, bool amplitudeTimeDecay)
         {

@@ -36,34 +36,31 @@ namespace RoR2.Skills
         public bool cancelSprintingOnActivation = true;
         public bool forceSprintDuringState;
 
-        // The catalog's index, set when the skill catalog is built.
-        public int skillIndex { get; set; } = -1;
-
         // Per-slot data a def keeps on the GenericSkill holding it.
-        public class BaseSkillInstanceData
+        internal class BaseSkillInstanceData
         {
         }
 
-        public virtual BaseSkillInstanceData OnAssigned(GenericSkill skillSlot) => null;
+        internal virtual BaseSkillInstanceData OnAssigned(GenericSkill skillSlot) => null;
 
-        public virtual void OnUnassigned(GenericSkill skillSlot) { }
+        internal void OnUnassigned(GenericSkill skillSlot) { }
 
-        public virtual int GetMaxStock(GenericSkill skillSlot) => baseMaxStock;
+        internal int GetMaxStock(GenericSkill skillSlot) => baseMaxStock;
 
-        public virtual float GetRechargeInterval(GenericSkill skillSlot) => baseRechargeInterval;
+        internal float GetRechargeInterval(GenericSkill skillSlot) => baseRechargeInterval;
 
-        public virtual int GetRechargeStock(GenericSkill skillSlot) => rechargeStock;
+        internal int GetRechargeStock(GenericSkill skillSlot) => rechargeStock;
 
-        public virtual bool IsReady(GenericSkill skillSlot) => skillSlot.stock >= requiredStock;
+        internal bool IsReady(GenericSkill skillSlot) => skillSlot.stock >= requiredStock;
 
         // Ready, and its machine free of a pending state and willing to be interrupted.
-        public virtual bool CanExecute(GenericSkill skillSlot)
+        internal bool CanExecute(GenericSkill skillSlot)
         {
             EntityStateMachine machine = skillSlot.stateMachine;
             return IsReady(skillSlot) && machine && !machine.HasPendingState() && machine.CanInterruptState(interruptPriority);
         }
 
-        public virtual EntityState InstantiateNextState(GenericSkill skillSlot)
+        internal virtual EntityState InstantiateNextState(GenericSkill skillSlot)
         {
             EntityState state = EntityStateMachine.InstantiateState(activationState);
             if (state is BaseSkillState skillState) skillState.activatorSkillSlot = skillSlot;
@@ -71,7 +68,7 @@ namespace RoR2.Skills
         }
 
         // Starts the state on the skill's machine and spends the stock.
-        public virtual void OnExecute(GenericSkill skillSlot)
+        internal virtual void OnExecute(GenericSkill skillSlot)
         {
             skillSlot.stateMachine.SetInterruptState(InstantiateNextState(skillSlot), interruptPriority);
             CharacterBody body = skillSlot.characterBody;
@@ -81,7 +78,7 @@ namespace RoR2.Skills
             if (body) body.OnSkillActivated(skillSlot);
         }
 
-        public virtual void OnFixedUpdate(GenericSkill skillSlot, float deltaTime)
+        internal virtual void OnFixedUpdate(GenericSkill skillSlot, float deltaTime)
         {
             skillSlot.RunRecharge(deltaTime);
         }

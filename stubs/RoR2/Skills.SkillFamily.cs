@@ -3,16 +3,12 @@ using UnityEngine;
 
 namespace RoR2.Skills
 {
-    // The skills a slot can hold: the loadout picks one variant; the default one is used otherwise.
+    // The skills a slot can hold: the loadout picks one variant; the first is used otherwise.
     public partial class SkillFamily : ScriptableObject
     {
         public Variant[] variants = new Variant[0];
-        public uint defaultVariantIndex;
 
-        public SkillDef defaultSkillDef => variants != null && defaultVariantIndex < variants.Length ? variants[defaultVariantIndex].skillDef : null;
-
-        // The catalog's index, set when the skill catalog is built.
-        public int catalogIndex { get; set; } = -1;
+        internal SkillDef defaultSkillDef => variants != null && variants.Length > 0 ? variants[0].skillDef : null;
 
         public struct Variant
         {

@@ -18,22 +18,22 @@ namespace RoR2.Skills
             void SetStep(int i);
         }
 
-        public class InstanceData : BaseSkillInstanceData
+        internal class InstanceData : BaseSkillInstanceData
         {
             public int step;
             public float stepResetTimer;
         }
 
-        public override BaseSkillInstanceData OnAssigned(GenericSkill skillSlot) => new InstanceData();
+        internal override BaseSkillInstanceData OnAssigned(GenericSkill skillSlot) => new InstanceData();
 
-        public override EntityState InstantiateNextState(GenericSkill skillSlot)
+        internal override EntityState InstantiateNextState(GenericSkill skillSlot)
         {
             EntityState state = base.InstantiateNextState(skillSlot);
             if (state is IStepSetter stepSetter && skillSlot.skillInstanceData is InstanceData data) stepSetter.SetStep(data.step);
             return state;
         }
 
-        public override void OnExecute(GenericSkill skillSlot)
+        internal override void OnExecute(GenericSkill skillSlot)
         {
             base.OnExecute(skillSlot);
             if (skillSlot.skillInstanceData is InstanceData data)
@@ -43,7 +43,7 @@ namespace RoR2.Skills
             }
         }
 
-        public override void OnFixedUpdate(GenericSkill skillSlot, float deltaTime)
+        internal override void OnFixedUpdate(GenericSkill skillSlot, float deltaTime)
         {
             base.OnFixedUpdate(skillSlot, deltaTime);
             if (!(skillSlot.skillInstanceData is InstanceData data)) return;

@@ -24,7 +24,7 @@ namespace RoR2
 
         // Shows and hides the listed children, and gives the model's CharacterModel the skin's
         // renderer infos (renderer and material) as its base ones.
-        public void Apply(GameObject modelObject)
+        internal void Apply(GameObject modelObject)
         {
             foreach (GameObjectActivation activation in gameObjectActivations)
             {

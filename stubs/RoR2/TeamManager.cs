@@ -17,7 +17,7 @@ namespace RoR2
         // Different teams are enemies, and a body of no team is everyone's enemy.
         public static bool IsTeamEnemy(TeamIndex a, TeamIndex b) => a != b || a == TeamIndex.None;
 
-        public void GiveTeamMoney(TeamIndex teamIndex, uint money)
+        internal void GiveTeamMoney(TeamIndex teamIndex, uint money)
         {
             List<CharacterMaster> players = new List<CharacterMaster>();
             foreach (PlayerCharacterMasterController player in PlayerCharacterMasterController.instances)
@@ -27,7 +27,7 @@ namespace RoR2
             foreach (CharacterMaster master in players) master.money += money / (uint)players.Count;
         }
 
-        public void GiveTeamExperience(TeamIndex teamIndex, ulong amount)
+        internal void GiveTeamExperience(TeamIndex teamIndex, ulong amount)
         {
             experience[teamIndex] = GetTeamExperience(teamIndex) + amount;
         }

@@ -8,7 +8,7 @@ namespace RoR2
     {
         private int bits;
 
-        public static TeamMask all => new TeamMask { bits = (1 << (int)TeamIndex.Neutral) | (1 << (int)TeamIndex.Player) | (1 << (int)TeamIndex.Monster) };
+        internal static TeamMask all => new TeamMask { bits = (1 << (int)TeamIndex.Neutral) | (1 << (int)TeamIndex.Player) | (1 << (int)TeamIndex.Monster) };
 
         // Every team but the given one.
         public static TeamMask GetEnemyTeams(TeamIndex teamIndex)
@@ -33,6 +33,6 @@ namespace RoR2
             if (teamIndex >= 0) bits &= ~(1 << (int)teamIndex);
         }
 
-        public bool HasTeam(TeamIndex teamIndex) => teamIndex >= 0 && (bits & (1 << (int)teamIndex)) != 0;
+        internal bool HasTeam(TeamIndex teamIndex) => teamIndex >= 0 && (bits & (1 << (int)teamIndex)) != 0;
     }
 }

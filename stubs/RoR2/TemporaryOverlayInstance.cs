@@ -7,10 +7,10 @@ namespace RoR2
     // A material drawn over a model for a while: nothing is drawn, so it only holds its settings.
     public partial class TemporaryOverlayInstance
     {
-        public GameObject gameObject;
+        internal GameObject gameObject;
         public bool animateShaderAlpha;
         public Material originalMaterial;
-        public CharacterModel characterModel;
+        private CharacterModel characterModel;
 
         public void AddToCharacterModel(CharacterModel characterModel)
         {

@@ -22,7 +22,7 @@ namespace RoR2.UI
 
         public GameObject mainContainer;
         public SkillIcon[] skillIcons;
-        public CharacterMaster targetMaster;
+        private CharacterMaster targetMaster;
 
         public GameObject targetBodyObject => targetMaster ? targetMaster.GetBodyObject() : null;
 

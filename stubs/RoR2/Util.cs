@@ -33,15 +33,9 @@ namespace RoR2
         }
 
         // A roll of percentChance in 100.
-        public static bool CheckRoll(float percentChance, CharacterMaster effectOriginMaster = null)
+        internal static bool CheckRoll(float percentChance, CharacterMaster effectOriginMaster = null)
         {
             return percentChance > 0f && Random.Range(0f, 100f) <= percentChance;
-        }
-
-        public static Vector3 GetCorePosition(GameObject bodyObject)
-        {
-            CharacterBody body = bodyObject ? bodyObject.GetComponent<CharacterBody>() : null;
-            return body ? body.corePosition : (bodyObject ? bodyObject.transform.position : Vector3.zero);
         }
 
         // A raycast that passes through the body's own colliders: a hit on them casts on past it.

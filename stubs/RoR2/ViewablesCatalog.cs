@@ -4,18 +4,11 @@ namespace RoR2
 {
     public static class ViewablesCatalog
     {
-        // Inert: a name in the tree of things a player has seen.
+        // Inert: a name in the tree of things a player has seen; nothing here reads it.
         public class Node
         {
-            public readonly string name;
-            public readonly bool isFolder;
-            public Node parent { get; private set; }
-
             public Node(string name, bool isFolder, Node parent = null)
             {
-                this.name = name;
-                this.isFolder = isFolder;
-                this.parent = parent;
             }
         }
     }
