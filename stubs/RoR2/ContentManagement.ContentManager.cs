@@ -12,7 +12,7 @@ namespace RoR2.ContentManagement
     /// second call does nothing).
     /// It asks collectContentPackProviders for the providers, runs each provider's
     /// LoadStaticContentAsync, then GenerateContentPackAsync, builds the catalogs (BodyCatalog,
-    /// BuffCatalog, ItemCatalog, SurvivorCatalog, UnlockableCatalog, EffectCatalog, MasterCatalog,
+    /// BuffCatalog, ItemCatalog, SurvivorCatalog, MasterCatalog,
     /// NetworkSoundEventCatalog) from the game's own content first and then each pack, runs
     /// FinalizeAsync, finds the [RegisterAchievement] classes and raises RoR2Application.onLoad.
     /// </summary>

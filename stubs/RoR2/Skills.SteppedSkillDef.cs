@@ -20,8 +20,8 @@ namespace RoR2.Skills
 
         internal class InstanceData : BaseSkillInstanceData
         {
-            public int step;
-            public float stepResetTimer;
+            internal int step;
+            internal float stepResetTimer;
         }
 
         internal override BaseSkillInstanceData OnAssigned(GenericSkill skillSlot) => new InstanceData();

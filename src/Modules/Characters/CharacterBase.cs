@@ -63,7 +63,6 @@ namespace SasukeShippudenMod.Modules.Characters
             rendererInfos = customRendererInfos;
             prefabCharacterModel = SetupCharacterModel(characterModelObject, prefabCharacterBody, rendererInfos);
             SetupHurtBox();
-            if (itemDisplays != null) itemDisplays.Apply(prefabCharacterModel);
 
             Content.AddCharacterBodyPrefab(bodyPrefab);
         }

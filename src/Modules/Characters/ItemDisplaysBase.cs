@@ -1,13 +1,10 @@
-using RoR2;
-
 namespace SasukeShippudenMod.Modules.Characters
 {
     /// <summary>
-    /// Where a character shows the items it carries. A character without any returns null for
-    /// its itemDisplays, and nothing is applied.
+    /// Where a character shows the items it carries. The survivor shows none: its itemDisplays
+    /// is null.
     /// </summary>
     public abstract class ItemDisplaysBase
     {
-        public abstract void Apply(CharacterModel characterModel);
     }
 }
