@@ -12,7 +12,7 @@ namespace RoR2.ContentManagement
     /// second call does nothing).
     /// It asks collectContentPackProviders for the providers, runs each provider's
     /// LoadStaticContentAsync, then GenerateContentPackAsync, builds the catalogs (BodyCatalog,
-    /// BuffCatalog, ItemCatalog, SurvivorCatalog, UnlockableCatalog, EffectCatalog, MasterCatalog,
+    /// BuffCatalog, ItemCatalog, SurvivorCatalog, MasterCatalog,
     /// NetworkSoundEventCatalog) from the game's own content first and then each pack, runs
     /// FinalizeAsync, finds the [RegisterAchievement] classes and raises RoR2Application.onLoad.
     /// </summary>
@@ -61,8 +61,6 @@ namespace RoR2.ContentManagement
             foreach (var buffDef in pack.buffDefs) BuffCatalog.Add(buffDef);
             foreach (var itemDef in pack.itemDefs) ItemCatalog.Add(itemDef);
             foreach (var survivorDef in pack.survivorDefs) SurvivorCatalog.Add(survivorDef);
-            foreach (var unlockableDef in pack.unlockableDefs) UnlockableCatalog.Add(unlockableDef);
-            foreach (var effectDef in pack.effectDefs) EffectCatalog.Add(effectDef);
             foreach (var soundDef in pack.networkSoundEventDefs) NetworkSoundEventCatalog.Add(soundDef);
         }
 
