@@ -21,7 +21,7 @@ namespace KizunaMod
         public Func<Vector3, bool> sheltered;
 
         // Visual only: when the last tremble ends.
-        public float trembleUntil;
+        private float trembleUntil;
 
         /// <summary>On the floor disc, or within margin of its edge, and not below it.</summary>
         public bool OnFloor(Vector3 position, float margin)

@@ -11,15 +11,15 @@ namespace KizunaMod
     public static partial class KizunaRivals
     {
         // By id: the flag given at registration (its meaning isn't known from the callers) and the master to spawn.
-        public static readonly Dictionary<string, (bool flag, GameObject masterPrefab)> roster =
+        private static readonly Dictionary<string, (bool flag, GameObject masterPrefab)> roster =
             new Dictionary<string, (bool, GameObject)>();
 
         // The arena the stand-in holds a fight in: a floor of this radius, this high above the
         // ground round where the rival comes in; the river's surface is that ground's height, and
         // the overhang of the floor's rim shelters a band this wide below it, at river level.
-        public const float arenaRadius = 30f;
-        public const float floorHeight = 8f;
-        public const float shelterWidth = 6f;
+        private const float arenaRadius = 30f;
+        private const float floorHeight = 8f;
+        private const float shelterWidth = 6f;
 
         // The rival the arena is held for, and its floor; the fight ends with his death.
         private static CharacterBody fighting;
@@ -100,7 +100,8 @@ namespace KizunaMod
                     {
                         Vector3 flat = body.footPosition - center;
                         flat.y = 0f;
-                        TeleportHelper.TeleportBody(body, center + Vector3.ClampMagnitude(flat, arenaRadius - 2f));
+                        if (flat.magnitude > arenaRadius - 2f) flat = flat.normalized * (arenaRadius - 2f);
+                        TeleportHelper.TeleportBody(body, center + flat);
                     }
                 }
             }
@@ -120,7 +121,7 @@ namespace KizunaMod
                 part.transform.SetParent(block.transform, false);
                 part.transform.SetPositionAndRotation(top + Vector3.down * (floorHeight * 0.5f), Quaternion.Euler(0f, i * 22.5f, 0f));
                 BoxCollider box = part.AddComponent<BoxCollider>();
-                box.size = new Vector3(2f * arenaRadius * Mathf.Tan(11.25f * Mathf.Deg2Rad), floorHeight, 2f * arenaRadius);
+                box.size = new Vector3(2f * arenaRadius * (float)System.Math.Tan(11.25f * Mathf.Deg2Rad), floorHeight, 2f * arenaRadius);
             }
             return block;
         }
