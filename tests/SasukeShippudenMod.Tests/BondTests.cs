@@ -1,33 +1,31 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using EntityStates;
 using KizunaMod;
 using RoR2;
 using SasukeShippudenMod.Forms;
 using SasukeShippudenMod.Survivors.SasukeShippuden;
+using SasukeShippudenMod.Survivors.SasukeShippuden.Bonds;
 using SasukeShippudenMod.Survivors.SasukeShippuden.Components;
+using SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates;
 using UnityEngine;
 using Xunit;
 
 namespace SasukeShippudenMod.Tests
 {
-    // Section F of the jobs: Sasuke's team-up hooks with partners brought in by spawn_ally and signal, his halves
+    // Sasuke's team-up hooks with partners brought in by spawn_ally and signal, his halves
     // of the eight bonds as KizunaMod begins them (bond, with the stand-in's combo tables), his Valley actor.
     public class BondTests : IDisposable
     {
         // Every hit dealt while a test runs.
-        private readonly List<DamageReport> hits = new List<DamageReport>();
+        private readonly Hits hits = new Hits();
         // Signal listeners a test adds, taken out when it ends.
         private readonly List<(string signal, Action<Kizuna.Signal> handler)> listeners = new List<(string, Action<Kizuna.Signal>)>();
 
-        public BondTests()
-        {
-            GlobalEventManager.onServerDamageDealt += hits.Add;
-        }
-
         public void Dispose()
         {
-            GlobalEventManager.onServerDamageDealt -= hits.Add;
+            hits.Dispose();
             foreach ((string signal, Action<Kizuna.Signal> handler) in listeners)
             {
                 Kizuna.handlers[signal].Remove(handler);
@@ -50,36 +48,24 @@ namespace SasukeShippudenMod.Tests
             return heard;
         }
 
-        // The hits on the victim of the coefficient times the player's damage.
-        private List<DamageReport> Hits(CharacterBody victim, float coefficient)
-        {
-            float damage = Host.player.damage * coefficient;
-            return hits.Where(r => r.victimBody == victim && Mathf.Abs(r.damageInfo.damage - damage) < 0.001f).ToList();
-        }
-
-        private static string BodyState(CharacterBody body)
-        {
-            return EntityStateMachine.FindByCustomName(body.gameObject, "Body").state.GetType().Name;
-        }
-
         // Out of his form KizunaMod begins no bond; in it, with a partner about, it spawns his 1.2 s charge effect
         // and starts his half.
         [Fact]
         public void ABondBeginsOnlyInHisFormWithAPartnerAbout()
         {
             CharacterBody player = Game.Fresh();
-            KitTests.Tough(8f);
+            Game.Sturdy(Game.Enemy(8f));
             Host.Submit("spawn_ally NarutoBody");
             Host.Submit("bond Goemon");
-            Assert.Equal("SasukeShippudenMain", BodyState(player));
-            player = CursedSealTests.Transformed();
-            KitTests.Tough(8f);
+            Assert.IsType<SasukeShippudenMain>(Game.State(player, "Body"));
+            player = Game.EnterForm(Game.Fresh());
+            Game.Sturdy(Game.Enemy(8f));
             Host.Submit("bond Goemon");
-            Assert.Equal("SasukeShippudenMain", BodyState(player));
+            Assert.IsType<SasukeShippudenMain>(Game.State(player, "Body"));
             Host.Submit("spawn_ally NarutoBody");
             int effects = EffectManager.spawnedEffects.Count;
             Host.Submit("bond Goemon");
-            Assert.Equal("GoemonSasuke", BodyState(player));
+            Assert.IsType<GoemonSasuke>(Game.State(player, "Body"));
             Assert.Contains(EffectManager.spawnedEffects.Skip(effects), e => e.prefab.GetComponent<DestroyOnTimer>()?.duration == 1.2f);
         }
 
@@ -92,9 +78,7 @@ namespace SasukeShippudenMod.Tests
             FormGauge gauge = FormGauge.Of(player);
             Host.Submit("signal NarutoSage.ArtHit");
             Assert.Equal(8f, gauge.value);
-            FormGauge.Add(player, 92f);
-            Host.Submit("key X");
-            Game.Tick(0.7f);
+            Game.EnterForm(player);
             gauge.value = 50f;
             Host.Submit("signal NarutoSage.ArtHit");
             Assert.Equal(55f, gauge.value, 3);
@@ -105,7 +89,7 @@ namespace SasukeShippudenMod.Tests
         public void SixPathsShurikenOnABurningTargetGivesHimItsHeat()
         {
             CharacterBody player = Game.Fresh();
-            CharacterBody enemy = KitTests.Tough(8f);
+            CharacterBody enemy = Game.Sturdy(Game.Enemy(8f));
             Host.Submit("spawn_ally NarutoSixPathsBody");
             Host.Submit("signal NarutoSixPaths.ShurikenHit 3");
             Assert.Equal(0, Heat.Known(player));
@@ -119,7 +103,7 @@ namespace SasukeShippudenMod.Tests
         public void RinneganAmaterasuWithinThirtyMetresGivesTheBlackBladeWhosePrimaryHitsBurn()
         {
             CharacterBody player = Game.Fresh();
-            CharacterBody enemy = KitTests.Tough(3f);
+            CharacterBody enemy = Game.Sturdy(Game.Enemy(3f));
             BuffDef blade = BuffCatalog.GetBuffDef(BuffCatalog.FindBuffIndex("SasukeShippudenBlackBlade"));
             Host.Submit("spawn_ally SasukeRinneganBody 35");
             Host.Submit("signal SasukeRinnegan.AmaterasuHit");
@@ -139,10 +123,10 @@ namespace SasukeShippudenMod.Tests
         public void CurrentHitsMarkTheEnemyElectrifiedForThreeSeconds()
         {
             CharacterBody player = Game.Fresh();
-            CharacterBody enemy = KitTests.Tough(4f);
+            CharacterBody enemy = Game.Sturdy(Game.Enemy(4f));
             // Beside the rush's line, so the rush passes it and its end burst does not mark it again.
             enemy.transform.position += Vector3.right * 1.5f;
-            player.inputBank.Hold("utility", 0f);
+            Host.Submit("press utility");
             Game.Tick(0.3f);
             Assert.True(Kizuna.Check("SasukeShippuden.Electrified", enemy));
             Game.Tick(3f);
@@ -154,13 +138,13 @@ namespace SasukeShippudenMod.Tests
         public void CurrentHitNearAMinatoKunaiStrikesAnotherEnemyFromIt()
         {
             CharacterBody player = Game.Fresh();
-            KitTests.Tough(4f);
-            CharacterBody other = KitTests.Tough(10f);
+            Game.Sturdy(Game.Enemy(4f));
+            CharacterBody other = Game.Sturdy(Game.Enemy(10f));
             Host.Submit("spawn_ally MinatoBody");
             Host.Submit("signal Minato.Kunai");
             Host.Submit("press utility");
             Game.Tick(0.5f);
-            Assert.Single(Hits(other, 1.5f));
+            Assert.Single(hits.Of(other, 1.5f));
             Assert.Contains((Ally("MinatoBody"), player), Kizuna.threads);
         }
 
@@ -170,20 +154,20 @@ namespace SasukeShippudenMod.Tests
         public void FinisherThrustAndKirinRaiseTheirSignals()
         {
             CharacterBody player = Game.Fresh();
-            CharacterBody enemy = KitTests.Tough(11f);
+            CharacterBody enemy = Game.Sturdy(Game.Enemy(11f));
             List<Kizuna.Signal> finisher = Heard("SasukeShippuden.Finisher");
             List<Kizuna.Signal> finisherHit = Heard("SasukeShippuden.FinisherHit");
             List<Kizuna.Signal> kirin = Heard("SasukeShippuden.Kirin");
             // Four swings, then the fifth press thrusts.
             for (int i = 0; i < 5; i++)
             {
-                player.inputBank.Hold("primary", 0f);
+                Host.Submit("press primary");
                 Game.Tick(0.8f);
             }
             Assert.Same(player, Assert.Single(finisher).source);
             Assert.Same(enemy, Assert.Single(finisherHit).other);
             Heat.Add(player, 4f);
-            player.inputBank.Hold("special", 0f);
+            Host.Submit("press special");
             Game.Tick(0.5f);
             Assert.Equal(2f, Assert.Single(kirin).value);
         }
@@ -192,7 +176,7 @@ namespace SasukeShippudenMod.Tests
         [Fact]
         public void MeditatingSageNearbySlowsTheSealDrainToAFifth()
         {
-            CharacterBody player = CursedSealTests.Transformed();
+            CharacterBody player = Game.EnterForm(Game.Fresh());
             FormGauge gauge = FormGauge.Of(player);
             Host.Submit("spawn_ally NarutoSageBody 50");
             Host.Submit("signal NarutoSage.Meditating 1");
@@ -210,8 +194,8 @@ namespace SasukeShippudenMod.Tests
         // combo's table (the stand-in's) is returned.
         private static KizunaCombo Bond(string combo, out CharacterBody player, out CharacterBody enemy)
         {
-            player = CursedSealTests.Transformed();
-            enemy = KitTests.Tough(8f);
+            player = Game.EnterForm(Game.Fresh());
+            enemy = Game.Sturdy(Game.Enemy(8f));
             Host.Submit("spawn_ally NarutoBody");
             Host.Submit("bond " + combo);
             return KizunaCombos.tables[combo];
@@ -223,11 +207,11 @@ namespace SasukeShippudenMod.Tests
         public void RasenganChidoriEndsInABurstWhoseKizunaCurrentChainsToFive()
         {
             KizunaCombo combo = Bond("RasenganChidori", out CharacterBody player, out CharacterBody enemy);
-            CharacterBody[] beyond = new[] { 16f, 24f, 32f, 40f, 48f, 56f }.Select(KitTests.Tough).ToArray();
+            CharacterBody[] beyond = new[] { 16f, 24f, 32f, 40f, 48f, 56f }.Select(ahead => Game.Sturdy(Game.Enemy(ahead))).ToArray();
             Game.Tick(2.2f);
-            Assert.Single(Hits(enemy, combo.damage));
-            Assert.Equal(5, beyond.Count(body => Hits(body, 0.4f).Count == 1));
-            Assert.Equal("SasukeShippudenMain", BodyState(player));
+            Assert.Single(hits.Of(enemy, combo.damage));
+            Assert.Equal(5, beyond.Count(body => hits.Of(body, 0.4f).Length == 1));
+            Assert.IsType<SasukeShippudenMain>(Game.State(player, "Body"));
         }
 
         // Job 44: Hawk Cross-Cut: he blinks through the chain of cuts (only every other index cuts: five give
@@ -237,9 +221,9 @@ namespace SasukeShippudenMod.Tests
         {
             KizunaCombo combo = Bond("HawkCrossCut", out CharacterBody player, out CharacterBody enemy);
             Game.Tick(2.2f);
-            Assert.Equal(3, Hits(enemy, combo["cutDamage"]).Count);
-            Assert.Single(Hits(enemy, combo.damage));
-            Assert.Equal("SasukeShippudenMain", BodyState(player));
+            Assert.Equal(3, hits.Of(enemy, combo["cutDamage"]).Length);
+            Assert.Single(hits.Of(enemy, combo.damage));
+            Assert.IsType<SasukeShippudenMain>(Game.State(player, "Body"));
         }
 
         // Job 45: Goemon: seals, a fire breath and the wave, four boiling ticks, then the burning blast launches
@@ -249,9 +233,9 @@ namespace SasukeShippudenMod.Tests
         {
             KizunaCombo combo = Bond("Goemon", out CharacterBody player, out CharacterBody enemy);
             Game.Tick(2.7f);
-            Assert.Equal(4, Hits(enemy, combo["tickDamage"]).Count);
-            Assert.True(Assert.Single(Hits(enemy, combo.damage)).damageInfo.force.y >= 2500f);
-            Assert.Equal("SasukeShippudenMain", BodyState(player));
+            Assert.Equal(4, hits.Of(enemy, combo["tickDamage"]).Length);
+            Assert.True(Assert.Single(hits.Of(enemy, combo.damage)).damageInfo.force.y >= 2500f);
+            Assert.IsType<SasukeShippudenMain>(Game.State(player, "Body"));
         }
 
         // Job 46: Lightning Cage: he gathers a Chidori and leaps into the kunai ring, the fence discharges, and
@@ -262,9 +246,9 @@ namespace SasukeShippudenMod.Tests
             KizunaCombo combo = Bond("LightningCage", out CharacterBody player, out CharacterBody enemy);
             Heat.Add(player, 3f);
             Game.Tick(2.7f);
-            Assert.Equal(3, Hits(enemy, combo["fenceDamage"]).Count);
-            Assert.Single(Hits(enemy, combo.damage * 1.5f));
-            Assert.Equal("SasukeShippudenMain", BodyState(player));
+            Assert.Equal(3, hits.Of(enemy, combo["fenceDamage"]).Length);
+            Assert.Single(hits.Of(enemy, combo.damage * 1.5f));
+            Assert.IsType<SasukeShippudenMain>(Game.State(player, "Body"));
         }
 
         // Job 47: Wind and Fire: his Great Fireball flies into the partner's vortex, the column burns in ticks,
@@ -275,9 +259,9 @@ namespace SasukeShippudenMod.Tests
             KizunaCombo combo = Bond("WindAndFire", out CharacterBody player, out CharacterBody enemy);
             Game.Tick(2.7f);
             // The Great Fireball's overlap deals 0.375 of its damage.
-            Assert.Single(Hits(enemy, combo["fireDamage"] * 0.375f));
-            Assert.Single(Hits(enemy, combo.damage));
-            Assert.Equal("SasukeShippudenMain", BodyState(player));
+            Assert.Single(hits.Of(enemy, combo["fireDamage"] * 0.375f));
+            Assert.Single(hits.Of(enemy, combo.damage));
+            Assert.IsType<SasukeShippudenMain>(Game.State(player, "Body"));
         }
 
         // Job 48: Chibaku Kirin: bolts fall on the core above the target, one blast each, then the dragon strikes
@@ -287,13 +271,13 @@ namespace SasukeShippudenMod.Tests
         {
             KizunaCombo combo = Bond("ChibakuKirin", out CharacterBody player, out CharacterBody enemy);
             Game.Tick(2.7f);
-            Assert.Equal(3, Hits(enemy, combo["boltDamage"]).Count);
-            Assert.Single(Hits(enemy, combo.damage));
-            Assert.Equal("SasukeShippudenMain", BodyState(player));
+            Assert.Equal(3, hits.Of(enemy, combo["boltDamage"]).Length);
+            Assert.Single(hits.Of(enemy, combo.damage));
+            Assert.IsType<SasukeShippudenMain>(Game.State(player, "Body"));
             Game.Tick(combo["burst"] + KizunaMarks.longStunDuration - 2.8f);
-            Assert.Equal("StunState", BodyState(enemy));
+            Assert.IsType<StunState>(Game.State(enemy, "Body"));
             Game.Tick(0.2f);
-            Assert.NotEqual("StunState", BodyState(enemy));
+            Assert.IsNotType<StunState>(Game.State(enemy, "Body"));
         }
 
         // Job 49: Mirror Fireball: the Katon fireball bounces between three ice mirrors, hurting at each bounce but
@@ -303,9 +287,9 @@ namespace SasukeShippudenMod.Tests
         {
             KizunaCombo combo = Bond("MirrorFireball", out CharacterBody player, out CharacterBody enemy);
             Game.Tick(2.8f);
-            Assert.Equal(3, Hits(enemy, combo["bounceDamage"]).Count);
-            Assert.Single(Hits(enemy, combo.damage));
-            Assert.Equal("SasukeShippudenMain", BodyState(player));
+            Assert.Equal(3, hits.Of(enemy, combo["bounceDamage"]).Length);
+            Assert.Single(hits.Of(enemy, combo.damage));
+            Assert.IsType<SasukeShippudenMain>(Game.State(player, "Body"));
         }
 
         // Job 50: Water Kirin: bolts stitch down from the dragon, the impact and the flood strike, the partner's
@@ -319,8 +303,8 @@ namespace SasukeShippudenMod.Tests
             Assert.Equal(1, blade.childCount);
             Game.Tick(1f);
             Assert.Equal(0, blade.childCount);
-            Assert.Single(Hits(enemy, combo.damage));
-            Assert.Equal("SasukeShippudenMain", BodyState(player));
+            Assert.Single(hits.Of(enemy, combo.damage));
+            Assert.IsType<SasukeShippudenMain>(Game.State(player, "Body"));
         }
 
         // Job 51: the Valley scene plays his actor as the world runs: the crackle as his Chidori forms, the cast as

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using EntityStates;
 using KizunaMod;
@@ -24,16 +23,6 @@ namespace SasukeShippudenMod.Tests
             return boss;
         }
 
-        internal static EntityStateMachine Body(CharacterBody body) => EntityStateMachine.FindByCustomName(body.gameObject, "Body");
-
-        // A player who outlasts a long fight: only the health lost is read.
-        internal static void Sturdy(CharacterBody player)
-        {
-            player.baseMaxHealth = 100000f;
-            player.RecalculateStats();
-            player.healthComponent.health = player.maxHealth;
-        }
-
         // The player on the ground the given metres from the rival, on the side he stood.
         internal static void Place(CharacterBody player, CharacterBody boss, float metres)
         {
@@ -49,7 +38,7 @@ namespace SasukeShippudenMod.Tests
             for (int i = 0; i < seconds * 60f; i++)
             {
                 World.Step();
-                if (Body(boss).state is T) return true;
+                if (Game.State(boss, "Body") is T) return true;
             }
             return false;
         }
@@ -76,33 +65,16 @@ namespace SasukeShippudenMod.Tests
         internal static List<(string state, float at)> Watch(CharacterBody boss, float seconds, Action each = null)
         {
             List<(string, float)> entered = new List<(string, float)>();
-            EntityState last = Body(boss).state;
+            EntityState last = Game.State(boss, "Body");
             for (int i = 0; i < seconds * 60f; i++)
             {
                 each?.Invoke();
                 World.Step();
-                EntityState state = Body(boss).state;
+                EntityState state = Game.State(boss, "Body");
                 if (state != last) entered.Add((state.GetType().Name, Time.fixedTime));
                 last = state;
             }
             return entered;
-        }
-
-        // What a console line printed.
-        internal static string Said(string line)
-        {
-            TextWriter before = System.Console.Out;
-            StringWriter text = new StringWriter();
-            System.Console.SetOut(text);
-            try
-            {
-                Host.Submit(line);
-            }
-            finally
-            {
-                System.Console.SetOut(before);
-            }
-            return text.ToString();
         }
 
         // The player's armour (12) on the rival's blow of the given coefficient (damage 16, ×1.2 when sealed).
@@ -115,7 +87,7 @@ namespace SasukeShippudenMod.Tests
             CharacterBody player = Game.Fresh();
             CharacterBody boss = Rival();
             World.Step();
-            Assert.IsType<BossEntrance>(Body(boss).state);
+            Assert.IsType<BossEntrance>(Game.State(boss, "Body"));
             Assert.True(boss.HasBuff(RoR2Content.Buffs.HiddenInvincibility));
             Assert.Equal(KizunaBossCinematic.Kind.Arrival, KizunaBossCinematic.playing[boss].kind);
             Assert.Equal(2600f, boss.healthComponent.fullHealth);
@@ -124,22 +96,8 @@ namespace SasukeShippudenMod.Tests
             Game.Tick(2f);
             Assert.Equal(120f - Dealt(1.5f), player.healthComponent.health, 3);
             Game.Tick(2.4f);
-            Assert.IsNotType<BossEntrance>(Body(boss).state);
+            Assert.IsNotType<BossEntrance>(Game.State(boss, "Body"));
             Assert.False(boss.HasBuff(RoR2Content.Buffs.HiddenInvincibility));
-        }
-
-        // Job 28: he turns on the player and, within reach, opens the sword combo: 1.5× at 0.65 s.
-        [Fact]
-        public void RivalStrikesANearPlayerWithHisSwordCombo()
-        {
-            CharacterBody player = Game.Fresh();
-            CharacterBody boss = Rival();
-            Game.Tick(4.4f);
-            Place(player, boss, 6f);
-            Assert.True(RunUntil<BossCombo>(boss, 0.1f));
-            Assert.Same(player, boss.GetComponent<SasukeBossBrain>().Target);
-            Game.Tick(0.65f);
-            Assert.Equal(120f - Dealt(1.5f), player.healthComponent.health, 3);
         }
 
         // Job 29: with the player out of reach, Hosenka (his one open pattern) comes 11.3–14.3 s after he
@@ -164,7 +122,7 @@ namespace SasukeShippudenMod.Tests
         public void HisKirinSpendsTheHeatedClouds()
         {
             CharacterBody player = Game.Fresh();
-            Sturdy(player);
+            Game.Sturdy(player);
             CharacterBody boss = Rival();
             Game.Tick(4.4f);
             Host.Submit("ssboss_clouds 2");
@@ -201,7 +159,7 @@ namespace SasukeShippudenMod.Tests
         public void CurseBarFillsIntoLevelOneThenBurnsHimDown()
         {
             CharacterBody player = Game.Fresh();
-            Sturdy(player);
+            Game.Sturdy(player);
             CharacterBody boss = Rival();
             Hover(player, boss);
             KizunaRivalBoss rival = boss.GetComponent<KizunaRivalBoss>();
@@ -216,7 +174,7 @@ namespace SasukeShippudenMod.Tests
             Assert.True(SasukeBossMechanics.Down(boss));
             Assert.Equal(2.5f, rival.paceBoost);
             float before = boss.healthComponent.health;
-            ItemTests.Strike(player, boss, 100f);
+            Game.Strike(player, boss, 100f);
             Assert.Equal(before - 150f * 100f / 120f, boss.healthComponent.health, 3);
         }
 
@@ -231,7 +189,7 @@ namespace SasukeShippudenMod.Tests
             Game.Tick(4.4f);
             Place(player, boss, 8f);
             int said = Chat.sentMessages.Count;
-            ItemTests.Strike(player, boss, 100000f);
+            Game.Strike(player, boss, 100000f);
             Assert.Equal(1f, boss.healthComponent.health, 3);
             Assert.True(RunUntil<BossAwaken>(boss, 0.1f));
 
@@ -251,7 +209,7 @@ namespace SasukeShippudenMod.Tests
         public void SecondBarKirinStrikesAtSixtyPercent()
         {
             CharacterBody player = Game.Fresh();
-            Sturdy(player);
+            Game.Sturdy(player);
             CharacterBody boss = Rival();
             Game.Tick(4.4f);
             PhaseTwo(boss);
@@ -289,7 +247,7 @@ namespace SasukeShippudenMod.Tests
         public void WingBlowsCrashHimDown()
         {
             CharacterBody player = Game.Fresh();
-            Sturdy(player);
+            Game.Sturdy(player);
             CharacterBody boss = Rival();
             Game.Tick(4.4f);
             PhaseTwo(boss);
@@ -305,7 +263,7 @@ namespace SasukeShippudenMod.Tests
             World.Step();
             Assert.True(SasukeBossMechanics.Down(boss));
             before = boss.healthComponent.health;
-            ItemTests.Strike(player, boss, 100f);
+            Game.Strike(player, boss, 100f);
             Assert.Equal(before - 150f * 100f / 115f, boss.healthComponent.health, 3);
             Game.Tick(5.5f);
             Assert.False(SasukeBossMechanics.Down(boss));
@@ -364,7 +322,7 @@ namespace SasukeShippudenMod.Tests
         {
             CharacterBody player = Game.Fresh();
             CharacterBody boss = BossTests.Rival();
-            BossTests.Sturdy(player);
+            Game.Sturdy(player);
             BossTests.Hover(player, boss);
             List<(string state, float at)> seen = Patterns(boss, 30f);
             Assert.Equal(new[] { "BossHosenka", "BossHosenka" }, seen.Select(e => e.state));
@@ -378,7 +336,7 @@ namespace SasukeShippudenMod.Tests
         {
             CharacterBody player = Game.Fresh();
             CharacterBody boss = BossTests.Rival();
-            BossTests.Sturdy(player);
+            Game.Sturdy(player);
             BossTests.Hover(player, boss);
             Game.Tick(4.4f);
             Host.Submit("ssboss_curse 1");
@@ -410,7 +368,7 @@ namespace SasukeShippudenMod.Tests
         public void KirinComesOnceAtSixtyAndOnceAtFifteenPercent()
         {
             CharacterBody player = Game.Fresh();
-            BossTests.Sturdy(player);
+            Game.Sturdy(player);
             CharacterBody boss = BossTests.Rival();
             Game.Tick(4.4f);
             BossTests.PhaseTwo(boss);
@@ -434,7 +392,7 @@ namespace SasukeShippudenMod.Tests
             Game.Tick(6f);
             SasukeBossBrain brain = boss.GetComponent<SasukeBossBrain>();
             Assert.Same(player, brain.Target);
-            ItemTests.Strike(ally, boss, 50f);
+            Game.Strike(ally, boss, 50f);
             World.Step();
             Assert.Same(player, brain.Target);
             Game.Tick(2.5f);

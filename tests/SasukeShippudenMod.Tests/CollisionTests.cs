@@ -24,17 +24,18 @@ namespace SasukeShippudenMod.Tests
             Assert.True(player.footPosition.y > 20f && player.transform.position.z > 2f);
         }
 
-        // Job 28: beside the player, his combo's three blows and the Chidori blade all land: his
-        // lunges stop at the player.
+        // Job 28: he turns on the player and, beside him, his combo's three blows and the Chidori blade
+        // all land: his lunges stop at the player.
         [Fact]
         public void RivalsComboLandsItsThreeBlowsAndTheBlade()
         {
             CharacterBody player = Game.Fresh();
-            BossTests.Sturdy(player);
+            Game.Sturdy(player);
             CharacterBody boss = BossTests.Rival();
             Game.Tick(4.4f);
             BossTests.Place(player, boss, 3f);
             Assert.True(BossTests.RunUntil<BossCombo>(boss, 1f));
+            Assert.Same(player, boss.GetComponent<SasukeBossBrain>().Target);
             using (Hits hits = new Hits())
             {
                 Assert.True(BossTests.RunUntil<BossMain>(boss, 6f));

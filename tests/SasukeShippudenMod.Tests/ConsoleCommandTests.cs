@@ -38,7 +38,7 @@ namespace SasukeShippudenMod.Tests
             Game.Fresh();
             CharacterBody boss = BossTests.Rival();
             Game.Tick(4.4f);
-            Assert.Contains("heated clouds: 3", BossTests.Said("ssboss_clouds"));
+            Assert.Contains("heated clouds: 3", Game.Said("ssboss_clouds"));
             Assert.All(SasukeBossClouds.Of(boss), cloud => Assert.InRange(cloud.transform.position.y - boss.footPosition.y, 30f, 38f));
         }
 
@@ -49,7 +49,7 @@ namespace SasukeShippudenMod.Tests
             Game.Fresh();
             CharacterBody boss = BossTests.Rival();
             Game.Tick(4.4f);
-            Assert.Contains("the seal: 0.50 full", BossTests.Said("ssboss_curse 0.5"));
+            Assert.Contains("the seal: 0.50 full", Game.Said("ssboss_curse 0.5"));
             World.Step();
             Assert.Equal(0.5f, boss.GetComponent<KizunaRivalBoss>().guardFill, 2);
             Host.Submit("ssboss_curse 1");
@@ -57,19 +57,22 @@ namespace SasukeShippudenMod.Tests
             Assert.True(SasukeBossMechanics.Cursed(boss));
         }
 
-        // Job 40: ssboss_lie sets the take he lies in after a crash: crashed by his wings, his model
-        // plays it once he is down.
+        // Jobs 40 and 41: ssboss_wing strikes his wings for a share of his health (bypassing armour), and
+        // 6% crashes him; down, his model plays the take ssboss_lie set.
         [Fact]
-        public void SsbossLieKeepsHisLyingTake()
+        public void SsbossWingCrashesHimIntoTheTakeSsbossLieSet()
         {
-            Game.Fresh();
+            CharacterBody player = Game.Sturdy(Game.Fresh());
             CharacterBody boss = BossTests.Rival();
             Game.Tick(4.4f);
             BossTests.PhaseTwo(boss);
             try
             {
-                Assert.Contains("he lies at 0.25 of Idle", BossTests.Said("ssboss_lie 0.25 Idle"));
+                Host.Submit("ssboss_lie 0.25 Idle");
+                float before = boss.healthComponent.health;
                 Host.Submit("ssboss_wing 0.06");
+                Assert.Equal(before - 2860f * 0.06f, boss.healthComponent.health, 2);
+                Assert.True(BossTests.RunUntil<BossCrash>(boss, 0.1f));
                 Game.Tick(1f);
                 Animator animator = boss.modelLocator.modelTransform.GetComponent<Animator>();
                 Assert.True(animator.GetCurrentAnimatorStateInfo(animator.GetLayerIndex("FullBody, Override")).IsName("Idle"));
@@ -78,21 +81,6 @@ namespace SasukeShippudenMod.Tests
             {
                 Host.Submit("ssboss_lie 0.5 Land");
             }
-        }
-
-        // Job 41: ssboss_wing strikes his wings for a share of his health (bypassing armour); 6% crashes him.
-        [Fact]
-        public void SsbossWingCrashesHimOnHisSecondBar()
-        {
-            CharacterBody player = Game.Fresh();
-            BossTests.Sturdy(player);
-            CharacterBody boss = BossTests.Rival();
-            Game.Tick(4.4f);
-            BossTests.PhaseTwo(boss);
-            float before = boss.healthComponent.health;
-            Host.Submit("ssboss_wing 0.06");
-            Assert.Equal(before - 2860f * 0.06f, boss.healthComponent.health, 2);
-            Assert.True(BossTests.RunUntil<BossCrash>(boss, 0.1f));
         }
     }
 
@@ -107,10 +95,10 @@ namespace SasukeShippudenMod.Tests
             Game.Fresh();
             CharacterBody boss = BossTests.Rival();
             Game.Tick(4.4f);
-            Assert.Contains("ssboss_pattern <None|Gokakyu|Hosenka|Nagashi|Charge|Daija|Dive|Spears|SkyFire|Grab|River|Kirin|Katon|Gust>", BossTests.Said("ssboss_pattern Rasengan"));
+            Assert.Contains("ssboss_pattern <None|Gokakyu|Hosenka|Nagashi|Charge|Daija|Dive|Spears|SkyFire|Grab|River|Kirin|Katon|Gust>", Game.Said("ssboss_pattern Rasengan"));
             World.Step();
             World.Step();
-            Assert.IsType<BossMain>(BossTests.Body(boss).state);
+            Assert.IsType<BossMain>(Game.State(boss, "Body"));
         }
 
         // During Level One the bar can't be set.
@@ -122,7 +110,7 @@ namespace SasukeShippudenMod.Tests
             Game.Tick(4.4f);
             Host.Submit("ssboss_curse 1");
             Game.Tick(1f);
-            Assert.Contains("0.00 full, Level One True", BossTests.Said("ssboss_curse 0.5"));
+            Assert.Contains("0.00 full, Level One True", Game.Said("ssboss_curse 0.5"));
         }
 
         // No more than eight clouds over him.
@@ -142,7 +130,7 @@ namespace SasukeShippudenMod.Tests
             Game.Fresh();
             CharacterBody boss = BossTests.Rival();
             Game.Tick(4.4f);
-            Assert.Contains("not his second bar", BossTests.Said("ssboss_wing 0.06"));
+            Assert.Contains("not his second bar", Game.Said("ssboss_wing 0.06"));
             Assert.Equal(2600f, boss.healthComponent.health);
         }
     }

@@ -1,3 +1,4 @@
+using EntityStates;
 using RoR2;
 using SasukeShippudenMod.Survivors.SasukeShippuden.Items;
 using UnityEngine;
@@ -7,19 +8,6 @@ namespace SasukeShippudenMod.Tests
 {
     public class ItemTests
     {
-        // A blow from the attacker onto the victim, as its attack would land it.
-        internal static void Strike(CharacterBody attacker, CharacterBody victim, float damage)
-        {
-            victim.healthComponent.TakeDamage(new DamageInfo
-            {
-                attacker = attacker.gameObject,
-                inflictor = attacker.gameObject,
-                damage = damage,
-                position = victim.corePosition,
-                procCoefficient = 1f,
-            });
-        }
-
         // Job 25: the Sharingan reads the next enemy hit (it misses and marks the attacker), then rests 6 s.
         [Fact]
         public void SharinganRejectsTheNextEnemyHitOnItsCooldown()
@@ -29,14 +17,14 @@ namespace SasukeShippudenMod.Tests
             CharacterBody enemy = Game.Enemy(5f);
             Assert.True(player.HasBuff(SharinganItem.readyBuff));
 
-            Strike(enemy, player, 30f);
+            Game.Strike(enemy, player, 30f);
             Assert.Equal(120f, player.healthComponent.health);
             Assert.False(player.HasBuff(SharinganItem.readyBuff));
             Assert.True(enemy.HasBuff(SharinganItem.markBuff));
 
             // Past the 0.2 s grace the next blow lands (12 armor): 30 × 100 / 112.
             Game.Tick(0.5f);
-            Strike(enemy, player, 30f);
+            Game.Strike(enemy, player, 30f);
             Assert.Equal(120f - 30f * 100f / 112f, player.healthComponent.health, 3);
             Game.Tick(5.4f);
             Assert.False(player.HasBuff(SharinganItem.readyBuff));
@@ -60,15 +48,12 @@ namespace SasukeShippudenMod.Tests
         {
             CharacterBody player = Game.Fresh();
             Host.Submit("give SasukeShippudenSealWings 3");
-            CharacterBody enemy = Game.Enemy(6f);
-            enemy.baseMaxHealth = 1000f;
-            enemy.RecalculateStats();
-            enemy.healthComponent.health = 1000f;
+            CharacterBody enemy = Game.Sturdy(Game.Enemy(6f));
             Host.Submit("press jump 1");
             Game.Tick(0.4f);
             Host.Submit("aim 0 -1 0.1");
             Game.Tick(2f);
-            Assert.Equal(1000f - 12f * 20f * 100f / (100f + enemy.armor), enemy.healthComponent.health, 2);
+            Assert.Equal(enemy.maxHealth - 12f * 20f * 100f / (100f + enemy.armor), enemy.healthComponent.health, 2);
             Assert.Equal(120f, player.healthComponent.health);
         }
     }
@@ -76,8 +61,6 @@ namespace SasukeShippudenMod.Tests
     // The Sharingan's read: the mark's crits, and what two and three copies add.
     public class SharinganRuleTests
     {
-        private static void Strike(CharacterBody attacker, CharacterBody victim, float damage) => ItemTests.Strike(attacker, victim, damage);
-
         // The mark makes the reader's own hits on the attacker crit.
         [Fact]
         public void MarkedAttackerTakesCritsFromTheReader()
@@ -85,9 +68,9 @@ namespace SasukeShippudenMod.Tests
             CharacterBody player = Game.Fresh();
             Host.Submit("give SasukeShippudenSharingan");
             CharacterBody enemy = Game.Enemy(5f);
-            Strike(enemy, player, 30f);
+            Game.Strike(enemy, player, 30f);
             float before = enemy.healthComponent.health;
-            Strike(player, enemy, 10f);
+            Game.Strike(player, enemy, 10f);
             Assert.Equal(before - 10f * 2f * 100f / (100f + enemy.armor), enemy.healthComponent.health, 3);
         }
 
@@ -97,12 +80,9 @@ namespace SasukeShippudenMod.Tests
         {
             CharacterBody player = Game.Fresh();
             Host.Submit("give SasukeShippudenSharingan 2");
-            CharacterBody enemy = Game.Enemy(5f);
-            enemy.baseMaxHealth = 1000f;
-            enemy.RecalculateStats();
-            enemy.healthComponent.health = 1000f;
-            Strike(enemy, player, 30f);
-            Assert.Equal(1000f - 12f * 8f * 2f * 100f / (100f + enemy.armor), enemy.healthComponent.health, 2);
+            CharacterBody enemy = Game.Sturdy(Game.Enemy(5f));
+            Game.Strike(enemy, player, 30f);
+            Assert.Equal(enemy.maxHealth - 12f * 8f * 2f * 100f / (100f + enemy.armor), enemy.healthComponent.health, 2);
             Game.Tick(4.4f);
             Assert.False(player.HasBuff(SharinganItem.readyBuff));
             Game.Tick(0.2f);
@@ -115,17 +95,14 @@ namespace SasukeShippudenMod.Tests
         {
             CharacterBody player = Game.Fresh();
             Host.Submit("give SasukeShippudenSharingan 3");
-            CharacterBody enemy = Game.Enemy(5f);
+            CharacterBody enemy = Game.Sturdy(Game.Enemy(5f));
             CharacterBody ally = Game.Enemy(8f);
-            enemy.baseMaxHealth = 1000f;
-            enemy.RecalculateStats();
-            enemy.healthComponent.health = 1000f;
-            Strike(enemy, player, 30f);
+            Game.Strike(enemy, player, 30f);
             World.Step();
-            Assert.Equal("StunState", EntityStateMachine.FindByCustomName(enemy.gameObject, "Body").state.GetType().Name);
+            Assert.IsType<StunState>(Game.State(enemy, "Body"));
             float before = enemy.healthComponent.health;
             // Another monster's blow on the marked attacker: no crit, but 1.2×.
-            Strike(ally, enemy, 10f);
+            Game.Strike(ally, enemy, 10f);
             Assert.Equal(before - 12f * 100f / (100f + enemy.armor), enemy.healthComponent.health, 3);
         }
     }

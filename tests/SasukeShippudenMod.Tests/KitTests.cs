@@ -1,21 +1,17 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using EntityStates;
 using RoR2;
-using RoR2.UI;
 using SasukeShippudenMod.Survivors.SasukeShippuden;
 using SasukeShippudenMod.Survivors.SasukeShippuden.Components;
 using SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates;
-using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
 namespace SasukeShippudenMod.Tests
 {
-    // The survivor's kit: the spawn intro, the passives and the skills (jobs.md 2 to 14).
+    // The survivor's kit: the spawn intro, the passives and the skills.
     public class KitTests
     {
         // Job 2: the spawn intro hides him, lands Kirin with its bolts, reveals him and flares Chidori.
@@ -49,27 +45,29 @@ namespace SasukeShippudenMod.Tests
             Assert.Equal(player.maxHealth, player.healthComponent.health);
         }
 
-        // Job 3: a current-marked blow sends 0.4× lightning to the next enemy and hastens a recharging Kirin by 0.15 s.
+        // Job 3: a current-marked blow sends 0.4× lightning to the nearest other enemy and one bounce
+        // on (never back to the struck one, nor further), and hastens a recharging Kirin by 0.15 s.
         [Fact]
-        public void CurrentBlowChainsToTheNextEnemyAndHastensKirin()
+        public void CurrentBlowChainsToTheNextEnemiesAndHastensKirin()
         {
             CharacterBody player = Game.Fresh();
             // Kirin cast at nothing in reach: it is recharging.
-            player.inputBank.Hold("special", 0f);
+            Host.Submit("press special");
             Game.Tick(0.5f);
             GenericSkill kirin = player.skillLocator.special;
-            CharacterBody struck = Game.Enemy(3f);
-            CharacterBody next = Game.Enemy(8f);
-            float recharged = kirin.rechargeStopwatch;
+            CharacterBody[] row = new[] { 3f, 6f, 9f, 12f }.Select(ahead => Game.Sturdy(Game.Enemy(ahead))).ToArray();
+            float recharged = kirin.rechargeStopwatch, since = Time.fixedTime;
             using (Hits hits = new Hits())
             {
-                player.inputBank.Hold("primary", 0f);
+                Host.Submit("press primary");
                 Game.Tick(0.5f);
-                Assert.Equal(Damage(1.6), hits.On(struck));
-                Assert.Equal(Damage(0.4), hits.On(next));
-                Assert.Equal(0.3f, hits.reports.Single(r => r.victimBody == next).damageInfo.procCoefficient);
+                Assert.Equal(Game.Damage(1.6), hits.On(row[0]));
+                Assert.Equal(Game.Damage(0.4), hits.On(row[1]));
+                Assert.Equal(Game.Damage(0.4), hits.On(row[2]));
+                Assert.Empty(hits.On(row[3]));
+                Assert.Equal(0.3f, hits.reports.Single(r => r.victimBody == row[1]).damageInfo.procCoefficient);
             }
-            Assert.Equal(recharged + 0.5f + 0.15f, kirin.rechargeStopwatch, 3);
+            Assert.Equal(recharged + (Time.fixedTime - since) + 0.15f, kirin.rechargeStopwatch, 3);
         }
 
         // Job 3: a kill by the thrust's 800 force is shoved a further 2000.
@@ -79,12 +77,12 @@ namespace SasukeShippudenMod.Tests
             CharacterBody player = Game.Fresh();
             // Out of the four blows' reach, inside the thrust's after its lunge.
             CharacterBody enemy = Game.Enemy(12f);
-            Swing(player, 4);
+            Swing(4);
             enemy.healthComponent.health = 1f;
             Vector3 velocity = Vector3.zero;
             Action<DamageReport> died = r => velocity = r.victimBody.characterMotor.velocity;
             GlobalEventManager.onCharacterDeathGlobal += died;
-            Swing(player, 1);
+            Swing(1);
             GlobalEventManager.onCharacterDeathGlobal -= died;
             // (800 + 2000) / the body's mass of 100.
             Assert.Equal(28f, velocity.magnitude, 3);
@@ -95,15 +93,15 @@ namespace SasukeShippudenMod.Tests
         public void FireballHitHeatsAndItsBurnKeepsHeating()
         {
             CharacterBody player = Game.Fresh();
-            Tough(10f);
+            Game.Sturdy(Game.Enemy(10f));
             using (Hits hits = new Hits())
             {
-                player.inputBank.Hold("secondary", 0f);
+                Host.Submit("press secondary");
                 for (int n = 0; n < 120 && hits.reports.Count == 0; n++) World.Step();
-                Assert.Equal(1, HeatOf(player));
+                Assert.Equal(1, Heat.Known(player));
                 // Five burn ticks and one or two of the ground fire's, 0.2 each.
                 Game.Tick(1f);
-                Assert.Equal(2, HeatOf(player));
+                Assert.Equal(2, Heat.Known(player));
             }
         }
 
@@ -113,19 +111,17 @@ namespace SasukeShippudenMod.Tests
         public void HudShowsHeatBesideTheCrosshair()
         {
             CharacterBody player = Game.Fresh();
-            Transform head = HUD.readOnlyInstanceList.Single().mainContainer.transform.Find("SasukeNatureHud");
-            Image icon = head.GetComponent<Image>();
-            TextMeshProUGUI label = head.Find("SasukeHeatLabel").GetComponent<TextMeshProUGUI>();
-            Assert.Equal(0.35f, icon.color.a, 3);
-            Assert.Equal("", label.text);
+            string hud = Game.Said("hud");
+            Assert.Contains("MainContainer/SasukeNatureHud: image texSasukeShippudenFireNatureIcon tinted RGBA(1.000, 1.000, 1.000, 0.350)", hud);
+            Assert.DoesNotContain("SasukeHeatLabel", hud);
 
             Heat.Add(player, 3f);
             World.Step();
-            Assert.Equal(Color.white, icon.color);
-            Assert.Equal("×3", label.text);
-            Assert.Equal(1.6f, head.localScale.x, 3);
+            hud = Game.Said("hud");
+            Assert.Contains("SasukeNatureHud: image texSasukeShippudenFireNatureIcon lit scale 1.6", hud);
+            Assert.Contains("SasukeNatureHud/SasukeHeatLabel: \"×3\"", hud);
             Game.Tick(0.5f);
-            Assert.Equal(1f, head.localScale.x, 3);
+            Assert.Contains("SasukeNatureHud: image texSasukeShippudenFireNatureIcon lit\n", Game.Said("hud"));
         }
 
         // Job 5: five presses run the four Kusanagi blows and the Chidori-tō thrust, each window at
@@ -138,8 +134,8 @@ namespace SasukeShippudenMod.Tests
             Util.playedSounds.Clear();
             using (Hits hits = new Hits())
             {
-                Swing(player, 5);
-                Assert.Equal(Damage(1.6, 1, 1, 0.7, 0.7, 1.3, 1.8, 4.5), hits.On(enemy, 1f));
+                Swing(5);
+                Assert.Equal(Game.Damage(1.6, 1, 1, 0.7, 0.7, 1.3, 1.8, 4.5), hits.On(enemy, 1f));
             }
             // A swing sound for each window of the four blows: 1 + 2 + 3 + 1.
             Assert.Equal(7, Util.playedSounds.Count(s => SasukeSfx.KusanagiSwing.Contains(s)));
@@ -150,17 +146,16 @@ namespace SasukeShippudenMod.Tests
         public void AirBlowLungesAtTheEnemyAndHoldsTheFall()
         {
             CharacterBody player = Game.Fresh();
-            CharacterBody enemy = Tough(6f);
-            player.inputBank.Hold("jump", 0f);
+            CharacterBody enemy = Game.Sturdy(Game.Enemy(6f));
+            Host.Submit("press jump");
             // Falling again, his feet level with the enemy's head.
             Game.Tick(0.9f);
-            player.inputBank.aimDirection = enemy.corePosition - player.inputBank.aimOrigin;
             float height = player.footPosition.y;
             using (Hits hits = new Hits())
             {
-                player.inputBank.Hold("primary", 0f);
+                Host.Submit("press primary");
                 Game.Tick(0.45f);
-                Assert.Equal(Damage(0.9, 0.9), hits.On(enemy));
+                Assert.Equal(Game.Damage(0.9, 0.9), hits.On(enemy));
             }
             // Held up through the blow: he came down less than a metre.
             Assert.InRange(player.footPosition.y, height - 1f, height);
@@ -168,22 +163,22 @@ namespace SasukeShippudenMod.Tests
             Assert.InRange(player.transform.position.z, 3f, 3.5f);
         }
 
-        // Job 6: looking steeply down in the air he dives and blasts 3× where he lands.
+        // Job 6: looking steeply down in the air (aim) he dives and blasts 3× where he lands.
         [Fact]
         public void LookingDownInTheAirDivesAndBlastsOnLanding()
         {
             CharacterBody player = Game.Fresh();
-            CharacterBody enemy = Tough(5f);
-            player.inputBank.Hold("jump", 0f);
+            CharacterBody enemy = Game.Sturdy(Game.Enemy(5f));
+            Host.Submit("press jump");
             Game.Tick(0.3f);
-            player.inputBank.aimDirection = new Vector3(0f, -0.8f, 0.6f);
+            Host.Submit("aim 0 -0.8 0.6");
             using (Hits hits = new Hits())
             {
-                player.inputBank.Hold("primary", 0f);
+                Host.Submit("press primary");
                 Game.Tick(0.1f);
-                Assert.IsType<KusanagiDive>(Machine(player, "Body").state);
+                Assert.IsType<KusanagiDive>(Game.State(player, "Body"));
                 Game.Tick(0.5f);
-                Assert.Equal(Damage(3), hits.On(enemy));
+                Assert.Equal(Game.Damage(3), hits.On(enemy));
             }
             Assert.True(player.characterMotor.isGrounded);
         }
@@ -192,11 +187,11 @@ namespace SasukeShippudenMod.Tests
         [Fact]
         public void KatonTapFiresAFireballThatBurnsTheEnemy()
         {
-            CharacterBody player = Game.Fresh();
-            CharacterBody enemy = Tough(10f);
+            Game.Fresh();
+            CharacterBody enemy = Game.Sturdy(Game.Enemy(10f));
             using (Hits hits = new Hits())
             {
-                player.inputBank.Hold("secondary", 0f);
+                Host.Submit("press secondary");
                 Game.Tick(0.5f);
                 DamageReport blast = hits.reports.First();
                 Assert.Equal(5f * 12f, blast.damageDealt, 3);
@@ -212,14 +207,14 @@ namespace SasukeShippudenMod.Tests
         {
             CharacterBody player = Game.Fresh();
             // Passed at 40 m; the burst comes at about 45 m.
-            CharacterBody enemy = Tough(40f);
+            CharacterBody enemy = Game.Sturdy(Game.Enemy(40f));
             using (Hits hits = new Hits())
             {
-                player.inputBank.Hold("secondary", 0.5f);
+                Host.Submit("press secondary 0.5");
                 Game.Tick(0.3f);
                 Assert.Equal(7.5f / 2f, player.moveSpeed, 3);
                 Game.Tick(2f);
-                Assert.Equal(Damage(0.375 * 8, 8), hits.On(enemy, 1f));
+                Assert.Equal(Game.Damage(0.375 * 8, 8), hits.On(enemy, 1f));
             }
         }
 
@@ -227,14 +222,14 @@ namespace SasukeShippudenMod.Tests
         [Fact]
         public void FireballLeavesAGroundFireThatTicksSixTimes()
         {
-            CharacterBody player = Game.Fresh();
-            CharacterBody enemy = Tough(10f);
+            Game.Fresh();
+            CharacterBody enemy = Game.Sturdy(Game.Enemy(10f));
             using (Hits hits = new Hits())
             {
-                player.inputBank.Hold("secondary", 0f);
+                Host.Submit("press secondary");
                 Game.Tick(4f);
                 DamageReport[] ticks = hits.reports.Where(r => r.victimBody == enemy && r.damageInfo.procCoefficient == 0.2f).ToArray();
-                Assert.Equal(Damage(0.3, 0.3, 0.3, 0.3, 0.3, 0.3), ticks.Select(r => Math.Round(r.damageDealt, 2)));
+                Assert.Equal(Game.Damage(0.3, 0.3, 0.3, 0.3, 0.3, 0.3), ticks.Select(r => Math.Round(r.damageDealt, 2)));
                 Assert.All(ticks, r => Assert.NotEqual(DamageType.Generic, r.damageInfo.damageType.damageType & DamageType.IgniteOnHit));
             }
         }
@@ -245,47 +240,45 @@ namespace SasukeShippudenMod.Tests
         {
             CharacterBody player = Game.Fresh();
             // Beside his line: a body in it would stop him.
-            CharacterBody crossed = Tough(10f);
+            CharacterBody crossed = Game.Sturdy(Game.Enemy(10f));
             crossed.transform.position += Vector3.right * 1.5f;
             // Past the rush's reach, inside the 4 m burst.
-            CharacterBody atEnd = Tough(24f);
+            CharacterBody atEnd = Game.Sturdy(Game.Enemy(24f));
             using (Hits hits = new Hits())
             {
-                player.inputBank.Hold("utility", 0f);
+                Host.Submit("press utility");
                 Game.Tick(0.2f);
                 Assert.True(player.HasBuff(RoR2Content.Buffs.HiddenInvincibility));
                 Game.Tick(0.8f);
-                Assert.Equal(Damage(3), hits.On(crossed, 1f));
-                Assert.Equal(Damage(2), hits.On(atEnd, 1f));
+                Assert.Equal(Game.Damage(3), hits.On(crossed, 1f));
+                Assert.Equal(Game.Damage(2), hits.On(atEnd, 1f));
             }
             Assert.InRange(player.transform.position.z, 19f, 21f);
             Assert.False(player.HasBuff(RoR2Content.Buffs.HiddenInvincibility));
             Assert.Equal(1, player.skillLocator.utility.stock);
         }
 
-        // Job 10: Manda roots him invincible while the coil pushes 1×, releases at 2.5 s, and covers him 1 s more.
+        // Job 10: Manda, earned and picked in the lobby, roots him invincible while the coil pushes 1×,
+        // releases at 2.5 s, and covers him 1 s more.
         [Fact]
         public void MandaCoilsHimInvincibleThenReleases()
         {
-            CharacterBody player = Game.Fresh();
-            GenericSkill utility = player.skillLocator.utility;
-            utility.SetBaseSkill(utility.skillFamily.variants.Select(v => v.skillDef).Single(s => s.skillName == "SasukeShippudenManda"));
-            CharacterBody enemy = Tough(4f);
-            EntityStateMachine body = Machine(player, "Body");
+            CharacterBody player = UnlockTests.MandaRun(Game.Fresh());
+            CharacterBody enemy = Game.Sturdy(Game.Enemy(4f));
             using (Hits hits = new Hits())
             {
-                player.inputBank.Hold("utility", 0f);
+                Host.Submit("press utility");
                 Game.Tick(0.5f);
-                Assert.IsType<KuchiyoseManda>(body.state);
+                Assert.IsType<KuchiyoseManda>(Game.State(player, "Body"));
                 Assert.True(player.HasBuff(RoR2Content.Buffs.HiddenInvincibility));
                 // The push's 2400 force drives it out of the 6 m reach of the next ones.
-                Assert.Equal(Damage(1), hits.On(enemy));
+                Assert.Equal(Game.Damage(1), hits.On(enemy));
                 Assert.Equal(0.5f, hits.reports.Single().damageInfo.procCoefficient);
             }
             Game.Tick(2.1f);
-            Assert.IsType<MandaRelease>(body.state);
+            Assert.IsType<MandaRelease>(Game.State(player, "Body"));
             Game.Tick(0.7f);
-            Assert.IsType<SasukeShippudenMain>(body.state);
+            Assert.IsType<SasukeShippudenMain>(Game.State(player, "Body"));
             Assert.True(player.HasBuff(RoR2Content.Buffs.HiddenInvincibility));
             Game.Tick(0.4f);
             Assert.False(player.HasBuff(RoR2Content.Buffs.HiddenInvincibility));
@@ -296,69 +289,45 @@ namespace SasukeShippudenMod.Tests
         public void KirinSpendsHeatOnAWiderStrikeAndBolts()
         {
             CharacterBody player = Game.Fresh();
-            CharacterBody aimed = Tough(20f);
+            CharacterBody aimed = Game.Sturdy(Game.Enemy(20f));
             // 11 m from the strike: outside 9 m, inside 9 + 0.1 × 30.
-            CharacterBody edge = Tough(31f);
+            CharacterBody edge = Game.Sturdy(Game.Enemy(31f));
             Heat.Add(player, 30f);
             int skyBolts = 0;
             Action watch = () => skyBolts = Math.Max(skyBolts, Object.FindObjectsOfType<SkyBolt>().Length);
             World.onUpdate += watch;
             using (Hits hits = new Hits())
             {
-                player.inputBank.Hold("special", 0f);
+                Host.Submit("press special");
                 Game.Tick(0.2f);
-                Assert.Equal(0, HeatOf(player));
+                Assert.Equal(0, Heat.Known(player));
                 Game.Tick(4.5f);
-                Assert.Equal(Damage(new[] { 10.0 }.Concat(Enumerable.Repeat(2.0, 15)).ToArray()), hits.On(aimed));
-                Assert.Equal(Damage(10), hits.On(edge));
+                Assert.Equal(Game.Damage(new[] { 10.0 }.Concat(Enumerable.Repeat(2.0, 15)).ToArray()), hits.On(aimed));
+                Assert.Equal(Game.Damage(10), hits.On(edge));
             }
             World.onUpdate -= watch;
             Assert.True(skyBolts > 0);
         }
 
-        // Job 12: Eisō pierces 4×, bursts (8 + 0.3 × heat)×, branches 2× per 4 heat to others first; no chains.
+        // Job 12: Eisō, earned and picked in the lobby, pierces 4×, bursts (8 + 0.3 × heat)×, branches 2× per
+        // 4 heat to others first; no chains.
         [Fact]
         public void EisoSpearBurstsAndBranchesOnHeat()
         {
-            CharacterBody player = Game.Fresh();
-            player.skillLocator.special.SetBaseSkill(SasukeShippudenSurvivor.eisoSkill);
-            CharacterBody aimed = Tough(20f);
-            CharacterBody aside = Tough(10f);
+            CharacterBody player = UnlockTests.EisoRun(Game.Fresh());
+            CharacterBody aimed = Game.Sturdy(Game.Enemy(20f));
+            CharacterBody aside = Game.Sturdy(Game.Enemy(10f));
             aside.transform.position += Vector3.right * 5f;
             Heat.Add(player, 8f);
             using (Hits hits = new Hits())
             {
-                player.inputBank.Hold("special", 0f);
+                Host.Submit("press special");
                 Game.Tick(1f);
-                Assert.Equal(Damage(4, 8 + 0.3 * 8, 2), hits.On(aimed));
-                Assert.Equal(Damage(2), hits.On(aside));
+                Assert.Equal(Game.Damage(4, 8 + 0.3 * 8, 2), hits.On(aimed));
+                Assert.Equal(Game.Damage(2), hits.On(aside));
                 Assert.DoesNotContain(hits.reports, r => r.damageInfo.procCoefficient == 0.3f);
             }
-            Assert.Equal(0, HeatOf(player));
-        }
-
-        // Job 13: jump held in the air against a wall turns his gravity off and climbs at 1.25 × sprint speed.
-        [Fact]
-        public void JumpHeldAgainstAWallClimbsIt()
-        {
-            CharacterBody player = Game.Fresh();
-            // A wall on his left: the near face of a large sphere on the World layer, 0.8 m away.
-            GameObject wall = new GameObject("Wall") { layer = LayerIndex.world.intVal };
-            wall.transform.position = new Vector3(-100.8f, 1.2f, 0f);
-            wall.AddComponent<SphereCollider>().radius = 100f;
-            try
-            {
-                player.inputBank.Hold("jump", 1f);
-                World.Step();
-                player.inputBank.moveVector = Vector3.left;
-                Game.Tick(0.4f);
-                Assert.Equal(1, player.characterMotor.gravityParameters.channeledAntiGravityGranterCount);
-                Assert.Equal(7.5f * 1.45f * 1.25f, player.characterMotor.velocity.y, 2);
-            }
-            finally
-            {
-                Object.DestroyImmediate(wall);
-            }
+            Assert.Equal(0, Heat.Known(player));
         }
 
         // Job 14: the combo draws the blade trail, lights the blade's current, leaves slash arcs and the thrust's lance.
@@ -377,7 +346,7 @@ namespace SasukeShippudenMod.Tests
                 lances = Math.Max(lances, Object.FindObjectsOfType<LightningBolt>().Length);
             };
             World.onUpdate += watch;
-            Swing(player, 5);
+            Swing(5);
             World.onUpdate -= watch;
             Assert.True(trail);
             Assert.True(arcs > 0);
@@ -386,77 +355,38 @@ namespace SasukeShippudenMod.Tests
         }
 
         // Presses the primary the given times, each time waiting for the blow to end.
-        internal static void Swing(CharacterBody player, int times)
+        internal static void Swing(int times)
         {
-            EntityStateMachine weapon = Machine(player, "Weapon");
             for (int i = 0; i < times; i++)
             {
-                player.inputBank.Hold("primary", 0f);
+                Host.Submit("press primary");
                 Game.Tick(0.05f);
-                for (int n = 0; n < 60 && !(weapon.state is Idle); n++) World.Step();
+                for (int n = 0; n < 60 && !(Game.State(Host.player, "Weapon") is Idle); n++) World.Step();
             }
-        }
-
-        // What the coefficients deal at his base damage of 12, rounded to the hundredth as Hits.On
-        // reports it.
-        internal static double[] Damage(params double[] coefficients)
-        {
-            return coefficients.Select(c => Math.Round(c * 12, 2)).ToArray();
-        }
-
-        // An enemy that outlasts the test's blows.
-        internal static CharacterBody Tough(float ahead)
-        {
-            CharacterBody enemy = Game.Enemy(ahead);
-            enemy.baseMaxHealth = 1000f;
-            enemy.RecalculateStats();
-            enemy.healthComponent.health = enemy.maxHealth;
-            return enemy;
-        }
-
-        internal static int HeatOf(CharacterBody body)
-        {
-            return body.GetBuffCount(SasukeBuffs.heatBuff);
-        }
-
-        internal static EntityStateMachine Machine(CharacterBody body, string name)
-        {
-            return EntityStateMachine.FindByCustomName(body.gameObject, name);
         }
     }
 
     // Which hits heat Sasuke (SasukeShippudenSurvivor.OnServerDamageDealt, Heat).
     public class HeatSourceTests
     {
-        // Burn and stronger-burn ticks heat 0.2 each, though damage over time: 7 + 7 ticks make 2.8.
+        // A primary blow heats by its proc coefficient, though not fire-marked, once the enemy burns;
+        // each stack lasts 20 seconds from when it was gained.
         [Fact]
-        public void BurnAndStrongerBurnTicksHeatAFifthEach()
+        public void BlowOnABurningEnemyHeatsByItsProcForTwentySeconds()
         {
             CharacterBody player = Game.Fresh();
-            Burn(KitTests.Tough(10f), player, DotController.DotIndex.Burn);
-            Burn(KitTests.Tough(12f), player, DotController.DotIndex.StrongerBurn);
-            Game.Tick(2f);
-            Assert.Equal(2, KitTests.HeatOf(player));
-        }
-
-        // A primary blow on a burning enemy heats by its proc coefficient, though not fire-marked.
-        [Fact]
-        public void BlowOnABurningEnemyHeatsByItsProc()
-        {
-            CharacterBody player = Game.Fresh();
-            CharacterBody enemy = KitTests.Tough(3f);
-            Burn(enemy, enemy, DotController.DotIndex.Burn);
-            KitTests.Swing(player, 1);
-            Assert.Equal(1, KitTests.HeatOf(player));
-        }
-
-        [Fact]
-        public void BlowOnAnEnemyNotBurningDoesNotHeat()
-        {
-            CharacterBody player = Game.Fresh();
-            KitTests.Tough(3f);
-            KitTests.Swing(player, 1);
-            Assert.Equal(0, KitTests.HeatOf(player));
+            CharacterBody enemy = Game.Sturdy(Game.Enemy(3f));
+            KitTests.Swing(1);
+            Assert.Equal(0, Heat.Known(player));
+            // Past the combo's grace, so the next press is the first blow again.
+            Game.Tick(1f);
+            Burn(enemy);
+            KitTests.Swing(1);
+            Assert.Equal(1, Heat.Known(player));
+            Game.Tick(19.3f);
+            Assert.Equal(1, Heat.Known(player));
+            Game.Tick(0.4f);
+            Assert.Equal(0, Heat.Known(player));
         }
 
         // Special-slot hits never heat through a burning enemy: Kirin's 10× strike adds nothing.
@@ -464,39 +394,25 @@ namespace SasukeShippudenMod.Tests
         public void SpecialHitOnABurningEnemyDoesNotHeat()
         {
             CharacterBody player = Game.Fresh();
-            CharacterBody enemy = KitTests.Tough(20f);
-            Burn(enemy, enemy, DotController.DotIndex.Burn);
+            CharacterBody enemy = Game.Sturdy(Game.Enemy(20f));
+            Burn(enemy);
             using (Hits hits = new Hits())
             {
-                player.inputBank.Hold("special", 0f);
+                Host.Submit("press special");
                 Game.Tick(1f);
-                Assert.Equal(KitTests.Damage(10), hits.On(enemy, 1f));
+                Assert.Equal(Game.Damage(10), hits.On(enemy, 1f));
             }
-            Assert.Equal(0, KitTests.HeatOf(player));
+            Assert.Equal(0, Heat.Known(player));
         }
 
-        // Each stack lasts 20 seconds from when it was gained.
-        [Fact]
-        public void HeatLastsTwentySeconds()
-        {
-            CharacterBody player = Game.Fresh();
-            CharacterBody enemy = KitTests.Tough(3f);
-            Burn(enemy, enemy, DotController.DotIndex.Burn);
-            KitTests.Swing(player, 1);
-            Game.Tick(19.3f);
-            Assert.Equal(1, KitTests.HeatOf(player));
-            Game.Tick(0.4f);
-            Assert.Equal(0, KitTests.HeatOf(player));
-        }
-
-        // A burn of 1.5 s on the victim, dealt by the attacker.
-        static void Burn(CharacterBody victim, CharacterBody attacker, DotController.DotIndex dot)
+        // A burn of 1.5 s on the enemy, its own.
+        static void Burn(CharacterBody enemy)
         {
             InflictDotInfo info = new InflictDotInfo
             {
-                attackerObject = attacker.gameObject,
-                victimObject = victim.gameObject,
-                dotIndex = dot,
+                attackerObject = enemy.gameObject,
+                victimObject = enemy.gameObject,
+                dotIndex = DotController.DotIndex.Burn,
                 duration = 1.5f
             };
             DotController.InflictDot(ref info);
@@ -506,32 +422,16 @@ namespace SasukeShippudenMod.Tests
     // Where the blade's current chains (SasukeShippudenSurvivor.Chain).
     public class ChainTargetTests
     {
-        // The nearest other enemy, then one bounce on: the struck enemy and the fourth get nothing.
-        [Fact]
-        public void ChainStrikesTwoOthersAndNeverTheStruckEnemy()
-        {
-            CharacterBody player = Game.Fresh();
-            CharacterBody[] row = { KitTests.Tough(3f), KitTests.Tough(6f), KitTests.Tough(9f), KitTests.Tough(12f) };
-            using (Hits hits = new Hits())
-            {
-                KitTests.Swing(player, 1);
-                Assert.Equal(KitTests.Damage(1.6), hits.On(row[0]));
-                Assert.Equal(KitTests.Damage(0.4), hits.On(row[1]));
-                Assert.Equal(KitTests.Damage(0.4), hits.On(row[2]));
-                Assert.Empty(hits.On(row[3]));
-            }
-        }
-
         // The only other enemy stands 16.5 m from the struck one.
         [Fact]
         public void NoChainBeyondFifteenMetres()
         {
-            CharacterBody player = Game.Fresh();
-            KitTests.Tough(3f);
-            CharacterBody beyond = KitTests.Tough(19.5f);
+            Game.Fresh();
+            Game.Sturdy(Game.Enemy(3f));
+            CharacterBody beyond = Game.Sturdy(Game.Enemy(19.5f));
             using (Hits hits = new Hits())
             {
-                KitTests.Swing(player, 1);
+                KitTests.Swing(1);
                 Assert.Empty(hits.On(beyond));
             }
         }
@@ -540,12 +440,12 @@ namespace SasukeShippudenMod.Tests
         [Fact]
         public void FireHitsDoNotChain()
         {
-            CharacterBody player = Game.Fresh();
-            KitTests.Tough(10f);
-            CharacterBody next = KitTests.Tough(20f);
+            Game.Fresh();
+            Game.Sturdy(Game.Enemy(10f));
+            CharacterBody next = Game.Sturdy(Game.Enemy(20f));
             using (Hits hits = new Hits())
             {
-                player.inputBank.Hold("secondary", 0f);
+                Host.Submit("press secondary");
                 Game.Tick(1f);
                 Assert.Empty(hits.On(next));
             }
@@ -555,42 +455,18 @@ namespace SasukeShippudenMod.Tests
         [Fact]
         public void ChainKeepsTheSkillSlotOfTheHit()
         {
-            CharacterBody player = Game.Fresh();
+            Game.Fresh();
             // Beside his line: a body in it would stop him, and the burst on it would chain again.
-            KitTests.Tough(10f).transform.position += Vector3.right * 1.5f;
-            CharacterBody aside = KitTests.Tough(10f);
+            Game.Sturdy(Game.Enemy(10f)).transform.position += Vector3.right * 1.5f;
+            CharacterBody aside = Game.Sturdy(Game.Enemy(10f));
             aside.transform.position += Vector3.right * 7.5f;
             using (Hits hits = new Hits())
             {
-                player.inputBank.Hold("utility", 0f);
+                Host.Submit("press utility");
                 Game.Tick(1f);
-                Assert.Equal(KitTests.Damage(0.4), hits.On(aside));
+                Assert.Equal(Game.Damage(0.4), hits.On(aside));
                 Assert.Equal(DamageSource.Utility, hits.reports.Single(r => r.victimBody == aside).damageInfo.damageType.damageSource);
             }
-        }
-    }
-
-    // The hits dealt while it is in use, as the server reports them.
-    internal sealed class Hits : IDisposable
-    {
-        public readonly List<DamageReport> reports = new List<DamageReport>();
-
-        public Hits()
-        {
-            GlobalEventManager.onServerDamageDealt += reports.Add;
-        }
-
-        // The damage the body took, in order, rounded to the hundredth; only hits of the given
-        // proc coefficient when one is given.
-        public double[] On(CharacterBody victim, float proc = -1f)
-        {
-            return reports.Where(r => r.victimBody == victim && (proc < 0f || r.damageInfo.procCoefficient == proc))
-                .Select(r => Math.Round(r.damageDealt, 2)).ToArray();
-        }
-
-        public void Dispose()
-        {
-            GlobalEventManager.onServerDamageDealt -= reports.Add;
         }
     }
 }

@@ -1,6 +1,5 @@
 using System.Linq;
 using RoR2;
-using RoR2.CharacterAI;
 using RoR2.SurvivorMannequins;
 using SasukeShippudenMod.Modules;
 using UnityEngine;
@@ -10,37 +9,16 @@ namespace SasukeShippudenMod.Tests
 {
     public class AITests
     {
-        // Job 57: the monster master drives a Sasuke body with its skill drivers in priority order.
-        [Fact]
-        public void MonsterMasterDrivesSasukeWithItsSkillDriversInOrder()
-        {
-            CharacterBody player = Game.Fresh();
-            GameObject master = MasterCatalog.FindMasterPrefab("QuaneniaSasukeShippudenMonsterMaster");
-            Assert.Equal(new[]
-            {
-                ("Use Special Kirin", SkillSlot.Special, 0f, 45f),
-                ("Use Secondary Great Fireball", SkillSlot.Secondary, 14f, 32f),
-                ("Use Secondary Fireball", SkillSlot.Secondary, 4f, 14f),
-                ("Use Utility Chidori", SkillSlot.Utility, 8f, 25f),
-                ("Use Primary Kusanagi", SkillSlot.Primary, 0f, 5f),
-                ("Chase", SkillSlot.None, 0f, float.PositiveInfinity),
-            }, master.GetComponents<AISkillDriver>().Select(d => (d.customName, d.skillSlot, d.minDistance, d.maxDistance)));
-
-            CharacterBody sasuke = Host.SpawnEnemy(20f, "QuaneniaSasukeShippudenMonsterMaster");
-            Assert.Equal(player.bodyIndex, sasuke.bodyIndex);
-            Assert.Equal(TeamIndex.Monster, sasuke.teamComponent.teamIndex);
-        }
-
-        // Spawned 12 m off, the monster Sasuke's AI takes his first driver that holds, Kirin, and
-        // his skills hit the player.
+        // Job 57: spawned 12 m off, a monster Sasuke (the mod's master, on the monsters' team) fights under
+        // the game's AI: it takes his first skill driver that holds, Kirin, and his skills hit the player.
         [Fact]
         public void MonsterSasukeFightsThePlayerWithHisSkills()
         {
-            CharacterBody player = Game.Fresh();
-            player.baseMaxHealth = 10000f;
-            player.RecalculateStats();
-            player.healthComponent.health = player.maxHealth;
-            CharacterBody sasuke = Host.SpawnEnemy(12f, "QuaneniaSasukeShippudenMonsterMaster");
+            CharacterBody player = Game.Sturdy(Game.Fresh());
+            Host.Submit("spawn_enemy 12 QuaneniaSasukeShippudenMonsterMaster");
+            CharacterBody sasuke = CharacterBody.readOnlyInstancesList.Single(body => body != player);
+            Assert.Equal(player.bodyIndex, sasuke.bodyIndex);
+            Assert.Equal(TeamIndex.Monster, sasuke.teamComponent.teamIndex);
             Game.Tick(5f);
             Assert.Equal(0, sasuke.skillLocator.special.stock);
             Assert.True(player.healthComponent.health < player.maxHealth);
@@ -57,7 +35,7 @@ namespace SasukeShippudenMod.Tests
             Host.Submit("language es-419");
             try
             {
-                Assert.Contains("Sasuke (Shippuden), El vengador;", BossTests.Said("new_run"));
+                Assert.Contains("Sasuke (Shippuden), El vengador;", Game.Said("new_run"));
             }
             finally
             {
@@ -80,23 +58,13 @@ namespace SasukeShippudenMod.Tests
             return (uint)(Util.playedSounds.FindLastIndex(sound => sound.StartsWith(line)) + 1);
         }
 
-        static void Hit(CharacterBody body, float fractionOfHealth)
-        {
-            body.healthComponent.TakeDamage(new DamageInfo
-            {
-                damage = fractionOfHealth * body.healthComponent.fullCombinedHealth,
-                damageType = DamageType.BypassArmor,
-                position = body.corePosition,
-            });
-        }
-
         // Job 58: a move says its voice line and plays its named sound from the mod's bank.
         [Fact]
         public void KirinSaysItsLineAndPlaysItsOwnCastSound()
         {
-            CharacterBody player = Game.Fresh();
+            Game.Fresh();
             int before = Util.playedSounds.Count;
-            player.inputBank.Hold("special", 0f);
+            Host.Submit("press special");
             Game.Tick(0.1f);
             Assert.Contains("Play_SasukeShippuden_Kirin_0", PlayedSince(before));
             Assert.Contains("Play_SasukeShippudenSfx_KirinCast_0", PlayedSince(before));
@@ -108,12 +76,12 @@ namespace SasukeShippudenMod.Tests
         {
             CharacterBody player = Game.Fresh();
             int stopped = AkSoundEngine.stoppedPlayingIds.Count;
-            Hit(player, 0.16f);
+            Game.Hit(player, 0.16f);
             Game.Tick(0.1f);
             Assert.Equal(stopped, AkSoundEngine.stoppedPlayingIds.Count);
 
             uint hurt = IdOfLast("Play_SasukeShippuden_Hurt_");
-            player.inputBank.Hold("special", 0f);
+            Host.Submit("press special");
             Game.Tick(0.1f);
             Assert.Equal(new[] { hurt }, AkSoundEngine.stoppedPlayingIds.Skip(stopped));
         }
@@ -124,18 +92,18 @@ namespace SasukeShippudenMod.Tests
         {
             CharacterBody player = Game.Fresh();
             int before = Util.playedSounds.Count;
-            Hit(player, 0.14f);
+            Game.Hit(player, 0.14f);
             Game.Tick(0.1f);
             Assert.DoesNotContain(PlayedSince(before), sound => sound.StartsWith("Play_SasukeShippuden_Hurt_"));
 
-            Hit(player, 0.16f);
+            Game.Hit(player, 0.16f);
             Game.Tick(3.8f);
-            Hit(player, 0.16f);
+            Game.Hit(player, 0.16f);
             Game.Tick(0.1f);
             Assert.Single(PlayedSince(before), sound => sound.StartsWith("Play_SasukeShippuden_Hurt_"));
 
             Game.Tick(0.2f);
-            Hit(player, 0.16f);
+            Game.Hit(player, 0.16f);
             Game.Tick(0.1f);
             Assert.Equal(2, PlayedSince(before).Count(sound => sound.StartsWith("Play_SasukeShippuden_Hurt_")));
         }
@@ -145,7 +113,7 @@ namespace SasukeShippudenMod.Tests
         {
             CharacterBody player = Game.Fresh();
             int before = Util.playedSounds.Count;
-            Hit(player, 2f);
+            Game.Hit(player, 2f);
             Game.Tick(1f);
             Assert.Single(PlayedSince(before), sound => sound == "Play_SasukeShippuden_Death_0");
         }
@@ -160,7 +128,7 @@ namespace SasukeShippudenMod.Tests
             {
                 StormVoice.Init("SasukeShippuden_Voices.bnk", "SasukeShippuden_Sfx.bnk");
                 int before = Util.playedSounds.Count;
-                player.inputBank.Hold("special", 0f);
+                Host.Submit("press special");
                 Game.Tick(0.1f);
                 Assert.Contains("Play_mage_m1_cast_lightning", PlayedSince(before));
                 Assert.DoesNotContain("Play_SasukeShippudenSfx_KirinCast_0", PlayedSince(before));

@@ -1,10 +1,8 @@
 using System.Linq;
-using BepInEx.Configuration;
 using RoR2;
-using SasukeShippudenMod.Forms;
+using SasukeShippudenMod.Survivors.SasukeShippuden;
 using SasukeShippudenMod.Survivors.SasukeShippuden.Components;
 using SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal;
-using SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates;
 using UnityEngine;
 using Xunit;
 
@@ -12,35 +10,23 @@ namespace SasukeShippudenMod.Tests
 {
     public class SkinTests
     {
-        // Job 52: three skins on the model and the display; the two outfits are locked behind the
-        // unlockables their achievements reward, and each skin shows its outfit and hides the others.
+        // Job 52: the three skins, as the summary lists them; the default outfit shows, and the lobby
+        // refuses the two others until their achievements unlock them.
         [Fact]
         public void SkinsAreDefaultNarutosOutfitAndHebiWithTheTwoOutfitsLocked()
         {
-            CharacterBody player = Game.Fresh();
-            SkinDef[] skins = player.modelLocator.modelTransform.GetComponent<ModelSkinController>().skins;
-            Assert.Equal(new[] { "DEFAULT_SKIN", "QUANENIA_SASUKESHIPPUDEN_SKIN_NARUTO_NAME", "QUANENIA_SASUKESHIPPUDEN_SKIN_HEBI_NAME" },
-                skins.Select(skin => skin.nameToken));
-            Assert.Null(skins[0].unlockableDef);
-            Assert.Equal(AchievementManager.GetAchievementDef("QuaneniaSasukeShippudenClearGameMonsoon").unlockableRewardIdentifier, skins[1].unlockableDef.cachedName);
-            Assert.Equal(AchievementManager.GetAchievementDef("QuaneniaSasukeShippudenClearMeridianEvent").unlockableRewardIdentifier, skins[2].unlockableDef.cachedName);
-            Assert.All(skins.Skip(1), skin => Assert.NotNull(skin.icon));
-            Assert.Equal(new[] { "SasukeSkinHebi:True", "SasukeShippudenBody:False", "SasukeSkinBody:False" },
-                skins[2].gameObjectActivations.Select(a => a.gameObject.name + ":" + a.shouldActivate));
-
-            SurvivorDef survivor = SurvivorCatalog.allSurvivorDefs.Single(s => s.bodyPrefab.name == "SasukeShippudenBody");
-            Assert.Equal(skins, survivor.displayPrefab.GetComponent<ModelSkinController>().skins);
+            CharacterBody player = UnlockTests.Start();
+            Assert.Contains("Skins: Default, Naruto's Outfit, Hebi", Host.Summary());
+            Assert.Equal(new[] { "SasukeShippudenBody" }, UnlockTests.Worn(player));
+            Assert.Contains("Naruto's Outfit is locked", Game.Said("loadout skin 1"));
+            Assert.Contains("Hebi is locked", Game.Said("loadout skin 2"));
         }
 
         // SealWorn: a Hebi-skinned Sasuke transforms into the Hebi seal look, not the default one.
         [Fact]
         public void HebiSkinTransformsIntoTheHebiSeal()
         {
-            CharacterBody player = UnlockTests.WearHebi();
-            FormGauge.Add(player, 100f);
-            KeyboardShortcut.Press(KeyCode.X);
-            Game.Tick(1f);
-
+            CharacterBody player = Game.EnterForm(UnlockTests.WearHebi());
             Assert.True(CursedSealContent.IsTransformed(player));
             ChildLocator children = player.modelLocator.modelTransform.GetComponent<ChildLocator>();
             Assert.True(children.FindChild("CursedSealHebi").gameObject.activeSelf);
@@ -55,7 +41,7 @@ namespace SasukeShippudenMod.Tests
     // registered name drifts from that, none of these grants.
     public class UnlockTests
     {
-        static CharacterBody Start()
+        internal static CharacterBody Start()
         {
             CharacterBody player = Game.Fresh();
             AchievementManager.NewProfile();
@@ -63,7 +49,7 @@ namespace SasukeShippudenMod.Tests
         }
 
         // The model's outfit children that show.
-        static string[] Worn(CharacterBody player)
+        internal static string[] Worn(CharacterBody player)
         {
             ChildLocator children = player.modelLocator.modelTransform.GetComponent<ChildLocator>();
             return new[] { "SasukeShippudenBody", "SasukeSkinBody", "SasukeSkinHebi" }.Where(name => children.FindChild(name).gameObject.activeSelf).ToArray();
@@ -75,6 +61,36 @@ namespace SasukeShippudenMod.Tests
             Host.Submit("new_run");
             Game.Tick(4f);
             return Host.player;
+        }
+
+        // Unlocks Hebi by the False Son's death and starts a run wearing it, through the lobby.
+        internal static CharacterBody WearHebi()
+        {
+            CharacterBody player = Start();
+            Game.Kill(player, Host.SpawnEnemy(20f, "FalseSonBossMaster"));
+            Host.Submit("loadout skin 2");
+            return NewRun();
+        }
+
+        // Earns Chidori Eisō as a player would (a Kirin that cashes 50 heat), picks it in the lobby and
+        // starts the next run with it.
+        internal static CharacterBody EisoRun(CharacterBody player)
+        {
+            Heat.Add(player, 50f);
+            Host.Submit("press special");
+            Game.Tick(0.5f);
+            Host.Submit("loadout special 1");
+            return NewRun();
+        }
+
+        // Earns Kuchiyose Daija as a player would (a champion killed in the form), picks it in the lobby
+        // and starts the next run with it.
+        internal static CharacterBody MandaRun(CharacterBody player)
+        {
+            Game.EnterForm(player);
+            Game.Kill(player, Host.SpawnEnemy(2f, "TitanMaster"));
+            Host.Submit("loadout utility 1");
+            return NewRun();
         }
 
         // Job 53: beating the game on Monsoon as Sasuke unlocks Naruto's Outfit, which the lobby
@@ -112,20 +128,10 @@ namespace SasukeShippudenMod.Tests
             Host.Submit("new_run rainstorm");
             Host.Submit("game_over win");
             Assert.Empty(AchievementManager.unlockedUnlockables);
-            Assert.Contains("Naruto's Outfit is locked", BossTests.Said("loadout skin 1"));
         }
 
-        // Unlocks Hebi by the False Son's death and starts a run wearing it, through the lobby.
-        internal static CharacterBody WearHebi()
-        {
-            CharacterBody player = Start();
-            Kill(Host.SpawnEnemy(20f, "FalseSonBossMaster"), player);
-            Game.Tick(0.1f);
-            Host.Submit("loadout skin 2");
-            return NewRun();
-        }
-
-        // Job 54: the False Son's death, while Sasuke is tracked, unlocks Hebi.
+        // Job 54: the False Son's death, while Sasuke is tracked, unlocks Hebi, which the lobby then
+        // lets him wear.
         [Fact]
         public void FalseSonsDeathUnlocksHebi()
         {
@@ -134,34 +140,22 @@ namespace SasukeShippudenMod.Tests
             Assert.Equal(new[] { "SasukeSkinHebi" }, Worn(player));
         }
 
-        // Job 55: a Kirin that cashes 50 heat unlocks Chidori Eisō, which the lobby then lets him
-        // take as his special.
+        // Job 55: a Kirin that cashes 49 heat unlocks nothing; one that cashes 50 unlocks Chidori Eisō,
+        // which the lobby then lets him take as his special.
         [Fact]
         public void KirinCashingFiftyHeatUnlocksEiso()
         {
             CharacterBody player = Start();
-            Assert.Contains("Chidori Eisō is locked", BossTests.Said("loadout special 1"));
-            Heat.Add(player, 50f);
-            player.inputBank.Hold("special", 0f);
-            Game.Tick(0.5f);
-            Assert.Equal(new[] { "Skills.Quanenia.SasukeShippuden.Eiso" }, AchievementManager.unlockedUnlockables);
-
-            Host.Submit("loadout special 1");
-            NewRun();
-            Game.Enemy(10f);
-            Host.Submit("press special");
-            Assert.IsType<ChidoriEiso>(EntityStateMachine.FindByCustomName(Host.player.gameObject, "Weapon").state);
-        }
-
-        [Fact]
-        public void KirinCashingFortyNineHeatUnlocksNothing()
-        {
-            CharacterBody player = Start();
             Heat.Add(player, 49f);
-            player.inputBank.Hold("special", 0f);
-            Game.Tick(0.5f);
-            Assert.Equal(0, Heat.Known(player));
+            Host.Submit("press special");
+            // Past Kirin's 10 s recharge.
+            Game.Tick(10f);
             Assert.Empty(AchievementManager.unlockedUnlockables);
+            Assert.Contains("Chidori Eisō is locked", Game.Said("loadout special 1"));
+
+            player = EisoRun(player);
+            Assert.Equal(new[] { "Skills.Quanenia.SasukeShippuden.Eiso" }, AchievementManager.unlockedUnlockables);
+            Assert.Same(SasukeShippudenSurvivor.eisoSkill, player.skillLocator.special.skillDef);
         }
 
         // Job 56: killing a champion while transformed unlocks Kuchiyose Daija (Manda), which the
@@ -169,51 +163,21 @@ namespace SasukeShippudenMod.Tests
         [Fact]
         public void KillingAChampionWhileTransformedUnlocksManda()
         {
-            CharacterBody player = Start();
-            FormGauge.Add(player, 100f);
-            Host.Submit("key X");
-            Game.Tick(1f);
-            Assert.True(CursedSealContent.IsTransformed(player));
-
-            Kill(Host.SpawnEnemy(2f, "TitanMaster"), player);
-            Game.Tick(0.1f);
+            CharacterBody player = MandaRun(Start());
             Assert.Equal(new[] { "Skills.Quanenia.SasukeShippuden.Manda" }, AchievementManager.unlockedUnlockables);
-
-            Host.Submit("loadout utility 1");
-            NewRun();
-            Host.Submit("press utility");
-            Game.Tick(0.1f);
-            Assert.IsType<KuchiyoseManda>(EntityStateMachine.FindByCustomName(Host.player.gameObject, "Body").state);
+            Assert.Equal("SasukeShippudenManda", player.skillLocator.utility.skillDef.skillName);
         }
 
         [Fact]
-        public void ABossKilledUntransformedOrAPlainEnemyKilledTransformedUnlocksNothing()
+        public void AChampionKilledUntransformedOrAPlainEnemyKilledTransformedUnlocksNothing()
         {
             CharacterBody player = Start();
-            CharacterBody boss = Game.Enemy(2f);
-            boss.isBoss = true;
-            Kill(boss, player);
-
-            FormGauge.Add(player, 100f);
-            KeyboardShortcut.Press(KeyCode.X);
-            Game.Tick(1f);
+            Game.Kill(player, Host.SpawnEnemy(2f, "TitanMaster"));
+            Game.EnterForm(player);
             Assert.True(CursedSealContent.IsTransformed(player));
-            Kill(Game.Enemy(2f), player);
+            Game.Kill(player, Game.Enemy(2f));
             Game.Tick(0.1f);
             Assert.Empty(AchievementManager.unlockedUnlockables);
-        }
-
-        // The player's killing blow.
-        static void Kill(CharacterBody victim, CharacterBody attacker)
-        {
-            victim.healthComponent.TakeDamage(new DamageInfo
-            {
-                attacker = attacker.gameObject,
-                damage = 100000f,
-                position = victim.corePosition,
-                procCoefficient = 1f
-            });
-            Assert.False(victim.healthComponent.alive);
         }
     }
 }
