@@ -1,5 +1,5 @@
-// The hosts' part, and nothing more: what BepInEx, the game and its console do around the plug-in
-// (PLAN.md, steps 1 to 4). The host commands below each call the path the game or a player would.
+// The hosts' part, and nothing more: what BepInEx, the game and its console do around the plug-in.
+// The host commands below each call the path the game or a player would.
 using System;
 using System.Linq;
 using System.Text;

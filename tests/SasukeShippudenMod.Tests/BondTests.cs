@@ -69,7 +69,8 @@ namespace SasukeShippudenMod.Tests
             Assert.Contains(EffectManager.spawnedEffects.Skip(effects), e => e.prefab.GetComponent<DestroyOnTimer>()?.duration == 1.2f);
         }
 
-        // An ally's Sage art hit fills his gauge by 8, or in form by one second of its drain (5).
+        // Job 42: an ally's Sage art hit (KizunaMod's signal) fills his gauge by 8, or in form by one second
+        // of its drain (5).
         [Fact]
         public void SageArtHitsFillHisGaugeByEightOrByFiveInForm()
         {

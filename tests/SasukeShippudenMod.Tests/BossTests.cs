@@ -385,8 +385,8 @@ namespace SasukeShippudenMod.Tests
         public void HeTurnsOnWhoeverHurtHimMost()
         {
             CharacterBody player = Game.Fresh();
-            CharacterBody ally = Game.Enemy(3f);
-            ally.teamComponent.teamIndex = TeamIndex.Player;
+            Host.Submit("spawn_ally NarutoBody");
+            CharacterBody ally = CharacterBody.readOnlyInstancesList.Single(body => body != player);
             CharacterBody boss = BossTests.Rival();
             BossTests.Hover(player, boss);
             Game.Tick(6f);

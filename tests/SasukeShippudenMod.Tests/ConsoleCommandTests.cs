@@ -42,7 +42,8 @@ namespace SasukeShippudenMod.Tests
             Assert.All(SasukeBossClouds.Of(boss), cloud => Assert.InRange(cloud.transform.position.y - boss.footPosition.y, 30f, 38f));
         }
 
-        // Job 39: ssboss_curse sets the seal's bar (shown as his guard bar); 1 starts Level One.
+        // Job 39: ssboss_curse sets the seal's bar (shown as his guard bar); 1 starts Level One, during which
+        // the bar can't be set.
         [Fact]
         public void SsbossCurseSetsTheSealsBar()
         {
@@ -55,6 +56,8 @@ namespace SasukeShippudenMod.Tests
             Host.Submit("ssboss_curse 1");
             Assert.True(BossTests.RunUntil<BossCurseRise>(boss, 0.1f));
             Assert.True(SasukeBossMechanics.Cursed(boss));
+            Game.Tick(1f);
+            Assert.Contains("0.00 full, Level One True", Game.Said("ssboss_curse 0.5"));
         }
 
         // Jobs 40 and 41: ssboss_wing strikes his wings for a share of his health (bypassing armour), and
@@ -84,8 +87,7 @@ namespace SasukeShippudenMod.Tests
         }
     }
 
-    // What the commands refuse: an unknown pattern, a curse during Level One, clouds past eight,
-    // wing blows on his first bar.
+    // What the commands refuse: an unknown pattern, clouds past eight, wing blows on his first bar.
     public class ConsoleCommandRuleTests
     {
         // An unknown name lists the patterns and forces nothing: he waits for the player as before.
@@ -99,18 +101,6 @@ namespace SasukeShippudenMod.Tests
             World.Step();
             World.Step();
             Assert.IsType<BossMain>(Game.State(boss, "Body"));
-        }
-
-        // During Level One the bar can't be set.
-        [Fact]
-        public void CurseIsLeftAloneDuringLevelOne()
-        {
-            Game.Fresh();
-            CharacterBody boss = BossTests.Rival();
-            Game.Tick(4.4f);
-            Host.Submit("ssboss_curse 1");
-            Game.Tick(1f);
-            Assert.Contains("0.00 full, Level One True", Game.Said("ssboss_curse 0.5"));
         }
 
         // No more than eight clouds over him.

@@ -8,7 +8,8 @@ namespace SasukeShippudenMod.Tests
 {
     public class ItemTests
     {
-        // Job 25: the Sharingan reads the next enemy hit (it misses and marks the attacker), then rests 6 s.
+        // Job 25: the Sharingan reads the next enemy hit (it misses and marks the attacker, whom the reader's
+        // own hits then crit), then rests 6 s.
         [Fact]
         public void SharinganRejectsTheNextEnemyHitOnItsCooldown()
         {
@@ -21,6 +22,9 @@ namespace SasukeShippudenMod.Tests
             Assert.Equal(120f, player.healthComponent.health);
             Assert.False(player.HasBuff(SharinganItem.readyBuff));
             Assert.True(enemy.HasBuff(SharinganItem.markBuff));
+            float before = enemy.healthComponent.health;
+            Game.Strike(player, enemy, 10f);
+            Assert.Equal(before - 10f * 2f * 100f / (100f + enemy.armor), enemy.healthComponent.health, 3);
 
             // Past the 0.2 s grace the next blow lands (12 armor): 30 × 100 / 112.
             Game.Tick(0.5f);
@@ -58,22 +62,9 @@ namespace SasukeShippudenMod.Tests
         }
     }
 
-    // The Sharingan's read: the mark's crits, and what two and three copies add.
+    // The Sharingan's read: what two and three copies add.
     public class SharinganRuleTests
     {
-        // The mark makes the reader's own hits on the attacker crit.
-        [Fact]
-        public void MarkedAttackerTakesCritsFromTheReader()
-        {
-            CharacterBody player = Game.Fresh();
-            Host.Submit("give SasukeShippudenSharingan");
-            CharacterBody enemy = Game.Enemy(5f);
-            Game.Strike(enemy, player, 30f);
-            float before = enemy.healthComponent.health;
-            Game.Strike(player, enemy, 10f);
-            Assert.Equal(before - 10f * 2f * 100f / (100f + enemy.armor), enemy.healthComponent.health, 3);
-        }
-
         // Two copies: the blow goes back for 8× the reader's damage (a crit on the marked attacker), and the rest is 4.5 s.
         [Fact]
         public void LevelTwoCopiesTheBlowBackAndRestsFourAndAHalfSeconds()
