@@ -38,7 +38,7 @@ namespace SasukeShippudenMod.Tests
 
             // A Lemurian the five blows kill.
             CharacterBody enemy = Game.Enemy(3f);
-            KitTests.Swing(5);
+            Game.Swing(5);
             Assert.False(enemy.healthComponent.alive);
             Assert.Equal(26, player.GetBuffCount(CursedSealContent.gaugeBuff));
 

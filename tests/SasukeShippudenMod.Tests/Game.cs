@@ -69,6 +69,17 @@ namespace SasukeShippudenMod.Tests
             return body;
         }
 
+        // Presses the primary the given times, each time waiting for the blow to end.
+        public static void Swing(int times)
+        {
+            for (int i = 0; i < times; i++)
+            {
+                Host.Submit("press primary");
+                Tick(0.05f);
+                for (int n = 0; n < 60 && !(State(Host.player, "Weapon") is Idle); n++) World.Step();
+            }
+        }
+
         // The player in the Cursed Seal with a full gauge, as kills and skills would fill it, past
         // the 0.6 s entrance: the form key pressed.
         public static CharacterBody EnterForm(CharacterBody player)

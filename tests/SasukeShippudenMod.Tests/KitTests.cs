@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using EntityStates;
 using RoR2;
 using SasukeShippudenMod.Survivors.SasukeShippuden;
 using SasukeShippudenMod.Survivors.SasukeShippuden.Components;
@@ -77,12 +76,12 @@ namespace SasukeShippudenMod.Tests
             CharacterBody player = Game.Fresh();
             // Out of the four blows' reach, inside the thrust's after its lunge.
             CharacterBody enemy = Game.Enemy(12f);
-            Swing(4);
+            Game.Swing(4);
             enemy.healthComponent.health = 1f;
             Vector3 velocity = Vector3.zero;
             Action<DamageReport> died = r => velocity = r.victimBody.characterMotor.velocity;
             GlobalEventManager.onCharacterDeathGlobal += died;
-            Swing(1);
+            Game.Swing(1);
             GlobalEventManager.onCharacterDeathGlobal -= died;
             // (800 + 2000) / the body's mass of 100.
             Assert.Equal(28f, velocity.magnitude, 3);
@@ -134,7 +133,7 @@ namespace SasukeShippudenMod.Tests
             Util.playedSounds.Clear();
             using (Hits hits = new Hits())
             {
-                Swing(5);
+                Game.Swing(5);
                 Assert.Equal(Game.Damage(1.6, 1, 1, 0.7, 0.7, 1.3, 1.8, 4.5), hits.On(enemy, 1f));
             }
             // A swing sound for each window of the four blows: 1 + 2 + 3 + 1.
@@ -346,23 +345,12 @@ namespace SasukeShippudenMod.Tests
                 lances = Math.Max(lances, Object.FindObjectsOfType<LightningBolt>().Length);
             };
             World.onUpdate += watch;
-            Swing(5);
+            Game.Swing(5);
             World.onUpdate -= watch;
             Assert.True(trail);
             Assert.True(arcs > 0);
             Assert.True(lances > 0);
             Assert.Contains(model.GetComponentsInChildren<Transform>(), t => t.name == SasukeAssets.bladeCurrentPrefab.name + "(Clone)");
-        }
-
-        // Presses the primary the given times, each time waiting for the blow to end.
-        internal static void Swing(int times)
-        {
-            for (int i = 0; i < times; i++)
-            {
-                Host.Submit("press primary");
-                Game.Tick(0.05f);
-                for (int n = 0; n < 60 && !(Game.State(Host.player, "Weapon") is Idle); n++) World.Step();
-            }
         }
     }
 
@@ -376,12 +364,12 @@ namespace SasukeShippudenMod.Tests
         {
             CharacterBody player = Game.Fresh();
             CharacterBody enemy = Game.Sturdy(Game.Enemy(3f));
-            KitTests.Swing(1);
+            Game.Swing(1);
             Assert.Equal(0, Heat.Known(player));
             // Past the combo's grace, so the next press is the first blow again.
             Game.Tick(1f);
             Burn(enemy);
-            KitTests.Swing(1);
+            Game.Swing(1);
             Assert.Equal(1, Heat.Known(player));
             Game.Tick(19.3f);
             Assert.Equal(1, Heat.Known(player));
@@ -431,7 +419,7 @@ namespace SasukeShippudenMod.Tests
             CharacterBody beyond = Game.Sturdy(Game.Enemy(19.5f));
             using (Hits hits = new Hits())
             {
-                KitTests.Swing(1);
+                Game.Swing(1);
                 Assert.Empty(hits.On(beyond));
             }
         }
