@@ -3,7 +3,7 @@
 namespace EntityStates
 {
     // Set by SetStateOnHurt: the body does nothing for stunDuration, then returns to its main state.
-    internal class StunState : BaseState
+    public class StunState : BaseState
     {
         internal float stunDuration = 0.35f;
 
