@@ -11,18 +11,17 @@ public static partial class Host
     [ConCommand(commandName = "hud", helpText = "hud")]
     static void Hud(ConCommandArgs args)
     {
-        foreach (HUD hud in HUD.readOnlyInstanceList) Debug.Log(Shown(hud));
+        foreach (HUD hud in HUD.readOnlyInstanceList)
+        {
+            GameObject target = hud.targetBodyObject;
+            StringBuilder text = new StringBuilder("HUD of " + (target ? target.name : "nobody"));
+            Walk(hud.transform, "", text);
+            Debug.Log(text.ToString());
+        }
     }
 
     // Each shown part with something on it, by its path: images (lit when drawn untinted, else their
     // tint), texts, a scale other than 1, tooltips.
-    public static string Shown(HUD hud)
-    {
-        GameObject target = hud.targetBodyObject;
-        StringBuilder text = new StringBuilder("HUD of " + (target ? target.name : "nobody"));
-        Walk(hud.transform, "", text);
-        return text.ToString();
-    }
 
     static void Walk(Transform part, string path, StringBuilder text)
     {

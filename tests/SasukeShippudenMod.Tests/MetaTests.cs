@@ -52,12 +52,6 @@ namespace SasukeShippudenMod.Tests
             return Util.playedSounds.Skip(count).ToArray();
         }
 
-        // The playing id of the last of these lines played (ids count played sounds from 1).
-        static uint IdOfLast(string line)
-        {
-            return (uint)(Util.playedSounds.FindLastIndex(sound => sound.StartsWith(line)) + 1);
-        }
-
         // Job 58: a move says its voice line and plays its named sound from the mod's bank.
         [Fact]
         public void KirinSaysItsLineAndPlaysItsOwnCastSound()
@@ -80,7 +74,8 @@ namespace SasukeShippudenMod.Tests
             Game.Tick(0.1f);
             Assert.Equal(stopped, AkSoundEngine.stoppedPlayingIds.Count);
 
-            uint hurt = IdOfLast("Play_SasukeShippuden_Hurt_");
+            // The hurt line's playing id: ids count played sounds from 1.
+            uint hurt = (uint)(Util.playedSounds.FindLastIndex(sound => sound.StartsWith("Play_SasukeShippuden_Hurt_")) + 1);
             Host.Submit("press special");
             Game.Tick(0.1f);
             Assert.Equal(new[] { hurt }, AkSoundEngine.stoppedPlayingIds.Skip(stopped));
