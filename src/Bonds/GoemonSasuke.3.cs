@@ -19,8 +19,8 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds {
         const float launchForce = 2500f;
 
         bool breathing;
-        float nextRow;
-        int rows, nextBoil, boils, ticks, ticksDone;
+        float nextRow, nextBoil;
+        int rows, boils, ticks, ticksDone;
 
         public override void OnEnter() {
             base.OnEnter();
