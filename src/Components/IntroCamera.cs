@@ -102,7 +102,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Components
                     rig.currentCameraState = facing;
                     rig.SetOverrideCam(null, blend);
                     // The blend's starting state is set through reflection when the field exists.
-                    if (lerpCameraState != null) lerpCameraState.SetValue(rig, settling);
+                    if (lerpCameraState != null) lerpCameraState.SetValue(rig, facing);
                     rig.currentCameraState = settling;
                 }
                 rig = null;
