@@ -277,7 +277,7 @@ public static class SharinganItem {
             if (!lasting) {
                 // A burst grows to 1.25 in 0.12s, settles to 1 by 0.3s, and is gone at 0.8s.
                 scale = age < 0.12f ? Mathf.Lerp(0f, 1.25f, age / 0.12f) :
-                        age < 0.3f ? Mathf.Lerp(1.25f, 1f, (age - 0.12f) / 0.18f) : Mathf.Max(0f, 1f - (age - 0.55f) / 0.25f);
+                        age < 0.3f ? Mathf.Lerp(1.25f, 1f, (age - 0.12f) / 0.18f) : Mathf.Clamp01(1f - (age - 0.55f) / 0.25f);
                 if (age > 0.8f) { Destroy(gameObject); return; }
             } else {
                 // Gone when the mark runs out or the body does; blinks out over 0.2s.
