@@ -658,8 +658,9 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
             if (!animator) return false;
 
             int layer = animator.GetLayerIndex("FullBody, Override");
-            return layer >= 0 && !animator.IsInTransition(layer)
-                && animator.GetCurrentAnimatorStateInfo(layer).IsName(state);
+            return layer >= 0 && (animator.IsInTransition(layer)
+                ? animator.GetNextAnimatorStateInfo(layer)
+                : animator.GetCurrentAnimatorStateInfo(layer)).IsName(state);
         }
 
         /// <summary>

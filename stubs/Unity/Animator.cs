@@ -42,6 +42,9 @@ namespace UnityEngine
 
         public bool IsInTransition(int layerIndex) => false;
 
+        // Crossfades end at once, so no layer has a next state.
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo(null);
+
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             currentStates.TryGetValue(layerIndex, out string state);
