@@ -40,7 +40,7 @@ public static partial class Host
     public static SasukeShippudenPlugin plugin;
     public static CharacterBody player;
 
-    // Steps 1 and 2: the loader adds the plug-in (its Awake runs), the game loads the content packs.
+    // The loader adds the plug-in (its Awake runs), the game loads the content packs.
     public static void Start()
     {
         if (plugin) return;
@@ -53,7 +53,7 @@ public static partial class Host
 
     static SurvivorDef Survivor() => SurvivorCatalog.allSurvivorDefs.First(def => def.bodyPrefab.name == "SasukeShippudenBody");
 
-    // Step 3, the character select: the survivor's display stands on a mannequin slot for a moment, then goes.
+    // The character select: the survivor's display stands on a mannequin slot for a moment, then goes.
     public static void CharacterSelect()
     {
         GameObject slot = new GameObject("SurvivorMannequinSlot");
@@ -65,7 +65,7 @@ public static partial class Host
         UnityEngine.Object.DestroyImmediate(slot);
     }
 
-    // Step 3, the game: a run on a stand-in stage with the survivor as the local player, on the
+    // The game: a run on a stand-in stage with the survivor as the local player, on the
     // lobby's difficulty (Rainstorm unless new_run names another) and loadout; the user ticks.
     public static CharacterBody StartRun(DifficultyIndex difficulty = DifficultyIndex.Normal)
     {

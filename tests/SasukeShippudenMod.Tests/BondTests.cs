@@ -69,7 +69,7 @@ namespace SasukeShippudenMod.Tests
             Assert.Contains(EffectManager.spawnedEffects.Skip(effects), e => e.prefab.GetComponent<DestroyOnTimer>()?.duration == 1.2f);
         }
 
-        // Job 42: an ally's Sage art hit (KizunaMod's signal) fills his gauge by 8, or in form by one second
+        // An ally's Sage art hit (KizunaMod's signal) fills his gauge by 8, or in form by one second
         // of its drain (5).
         [Fact]
         public void SageArtHitsFillHisGaugeByEightOrByFiveInForm()
@@ -202,7 +202,7 @@ namespace SasukeShippudenMod.Tests
             return KizunaCombos.tables[combo];
         }
 
-        // Job 43: Rasengan–Chidori: he charges at the partner's Rasengan, clashes, thrusts, and the stunning burst
+        // Rasengan–Chidori: he charges at the partner's Rasengan, clashes, thrusts, and the stunning burst
         // at the target carries the Kizuna current, which chains on to five enemies outside it.
         [Fact]
         public void RasenganChidoriEndsInABurstWhoseKizunaCurrentChainsToFive()
@@ -215,7 +215,7 @@ namespace SasukeShippudenMod.Tests
             Assert.IsType<SasukeShippudenMain>(Game.State(player, "Body"));
         }
 
-        // Job 44: Hawk Cross-Cut: he blinks through the chain of cuts (only every other index cuts: five give
+        // Hawk Cross-Cut: he blinks through the chain of cuts (only every other index cuts: five give
         // three), crosses the slashes and ends in the stunning burst.
         [Fact]
         public void HawkCrossCutCutsEveryOtherIndexThenBursts()
@@ -227,7 +227,7 @@ namespace SasukeShippudenMod.Tests
             Assert.IsType<SasukeShippudenMain>(Game.State(player, "Body"));
         }
 
-        // Job 45: Goemon: seals, a fire breath and the wave, four boiling ticks, then the burning blast launches
+        // Goemon: seals, a fire breath and the wave, four boiling ticks, then the burning blast launches
         // the enemy upward.
         [Fact]
         public void GoemonBoilsInTicksAndItsBlastLaunches()
@@ -239,7 +239,7 @@ namespace SasukeShippudenMod.Tests
             Assert.IsType<SasukeShippudenMain>(Game.State(player, "Body"));
         }
 
-        // Job 46: Lightning Cage: he gathers a Chidori and leaps into the kunai ring, the fence discharges, and
+        // Lightning Cage: he gathers a Chidori and leaps into the kunai ring, the fence discharges, and
         // with heat held the Kirin strike comes down half as hard again.
         [Fact]
         public void LightningCageStrikesHalfAgainWithHeat()
@@ -252,7 +252,7 @@ namespace SasukeShippudenMod.Tests
             Assert.IsType<SasukeShippudenMain>(Game.State(player, "Body"));
         }
 
-        // Job 47: Wind and Fire: his Great Fireball flies into the partner's vortex, the column burns in ticks,
+        // Wind and Fire: his Great Fireball flies into the partner's vortex, the column burns in ticks,
         // and a burning launch blast ends it.
         [Fact]
         public void WindAndFireFiresTheGreatFireballIntoTheVortex()
@@ -265,7 +265,7 @@ namespace SasukeShippudenMod.Tests
             Assert.IsType<SasukeShippudenMain>(Game.State(player, "Body"));
         }
 
-        // Job 48: Chibaku Kirin: bolts fall on the core above the target, one blast each, then the dragon strikes
+        // Chibaku Kirin: bolts fall on the core above the target, one blast each, then the dragon strikes
         // and the ground blast stuns, long: KizunaMod keeps its victim stunned 3 s.
         [Fact]
         public void ChibakuKirinDropsEachBoltOnTheCoreThenStunsLong()
@@ -281,7 +281,7 @@ namespace SasukeShippudenMod.Tests
             Assert.IsNotType<StunState>(Game.State(enemy, "Body"));
         }
 
-        // Job 49: Mirror Fireball: the Katon fireball bounces between three ice mirrors, hurting at each bounce but
+        // Mirror Fireball: the Katon fireball bounces between three ice mirrors, hurting at each bounce but
         // not on its last arrival, the mirrors burn, and the Chidori dash ends in the final blast.
         [Fact]
         public void MirrorFireballHurtsOnceAMirrorThenHits()
@@ -293,7 +293,7 @@ namespace SasukeShippudenMod.Tests
             Assert.IsType<SasukeShippudenMain>(Game.State(player, "Body"));
         }
 
-        // Job 50: Water Kirin: bolts stitch down from the dragon, the impact and the flood strike, the partner's
+        // Water Kirin: bolts stitch down from the dragon, the impact and the flood strike, the partner's
         // blade carries his current from the leap until the final blast.
         [Fact]
         public void WaterKirinChargesThePartnersBladeUntilTheBurst()
@@ -308,7 +308,7 @@ namespace SasukeShippudenMod.Tests
             Assert.IsType<SasukeShippudenMain>(Game.State(player, "Body"));
         }
 
-        // Job 51: the Valley scene plays his actor as the world runs: the crackle as his Chidori forms, the cast as
+        // The Valley scene plays his actor as the world runs: the crackle as his Chidori forms, the cast as
         // the two jutsu meet a second in, arcs while they hold, and at 3 s the burst flashes and the blast sounds.
         [Fact]
         public void ValleyScenePlaysHisActorAsTheWorldRuns()

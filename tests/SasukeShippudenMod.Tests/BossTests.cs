@@ -81,7 +81,7 @@ namespace SasukeShippudenMod.Tests
         // The player's armour (12) on the rival's blow of the given coefficient (damage 16, ×1.2 when sealed).
         internal static float Dealt(float coefficient, bool seal = false) => coefficient * 16f * (seal ? 1.2f : 1f) * 100f / 112f;
 
-        // Job 27: spawn_rival brings him out of the storm clouds, invincible, onto a landing blast of 1.5×; then he fights.
+        // spawn_rival brings him out of the storm clouds, invincible, onto a landing blast of 1.5×; then he fights.
         [Fact]
         public void SpawnRivalBringsHimInThroughHisEntrance()
         {
@@ -101,7 +101,7 @@ namespace SasukeShippudenMod.Tests
             Assert.False(boss.HasBuff(RoR2Content.Buffs.HiddenInvincibility));
         }
 
-        // Job 29: with the player out of reach, Hosenka (his one open pattern) comes 11.3–14.3 s after he
+        // With the player out of reach, Hosenka (his one open pattern) comes 11.3–14.3 s after he
         // arrives: one fireball lands on the player's spot (2×), and a heated cloud rises.
         [Fact]
         public void RivalsFirstPatternDropsHosenkaOnThePlayer()
@@ -117,7 +117,7 @@ namespace SasukeShippudenMod.Tests
             Assert.Equal(1, SasukeBossClouds.Count(boss));
         }
 
-        // Job 30: heated clouds are killable 120 HP bodies over him; his Kirin spends them, each adding
+        // Heated clouds are killable 120 HP bodies over him; his Kirin spends them, each adding
         // 0.5× to the strike (4× + 2 × 0.5× here).
         [Fact]
         public void HisKirinSpendsTheHeatedClouds()
@@ -167,7 +167,7 @@ namespace SasukeShippudenMod.Tests
             Assert.Equal(before - 3f * Dealt(2f), player.healthComponent.health, 3);
         }
 
-        // Job 31: the seal's bar fills over 45 s (his guard bar); full, it gives Level One for 8 s, then
+        // The seal's bar fills over 45 s (his guard bar); full, it gives Level One for 8 s, then
         // the curse burns him down: paceBoost 2.5 and hits ×1.5.
         [Fact]
         public void CurseBarFillsIntoLevelOneThenBurnsHimDown()
@@ -192,7 +192,7 @@ namespace SasukeShippudenMod.Tests
             Assert.Equal(before - 150f * 100f / 120f, boss.healthComponent.health, 3);
         }
 
-        // Job 32: the blow that would empty his first bar leaves him at 1 HP and awakens the seal: its burst
+        // The blow that would empty his first bar leaves him at 1 HP and awakens the seal: its burst
         // throws the player, unhurt, off the arena's floor onto the river; then phase 2, sealed, on a
         // bar 1.1× as long.
         [Fact]
@@ -217,7 +217,7 @@ namespace SasukeShippudenMod.Tests
             Assert.Equal(2860f, boss.healthComponent.health, 2);
         }
 
-        // Job 33: on his second bar, his first pattern under 60% is Kirin: the storm line, and a 4× strike
+        // On his second bar, his first pattern under 60% is Kirin: the storm line, and a 4× strike
         // (sealed) on the player's ground at 8.3 s.
         [Fact]
         public void SecondBarKirinStrikesAtSixtyPercent()
@@ -255,7 +255,7 @@ namespace SasukeShippudenMod.Tests
             });
         }
 
-        // Job 34: on his second bar his wings take blows ×1.5; at 6% of his health he crashes, down and
+        // On his second bar his wings take blows ×1.5; at 6% of his health he crashes, down and
         // taking ×1.5, until he rises 5.5 s later.
         [Fact]
         public void WingBlowsCrashHimDown()
@@ -283,7 +283,7 @@ namespace SasukeShippudenMod.Tests
             Assert.False(SasukeBossMechanics.Down(boss));
         }
 
-        // Job 35: he pays 120 × the run's difficulty in gold and experience and drops from the Sasuke
+        // He pays 120 × the run's difficulty in gold and experience and drops from the Sasuke
         // table (both items): beaten, the player gets the gold, his team the experience and the
         // player one of the items; his clouds die with him and he leaves in a bolt at 3.9 s.
         [Fact]

@@ -7,7 +7,7 @@ namespace SasukeShippudenMod.Tests
     // Bodies and the stage's walls block movement.
     public class CollisionTests
     {
-        // Job 13: jump held in the air against a wall, he climbs it with gravity off at 1.25 × his
+        // Jump held in the air against a wall, he climbs it with gravity off at 1.25 × his
         // sprint speed, and vaults off its top.
         [Fact]
         public void JumpHeldAgainstAWallClimbsItAndVaultsOver()
@@ -24,7 +24,7 @@ namespace SasukeShippudenMod.Tests
             Assert.True(player.footPosition.y > 20f && player.transform.position.z > 2f);
         }
 
-        // Job 28: he turns on the player and, beside him, his combo's three blows and the Chidori blade
+        // He turns on the player and, beside him, his combo's three blows and the Chidori blade
         // all land: his lunges stop at the player.
         [Fact]
         public void RivalsComboLandsItsThreeBlowsAndTheBlade()

@@ -8,7 +8,7 @@ namespace SasukeShippudenMod.Tests
 {
     public class ConsoleCommandTests
     {
-        // Job 36: ssboss_pattern makes his next pattern the one named, whatever its rules: Gust (second
+        // ssboss_pattern makes his next pattern the one named, whatever its rules: Gust (second
         // bar, a foe within 10 m) on his first bar, with the player 20 m off.
         [Fact]
         public void SsbossPatternForcesHisNextPattern()
@@ -20,7 +20,7 @@ namespace SasukeShippudenMod.Tests
             Assert.True(BossTests.RunUntil<BossGust>(boss, 0.1f));
         }
 
-        // Job 37: ssboss_hurt takes a share of his full health (0.1 by default) as one blow, past his armour.
+        // ssboss_hurt takes a share of his full health (0.1 by default) as one blow, past his armour.
         [Fact]
         public void SsbossHurtTakesATenthOfHisHealth()
         {
@@ -31,7 +31,7 @@ namespace SasukeShippudenMod.Tests
             Assert.Equal(2340f, boss.healthComponent.health, 2);
         }
 
-        // Job 38: ssboss_clouds raises heated clouds over him, 3 by default, 30–38 m up.
+        // ssboss_clouds raises heated clouds over him, 3 by default, 30–38 m up.
         [Fact]
         public void SsbossCloudsRaisesThreeCloudsOverHim()
         {
@@ -42,7 +42,7 @@ namespace SasukeShippudenMod.Tests
             Assert.All(SasukeBossClouds.Of(boss), cloud => Assert.InRange(cloud.transform.position.y - boss.footPosition.y, 30f, 38f));
         }
 
-        // Job 39: ssboss_curse sets the seal's bar (shown as his guard bar); 1 starts Level One, during which
+        // ssboss_curse sets the seal's bar (shown as his guard bar); 1 starts Level One, during which
         // the bar can't be set.
         [Fact]
         public void SsbossCurseSetsTheSealsBar()

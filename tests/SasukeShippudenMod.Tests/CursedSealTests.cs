@@ -18,7 +18,7 @@ namespace SasukeShippudenMod.Tests
     // The Cursed Seal form, its skills, HUD icon, mastery and key, and the diagnostics.
     public class CursedSealTests
     {
-        // Job 16: skills fill the gauge 6 each, the primary's blows nothing and a kill 2; short of a quarter
+        // Skills fill the gauge 6 each, the primary's blows nothing and a kill 2; short of a quarter
         // X does nothing; at 25 or more it runs the entrance, the form's skills replace his own and the gauge
         // drains; X again reverts, the leftover becoming heat, and he is not worn out.
         [Fact]
@@ -74,7 +74,7 @@ namespace SasukeShippudenMod.Tests
             Assert.False(player.HasBuff(CursedSealContent.exhaustedBuff));
         }
 
-        // Job 16: running the gauge dry ends the form in 4 s of exhaustion: slower, one jump fewer, no heat,
+        // Running the gauge dry ends the form in 4 s of exhaustion: slower, one jump fewer, no heat,
         // and nothing fills the gauge meanwhile.
         [Fact]
         public void AnEmptyGaugeRevertsIntoExhaustion()
@@ -99,7 +99,7 @@ namespace SasukeShippudenMod.Tests
             Assert.Equal(2, player.maxJumpCount);
         }
 
-        // Job 17: Seal Blows strikes for 2.2× on the ground; after a Wing Beat, in the air, claw and fire take turns.
+        // Seal Blows strikes for 2.2× on the ground; after a Wing Beat, in the air, claw and fire take turns.
         [Fact]
         public void SealBlowsStrikesAndAfterAWingBeatAlternatesClawAndFire()
         {
@@ -124,7 +124,7 @@ namespace SasukeShippudenMod.Tests
             Assert.IsType<SealAirFire>(Game.State(player, "Weapon"));
         }
 
-        // Job 18: Seal Chidori gathers, rushes at the enemy and bursts on it for 11×.
+        // Seal Chidori gathers, rushes at the enemy and bursts on it for 11×.
         [Fact]
         public void SealChidoriRushesAndBurstsOnTheEnemy()
         {
@@ -140,7 +140,7 @@ namespace SasukeShippudenMod.Tests
             Assert.InRange(player.transform.position.z, 6f, 9f);
         }
 
-        // Job 19: Wing Beat dashes about 15 m, invincible, pushes without damage and opens Wing Fury for 4 s.
+        // Wing Beat dashes about 15 m, invincible, pushes without damage and opens Wing Fury for 4 s.
         [Fact]
         public void WingBeatDashesPushesAndOpensWingFury()
         {
@@ -162,7 +162,7 @@ namespace SasukeShippudenMod.Tests
             Assert.False(player.HasBuff(CursedSealContent.wingFuryBuff));
         }
 
-        // Job 20: Phoenix Flower throws six fire shuriken that find the enemy: 2.5× each, and it burns.
+        // Phoenix Flower throws six fire shuriken that find the enemy: 2.5× each, and it burns.
         [Fact]
         public void PhoenixFlowerThrowsSixBurningShuriken()
         {
@@ -178,7 +178,7 @@ namespace SasukeShippudenMod.Tests
             Assert.True(enemy.HasBuff(RoR2Content.Buffs.OnFire));
         }
 
-        // Job 21: in the form he ignores fall damage; in the air holding Jump hovers, sprinting dashes at 2.2× his
+        // In the form he ignores fall damage; in the air holding Jump hovers, sprinting dashes at 2.2× his
         // move speed, and otherwise he falls at no more than 3 m/s.
         [Fact]
         public void FormFlightHoversDashesAndFallsSlowly()
@@ -202,7 +202,7 @@ namespace SasukeShippudenMod.Tests
             Assert.Equal(-3f, motor.velocity.y, 3);
         }
 
-        // Job 22: the HUD's Awake hook adds the form slot above the special: the gauge's percent, the key, greyed
+        // The HUD's Awake hook adds the form slot above the special: the gauge's percent, the key, greyed
         // until usable, then lit with a flash and a sound, and a glow while transformed.
         [Fact]
         public void HudShowsTheFormSlotAboveTheSpecial()
@@ -229,7 +229,7 @@ namespace SasukeShippudenMod.Tests
             Assert.Contains("FormSlot/FormGlow: image blank tinted RGBA(0.500, 0.250, 0.850, 0.600)", Game.Said("hud"));
         }
 
-        // Job 23: 5% of the damage dealt is experience, counted for no more than the victim's health; the first
+        // 5% of the damage dealt is experience, counted for no more than the victim's health; the first
         // level (125) gives +4% damage, and the gauge fills 1.25% faster.
         [Fact]
         public void FormMasteryLevelsFromDamageAndRaisesDamageAndFill()
@@ -250,7 +250,7 @@ namespace SasukeShippudenMod.Tests
             Assert.Equal(before + 6f * 1.0125f, FormGauge.Of(player).value, 3);
         }
 
-        // Job 24: the "Cursed Seal / Form key" option is written to the plug-in's config file as X;
+        // The "Cursed Seal / Form key" option is written to the plug-in's config file as X;
         // edited there to F, F wakes the seal and X no longer does.
         [Fact]
         public void FormKeyIsReadFromTheConfigFile()
@@ -278,7 +278,7 @@ namespace SasukeShippudenMod.Tests
             }
         }
 
-        // Job 59: the stage's damage report names heat bolts "Heat Special" and ends with the heat-cash counters.
+        // The stage's damage report names heat bolts "Heat Special" and ends with the heat-cash counters.
         [Fact]
         public void DamageMeterReportsHeatBoltsAndHeatStatsAtTheNextStage()
         {
@@ -296,7 +296,7 @@ namespace SasukeShippudenMod.Tests
             Assert.Contains("heat cashed: Kirin 1x, 2 heat (avg 2.0), 1 bolts; cold 0x;", log);
         }
 
-        // Job 59: hit-stop freezes the victim's animator for a moment on a hit from him, then lets it go.
+        // Hit-stop freezes the victim's animator for a moment on a hit from him, then lets it go.
         [Fact]
         public void HitStopFreezesTheVictimBriefly()
         {

@@ -8,7 +8,7 @@ namespace SasukeShippudenMod.Tests
 {
     public class ItemTests
     {
-        // Job 25: the Sharingan reads the next enemy hit (it misses and marks the attacker, whom the reader's
+        // The Sharingan reads the next enemy hit (it misses and marks the attacker, whom the reader's
         // own hits then crit), then rests 6 s.
         [Fact]
         public void SharinganRejectsTheNextEnemyHitOnItsCooldown()
@@ -41,7 +41,7 @@ namespace SasukeShippudenMod.Tests
             Assert.True(player.HasBuff(SharinganItem.readyBuff));
         }
 
-        // Job 26: the Wings add two jumps and a quarter more speed.
+        // The Wings add two jumps and a quarter more speed.
         [Fact]
         public void SealWingsAddTwoJumpsAndAQuarterMoreSpeed()
         {
@@ -51,7 +51,7 @@ namespace SasukeShippudenMod.Tests
             Assert.Equal(7.5f * 1.25f, player.moveSpeed, 3);
         }
 
-        // Job 26: with three Wings, a dive (jump held, looking down) lands a blast of 20× his damage on the enemy, not on him.
+        // With three Wings, a dive (jump held, looking down) lands a blast of 20× his damage on the enemy, not on him.
         [Fact]
         public void SealWingsDiveBlastsTheEnemyAndSparesHim()
         {

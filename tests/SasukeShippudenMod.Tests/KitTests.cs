@@ -13,7 +13,7 @@ namespace SasukeShippudenMod.Tests
     // The survivor's kit: the spawn intro, the passives and the skills.
     public class KitTests
     {
-        // Job 2: the spawn intro hides him, lands Kirin with its bolts, reveals him and flares Chidori.
+        // The spawn intro hides him, lands Kirin with its bolts, reveals him and flares Chidori.
         [Fact]
         public void SpawnIntroLandsKirinAndFlaresChidori()
         {
@@ -44,7 +44,7 @@ namespace SasukeShippudenMod.Tests
             Assert.Equal(player.maxHealth, player.healthComponent.health);
         }
 
-        // Job 3: a current-marked blow sends 0.4× lightning to the nearest other enemy and one bounce
+        // A current-marked blow sends 0.4× lightning to the nearest other enemy and one bounce
         // on (never back to the struck one, nor further), and hastens a recharging Kirin by 0.15 s.
         [Fact]
         public void CurrentBlowChainsToTheNextEnemiesAndHastensKirin()
@@ -69,7 +69,7 @@ namespace SasukeShippudenMod.Tests
             Assert.Equal(recharged + (Time.fixedTime - since) + 0.15f, kirin.rechargeStopwatch, 3);
         }
 
-        // Job 3: a kill by the thrust's 800 force is shoved a further 2000.
+        // A kill by the thrust's 800 force is shoved a further 2000.
         [Fact]
         public void ThrustKillIsShovedFurther()
         {
@@ -87,7 +87,7 @@ namespace SasukeShippudenMod.Tests
             Assert.Equal(28f, velocity.magnitude, 3);
         }
 
-        // Job 4: a fire-marked hit heats by its proc coefficient; the burn it lights heats 0.2 a tick.
+        // A fire-marked hit heats by its proc coefficient; the burn it lights heats 0.2 a tick.
         [Fact]
         public void FireballHitHeatsAndItsBurnKeepsHeating()
         {
@@ -104,7 +104,7 @@ namespace SasukeShippudenMod.Tests
             }
         }
 
-        // Job 4: the HUD's Awake hook puts the fire head beside the crosshair: dim without heat, lit with "×N"
+        // The HUD's Awake hook puts the fire head beside the crosshair: dim without heat, lit with "×N"
         // and flaring as heat arrives.
         [Fact]
         public void HudShowsHeatBesideTheCrosshair()
@@ -123,7 +123,7 @@ namespace SasukeShippudenMod.Tests
             Assert.Contains("SasukeNatureHud: image texSasukeShippudenFireNatureIcon lit\n", Game.Said("hud"));
         }
 
-        // Job 5: five presses run the four Kusanagi blows and the Chidori-tō thrust, each window at
+        // Five presses run the four Kusanagi blows and the Chidori-tō thrust, each window at
         // its coefficient, all on a lone Lemurian 3 m ahead: his lunges stop at its body.
         [Fact]
         public void PrimaryComboRunsFourBlowsAndTheThrust()
@@ -140,7 +140,7 @@ namespace SasukeShippudenMod.Tests
             Assert.Equal(7, Util.playedSounds.Count(s => SasukeSfx.KusanagiSwing.Contains(s)));
         }
 
-        // Job 6: in the air a blow lunges at the enemy ahead, holds his fall and strikes 0.9× a window.
+        // In the air a blow lunges at the enemy ahead, holds his fall and strikes 0.9× a window.
         [Fact]
         public void AirBlowLungesAtTheEnemyAndHoldsTheFall()
         {
@@ -162,7 +162,7 @@ namespace SasukeShippudenMod.Tests
             Assert.InRange(player.transform.position.z, 3f, 3.5f);
         }
 
-        // Job 6: looking steeply down in the air (aim) he dives and blasts 3× where he lands.
+        // Looking steeply down in the air (aim) he dives and blasts 3× where he lands.
         [Fact]
         public void LookingDownInTheAirDivesAndBlastsOnLanding()
         {
@@ -182,7 +182,7 @@ namespace SasukeShippudenMod.Tests
             Assert.True(player.characterMotor.isGrounded);
         }
 
-        // Job 7: a tap of Katon throws the fireball: 5× in its blast, force 1500, setting the enemy alight.
+        // A tap of Katon throws the fireball: 5× in its blast, force 1500, setting the enemy alight.
         [Fact]
         public void KatonTapFiresAFireballThatBurnsTheEnemy()
         {
@@ -200,7 +200,7 @@ namespace SasukeShippudenMod.Tests
             Assert.True(enemy.HasBuff(RoR2Content.Buffs.OnFire));
         }
 
-        // Job 7: holding Katon through the seals (speed halved) throws the Great Fireball: 3× passing, 8× bursting.
+        // Holding Katon through the seals (speed halved) throws the Great Fireball: 3× passing, 8× bursting.
         [Fact]
         public void KatonHoldThrowsTheGreatFireballThatPassesAndBursts()
         {
@@ -217,7 +217,7 @@ namespace SasukeShippudenMod.Tests
             }
         }
 
-        // Job 8: the fireball's blast leaves a ground fire ticking 0.3× six times, each igniting.
+        // The fireball's blast leaves a ground fire ticking 0.3× six times, each igniting.
         [Fact]
         public void FireballLeavesAGroundFireThatTicksSixTimes()
         {
@@ -233,7 +233,7 @@ namespace SasukeShippudenMod.Tests
             }
         }
 
-        // Job 9: Chidori rushes about 20 m invincible, 3× with stun to what it crosses, and bursts 2× at its end.
+        // Chidori rushes about 20 m invincible, 3× with stun to what it crosses, and bursts 2× at its end.
         [Fact]
         public void ChidoriRushesThroughAnEnemyAndBursts()
         {
@@ -257,7 +257,7 @@ namespace SasukeShippudenMod.Tests
             Assert.Equal(1, player.skillLocator.utility.stock);
         }
 
-        // Job 10: Manda, earned and picked in the lobby, roots him invincible while the coil pushes 1×,
+        // Manda, earned and picked in the lobby, roots him invincible while the coil pushes 1×,
         // releases at 2.5 s, and covers him 1 s more.
         [Fact]
         public void MandaCoilsHimInvincibleThenReleases()
@@ -283,7 +283,7 @@ namespace SasukeShippudenMod.Tests
             Assert.False(player.HasBuff(RoR2Content.Buffs.HiddenInvincibility));
         }
 
-        // Job 11: Kirin spends all heat: 30 heat widens the 10× strike to 12 m and drops 15 bolts of 2×.
+        // Kirin spends all heat: 30 heat widens the 10× strike to 12 m and drops 15 bolts of 2×.
         [Fact]
         public void KirinSpendsHeatOnAWiderStrikeAndBolts()
         {
@@ -308,7 +308,7 @@ namespace SasukeShippudenMod.Tests
             Assert.True(skyBolts > 0);
         }
 
-        // Job 12: Eisō, earned and picked in the lobby, pierces 4×, bursts (8 + 0.3 × heat)×, branches 2× per
+        // Eisō, earned and picked in the lobby, pierces 4×, bursts (8 + 0.3 × heat)×, branches 2× per
         // 4 heat to others first; no chains.
         [Fact]
         public void EisoSpearBurstsAndBranchesOnHeat()
@@ -329,7 +329,7 @@ namespace SasukeShippudenMod.Tests
             Assert.Equal(0, Heat.Known(player));
         }
 
-        // Job 14: the combo draws the blade trail, lights the blade's current, leaves slash arcs and the thrust's lance.
+        // The combo draws the blade trail, lights the blade's current, leaves slash arcs and the thrust's lance.
         [Fact]
         public void ComboDrawsTheTrailArcsAndLance()
         {

@@ -9,7 +9,7 @@ namespace SasukeShippudenMod.Tests
 {
     public class AITests
     {
-        // Job 57: spawned 12 m off, a monster Sasuke (the mod's master, on the monsters' team) fights under
+        // Spawned 12 m off, a monster Sasuke (the mod's master, on the monsters' team) fights under
         // the game's AI: it takes his first skill driver that holds, Kirin, and his skills hit the player.
         [Fact]
         public void MonsterSasukeFightsThePlayerWithHisSkills()
@@ -52,7 +52,7 @@ namespace SasukeShippudenMod.Tests
             return Util.playedSounds.Skip(count).ToArray();
         }
 
-        // Job 58: a move says its voice line and plays its named sound from the mod's bank.
+        // A move says its voice line and plays its named sound from the mod's bank.
         [Fact]
         public void KirinSaysItsLineAndPlaysItsOwnCastSound()
         {

@@ -7,7 +7,7 @@ namespace SasukeShippudenMod.Tests
 {
     public class SurvivorTests
     {
-        // Job 1: the plug-in's start registers the survivor, whose body spawns as the local player.
+        // The plug-in's start registers the survivor, whose body spawns as the local player.
         [Fact]
         public void PluginStartRegistersTheSurvivor()
         {

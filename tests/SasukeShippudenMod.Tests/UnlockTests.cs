@@ -10,7 +10,7 @@ namespace SasukeShippudenMod.Tests
 {
     public class SkinTests
     {
-        // Job 52: the three skins, as the summary lists them; the default outfit shows, and the lobby
+        // The three skins, as the summary lists them; the default outfit shows, and the lobby
         // refuses the two others until their achievements unlock them.
         [Fact]
         public void SkinsAreDefaultNarutosOutfitAndHebiWithTheTwoOutfitsLocked()
@@ -93,7 +93,7 @@ namespace SasukeShippudenMod.Tests
             return NewRun();
         }
 
-        // Job 53: beating the game on Monsoon as Sasuke unlocks Naruto's Outfit, which the lobby
+        // Beating the game on Monsoon as Sasuke unlocks Naruto's Outfit, which the lobby
         // then lets him wear.
         [Fact]
         public void MonsoonWinUnlocksNarutosOutfit()
@@ -130,7 +130,7 @@ namespace SasukeShippudenMod.Tests
             Assert.Empty(AchievementManager.unlockedUnlockables);
         }
 
-        // Job 54: the False Son's death, while Sasuke is tracked, unlocks Hebi, which the lobby then
+        // The False Son's death, while Sasuke is tracked, unlocks Hebi, which the lobby then
         // lets him wear.
         [Fact]
         public void FalseSonsDeathUnlocksHebi()
@@ -140,7 +140,7 @@ namespace SasukeShippudenMod.Tests
             Assert.Equal(new[] { "SasukeSkinHebi" }, Worn(player));
         }
 
-        // Job 55: a Kirin that cashes 49 heat unlocks nothing; one that cashes 50 unlocks Chidori Eisō,
+        // A Kirin that cashes 49 heat unlocks nothing; one that cashes 50 unlocks Chidori Eisō,
         // which the lobby then lets him take as his special.
         [Fact]
         public void KirinCashingFiftyHeatUnlocksEiso()
@@ -158,7 +158,7 @@ namespace SasukeShippudenMod.Tests
             Assert.Same(SasukeShippudenSurvivor.eisoSkill, player.skillLocator.special.skillDef);
         }
 
-        // Job 56: killing a champion while transformed unlocks Kuchiyose Daija (Manda), which the
+        // Killing a champion while transformed unlocks Kuchiyose Daija (Manda), which the
         // lobby then lets him take as his utility.
         [Fact]
         public void KillingAChampionWhileTransformedUnlocksManda()
