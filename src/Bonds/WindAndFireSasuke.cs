@@ -121,7 +121,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds
             nextFlame = fixedAge + flameInterval;
             // Height climbs from 0.05 to 0.95 over ten flames and then restarts at the base, while
             // each flame turns 55 degrees past the last.
-            float height = (flames % flameSteps + 0.5f) / (float)flameSteps;
+            float height = (flames % flameSteps + 0.5f) / flameSteps;
             Vector3 dir = Quaternion.AngleAxis(flameTurn * flames, Vector3.up) * forward;
             // The column narrows upward, from 0.32 of vortexRadius near the base toward 1.2 at the
             // top.

@@ -86,7 +86,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
                 {
                     // fireballs 1..count-1 spread evenly from -40° to +40° around the heading,
                     // with ±6° jitter. With 6 fireballs the steps are 20° apart.
-                    float angle = Mathf.Lerp(-40f, 40f, ((float)i - 1f) / Mathf.Max(1f, count - 2)) + UnityEngine.Random.Range(-6f, 6f);
+                    float angle = Mathf.Lerp(-40f, 40f, (i - 1f) / Mathf.Max(1f, count - 2)) + UnityEngine.Random.Range(-6f, 6f);
                     // never closer than 6 units to the boss
                     float reach = Mathf.Max(6f, distance + UnityEngine.Random.Range(-8.400001f, 8.400001f));
                     spot = base.characterBody.footPosition + Quaternion.Euler(0f, angle, 0f) * heading * reach;

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using EntityStates;
@@ -74,7 +73,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
             // and the counter keeps each one to a single run.
             for (int count = 3; warned < count; warned++)
             {
-                if (!(since >= (float)warned * 1.4f))
+                if (!(since >= warned * 1.4f))
                 {
                     break;
                 }
@@ -83,7 +82,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
             // each pulse comes 1.2s after its warning, at 1.2, 2.6 and 4.0s, all before End
             for (int count = 3; pulsed < count; pulsed++)
             {
-                if (!(since >= 1.2f + (float)pulsed * 1.4f))
+                if (!(since >= 1.2f + pulsed * 1.4f))
                 {
                     break;
                 }
@@ -188,7 +187,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
                 {
                     // 3 bolts 120° apart, turned 47° per pulse and 90° per band so successive
                     // pulses don't repeat. Pulse 1, band 1 gives 137°, 257° and 17°.
-                    float angle = ((float)pulse * 47f + (float)item * 90f + (float)i * 120f) * ((float)Math.PI / 180f);
+                    float angle = (pulse * 47f + item * 90f + i * 120f) * Mathf.Deg2Rad;
                     float mid = Mathf.Lerp(inner, outer, 0.5f);
                     BossVfx.Bolt(BossVfx.Ground(center + new Vector3(Mathf.Cos(angle), 0f, Mathf.Sin(angle)) * mid, 3f, 25f), center + Vector3.up * 2f, 1.6f);
                 }

@@ -41,7 +41,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
             // the rim point is where the 300° sweep ends. The bite runs from there inward across
             // the center, a full diameter long. A start of 0° puts the rim at 300° and the bite
             // toward 120°.
-            float angle = (run.startAngle + 300f) * ((float)System.Math.PI / 180f);
+            float angle = (run.startAngle + 300f) * Mathf.Deg2Rad;
             Vector3 outward = new Vector3(Mathf.Cos(angle), 0f, Mathf.Sin(angle));
             run.rim = center + outward * radius;
             run.across = -outward;

@@ -230,7 +230,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
             {
                 basicRunning = true;
                 // Even steps give claws and odd steps seal strikes, starting with claws.
-                Do((basicStep++ % 2 != 0) ? (EntityState)new BossSealStrikes { target = target.gameObject } : new BossClaws { target = target.gameObject });
+                Do((basicStep++ % 2 != 0) ? new BossSealStrikes { target = target.gameObject } : new BossClaws { target = target.gameObject });
                 return;
             }
 

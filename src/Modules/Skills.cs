@@ -31,7 +31,7 @@ namespace SasukeShippudenMod.Modules
             skill.hideInCharacterSelect = hidden;
 
             SkillFamily family = ScriptableObject.CreateInstance<SkillFamily>();
-            (family as ScriptableObject).name = targetPrefab.name + skillSlot + "Family";
+            family.name = targetPrefab.name + skillSlot + "Family";
             family.variants = new SkillFamily.Variant[0];
             skill._skillFamily = family;
 
@@ -67,7 +67,7 @@ namespace SasukeShippudenMod.Modules
             T skillDef = ScriptableObject.CreateInstance<T>();
 
             skillDef.skillName = skillDefInfo.skillName;
-            (skillDef as ScriptableObject).name = skillDefInfo.skillName;
+            skillDef.name = skillDefInfo.skillName;
             skillDef.skillNameToken = skillDefInfo.skillNameToken;
             skillDef.skillDescriptionToken = skillDefInfo.skillDescriptionToken;
             skillDef.keywordTokens = skillDefInfo.keywordTokens;

@@ -1,5 +1,4 @@
 using EntityStates;
-using KinematicCharacterController;
 using RoR2;
 using SasukeShippudenMod.Forms;
 using SasukeShippudenMod.Survivors.SasukeShippuden.Components;
@@ -595,7 +594,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
 
             // Read from the kinematic motor because that position is the one a remote body is
             // moved by.
-            Vector3 measured = ((BaseCharacterController)characterMotor).Motor.TransientPosition;
+            Vector3 measured = characterMotor.Motor.TransientPosition;
             if (remoteMeasured)
                 remoteVelocity = Vector3.Lerp(remoteVelocity, (measured - remotePosition) / dt,
                     1f - Mathf.Exp(-wallTurnRate * dt));
