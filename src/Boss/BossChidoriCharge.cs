@@ -49,7 +49,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
             base.OnEnter();
             Say(SasukeVoiceLines.Chidori, true);
             Transform transform = Child("ChidoriPoint");
-            if ((bool)SasukeAssets.chidoriPrefab && (bool)transform)
+            if (SasukeAssets.chidoriPrefab && transform)
             {
                 // parented to the hand point and destroyed in OnExit
                 chidori = Object.Instantiate(SasukeAssets.chidoriPrefab, transform);
@@ -155,7 +155,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
                     // the closing blast lands 2 units past the end of the path
                     Vector3 blastAt = end + way * 2f;
                     BossStrike.Blast(base.characterBody, blastAt, 6f, 3f, 1600f, 500f, BossStrike.Stunning(DamageTypeCombo.Generic), 1f);
-                    if ((bool)SasukeAssets.chidoriBurstEffect)
+                    if (SasukeAssets.chidoriBurstEffect)
                     {
                         EffectManager.SpawnEffect(SasukeAssets.chidoriBurstEffect, new EffectData
                         {
@@ -170,7 +170,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
 
         public override void OnExit()
         {
-            if ((bool)chidori)
+            if (chidori)
             {
                 Object.Destroy(chidori);
             }

@@ -22,7 +22,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
         {
             base.OnEnter();
             CharacterBody target = base.TargetBody;
-            if ((bool)target)
+            if (target)
             {
                 Face(target.footPosition);
             }
@@ -66,7 +66,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
             // an aim within 0.5 units of the feet gives no usable direction, so it falls back to
             // Forward instead of dividing by a near-zero length
             heading = (distance > 0.5f ? heading / distance : Forward);
-            int players = ((bool)Run.instance ? Mathf.Max(1, Run.instance.livingPlayerCount) : 1);
+            int players = (Run.instance ? Mathf.Max(1, Run.instance.livingPlayerCount) : 1);
             // example: 1 player gives 6 fireballs and 2 steel; 3 players give 8 fireballs and 4
             // steel. Steel stays below the count because fireball 0 never carries one.
             int count = 6 + (players - 1);
@@ -99,12 +99,12 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
                 // delayed callbacks check the owner still exists before hurting anyone
                 BossStrike.After(1.3f, delegate
                 {
-                    if ((bool)owner)
+                    if (owner)
                     {
                         BossStrike.Blast(owner, ground, 5f, 2f, 900f, 500f, BossStrike.Burning(DamageTypeCombo.Generic), 1f);
                         if (steel)
                         {
-                            if ((bool)SasukeAssets.hitSparkEffect)
+                            if (SasukeAssets.hitSparkEffect)
                             {
                                 EffectManager.SpawnEffect(SasukeAssets.hitSparkEffect, new EffectData
                                 {
@@ -129,7 +129,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
             CharacterBody nearest = null;
             // squared distance, so foes beyond 40 units are never picked
             float best = 1600f;
-            TeamIndex exceptTeam = ((bool)owner.teamComponent ? owner.teamComponent.teamIndex : TeamIndex.Monster);
+            TeamIndex exceptTeam = (owner.teamComponent ? owner.teamComponent.teamIndex : TeamIndex.Monster);
             foreach (CharacterBody item in BossStrike.Foes(exceptTeam))
             {
                 float sqrMagnitude = (item.corePosition - from).sqrMagnitude;
@@ -146,7 +146,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
             Vector3 direction = (nearest.corePosition - from).normalized;
             // the line overshoots the foe by 6 units so it passes through them
             Vector3 target = nearest.corePosition + direction * 6f;
-            if ((bool)SasukeAssets.hitSparkEffect)
+            if (SasukeAssets.hitSparkEffect)
             {
                 EffectManager.SpawnEffect(SasukeAssets.hitSparkEffect, new EffectData
                 {
@@ -157,7 +157,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
             BossVfx.Shuriken(from, target, 0.45f);
             BossStrike.After(0.27f, delegate
             {
-                if ((bool)owner)
+                if (owner)
                 {
                     BossStrike.Hit(owner, (CharacterBody body) => BossStrike.NearLine(from, target, 1.4f, body), 1.5f, (CharacterBody body) => direction * 500f, DamageTypeCombo.Generic, 1f, null, SasukeAssets.hitSparkEffect);
                 }

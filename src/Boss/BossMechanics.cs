@@ -311,7 +311,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
             if (Time.fixedTime - lastSpark >= 0.15f)
             {
                 lastSpark = Time.fixedTime;
-                if ((bool)CursedSealContent.burstEffect)
+                if (CursedSealContent.burstEffect)
                     EffectManager.SpawnEffect(CursedSealContent.burstEffect, new EffectData { origin = info.position != Vector3.zero ? info.position : body.corePosition, scale = 1.2f }, true);
             }
             if (Time.fixedTime - lastLog >= 0.5f) { lastLog = Time.fixedTime; Log.Info("the Sasuke rival's wind-up struck: the seal down to " + meter.ToString("0.00")); }

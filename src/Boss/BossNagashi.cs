@@ -38,7 +38,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
             Say(SasukeVoiceLines.ChidoriBlade, true);
             Util.PlaySound(SasukeSounds.bladeCrackle, base.gameObject);
             BladeCurrent.Keep(base.gameObject, 4.7f);
-            if (base.isAuthority && (bool)base.characterMotor)
+            if (base.isAuthority && base.characterMotor)
             {
                 // only the authority moves the motor. Ungrounding lets the leap leave the floor.
                 base.characterMotor.Motor.ForceUnground(0.2f);
@@ -126,7 +126,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
             {
                 return;
             }
-            if ((bool)SasukeAssets.chidoriBurstEffect)
+            if (SasukeAssets.chidoriBurstEffect)
             {
                 EffectManager.SpawnEffect(SasukeAssets.chidoriBurstEffect, new EffectData
                 {
@@ -192,7 +192,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
                     BossVfx.Bolt(BossVfx.Ground(center + new Vector3(Mathf.Cos(angle), 0f, Mathf.Sin(angle)) * mid, 3f, 25f), center + Vector3.up * 2f, 1.6f);
                 }
             }
-            if ((bool)SasukeAssets.boltSound)
+            if (SasukeAssets.boltSound)
             {
                 EffectManager.SimpleSoundEffect(SasukeAssets.boltSound.index, center, transmit: true);
             }
