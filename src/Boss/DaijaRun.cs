@@ -37,7 +37,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
             run.radius = radius;
             run.entry = entry;
             // start angle in degrees, measured in the XZ plane from +x toward +z
-            run.startAngle = Mathf.Atan2(entry.z, entry.x) * (180f / (float)System.Math.PI);
+            run.startAngle = Mathf.Atan2(entry.z, entry.x) * Mathf.Rad2Deg;
             // the rim point is where the 300° sweep ends. The bite runs from there inward across
             // the center, a full diameter long. A start of 0° puts the rim at 300° and the bite
             // toward 120°.
@@ -95,7 +95,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
                 }
                 // Repeat folds the angle from the start into 0–360, so the sweep crosses the ±180°
                 // seam without a gap
-                return Mathf.Repeat(Mathf.Atan2(offset.z, offset.x) * (180f / (float)System.Math.PI) - startAngle, 360f) <= sweptAngle;
+                return Mathf.Repeat(Mathf.Atan2(offset.z, offset.x) * Mathf.Rad2Deg - startAngle, 360f) <= sweptAngle;
             }, 4f, (CharacterBody body) => BossStrike.Flat(center - body.footPosition).normalized * 2600f + Vector3.up * 600f, DamageTypeCombo.Generic, 1f, swept, SasukeAssets.hitSparkEffect);
         }
     }
