@@ -59,8 +59,8 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
         private static void OnServerDamageDealt(DamageReport report)
         {
             if (report == null || report.damageDealt <= 0f || !SasukeBoss.IsBoss(report.attackerBody) || !report.victimBody) return;
-            // Damage with bit 26 set in its damage type never fills the bar.
-            if (report.damageInfo != null && ((uint)report.damageInfo.damageType.damageType & (1u << 26)) != 0) return;
+            // Damage with the DoT bit (26) set in its damage type never fills the bar.
+            if (report.damageInfo != null && (report.damageInfo.damageType.damageType & DamageType.DoT) != 0) return;
             // Victims with no team component count, as well as players.
             if (report.victimBody.teamComponent && report.victimBody.teamComponent.teamIndex != TeamIndex.Player) return;
             SasukeBossCurse curse = report.attackerBody.GetComponent<SasukeBossCurse>();
