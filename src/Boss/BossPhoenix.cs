@@ -34,7 +34,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
             Hold();
 
             // 0.2423077 s is the release fraction times the duration (0.26923078 × 0.9).
-            if (!thrown && fixedAge >= 0.2423077f)
+            if (!thrown && fixedAge >= release * duration)
             {
                 thrown = true;
                 Util.PlaySound(CursedSealSounds.phoenixThrow, gameObject);
