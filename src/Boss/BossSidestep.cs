@@ -67,7 +67,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
             {
                 nextBlur = fixedAge + blurEvery;
                 Afterimage.Spawn(gameObject, new Color(0.45f, 0.75f, 1f),
-                    new Color(blurEvery, 0.1f, 0.2f, 0.35f), 0.3f);
+                    new Color(0.05f, 0.1f, 0.2f, 0.35f), 0.3f);
             }
             if (isAuthority && fixedAge >= 0.4f) outer.SetNextStateToMain();
         }

@@ -338,7 +338,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss {
                 DamageTypeCombo type = lightning ? DamageTypeCombo.Generic : Burning(DamageTypeCombo.Generic);
                 // Each hit deals half the per-second rate, so two hits a second add up to it:
                 // perSecond 3 deals 1.5 a hit.
-                Hit(owner, body => InCircle(center, radius, body, 2.5f, 2f), perSecond * tick, null, type, crackleTick);
+                Hit(owner, body => InCircle(center, radius, body, 2.5f, 2f), perSecond * tick, null, type, 0.2f);
             }
         }
 

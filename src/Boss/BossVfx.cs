@@ -419,8 +419,8 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
                 transform.rotation = data.rotation;
 
                 var ring = color * 1.1f;
-                outlineMaterial = FromAbove(Chakra(ring, 1f, false, 0.25f, flash));
-                fillMaterial = FromAbove(Chakra(ring, 1f, false, 0.1f, flash));
+                outlineMaterial = FromAbove(Chakra(ring, 1f, false, 0.25f, 0.3f));
+                fillMaterial = FromAbove(Chakra(ring, 1f, false, 0.1f, 0.3f));
 
                 Color here = new Color(1f, 1f, 1f, 0.1f), there = new Color(1f, 1f, 1f, 0.95f), pale = new Color(1f, 1f, 1f, 0.2f), edge = new Color(1f, 1f, 1f, 0.45f);
                 Mesh outlineMesh, fillMesh;
@@ -443,7 +443,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
                     default:
                         // the rim is 12% of the radius up to 0.6: a radius of 3 gets 0.36, a
                         // radius of 10 gets 0.6.
-                        outlineMesh = Flat(CircleOutline(size, 72), Vector2.zero, Mathf.Min(0.6f, size * lift), here, there);
+                        outlineMesh = Flat(CircleOutline(size, 72), Vector2.zero, Mathf.Min(0.6f, size * 0.12f), here, there);
                         fillMesh = Flat(CircleOutline(size, 72), Vector2.zero, Mathf.Min(0.4f, size * 0.08f), pale, edge);
                         break;
                 }
@@ -578,7 +578,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
                 to = data.origin;
                 flight = Mathf.Max(0.1f, data.genericFloat);
                 //the chakra shader, additive and overbright
-                material = Chakra(new Color(1f, 0.6f, 0.2f) * size, 1f, true, 0.15f, 1f);
+                material = Chakra(new Color(1f, 0.6f, 0.2f) * 1.8f, 1f, true, 0.15f, 1f);
                 // the star has no parent, so OnDestroy removes it along with the effect.
                 star = MeshObject("Shuriken", null, shurikenMesh, material);
                 star.transform.localScale = Vector3.one * size;
