@@ -48,11 +48,11 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
         {
             base.OnEnter();
             Say(SasukeVoiceLines.Chidori, true);
-            Transform transform = Child("ChidoriPoint");
-            if (SasukeAssets.chidoriPrefab && transform)
+            Transform point = Child("ChidoriPoint");
+            if (SasukeAssets.chidoriPrefab && point)
             {
                 // parented to the hand point and destroyed in OnExit
-                chidori = Object.Instantiate(SasukeAssets.chidoriPrefab, transform);
+                chidori = Object.Instantiate(SasukeAssets.chidoriPrefab, point);
                 chidori.transform.localPosition = Vector3.zero;
                 chidori.transform.localScale = Vector3.one * 2f;
                 if (SasukeBossMechanics.Cursed(base.characterBody))
