@@ -16,8 +16,8 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss {
 
         public override void OnEnter() {
             base.OnEnter();
-            CharacterBody prey0 = TargetBody;
-            if (prey0) Face(prey0.footPosition);
+            CharacterBody prey = TargetBody;
+            if (prey) Face(prey.footPosition);
             Play("KatonSeals", 0.6f, 0.05f, "BufferEmpty");
             Say(SasukeVoiceLines.Katon, true);
         }
