@@ -44,9 +44,9 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss {
                 // The clip is frozen only once, settle seconds after landing.
                 if (!held && fixedAge - landedAt >= settle) {
                     held = true;
-                    Animator hold = GetModelAnimator();
+                    Animator animator = GetModelAnimator();
                     // A near-zero rate freezes the clip. Unfreeze puts it back to 1.
-                    if (hold) hold.SetFloat("Roll.playbackRate", 0.0001f);
+                    if (animator) animator.SetFloat("Roll.playbackRate", 0.0001f);
                 }
                 // Counted from entering the state, not from landing. The fall takes 0.7 s, so he
                 // lies about 4 s.
