@@ -157,9 +157,9 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
             {
                 return;
             }
-            foreach (int item in Bands(pulse))
+            foreach (int band in Bands(pulse))
             {
-                BossStrike.Crackle(center, SasukeBossValues.nagashiRings[item], SasukeBossValues.nagashiRings[item + 1], 1.2f);
+                BossStrike.Crackle(center, SasukeBossValues.nagashiRings[band], SasukeBossValues.nagashiRings[band + 1], 1.2f);
             }
         }
 
@@ -170,10 +170,10 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
             {
                 return;
             }
-            foreach (int item in Bands(pulse))
+            foreach (int band in Bands(pulse))
             {
-                float inner = SasukeBossValues.nagashiRings[item];
-                float outer = SasukeBossValues.nagashiRings[item + 1];
+                float inner = SasukeBossValues.nagashiRings[band];
+                float outer = SasukeBossValues.nagashiRings[band + 1];
                 BossStrike.Hit(base.characterBody, delegate (CharacterBody body)
                 {
                     Vector3 offset = body.footPosition - center;
@@ -187,7 +187,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
                 {
                     // 3 bolts 120° apart, turned 47° per pulse and 90° per band so successive
                     // pulses don't repeat. Pulse 1, band 1 gives 137°, 257° and 17°.
-                    float angle = (pulse * 47f + item * 90f + i * 120f) * Mathf.Deg2Rad;
+                    float angle = (pulse * 47f + band * 90f + i * 120f) * Mathf.Deg2Rad;
                     float mid = Mathf.Lerp(inner, outer, 0.5f);
                     BossVfx.Bolt(BossVfx.Ground(center + new Vector3(Mathf.Cos(angle), 0f, Mathf.Sin(angle)) * mid, 3f, 25f), center + Vector3.up * 2f, 1.6f);
                 }
