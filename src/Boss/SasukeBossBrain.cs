@@ -225,8 +225,8 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
             }
 
             // Later phases measure between cores in 3D and add both radii.
-            Vector3 away2 = (target.corePosition - body.corePosition);
-            if (away2.magnitude < 9 + target.radius + body.radius)
+            Vector3 toTarget = (target.corePosition - body.corePosition);
+            if (toTarget.magnitude < 9 + target.radius + body.radius)
             {
                 basicRunning = true;
                 // Even steps give claws and odd steps seal strikes, starting with claws.
