@@ -529,9 +529,9 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
                 }
                 else ball = FireBall(size);
                 ball.transform.position = from;
-                var flatDir = to - from;
+                var direction = to - from;
                 // the ball only turns toward the target when the two points are apart.
-                if (flatDir.sqrMagnitude > 0.01f) ball.transform.rotation = Quaternion.LookRotation(flatDir);
+                if (direction.sqrMagnitude > 0.01f) ball.transform.rotation = Quaternion.LookRotation(direction);
             }
 
             void Update()
