@@ -649,11 +649,11 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
             float reach = radius;
             Vector3 middle = center;
             // Coefficient 4, plus 0.5 per cloud. 4 clouds give 6, logged as 600 %.
-            float stun = 4f + 0.5f * clouds;
+            float coefficient = 4f + 0.5f * clouds;
             int hits = BossStrike.Hit(characterBody,
                 body => BossStrike.InCircle(middle, reach, body, 40f, 12f) && (arena == null || arena.sheltered == null || !arena.sheltered(body.corePosition)),
-                stun, BossStrike.Away(middle, 600f, 900f), BossStrike.Stunning(RoR2.DamageTypeCombo.Generic), 1f, null, SasukeAssets.hitSparkEffect);
-            Log.Info($"the rival's Kirin: {clouds} clouds, {reach:0} m, {stun * 100f:0} %, {hits} hit");
+                coefficient, BossStrike.Away(middle, 600f, 900f), BossStrike.Stunning(RoR2.DamageTypeCombo.Generic), 1f, null, SasukeAssets.hitSparkEffect);
+            Log.Info($"the rival's Kirin: {clouds} clouds, {reach:0} m, {coefficient * 100f:0} %, {hits} hit");
 
             if (SasukeAssets.kirinStrikeEffect)
                 EffectManager.SpawnEffect(SasukeAssets.kirinStrikeEffect, new EffectData
