@@ -112,15 +112,14 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
 
             foreach (Vector3 to in points)
             {
-                Vector3 target = to;
-                BossVfx.Spear(from, target, 3f);
+                BossVfx.Spear(from, to, 3f);
                 // The spear hits bodies within 1.6 m of the line from the tip to the point. Each
                 // hit is pushed 800 along the spear's direction.
                 BossStrike.Hit(characterBody,
-                    body => BossStrike.NearLine(from, target, 1.6f, body),
-                    4.5f, body => (target - from).normalized * 800f, BossStrike.Stunning(RoR2.DamageTypeCombo.Generic),
+                    body => BossStrike.NearLine(from, to, 1.6f, body),
+                    4.5f, body => (to - from).normalized * 800f, BossStrike.Stunning(RoR2.DamageTypeCombo.Generic),
                     1f, null, SasukeAssets.hitSparkEffect);
-                if (SasukeAssets.eisoBlastEffect) EffectManager.SpawnEffect(SasukeAssets.eisoBlastEffect, new EffectData { origin = target, scale = 3f }, true);
+                if (SasukeAssets.eisoBlastEffect) EffectManager.SpawnEffect(SasukeAssets.eisoBlastEffect, new EffectData { origin = to, scale = 3f }, true);
 
                 // Three branches, 120° apart, with a random start angle so the pattern turns with
                 // each spear. Each reaches 7 m out along the ground.
@@ -128,8 +127,8 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
                 for (int b = 0; b < 3; b++)
                 {
                     Vector3 direction = Quaternion.Euler(0f, first + b * 120f, 0f) * Vector3.forward;
-                    Vector3 end = BossVfx.Ground(target + direction * 7f, 3f, 10f) + Vector3.up * 0.5f;
-                    Vector3 start = target + Vector3.up * 0.5f;
+                    Vector3 end = BossVfx.Ground(to + direction * 7f, 3f, 10f) + Vector3.up * 0.5f;
+                    Vector3 start = to + Vector3.up * 0.5f;
                     if (SasukeAssets.eisoBranchEffect) EffectManager.SpawnEffect(SasukeAssets.eisoBranchEffect, new EffectData { origin = end, start = start }, true);
                     BossStrike.Hit(characterBody,
                         body => BossStrike.NearLine(start, end, 1.2f, body),
