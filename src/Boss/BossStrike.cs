@@ -69,8 +69,8 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss {
             }
             // A body without a team component still counts as a foe unless its team value matches
             // the rival's team, None or Neutral.
-            TeamIndex o = body.teamComponent ? body.teamComponent.teamIndex : (TeamIndex)(-1);
-            return o != team && o != TeamIndex.None && o != TeamIndex.Neutral;
+            TeamIndex bodyTeam = body.teamComponent ? body.teamComponent.teamIndex : (TeamIndex)(-1);
+            return bodyTeam != team && bodyTeam != TeamIndex.None && bodyTeam != TeamIndex.Neutral;
         }
 
         //Whoever the rival should read as its enemies: the players among them if there are any,
