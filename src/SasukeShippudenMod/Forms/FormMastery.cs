@@ -77,8 +77,8 @@ namespace SasukeShippudenMod.Forms {
 			if (!attacker) return null;
 			// The attacker has priority. Only a non-form attacker is traced to its minion owner.
 			if (FormController.DefinitionOf(attacker) != null) return attacker;
-			CharacterMaster owner = attacker.master;
-			CharacterMaster ownerMaster = (owner && owner.minionOwnership) ? owner.minionOwnership.ownerMaster : null;
+			CharacterMaster attackerMaster = attacker.master;
+			CharacterMaster ownerMaster = (attackerMaster && attackerMaster.minionOwnership) ? attackerMaster.minionOwnership.ownerMaster : null;
 			CharacterBody body = ownerMaster ? ownerMaster.GetBody() : null;
 			return FormController.DefinitionOf(body) != null ? body : null;
 		}
@@ -133,13 +133,13 @@ namespace SasukeShippudenMod.Forms {
 			// Spanish is matched by prefix so every "es" variant counts. Every other language gets
 			// English.
 			bool es = Language.currentLanguageName != null && Language.currentLanguageName.StartsWith("es");
-			string body2 = Language.GetString(definition.descriptionToken);
+			string description = Language.GetString(definition.descriptionToken);
 			int damage = Mathf.RoundToInt(100f * DamageBonus(level));
 			int fill = Mathf.RoundToInt(100f * (FillScale(body) - 1f));
 			string line = es
 				? "<style=cIsUtility>Maestría " + level + "/" + maxLevel + "</style>: <style=cIsDamage>+" + damage + "% de daño</style> en todo tu kit, transformado o no, y la barra se llena un " + fill + "% más rápido. Sube con el daño que haces en la partida."
 				: "<style=cIsUtility>Mastery " + level + "/" + maxLevel + "</style>: <style=cIsDamage>+" + damage + "% damage</style> in your whole kit, transformed or not, and the gauge fills " + fill + "% faster. It grows with the damage you deal this run.";
-			return body2 + "\n\n" + line;
+			return description + "\n\n" + line;
 		}
 	}
 }
