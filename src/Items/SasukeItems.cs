@@ -625,13 +625,13 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Items
             void LateUpdate()
             {
                 if (!holder || spread <= 0f) { return; }
-                Transform body_ = body.modelLocator ? body.modelLocator.modelTransform : null;
-                Vector3 facing = body_ ? body_.forward : body.transform.forward;
+                Transform model = body.modelLocator ? body.modelLocator.modelTransform : null;
+                Vector3 facing = model ? model.forward : body.transform.forward;
                 facing.y = 0f;
                 // Covers a model facing straight up or down, whose flattened forward is near zero.
                 if (facing.sqrMagnitude < 1e-3f) { facing = body.transform.forward; }
                 facing.Normalize();
-                ChildLocator locator = body_ ? body_.GetComponent<ChildLocator>() : null;
+                ChildLocator locator = model ? model.GetComponent<ChildLocator>() : null;
                 Transform chest = locator ? locator.FindChild("Chest") : null;
                 // A radius of 0.5 gives 1; a radius of 2 would give 4 and is clamped to 3. The
                 // holder ends up at 0.85 of that.
