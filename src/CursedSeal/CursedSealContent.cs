@@ -315,9 +315,9 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
 
         static void CreateProjectiles()
         {
-            GameObject bullet = SasukeAssets.Ghost("SasukeShippudenFireball", "CursedSealFireballGhost", 1f,
+            GameObject fireballGhost = SasukeAssets.Ghost("SasukeShippudenFireball", "CursedSealFireballGhost", 1f,
                 "Wake", "Embers");
-            airFireProjectile = SasukeAssets.CreateFireProjectile("CursedSealFireballProjectile", bullet, 5f, 60f, 1.5f, DamageTypeCombo.GenericPrimary, 0.6f, false);
+            airFireProjectile = SasukeAssets.CreateFireProjectile("CursedSealFireballProjectile", fireballGhost, 5f, 60f, 1.5f, DamageTypeCombo.GenericPrimary, 0.6f, false);
 
             GameObject shurikenGhost = SasukeAssets.Ghost("CursedSealShuriken", "CursedSealShurikenGhost", 1f);
             shurikenProjectile = SasukeAssets.CreateFireProjectile("CursedSealShurikenProjectile", shurikenGhost, 2.5f, 55f, 1.2272727f, DamageTypeCombo.GenericSpecial, 0.4f, false);
