@@ -440,7 +440,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Items
             float lift = Mathf.Lerp(-30f, 8f, spread) + beat;
             right.localRotation = Quaternion.Euler(0f, reach, lift);
             left.localRotation = Quaternion.Euler(0f, -reach, -lift);
-            right.localScale = left.localScale = Vector3.one * Mathf.Lerp(SealWingsItem.moveSpeed, 1f, spread);
+            right.localScale = left.localScale = Vector3.one * Mathf.Lerp(0.25f, 1f, spread);
         }
 
         public static GameObject PickupModel()
@@ -636,7 +636,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Items
                 // A radius of 0.5 gives 1; a radius of 2 would give 4 and is clamped to 3. The
                 // holder ends up at 0.85 of that.
                 float fit = Mathf.Clamp(body.radius / 0.5f, 0.8f, 3f);
-                Vector3 shoulder = (chest ? chest.position : body.corePosition + Vector3.up * body.radius * SealWingsItem.diveBonus) - facing * body.radius * 0.55f;
+                Vector3 shoulder = (chest ? chest.position : body.corePosition + Vector3.up * body.radius * 0.4f) - facing * body.radius * 0.55f;
                 holder.SetPositionAndRotation(shoulder, Quaternion.LookRotation(facing, Vector3.up));
                 holder.localScale = Vector3.one * fit * 0.85f;
 
