@@ -62,7 +62,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
             exhaustedBuff = Content.CreateAndAddBuff("SasukeShippudenCursedSealExhausted", icon, new Color(0.45f, 0.42f, 0.5f), false, true);
             wingFuryBuff = Content.CreateAndAddBuff("SasukeShippudenWingFury", assetBundle.LoadAsset<Sprite>("texCursedSealFlapIcon"), new Color(1f, 0.5f, 0.15f), false, false);
 
-            clawHitSound = Content.CreateAndAddNetworkSounds("Play_acrid_m1_hit");
+            clawHitSound = Content.CreateAndAddNetworkSounds(CursedSealSounds.clawHit);
             chidoriHitSound = Content.CreateAndAddNetworkSounds(SasukeSounds.bladeLightningHit);
             chidoriBurstSound = Content.CreateAndAddNetworkSounds(CursedSealSounds.chidoriBurst);
             burstSound = Content.CreateAndAddNetworkSounds(CursedSealSounds.burst);
@@ -79,9 +79,9 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
                 bodyName = bodyName,
                 formBuff = formBuff,
                 gaugeBuff = gaugeBuff,
-                gaugeMax = 100f,
-                enterThreshold = 25f,
-                drainPerSecond = 5f,
+                gaugeMax = CursedSealStaticValues.gaugeMax,
+                enterThreshold = CursedSealStaticValues.enterThreshold,
+                drainPerSecond = CursedSealStaticValues.drainPerSecond,
                 drainMultiplier = SasukeKizuna.SealDrain,
                 key = key,
                 primary = blows,
@@ -94,7 +94,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
                 normalRenderers = SasukeSkins.all,
                 skinRenderers = SasukeSkins.Worn,
                 animatorParameter = "CursedSeal",
-                modelScale = 1f,
+                modelScale = CursedSealStaticValues.modelScale,
                 cameraPosition = new Vector3(0f, 0.6f, -12.5f),
                 cameraPivotOffset = 1.5f,
 
@@ -165,14 +165,14 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
             // Exhaustion follows only when the gauge ran dry (0.01 or less) and the body still
             // lives; leaving with charge left is not punished.
             if (gauge && gauge.value <= 0.01f && body.healthComponent && body.healthComponent.alive)
-                body.AddTimedBuff(exhaustedBuff, 4f);
+                body.AddTimedBuff(exhaustedBuff, CursedSealStaticValues.exhaustionDuration);
         }
 
         // charge left over at sleep turns into heat, at half its worth.
         static void OnServerLeftover(CharacterBody body, float left)
         {
             // Leftover is taken on a 0 to 1 scale here: 0.4 left gives 0.4 × 100 × 0.5 = 20 heat.
-            Components.Heat.Add(body, left * 100f * 0.5f);
+            Components.Heat.Add(body, left * 100f * CursedSealStaticValues.leftoverHeatPerPercent);
         }
 
         static void OnVisuals(CharacterBody body, Transform model, bool on)
@@ -187,7 +187,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
         {
             if (!IsExhausted(sender)) return;
             // 0.43 is added to the move speed reduction, and one jump is taken away.
-            args.moveSpeedReductionMultAdd += 0.43f;
+            args.moveSpeedReductionMultAdd += CursedSealStaticValues.exhaustionMoveSlow;
             args.jumpCountAdd -= 1;
         }
 
@@ -199,7 +199,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
             if (!NetworkServer.active || !IsHim(body) || !skill || IsTransformed(body) || IsExhausted(body) || !body.skillLocator) return;
             SkillSlot slot = body.skillLocator.FindSkillSlot(skill);
             if (slot != SkillSlot.Secondary && slot != SkillSlot.Utility && slot != SkillSlot.Special) return;
-            FormGauge.Add(body, 6f);
+            FormGauge.Add(body, CursedSealStaticValues.gaugePerJutsu);
         }
 
         static void OnCharacterDeath(DamageReport report)
@@ -209,7 +209,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
             CharacterBody victim = report.victimBody;
             // Charge per kill: 20 for a champion or boss, 8 for an elite, 2 otherwise; a missing
             // victim counts as 2.
-            float amount = victim && (victim.isChampion || victim.isBoss) ? 20f : victim && victim.isElite ? 8f : 2f;
+            float amount = victim && (victim.isChampion || victim.isBoss) ? CursedSealStaticValues.gaugePerBossKill : victim && victim.isElite ? CursedSealStaticValues.gaugePerEliteKill : CursedSealStaticValues.gaugePerKill;
             FormGauge.Add(report.attackerBody, amount);
         }
 
@@ -239,7 +239,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
                 activationState = new EntityStates.SerializableEntityStateType(typeof(SealChidoriGather)),
                 activationStateMachineName = "Body",
                 interruptPriority = EntityStates.InterruptPriority.Skill,
-                baseRechargeInterval = 5f,
+                baseRechargeInterval = CursedSealStaticValues.chidoriCooldown,
                 baseMaxStock = 1,
                 isCombatSkill = true,
                 mustKeyPress = true,
@@ -257,8 +257,8 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
                 activationState = new EntityStates.SerializableEntityStateType(typeof(SealFlap)),
                 activationStateMachineName = "Body",
                 interruptPriority = EntityStates.InterruptPriority.PrioritySkill,
-                baseRechargeInterval = 3f,
-                baseMaxStock = 2,
+                baseRechargeInterval = CursedSealStaticValues.flapCooldown,
+                baseMaxStock = CursedSealStaticValues.flapCharges,
                 rechargeStock = 1,
                 isCombatSkill = false,
                 mustKeyPress = true,
@@ -274,7 +274,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
                 activationState = new EntityStates.SerializableEntityStateType(typeof(SealPhoenix)),
                 activationStateMachineName = "Weapon",
                 interruptPriority = EntityStates.InterruptPriority.Skill,
-                baseRechargeInterval = 8f,
+                baseRechargeInterval = CursedSealStaticValues.phoenixCooldown,
                 baseMaxStock = 1,
                 isCombatSkill = true,
                 mustKeyPress = true,
@@ -317,10 +317,10 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
         {
             GameObject fireballGhost = SasukeAssets.Ghost("SasukeShippudenFireball", "CursedSealFireballGhost", 1f,
                 "Wake", "Embers");
-            airFireProjectile = SasukeAssets.CreateFireProjectile("CursedSealFireballProjectile", fireballGhost, 5f, 60f, 1.5f, DamageTypeCombo.GenericPrimary, 0.6f, false);
+            airFireProjectile = SasukeAssets.CreateFireProjectile("CursedSealFireballProjectile", fireballGhost, CursedSealStaticValues.airFireRadius, CursedSealStaticValues.airFireSpeed, 1.5f, DamageTypeCombo.GenericPrimary, 0.6f, false);
 
             GameObject shurikenGhost = SasukeAssets.Ghost("CursedSealShuriken", "CursedSealShurikenGhost", 1f);
-            shurikenProjectile = SasukeAssets.CreateFireProjectile("CursedSealShurikenProjectile", shurikenGhost, 2.5f, 55f, 1.2272727f, DamageTypeCombo.GenericSpecial, 0.4f, false);
+            shurikenProjectile = SasukeAssets.CreateFireProjectile("CursedSealShurikenProjectile", shurikenGhost, CursedSealStaticValues.phoenixRadius, CursedSealStaticValues.phoenixSpeed, 1.2272727f, DamageTypeCombo.GenericSpecial, 0.4f, false);
             if (shurikenProjectile)
             {
                 var simple = shurikenProjectile.GetComponent<RoR2.Projectile.ProjectileSimple>();
@@ -334,7 +334,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
                 steer.rotationSpeed = 360f;
                 var finder = shurikenProjectile.GetComponent<RoR2.Projectile.ProjectileDirectionalTargetFinder>();
                 if (!finder) finder = shurikenProjectile.AddComponent<RoR2.Projectile.ProjectileDirectionalTargetFinder>();
-                finder.lookRange = 40f;
+                finder.lookRange = CursedSealStaticValues.phoenixRange;
                 finder.lookCone = 60f;
                 finder.targetSearchInterval = 0.2f;
                 // The target is searched for every 0.2s only while none is held, and may be lost
