@@ -34,7 +34,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
         {
             base.OnEnter();
 
-            PlayCrossfade("FullBody, Override", "CurseSpread", "Roll.playbackRate", 0.25f, 0.05f);
+            PlayCrossfade("FullBody, Override", "CurseSpread", "Roll.playbackRate", CursedSealStaticValues.enterSpreadDuration, 0.05f);
             Util.PlaySound(CursedSealSounds.burst, gameObject);
             StormVoice.Say(gameObject, SasukeVoiceLines.Awaken, 1f, true);
             // The invincibility covers the burst; 0.75 seconds outlasts the 0.6 second state.
@@ -59,9 +59,9 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
             }
             // Runs on every side once fixedAge reaches 0.25, so the visual swap happens
             // everywhere; burst stops it running twice.
-            if (!burst && fixedAge >= 0.25f) Burst();
+            if (!burst && fixedAge >= CursedSealStaticValues.enterSpreadDuration) Burst();
 
-            if (isAuthority && fixedAge >= 0.6f)
+            if (isAuthority && fixedAge >= CursedSealStaticValues.enterDuration)
                 outer.SetNextStateToMain();
         }
 
@@ -84,10 +84,10 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
                 teamIndex = GetTeam(),
                 attackerFiltering = AttackerFiltering.NeverHitSelf,
                 position = at,
-                radius = 10f,
+                radius = CursedSealStaticValues.enterRadius,
                 falloffModel = BlastAttack.FalloffModel.None,
-                baseDamage = 3f * damageStat,
-                baseForce = 1500f,
+                baseDamage = CursedSealStaticValues.enterDamageCoefficient * damageStat,
+                baseForce = CursedSealStaticValues.enterForce,
                 bonusForce = Vector3.up * 500f,
                 crit = RollCrit(),
                 damageType = DamageTypeCombo.GenericSpecial,

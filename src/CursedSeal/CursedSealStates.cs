@@ -45,7 +45,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
             }
             // Authority leaves after 0.45 s regardless. A skill cancel is honoured only after
             // minimumAge, so the exit animation can't be skipped on its first frames.
-            if (fixedAge >= 0.45f || (fixedAge >= minimumAge && SkillCancel.Requested(skillLocator, inputBank, true)))
+            if (fixedAge >= CursedSealStaticValues.exitDuration || (fixedAge >= minimumAge && SkillCancel.Requested(skillLocator, inputBank, true)))
             {
                 outer.SetNextStateToMain();
             }
@@ -55,7 +55,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
         {
             // If the state ends early, the exit animation is cleared before it finishes. Once the
             // full 0.45 s has passed, it has already played out.
-            if (fixedAge < 0.45f)
+            if (fixedAge < CursedSealStaticValues.exitDuration)
             {
                 PlayCrossfade("FullBody, Override", "BufferEmpty", minimumAge);
             }
@@ -240,7 +240,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
                 forward.y = 0f;
                 // Flattened forward plus 0.35 up, renormalised, gives a launch about 19° above
                 // level at 800 force.
-                attack.forceVector = (forward.normalized + Vector3.up * 0.35f).normalized * 800f;
+                attack.forceVector = (forward.normalized + Vector3.up * 0.35f).normalized * CursedSealStaticValues.strikeFinisherForce;
             }
         }
     }
@@ -268,13 +268,13 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
             windowStarts = starts;
             windowEnds = ends;
             // Four windows at 0.85 each, so a full claw deals 3.4× damage.
-            windowDamage = Enumerable.Repeat(0.85f, starts.Length).ToArray();
+            windowDamage = Enumerable.Repeat(CursedSealStaticValues.airClawDamageCoefficient, starts.Length).ToArray();
             dark = true;
             current = false;
             procCoefficient = 1f;
             pushForce = 250f;
             bonusForce = Vector3.zero;
-            baseDuration = 0.6f;
+            baseDuration = CursedSealStaticValues.airClawDuration;
             earlyExitPercentTime = 0.75f;
             hitStopDuration = 0.03f;
             attackRecoil = 0.4f;
@@ -331,7 +331,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
         public override void OnEnter()
         {
             base.OnEnter();
-            duration = 0.5f / attackSpeedStat;
+            duration = CursedSealStaticValues.airFireDuration / attackSpeedStat;
             PlayCrossfade("FullBody, Override", "SealAirFire", "Roll.playbackRate", duration, 0.05f);
             StormVoice.Say(gameObject, SasukeVoiceLines.FormAirFire, 0.5f);
             StartAimMode(duration + 0.5f, false);
@@ -391,7 +391,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
                 position = mouth ? mouth.position : aim.origin,
                 rotation = Util.QuaternionSafeLookRotation(direction),
                 owner = gameObject,
-                damage = 3.5f * damageStat,
+                damage = CursedSealStaticValues.airFireDamageCoefficient * damageStat,
                 force = 1000f,
                 crit = RollCrit()
             });
@@ -413,7 +413,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
         {
             base.OnEnter();
             BladeNature.Set(gameObject, false);
-            duration = 0.25f / attackSpeedStat;
+            duration = CursedSealStaticValues.chidoriGatherDuration / attackSpeedStat;
             if (isAuthority)
             {
                 // Cancels the combo up front so a queued primary can't follow the gather.
@@ -479,7 +479,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
         /// A dive gets 2 seconds to find ground, while a normal rush ends after 0.5. At 60 units
         /// per second those are 120 and 30 units of travel.
         /// </summary>
-        private float dashDuration => dive ? 2f : 0.5f;
+        private float dashDuration => dive ? CursedSealStaticValues.chidoriDiveMaxDuration : 0.5f;
 
         public override void OnEnter()
         {
@@ -496,7 +496,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
                 // A dive needs the air and an aim that counts as looking down, using 35 as the
                 // threshold passed to LookingDown. It is decided once here and then serialized, so
                 // remotes agree.
-                dive = !isGrounded && AirChain.LookingDown(direction, 35f);
+                dive = !isGrounded && AirChain.LookingDown(direction, CursedSealStaticValues.chidoriDiveMinAngle);
                 // A downward aim from the ground is flattened so the rush skims the floor instead
                 // of hitting it at once. If the aim is straight down, the facing is used instead.
                 if (isGrounded && direction.y < 0f)
@@ -526,7 +526,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
             if (burst)
             {
                 burstAge += Time.fixedDeltaTime;
-                if (isAuthority && (burstAge >= 0.4f || (burstAge >= minimumRecover && SkillCancel.Requested(skillLocator, inputBank, true))))
+                if (isAuthority && (burstAge >= CursedSealStaticValues.chidoriRecoverDuration || (burstAge >= minimumRecover && SkillCancel.Requested(skillLocator, inputBank, true))))
                 {
                     outer.SetNextStateToMain();
                 }
@@ -627,7 +627,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
                 // body moving at 6.
                 characterMotor.velocity *= liftOff;
             }
-            float radius = dive ? 6f : 5f;
+            float radius = dive ? CursedSealStaticValues.chidoriCraterRadius : CursedSealStaticValues.chidoriBurstRadius;
             DamageTypeCombo dtc = DamageTypeCombo.GenericSecondary;
             dtc.damageType |= DamageType.Stun1s;
             BlastAttack hit = new BlastAttack
@@ -753,10 +753,10 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
                     teamIndex = GetTeam(),
                     attackerFiltering = AttackerFiltering.NeverHitSelf,
                     position = characterBody.corePosition,
-                    radius = 6f,
+                    radius = CursedSealStaticValues.flapPushRadius,
                     falloffModel = BlastAttack.FalloffModel.None,
                     baseDamage = 0f,
-                    baseForce = 2500f,
+                    baseForce = CursedSealStaticValues.flapPushForce,
                     crit = false,
                     damageType = DamageTypeCombo.GenericUtility,
                     procCoefficient = 0f
@@ -769,7 +769,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
                 characterBody.AddTimedBuff(RoR2Content.Buffs.HiddenInvincibility, duration);
                 if (CursedSealContent.wingFuryBuff)
                 {
-                    characterBody.AddTimedBuff(CursedSealContent.wingFuryBuff, 4f);
+                    characterBody.AddTimedBuff(CursedSealContent.wingFuryBuff, CursedSealStaticValues.wingFuryDuration);
                 }
             }
             WingFury.Start(gameObject);
@@ -794,12 +794,12 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
                 return;
             }
             characterMotor.moveDirection = Vector3.zero;
-            characterMotor.velocity = direction * 60f;
+            characterMotor.velocity = direction * CursedSealStaticValues.flapSpeed;
             if (fixedAge >= duration)
             {
                 // On the last tick, speed drops to 30% (18 units) so the body doesn't stop dead in
                 // the air.
-                characterMotor.velocity = direction * 60f * 0.3f;
+                characterMotor.velocity = direction * CursedSealStaticValues.flapSpeed * 0.3f;
                 outer.SetNextStateToMain();
             }
         }
@@ -836,7 +836,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
                 wf = body.AddComponent<WingFury>();
             }
             // A new flap restarts the 4 s window rather than adding to it.
-            wf.until = Time.time + 4f;
+            wf.until = Time.time + CursedSealStaticValues.wingFuryDuration;
         }
 
         /// <summary>Whether this body is, right now, inside its Wing Fury window while transformed.</summary>

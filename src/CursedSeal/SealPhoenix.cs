@@ -24,7 +24,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
 
             // Attack speed shortens the whole throw: at 1.0 it lasts 0.5 s, at 2.0 it lasts 0.25
             // s, and every shuriken time below scales with it.
-            duration = 0.5f / attackSpeedStat;
+            duration = CursedSealStaticValues.phoenixDuration / attackSpeedStat;
             PlayAnimation("Gesture, Override", isGrounded ? "SealPhoenix" : "SealAirPhoenix", "ThrowBomb.playbackRate", duration * 1.6f, 0f);
             Util.PlaySound(CursedSealSounds.phoenixThrow, gameObject);
             Modules.StormVoice.Say(gameObject, SasukeVoiceLines.FormThrow, 0.6f);
