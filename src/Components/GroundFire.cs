@@ -11,7 +11,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Components
         /// <summary>
         /// Three seconds of fire at one tick per half second gives 6 ticks.
         /// </summary>
-        private static int Ticks => Mathf.RoundToInt(3f / 0.5f);
+        private static int Ticks => Mathf.RoundToInt(SasukeStaticValues.groundFireDuration / SasukeStaticValues.groundFireInterval);
 
         private GameObject owner;
         private TeamIndex team;
@@ -64,7 +64,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Components
             // Divides out the source's coefficient to recover a base, then takes 30% of it per
             // tick. Example: projectile damage 120 with coefficient 4 gives 30 base, so 9 per
             // tick.
-            zone.damage = damageComponent.damage * 0.3f / source.damageCoefficient;
+            zone.damage = damageComponent.damage * SasukeStaticValues.groundFireDamageCoefficient / source.damageCoefficient;
             zone.radius = source.radius;
             zone.crit = damageComponent.crit;
 
@@ -72,7 +72,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Components
             {
                 EffectManager.SpawnEffect(
                     SasukeAssets.groundFireEffect,
-                    new EffectData { origin = ground.point, scale = source.radius, genericFloat = 3f },
+                    new EffectData { origin = ground.point, scale = source.radius, genericFloat = SasukeStaticValues.groundFireDuration },
                     true);
             }
 
@@ -94,7 +94,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Components
             age += Time.fixedDeltaTime;
             // Catches up on every tick whose time has passed, so a long frame never drops ticks;
             // tick n fires once age reaches n times 0.5.
-            while (ticksDone < Ticks && age >= (ticksDone + 1) * 0.5f)
+            while (ticksDone < Ticks && age >= (ticksDone + 1) * SasukeStaticValues.groundFireInterval)
             {
                 ticksDone++;
                 Burn();
@@ -119,7 +119,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Components
                 baseForce = 0f,
                 crit = crit,
                 damageType = SasukeDamage.Burning(DamageTypeCombo.GenericSecondary),
-                procCoefficient = 0.2f
+                procCoefficient = SasukeStaticValues.groundFireProcCoefficient
             };
             // The blast is marked as fire before firing, so other code can tell these hits apart.
             SasukeDamage.MarkFire(attack);

@@ -33,7 +33,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Components
             heat.pending += amount;
             // Every stack gained in one call shares the same 20-second expiry, and later calls
             // always expire later, so the queue stays in expiry order.
-            float expiry = Time.fixedTime + 20f;
+            float expiry = Time.fixedTime + SasukeStaticValues.heatLifetime;
             while (heat.pending >= 1f)
             {
                 heat.pending -= 1f;

@@ -29,7 +29,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Components
         {
             // A plain storm drops 6 bolts over 4 seconds, one every 0.67 seconds, starting at
             // once.
-            KirinStorm storm = Create(attacker, team, center, cloudHeight, radius, damage, 6, 4f, 0f);
+            KirinStorm storm = Create(attacker, team, center, cloudHeight, radius, damage, SasukeStaticValues.kirinBondStormBolts, SasukeStaticValues.kirinBondStormDuration, 0f);
             storm.crit = crit;
         }
 
@@ -40,7 +40,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Components
 
             // Caps the bolts at 24 and raises each bolt's damage so the total is unchanged.
             // Example: 30 bolts at 10 become 24 bolts at 12.5.
-            int count = Mathf.Min(boltCount, 24);
+            int count = Mathf.Min(boltCount, SasukeStaticValues.kirinMaxBolts);
             float each = damage * boltCount / count;
             // A body with no team component fights for the player team.
             TeamIndex bearing = body.teamComponent ? body.teamComponent.teamIndex : TeamIndex.Player;
@@ -52,7 +52,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Components
         }
 
         public static float StormDuration(int falling) =>
-            falling > 0 ? 2f + Mathf.Min(falling, 24) * 0.1f : 0f;
+            falling > 0 ? SasukeStaticValues.kirinStormBaseDuration + Mathf.Min(falling, SasukeStaticValues.kirinMaxBolts) * SasukeStaticValues.kirinStormBoltTime : 0f;
 
         private static KirinStorm Create(GameObject attacker, TeamIndex team, Vector3 center, float cloudHeight, float radius, float damage, int bolts, float duration, float delay)
         {
@@ -107,7 +107,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Components
                 teamIndex = team,
                 attackerFiltering = AttackerFiltering.NeverHitSelf,
                 position = target,
-                radius = 3f,
+                radius = SasukeStaticValues.kirinStormBoltRadius,
                 falloffModel = BlastAttack.FalloffModel.None,
                 baseDamage = damage,
                 baseForce = 300f,

@@ -34,7 +34,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Components
 
             // Must match the 0.6 second delay checked in FixedUpdate, or the visuals and the hit
             // fall out of step.
-            const float windUpTime = 0.6f;
+            const float windUpTime = SasukeStaticValues.kirinStrikeDelay;
 
             // The target's mark lasts as long as the wind-up.
             if (SasukeAssets.kirinMarkEffect)
@@ -77,7 +77,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Components
             }
 
             age += Time.fixedDeltaTime;
-            if (age < 0.6f) return;
+            if (age < SasukeStaticValues.kirinStrikeDelay) return;
 
             Strike();
             Destroy(gameObject);

@@ -69,7 +69,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Components
             int gauge = SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal.CursedSealContent.gaugeBuff
                 ? body.GetBuffCount(SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal.CursedSealContent.gaugeBuff) : 0;
             // The gauge counts as ready at 25 stacks of the buff.
-            float threshold = 25f;
+            float threshold = CursedSealStaticValues.enterThreshold;
             // not while things are still settling after spawning; only rising edges count
             if (!form && now - born > settleTime
                 && lastGauge < threshold && gauge >= threshold && now - lastReady > readyCooldown)
