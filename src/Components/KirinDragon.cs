@@ -155,7 +155,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Components
                 ? data.start : ground + Vector3.up * (cloudHeight * radius);
 
             // the exact timing arrives through the effect's genericFloat
-            strikeTime = data != null && data.genericFloat > 0f ? data.genericFloat : formShare;
+            strikeTime = data != null && data.genericFloat > 0f ? data.genericFloat : 0.3f;
             startAngle = Random.value * 360f;
 
             head = transform.Find("Head");
@@ -208,7 +208,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Components
                 AddHeadLine(points, width);
             // The returned indices let DrawHead give the whisker its wriggle and the eye its white
             // colour.
-            whisker = AddHeadLine(whiskerProfile, strandRadius);     // the sweeping tail-horn
+            whisker = AddHeadLine(whiskerProfile, 0.05f);            // the sweeping tail-horn
             eye = AddHeadLine(eyeProfile, eyeWidth);                 // a gleaming eye on each side
         }
 
@@ -400,7 +400,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Components
                 {
                     var p = points[i] + jitters[i];
                     if (l == whisker && i > 0)
-                        p.y += spikeLength * Mathf.Sin(age * 18f + i * 1.3f) * i / (points.Length - 1f);
+                        p.y += 0.08f * Mathf.Sin(age * 18f + i * 1.3f) * i / (points.Length - 1f);
                     // Profile x runs along the heading and y along the screen-facing up direction,
                     // both scaled by the current size.
                     line.SetPosition(i, at + (forward * p.x + up * p.y) * size);
