@@ -148,7 +148,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Components
         }
 
         // The overcast hangs over the struck spot, higher for a wider strike.
-        public static Vector3 CloudsOver(Vector3 center, float radius) => center + Vector3.up * (1.1f * radius);
+        public static Vector3 CloudsOver(Vector3 center, float radius) => center + Vector3.up * (KirinDragon.cloudHeight * radius);
 
         private static void SpawnBolt(Vector3 point, Vector3 from)
         {
