@@ -41,10 +41,9 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Components
         private static void Ignite(ProjectileExplosion explosion, GroundFireSource source)
         {
             // Black flames are earthbound: without ground within reach, no fire is lit.
-            float reach = source.reach;
             // The ray starts half a unit above the blast and reaches half a unit past the source's
             // reach, so ground exactly at reach still counts.
-            if (!Physics.Raycast(explosion.transform.position + Vector3.up * 0.5f, Vector3.down, out RaycastHit ground, reach + 0.5f, LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
+            if (!Physics.Raycast(explosion.transform.position + Vector3.up * 0.5f, Vector3.down, out RaycastHit ground, source.reach + 0.5f, LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
             {
                 return;
             }
