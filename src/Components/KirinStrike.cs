@@ -34,7 +34,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Components
 
             // Must match the 0.6 second delay checked in FixedUpdate, or the visuals and the hit
             // fall out of step.
-            const float windUpTime = 0.6f;
+            const float windUpTime = SasukeStaticValues.kirinStrikeDelay;
 
             // The target's mark lasts as long as the wind-up.
             if (SasukeAssets.kirinMarkEffect)
@@ -77,7 +77,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Components
             }
 
             age += Time.fixedDeltaTime;
-            if (age < 0.6f) return;
+            if (age < SasukeStaticValues.kirinStrikeDelay) return;
 
             Strike();
             Destroy(gameObject);
@@ -148,7 +148,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Components
         }
 
         // The overcast hangs over the struck spot, higher for a wider strike.
-        public static Vector3 CloudsOver(Vector3 center, float radius) => center + Vector3.up * (1.1f * radius);
+        public static Vector3 CloudsOver(Vector3 center, float radius) => center + Vector3.up * (KirinDragon.cloudHeight * radius);
 
         private static void SpawnBolt(Vector3 point, Vector3 from)
         {
