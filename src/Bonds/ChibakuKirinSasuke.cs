@@ -62,9 +62,9 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds
             Util.PlaySound(SasukeSounds.kirinRoar, gameObject);
             // The cloud effect lasts 0.6 s longer than the dragon, which runs exactly from cast to
             // strike.
-            float ch = combo["strike"] - combo["kirin"];
-            if (SasukeAssets.kirinCloudEffect) EffectManager.SpawnEffect(SasukeAssets.kirinCloudEffect, new EffectData { origin = clouds, scale = combo.radius, genericFloat = ch + 0.6f }, false);
-            if (SasukeAssets.kirinDragonEffect) EffectManager.SpawnEffect(SasukeAssets.kirinDragonEffect, new EffectData { origin = core, start = clouds, scale = combo.radius, genericFloat = ch }, false);
+            float dragonDuration = combo["strike"] - combo["kirin"];
+            if (SasukeAssets.kirinCloudEffect) EffectManager.SpawnEffect(SasukeAssets.kirinCloudEffect, new EffectData { origin = clouds, scale = combo.radius, genericFloat = dragonDuration + 0.6f }, false);
+            if (SasukeAssets.kirinDragonEffect) EffectManager.SpawnEffect(SasukeAssets.kirinDragonEffect, new EffectData { origin = core, start = clouds, scale = combo.radius, genericFloat = dragonDuration }, false);
             // The light lit here is cleared in Strike and again in OnExit, so it is removed even
             // if the state ends before Strike.
             SasukeCast.Get(gameObject).Light(GetModelChildLocator(), SasukeAssets.chidoriPrefab, "ChidoriPoint");

@@ -227,9 +227,9 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds
             for (int i = 0; i < HawkCrossCutSasuke.burstBolts; i++)
             {
                 Vector3 dir = Quaternion.AngleAxis(spin + 360f * i / HawkCrossCutSasuke.burstBolts, Vector3.up) * forward;
-                Vector3 sky = Kizuna.Ground(target + dir * combo.radius * Random.Range(0.75f, 1f), 3f, 6f)
+                Vector3 end = Kizuna.Ground(target + dir * combo.radius * Random.Range(0.75f, 1f), 3f, 6f)
                     + Vector3.up * 0.2f;
-                LightningBolt.Create(center, sky, 0.3f, 0.35f);
+                LightningBolt.Create(center, end, 0.3f, 0.35f);
             }
             Util.PlaySound(SasukeSounds.kirinStrike, gameObject);
             Util.PlaySound(SasukeSounds.chidoriBlast, gameObject);

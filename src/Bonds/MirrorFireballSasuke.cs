@@ -228,14 +228,14 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds
                 SasukeDamage.MarkFire(blast);
                 blast.Fire();
             }
-            Vector3 c = target + Vector3.up * 1.2f;
-            if (SasukeAssets.chidoriBurstEffect) EffectManager.SpawnEffect(SasukeAssets.chidoriBurstEffect, new EffectData { origin = c, scale = combo.radius * 0.45f }, false);
-            if (SasukeAssets.fireBlastEffect) EffectManager.SpawnEffect(SasukeAssets.fireBlastEffect, new EffectData { origin = c, scale = combo.radius * 0.4f }, false);
+            Vector3 center = target + Vector3.up * 1.2f;
+            if (SasukeAssets.chidoriBurstEffect) EffectManager.SpawnEffect(SasukeAssets.chidoriBurstEffect, new EffectData { origin = center, scale = combo.radius * 0.45f }, false);
+            if (SasukeAssets.fireBlastEffect) EffectManager.SpawnEffect(SasukeAssets.fireBlastEffect, new EffectData { origin = center, scale = combo.radius * 0.4f }, false);
             // Seven ground bolts are spaced 360/7 degrees apart, starting 20 degrees off forward.
             for (int i = 0; i < 7; i++)
             {
-                Vector3 g = Quaternion.AngleAxis(20f + 360f * i / 7f, Vector3.up) * forward;
-                LightningBolt.Create(c, Kizuna.Ground(target + g * combo.radius * 0.8f, 3f, 6f) + Vector3.up * sealsLead, 0.3f, 0.3f, false);
+                Vector3 dir = Quaternion.AngleAxis(20f + 360f * i / 7f, Vector3.up) * forward;
+                LightningBolt.Create(center, Kizuna.Ground(target + dir * combo.radius * 0.8f, 3f, 6f) + Vector3.up * sealsLead, 0.3f, 0.3f, false);
             }
             Util.PlaySound(SasukeSounds.chidoriBlast, gameObject);
             Util.PlaySound(SasukeSounds.fireBlast, gameObject);

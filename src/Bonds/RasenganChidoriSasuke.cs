@@ -73,8 +73,8 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds
             if (grounded && formation < groundTo && fixedAge >= nextArc)
             {
                 nextArc = fixedAge + 0.09f;
-                Vector3 h = Hand();
-                LightningBolt.Create(h, Kizuna.Ground(h + Random.insideUnitSphere * 1.2f, 1f, 2f), 0.05f, 0.1f, false);
+                Vector3 hand = Hand();
+                LightningBolt.Create(hand, Kizuna.Ground(hand + Random.insideUnitSphere * 1.2f, 1f, 2f), 0.05f, 0.1f, false);
             }
             if (Passed("charge")) Charge();
             if (Passed("clash"))
@@ -105,11 +105,11 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds
             if (fixedAge >= combo["clash"] && fixedAge < combo["thrust"] && fixedAge >= nextArc)
             {
                 nextArc = fixedAge + arcInterval;
-                Vector3 a = Hand();
+                Vector3 hand = Hand();
                 Transform rasengan = PartnerChild("RasenganPoint");
-                Vector3 line = rasengan ? rasengan.position : a + forward * 1.2f;
-                LightningBolt.Create(a, line, arcInterval, 0.1f, true);
-                LightningBolt.Create(a, a + forward * 1.2f + Random.insideUnitSphere * 0.6f, domeBoltInterval, 0.08f, false);
+                Vector3 end = rasengan ? rasengan.position : hand + forward * 1.2f;
+                LightningBolt.Create(hand, end, arcInterval, 0.1f, true);
+                LightningBolt.Create(hand, hand + forward * 1.2f + Random.insideUnitSphere * 0.6f, domeBoltInterval, 0.08f, false);
             }
             if (fixedAge >= combo["thrust"] && fixedAge < combo["burst"] && fixedAge >= nextArc)
             {
@@ -183,14 +183,14 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds
                 else SasukeDamage.MarkKizunaCurrent(blast);
                 blast.Fire();
             }
-            Vector3 c = target + Vector3.up * 1.2f;
+            Vector3 center = target + Vector3.up * 1.2f;
             if (SasukeAssets.boltImpactEffect)
             {
                 EffectManager.SpawnEffect(SasukeAssets.boltImpactEffect, new EffectData
                     { origin = target, start = target + Vector3.up * 30f, scale = 5f }, false);
             }
-            if (SasukeAssets.chidoriBurstEffect) EffectManager.SpawnEffect(SasukeAssets.chidoriBurstEffect, new EffectData { origin = c, scale = combo.radius * 0.5f }, false);
-            if (fire && SasukeAssets.fireBlastEffect) EffectManager.SpawnEffect(SasukeAssets.fireBlastEffect, new EffectData { origin = c, scale = combo.radius * 0.45f }, false);
+            if (SasukeAssets.chidoriBurstEffect) EffectManager.SpawnEffect(SasukeAssets.chidoriBurstEffect, new EffectData { origin = center, scale = combo.radius * 0.5f }, false);
+            if (fire && SasukeAssets.fireBlastEffect) EffectManager.SpawnEffect(SasukeAssets.fireBlastEffect, new EffectData { origin = center, scale = combo.radius * 0.45f }, false);
             // A random starting angle varies where the nine bolts land, each at 75-100% of the
             // radius.
             float spin = Random.Range(0f, 360f);
@@ -198,7 +198,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds
             {
                 Vector3 dir = Quaternion.AngleAxis(spin + 360f * i / burstBolts, Vector3.up) * forward;
                 Vector3 end = Kizuna.Ground(target + dir * combo.radius * Random.Range(0.75f, 1f), 3f, 6f) + Vector3.up * 0.2f;
-                LightningBolt.Create(c, end, 0.35f, 0.35f, false);
+                LightningBolt.Create(center, end, 0.35f, 0.35f, false);
             }
             Util.PlaySound(SasukeSounds.kirinStrike, gameObject);
             Util.PlaySound(SasukeSounds.chidoriBlast, gameObject);

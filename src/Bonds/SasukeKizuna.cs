@@ -212,7 +212,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds
             if (!victim || !victim.body || !OrbManager.instance) return;
 
             var target = victim.body.corePosition;
-            var hand = Vector3.zero;
+            var rod = Vector3.zero;
             CharacterBody minato = null;
             // Starting at the squared range means only kunai within 15 m of the victim qualify;
             // the nearest one wins.
@@ -226,15 +226,15 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds
                 // yields to a farther ready one.
                 if (lastRodStrike.TryGetValue(kunai, out float last) && Time.fixedTime - last < rodInterval) continue;
                 best = distance;
-                hand = kunai;
+                rod = kunai;
                 minato = body;
             }
             // Still zero here means no kunai qualified.
-            if (hand == Vector3.zero) return;
+            if (rod == Vector3.zero) return;
 
             var orb = new LightningOrb
             {
-                origin = hand,
+                origin = rod,
                 damageValue = sasuke.damage * rodDamageCoefficient,
                 isCrit = crit,
                 bouncesRemaining = 0,
@@ -246,18 +246,18 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds
                 range = rodReach,
                 bouncedObjects = new List<HealthComponent> { victim }
             };
-            var first = orb.PickNextTarget(hand);
+            var first = orb.PickNextTarget(rod);
             if (!first) return;
             // The cooldown starts only once a target is found, so a kunai with no one nearby stays
             // ready.
-            lastRodStrike[hand] = Time.fixedTime;
+            lastRodStrike[rod] = Time.fixedTime;
             orb.target = first;
             OrbManager.instance.AddOrb(orb);
 
             if (minato) Kizuna.Thread(minato, sasuke);
             if (SasukeAssets.boltImpactEffect)
                 EffectManager.SpawnEffect(SasukeAssets.boltImpactEffect,
-                    new EffectData { origin = hand, start = target, scale = 1f }, true);
+                    new EffectData { origin = rod, start = target, scale = 1f }, true);
         }
 
         public static void FinisherThrown(CharacterBody sasuke)
