@@ -506,9 +506,9 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden
         public static T LoadVanillaAsset<T>(string guid) where T : UnityEngine.Object
         {
             // Blocks until Addressables finishes loading. Logs and returns null on failure.
-            T v = Addressables.LoadAssetAsync<T>(guid).WaitForCompletion();
-            if (!v) Log.Error("Could not load vanilla asset " + guid + " as " + typeof(T).Name);
-            return v;
+            T asset = Addressables.LoadAssetAsync<T>(guid).WaitForCompletion();
+            if (!asset) Log.Error("Could not load vanilla asset " + guid + " as " + typeof(T).Name);
+            return asset;
         }
     }
 }

@@ -216,11 +216,11 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden
 
             // Find the global size needed to achieve our size.
             // Then convert it to be local. This is to make sure if the modelPrefab is scaled, our hitboxes stay the same size.
-            Vector3 modelSlope = model.lossyScale;
+            Vector3 modelScale = model.lossyScale;
             // With the model scaled by 1.17, a 2.4 size becomes 2.4 / 1.17 ≈ 2.05 local, which
             // stays 2.4 in world space.
-            child.localPosition = new Vector3(localPosition.x / modelSlope.x, localPosition.y / modelSlope.y, localPosition.z / modelSlope.z);
-            child.localScale = new Vector3(size.x / modelSlope.x, size.y / modelSlope.y, size.z / modelSlope.z);
+            child.localPosition = new Vector3(localPosition.x / modelScale.x, localPosition.y / modelScale.y, localPosition.z / modelScale.z);
+            child.localScale = new Vector3(size.x / modelScale.x, size.y / modelScale.y, size.z / modelScale.z);
 
             return child;
         }
@@ -317,7 +317,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden
         {
             Skills.CreateGenericSkillWithSkillFamily(bodyPrefab, SkillSlot.Utility, false);
 
-            SkillDef utilityEisoSkillDef = Skills.CreateSkillDef(new SkillDefInfo
+            SkillDef utilityChidoriSkillDef = Skills.CreateSkillDef(new SkillDefInfo
             {
                 skillName = "SasukeShippudenChidori",
                 skillNameToken = SASUKE_PREFIX + "UTILITY_CHIDORI_NAME",
@@ -375,7 +375,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden
                 forceSprintDuringState = false
             });
 
-            Skills.AddUtilitySkills(bodyPrefab, utilityEisoSkillDef, utilityMandaSkillDef);
+            Skills.AddUtilitySkills(bodyPrefab, utilityChidoriSkillDef, utilityMandaSkillDef);
             // The first utility skill has no unlockable. Item2 gates the second one, Manda.
             Skills.AddUnlockablesToFamily(bodyPrefab.GetComponent<SkillLocator>().utility.skillFamily, null, UnlockablesOfAlternatives().Item2);
         }
