@@ -129,7 +129,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden
 
             characterModelObject.transform.localScale = Vector3.one * 1.17f;
             // The display prefab is optional, so it is only scaled if present.
-            if ((bool)displayPrefab) displayPrefab.transform.localScale = Vector3.one * 1.17f;
+            if (displayPrefab) displayPrefab.transform.localScale = Vector3.one * 1.17f;
             StormVoice.Init("SasukeShippuden_Voices.bnk", "SasukeShippuden_Sfx.bnk");
             SasukeDamage.Init();
             SasukeStates.Init();
@@ -177,7 +177,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden
             bodyPrefab.GetComponent<CharacterDeathBehavior>().deathState = new SerializableEntityStateType(typeof(EntityStates.Commando.DeathState));
             Modules.Ragdoll.Setup(characterModelObject);
             bodyPrefab.AddComponent<Components.SasukeVoice>();
-            if ((bool)displayPrefab) displayPrefab.AddComponent<Components.SasukeLobbyVoice>();
+            if (displayPrefab) displayPrefab.AddComponent<Components.SasukeLobbyVoice>();
             // The display prefab may be absent, and the loop skips it. Both bodies load the
             // soundbanks so lobby voice lines can play.
             foreach (GameObject target in new GameObject[] { bodyPrefab, displayPrefab })
