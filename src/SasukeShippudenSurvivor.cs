@@ -130,7 +130,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden
             characterModelObject.transform.localScale = Vector3.one * 1.17f;
             // The display prefab is optional, so it is only scaled if present.
             if (displayPrefab) displayPrefab.transform.localScale = Vector3.one * 1.17f;
-            StormVoice.Init("SasukeShippuden_Voices.bnk", "SasukeShippuden_Sfx.bnk");
+            StormVoice.Init(SasukeVoiceLines.resource, SasukeSfx.resource);
             SasukeDamage.Init();
             SasukeStates.Init();
             SasukeTokens.Init();

@@ -193,7 +193,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds
             heated = Heat.Known(characterBody) > 0;
             PlayAnimation("Gesture, Override", "KirinCast", "ThrowBomb.playbackRate", 0.9f, 0f);
             Util.PlaySound(SasukeSounds.kirinCast, gameObject);
-            Util.PlaySound("Play_magmaWorm_spawn_VO", gameObject);
+            Util.PlaySound(SasukeSounds.kirinRoar, gameObject);
             // The wind-up from cast to strike is passed to the effects. The clouds linger 0.6 s
             // longer.
             float gathered = combo["strike"] - combo["kirin"];

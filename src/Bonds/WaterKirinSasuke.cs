@@ -86,7 +86,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds
         {
             PlayAnimation("Gesture, Override", "KirinCast", "ThrowBomb.playbackRate", 0.9f);
             Util.PlaySound(SasukeSounds.kirinCast, gameObject);
-            Util.PlaySound("Play_magmaWorm_spawn_VO", gameObject);
+            Util.PlaySound(SasukeSounds.kirinRoar, gameObject);
             StormVoice.Say(gameObject, SasukeVoiceLines.Kirin, 1f, true);
 
             float chargeSpan = combo["charge"] - combo["kirin"];
