@@ -296,7 +296,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden
             if (ghost) ghost.AddComponent<ScaleIn>();
             // At 70 units/s with a 1.5 s lifetime, the fireball travels up to 105 units before the
             // timed explosion.
-            fireballProjectile = CreateFireProjectile("SasukeShippudenFireballProjectile", ghost, 6f, 70f, 1.5f, DamageTypeCombo.GenericSecondary, 0.8f, true);
+            fireballProjectile = CreateFireProjectile("SasukeShippudenFireballProjectile", ghost, SasukeStaticValues.fireballRadius, SasukeStaticValues.fireballSpeed, SasukeStaticValues.fireballLifetime, DamageTypeCombo.GenericSecondary, 0.8f, true);
 
             CreateGreatFireballProjectile();
         }
@@ -381,7 +381,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden
 
         private static void CreateGreatFireballProjectile()
         {
-            var ghost = Ghost("SasukeShippudenFireball", "SasukeShippudenGreatFireballGhost", 4.5f, "Wake", "Embers");
+            var ghost = Ghost("SasukeShippudenFireball", "SasukeShippudenGreatFireballGhost", SasukeStaticValues.greatFireballScale, "Wake", "Embers");
             if (ghost) ghost.AddComponent<ScaleIn>();
 
             var prefab = CloneVanillaProjectile(GameAssetPathsBetter.RoR2_Base_LemurianBruiser.LemurianBigFireball_prefab, "SasukeShippudenGreatFireballProjectile", ghost);
@@ -402,7 +402,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden
 
             ProjectileImpactExplosion explosion = prefab.GetComponent<ProjectileImpactExplosion>();
             if (!explosion) explosion = prefab.AddComponent<ProjectileImpactExplosion>();
-            explosion.blastRadius = 12f;
+            explosion.blastRadius = SasukeStaticValues.greatFireballRadius;
             explosion.blastDamageCoefficient = 1f;
             explosion.blastProcCoefficient = 1f;
             explosion.falloffModel = BlastAttack.FalloffModel.None;
@@ -422,14 +422,14 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden
             ProjectileSimple simple = prefab.GetComponent<ProjectileSimple>();
             if (simple)
             {
-                simple.desiredForwardSpeed = 32f;
+                simple.desiredForwardSpeed = SasukeStaticValues.greatFireballSpeed;
                 simple.lifetime = animLength + 0.5f;
             }
 
             GameObject hitbox = new GameObject("GreatFireballHitbox");
             hitbox.transform.SetParent(prefab.transform, false);
-            float innerDiameter = 8.5f;
-            float depth = 4f;
+            float innerDiameter = SasukeStaticValues.greatFireballWidth;
+            float depth = SasukeStaticValues.greatFireballWake;
             Vector3 scale = prefab.transform.localScale;
             // Sizes are world units divided by the prefab scale to cancel the parent's scale. At
             // unit scale the box is 8.5 × 8.5 × 12.5.
@@ -463,7 +463,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden
 
             GroundFireSource ground = prefab.AddComponent<GroundFireSource>();
             ground.damageCoefficient = 8f;
-            ground.radius = 9f;
+            ground.radius = SasukeStaticValues.greatFireballGroundRadius;
             ground.reach = 5.25f;
 
             Content.AddProjectilePrefab(prefab);

@@ -127,9 +127,9 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden
         {
             base.InitializeCharacter();
 
-            characterModelObject.transform.localScale = Vector3.one * 1.17f;
+            characterModelObject.transform.localScale = Vector3.one * SasukeStaticValues.modelScale;
             // The display prefab is optional, so it is only scaled if present.
-            if (displayPrefab) displayPrefab.transform.localScale = Vector3.one * 1.17f;
+            if (displayPrefab) displayPrefab.transform.localScale = Vector3.one * SasukeStaticValues.modelScale;
             StormVoice.Init(SasukeVoiceLines.resource, SasukeSfx.resource);
             SasukeDamage.Init();
             SasukeStates.Init();
@@ -494,7 +494,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden
             // the isDot filter, so these ticks still heat while other damage-over-time does not.
             if (report.dotType == DotController.DotIndex.Burn || report.dotType == DotController.DotIndex.StrongerBurn)
             {
-                Heat.Add(attackerBody, 0.2f);
+                Heat.Add(attackerBody, SasukeStaticValues.heatPerBurnTick);
             }
             else if (!isDot && (SasukeDamage.IsFire(info)
                 || (Heats(info) && (Burning(report.victimBody)
@@ -513,7 +513,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden
             {
                 // With 2 targets the orb reaches its first pick plus at most one bounce. The
                 // victim itself is never picked.
-                Chain(attackerBody, report.victim, info.crit, 2, source);
+                Chain(attackerBody, report.victim, info.crit, SasukeStaticValues.chainTargets, source);
             }
 
             if (!isDot && SasukeDamage.IsKizunaCurrent(info))
@@ -532,9 +532,9 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden
             // an extra 2000-unit push along the same direction. The match is by force size, so
             // changing the primary's force turns this off.
             if (!report.victim.alive && (info.damageType.damageSource & DamageSource.Primary) != 0
-                && Mathf.Abs(info.force.magnitude - 800f) < 1f)
+                && Mathf.Abs(info.force.magnitude - SasukeStaticValues.kusanagiFinisherForce) < 1f)
             {
-                report.victim.TakeDamageForce(info.force.normalized * 2000f, true, false);
+                report.victim.TakeDamageForce(info.force.normalized * SasukeStaticValues.kusanagiFinisherKillForce, true, false);
             }
         }
 
@@ -562,15 +562,15 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden
             LightningOrb orb = new LightningOrb
             {
                 origin = victim.body ? victim.body.corePosition : victim.transform.position,
-                damageValue = attacker.damage * 0.4f,
+                damageValue = attacker.damage * SasukeStaticValues.chainDamageCoefficient,
                 isCrit = crit,
                 bouncesRemaining = targets - 1,
                 teamIndex = attacker.teamComponent ? attacker.teamComponent.teamIndex : TeamIndex.None,
                 attacker = attacker.gameObject,
-                procCoefficient = 0.3f,
+                procCoefficient = SasukeStaticValues.chainProcCoefficient,
                 lightningType = LightningOrb.LightningType.Ukulele,
                 damageColorIndex = DamageColorIndex.Bleed,
-                range = 15f,
+                range = SasukeStaticValues.chainRange,
                 damageType = damageType
             };
             // The victim is seeded as already bounced, so the first pick and every bounce skip it.

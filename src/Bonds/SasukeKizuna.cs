@@ -192,7 +192,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds
             var info = report.damageInfo;
             var attacker = report.attackerBody;
             if (report.victim.alive && (info.damageType.damageSource & DamageSource.Primary) != 0
-                && Mathf.Abs(info.force.magnitude - 800f) < 1f)
+                && Mathf.Abs(info.force.magnitude - SasukeStaticValues.kusanagiFinisherForce) < 1f)
                 Kizuna.Raise("SasukeShippuden.FinisherHit",
                     new Kizuna.Signal { source = attacker, other = report.victimBody, point = report.victimBody.corePosition });
 
