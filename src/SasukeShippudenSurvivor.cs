@@ -127,10 +127,10 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden
         {
             base.InitializeCharacter();
 
-            characterModelObject.transform.localScale = Vector3.one * 1.17f;
+            characterModelObject.transform.localScale = Vector3.one * SasukeStaticValues.modelScale;
             // The display prefab is optional, so it is only scaled if present.
-            if ((bool)displayPrefab) displayPrefab.transform.localScale = Vector3.one * 1.17f;
-            StormVoice.Init("SasukeShippuden_Voices.bnk", "SasukeShippuden_Sfx.bnk");
+            if (displayPrefab) displayPrefab.transform.localScale = Vector3.one * SasukeStaticValues.modelScale;
+            StormVoice.Init(SasukeVoiceLines.resource, SasukeSfx.resource);
             SasukeDamage.Init();
             SasukeStates.Init();
             SasukeTokens.Init();
@@ -177,7 +177,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden
             bodyPrefab.GetComponent<CharacterDeathBehavior>().deathState = new SerializableEntityStateType(typeof(EntityStates.Commando.DeathState));
             Modules.Ragdoll.Setup(characterModelObject);
             bodyPrefab.AddComponent<Components.SasukeVoice>();
-            if ((bool)displayPrefab) displayPrefab.AddComponent<Components.SasukeLobbyVoice>();
+            if (displayPrefab) displayPrefab.AddComponent<Components.SasukeLobbyVoice>();
             // The display prefab may be absent, and the loop skips it. Both bodies load the
             // soundbanks so lobby voice lines can play.
             foreach (GameObject target in new GameObject[] { bodyPrefab, displayPrefab })
@@ -216,11 +216,11 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden
 
             // Find the global size needed to achieve our size.
             // Then convert it to be local. This is to make sure if the modelPrefab is scaled, our hitboxes stay the same size.
-            Vector3 modelSlope = model.lossyScale;
+            Vector3 modelScale = model.lossyScale;
             // With the model scaled by 1.17, a 2.4 size becomes 2.4 / 1.17 ≈ 2.05 local, which
             // stays 2.4 in world space.
-            child.localPosition = new Vector3(localPosition.x / modelSlope.x, localPosition.y / modelSlope.y, localPosition.z / modelSlope.z);
-            child.localScale = new Vector3(size.x / modelSlope.x, size.y / modelSlope.y, size.z / modelSlope.z);
+            child.localPosition = new Vector3(localPosition.x / modelScale.x, localPosition.y / modelScale.y, localPosition.z / modelScale.z);
+            child.localScale = new Vector3(size.x / modelScale.x, size.y / modelScale.y, size.z / modelScale.z);
 
             return child;
         }
@@ -317,7 +317,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden
         {
             Skills.CreateGenericSkillWithSkillFamily(bodyPrefab, SkillSlot.Utility, false);
 
-            SkillDef utilityEisoSkillDef = Skills.CreateSkillDef(new SkillDefInfo
+            SkillDef utilityChidoriSkillDef = Skills.CreateSkillDef(new SkillDefInfo
             {
                 skillName = "SasukeShippudenChidori",
                 skillNameToken = SASUKE_PREFIX + "UTILITY_CHIDORI_NAME",
@@ -375,7 +375,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden
                 forceSprintDuringState = false
             });
 
-            Skills.AddUtilitySkills(bodyPrefab, utilityEisoSkillDef, utilityMandaSkillDef);
+            Skills.AddUtilitySkills(bodyPrefab, utilityChidoriSkillDef, utilityMandaSkillDef);
             // The first utility skill has no unlockable. Item2 gates the second one, Manda.
             Skills.AddUnlockablesToFamily(bodyPrefab.GetComponent<SkillLocator>().utility.skillFamily, null, UnlockablesOfAlternatives().Item2);
         }
@@ -494,7 +494,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden
             // the isDot filter, so these ticks still heat while other damage-over-time does not.
             if (report.dotType == DotController.DotIndex.Burn || report.dotType == DotController.DotIndex.StrongerBurn)
             {
-                Heat.Add(attackerBody, 0.2f);
+                Heat.Add(attackerBody, SasukeStaticValues.heatPerBurnTick);
             }
             else if (!isDot && (SasukeDamage.IsFire(info)
                 || (Heats(info) && (Burning(report.victimBody)
@@ -513,7 +513,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden
             {
                 // With 2 targets the orb reaches its first pick plus at most one bounce. The
                 // victim itself is never picked.
-                Chain(attackerBody, report.victim, info.crit, 2, source);
+                Chain(attackerBody, report.victim, info.crit, SasukeStaticValues.chainTargets, source);
             }
 
             if (!isDot && SasukeDamage.IsKizunaCurrent(info))
@@ -532,9 +532,9 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden
             // an extra 2000-unit push along the same direction. The match is by force size, so
             // changing the primary's force turns this off.
             if (!report.victim.alive && (info.damageType.damageSource & DamageSource.Primary) != 0
-                && Mathf.Abs(info.force.magnitude - 800f) < 1f)
+                && Mathf.Abs(info.force.magnitude - SasukeStaticValues.kusanagiFinisherForce) < 1f)
             {
-                report.victim.TakeDamageForce(info.force.normalized * 2000f, true, false);
+                report.victim.TakeDamageForce(info.force.normalized * SasukeStaticValues.kusanagiFinisherKillForce, true, false);
             }
         }
 
@@ -562,15 +562,15 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden
             LightningOrb orb = new LightningOrb
             {
                 origin = victim.body ? victim.body.corePosition : victim.transform.position,
-                damageValue = attacker.damage * 0.4f,
+                damageValue = attacker.damage * SasukeStaticValues.chainDamageCoefficient,
                 isCrit = crit,
                 bouncesRemaining = targets - 1,
                 teamIndex = attacker.teamComponent ? attacker.teamComponent.teamIndex : TeamIndex.None,
                 attacker = attacker.gameObject,
-                procCoefficient = 0.3f,
+                procCoefficient = SasukeStaticValues.chainProcCoefficient,
                 lightningType = LightningOrb.LightningType.Ukulele,
                 damageColorIndex = DamageColorIndex.Bleed,
-                range = 15f,
+                range = SasukeStaticValues.chainRange,
                 damageType = damageType
             };
             // The victim is seeded as already bounced, so the first pick and every bounce skip it.
