@@ -60,7 +60,7 @@ namespace SasukeShippudenMod.Tests
             Assert.Contains("0.00 full, Level One True", Game.Said("ssboss_curse 0.5"));
         }
 
-        // Jobs 40 and 41: ssboss_wing strikes his wings for a share of his health (bypassing armour), and
+        // ssboss_wing strikes his wings for a share of his health (bypassing armour), and
         // 6% crashes him; down, his model plays the take ssboss_lie set.
         [Fact]
         public void SsbossWingCrashesHimIntoTheTakeSsbossLieSet()
