@@ -20,13 +20,13 @@ namespace RoR2
             moddedDamageTypes = 0;
         }
 
-        public static DamageTypeCombo operator |(DamageTypeCombo a0, DamageType a1)
+        public static DamageTypeCombo operator |(DamageTypeCombo combo, DamageType damageType)
         {
-            a0.damageType |= a1;
-            return a0;
+            combo.damageType |= damageType;
+            return combo;
         }
 
-        public static implicit operator DamageTypeCombo(DamageType a0) => new DamageTypeCombo(a0, DamageSource.NoneSpecified);
+        public static implicit operator DamageTypeCombo(DamageType damageType) => new DamageTypeCombo(damageType, DamageSource.NoneSpecified);
 
         public static DamageTypeCombo Generic => new DamageTypeCombo(DamageType.Generic, DamageSource.NoneSpecified);
         public static DamageTypeCombo GenericPrimary => new DamageTypeCombo(DamageType.Generic, DamageSource.Primary);

@@ -39,13 +39,13 @@ namespace RoR2
         }
 
         // A raycast that passes through the body's own colliders: a hit on them casts on past it.
-        public static bool CharacterRaycast(GameObject bodyObject, Ray ray, out RaycastHit hitInfo, float maxDistance, LayerMask layerMask, QueryTriggerInteraction q)
+        public static bool CharacterRaycast(GameObject bodyObject, Ray ray, out RaycastHit hitInfo, float maxDistance, LayerMask layerMask, QueryTriggerInteraction queryTriggerInteraction)
         {
             Vector3 origin = ray.origin;
             float travelled = 0f;
             for (int i = 0; i < 8; i++)
             {
-                if (!Physics.Raycast(origin, ray.direction, out hitInfo, maxDistance - travelled, layerMask, q)) return false;
+                if (!Physics.Raycast(origin, ray.direction, out hitInfo, maxDistance - travelled, layerMask, queryTriggerInteraction)) return false;
                 bool own = bodyObject && hitInfo.collider && hitInfo.collider.transform.IsChildOf(bodyObject.transform);
                 if (!own)
                 {

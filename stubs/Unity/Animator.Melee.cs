@@ -4,6 +4,6 @@ namespace UnityEngine
 {
     public partial class Animator
     {
-        public float GetFloat(string n) => floats.TryGetValue(n, out float value) ? value : 0f;
+        public float GetFloat(string name) => floats.TryGetValue(name, out float value) ? value : 0f;
     }
 }
