@@ -57,7 +57,7 @@ namespace RoR2
 
         private void FireSingle(Vector3 direction)
         {
-            bool stops = (int)stopperMask != 0;
+            bool stops = stopperMask != 0;
             float reach = maxDistance;
             if (stops && direction.y < 0f && origin.y > 0f) reach = Mathf.Min(reach, origin.y / -direction.y);
             TeamIndex team = TeamComponent.GetObjectTeam(owner);
