@@ -9,7 +9,7 @@ namespace RoR2
         Generic = 0,
         BypassArmor = 1,
         BypassBlock = 2,
-        // The game's own bit: the mod tests it raw ((1u << 26) in BossMechanics).
+        // Bit 26, the game's own.
         DoT = 1 << 26,
         FallDamage = 8,
         Freeze2s = 16,

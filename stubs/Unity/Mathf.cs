@@ -8,7 +8,7 @@ namespace UnityEngine
     {
         public const float PI = (float)Math.PI;
         public const float Deg2Rad = PI * 2f / 360f;
-        public const float Rad2Deg = 1f / Deg2Rad;
+        public const float Rad2Deg = 180f / PI;
         internal const float Infinity = float.PositiveInfinity;
         internal const float Epsilon = float.Epsilon;
 
