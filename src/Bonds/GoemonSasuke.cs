@@ -84,7 +84,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds
             {
                 // Three blasts step 1.2 forward from the stand point. Their scales grow to 1.15,
                 // 1.5 and 1.85.
-                for (int i = 1; i <= 3; i++) EffectManager.SpawnEffect(SasukeAssets.fireBlastEffect, new EffectData { origin = Frame(combo["standSide"] * 0.4f, -combo["standDistance"] + 1.2f * i, 1.3f), scale = breathTime + 0.35f * i }, false);
+                for (int i = 1; i <= 3; i++) EffectManager.SpawnEffect(SasukeAssets.fireBlastEffect, new EffectData { origin = Frame(combo["standSide"] * 0.4f, -combo["standDistance"] + 1.2f * i, 1.3f), scale = 0.8f + 0.35f * i }, false);
             }
             ShakeEmitter.CreateSimpleShakeEmitter(characterBody.corePosition, new Wave { amplitude = 1.2f, frequency = 20f, cycleOffset = 0f }, 0.2f, 12f, true);
         }
@@ -109,7 +109,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds
                 // of the width, and odd rows use −0.4 … 0.4.
                 float side = Mathf.Lerp(-0.5f, 0.5f, (i + (rows % 2 == 0 ? 0f : 0.5f)) / rowCount) * width;
                 Vector3 spot = Kizuna.Ground(Frame(side, front, 0f), 4f, 8f);
-                if (SasukeAssets.fireBlastEffect) EffectManager.SpawnEffect(SasukeAssets.fireBlastEffect, new EffectData { origin = spot + Vector3.up * breathTime, scale = rowFlame }, false);
+                if (SasukeAssets.fireBlastEffect) EffectManager.SpawnEffect(SasukeAssets.fireBlastEffect, new EffectData { origin = spot + Vector3.up * 0.8f, scale = rowFlame }, false);
             }
             // Ground fire appears every third row and sound every fourth, which keeps effects and
             // audio sparser than the flames.

@@ -46,7 +46,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds
             if (SasukeAssets.chidoriBurstEffect)
             {
                 EffectManager.SpawnEffect(SasukeAssets.chidoriBurstEffect,
-                    new EffectData { origin = spot + Vector3.up, scale = LightningCageSasuke.fenceHeight }, false);
+                    new EffectData { origin = spot + Vector3.up, scale = 0.7f }, false);
             }
             Util.PlaySound(SasukeSounds.chidoriDash, gameObject);
             // Only a starting value; Leap replaces it with her foot position when the dash begins.
@@ -151,7 +151,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds
                     // Each kunai links to the next, and the last wraps to the first, closing the
                     // ring.
                     SkyBolt.Spawn(here, Kunai((i + 1) % count) + Vector3.up * LightningCageSasuke.fenceHeight,
-                        0.16f, 0.35f, LightningCageSasuke.fenceBoltLifetime, LightningCageSasuke.fenceHeight, bolt);
+                        0.16f, 0.35f, LightningCageSasuke.fenceBoltLifetime, 0.7f, bolt);
                     // Every other kunai takes a bolt from the middle, alternating with each redraw.
                     if ((i + redraws) % 2 == 0)
                     {

@@ -41,7 +41,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds
             if (SasukeAssets.chidoriBurstEffect)
             {
                 EffectManager.SpawnEffect(SasukeAssets.chidoriBurstEffect,
-                    new EffectData { origin = start + Vector3.up, scale = offGlass }, false);
+                    new EffectData { origin = start + Vector3.up, scale = 0.7f }, false);
             }
             Util.PlaySound(SasukeSounds.chidoriDash, gameObject);
             Vector3 side = Kizuna.Level(target - start, forward);
@@ -141,7 +141,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds
             Util.PlaySound(SasukeSounds.fireBreath, gameObject);
             if (SasukeAssets.mouthFireEffect) EffectManager.SimpleMuzzleFlash(SasukeAssets.mouthFireEffect, gameObject, "MouthPoint", false);
             ShakeEmitter.CreateSimpleShakeEmitter(characterBody.corePosition,
-                new Wave { amplitude = 1.2f, frequency = 20f }, sealsLead, 12f, true);
+                new Wave { amplitude = 1.2f, frequency = 20f }, 0.2f, 12f, true);
         }
         private void Bounce(int k)
         {
@@ -156,7 +156,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds
             bounce.radius = combo["bounceRadius"];
             bounce.baseDamage = damageStat * combo["bounceDamage"];
             bounce.baseForce = 300f;
-            bounce.procCoefficient = offGlass;
+            bounce.procCoefficient = 0.7f;
             SasukeDamage.MarkFire(bounce);
             bounce.Fire();
         }
@@ -215,7 +215,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds
         {
             // Clearing dashing makes FixedUpdate switch to Hold from this tick on.
             dashing = false;
-            PlayCrossfade("FullBody, Override", "ChidoriEnd", "Roll.playbackRate", offGlass, 0.04f);
+            PlayCrossfade("FullBody, Override", "ChidoriEnd", "Roll.playbackRate", 0.7f, 0.04f);
             SasukeCast light = GetComponent<SasukeCast>();
             if (light) light.Clear();
             if (isAuthority)
@@ -235,7 +235,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds
             for (int i = 0; i < 7; i++)
             {
                 Vector3 dir = Quaternion.AngleAxis(20f + 360f * i / 7f, Vector3.up) * forward;
-                LightningBolt.Create(center, Kizuna.Ground(target + dir * combo.radius * 0.8f, 3f, 6f) + Vector3.up * sealsLead, 0.3f, 0.3f, false);
+                LightningBolt.Create(center, Kizuna.Ground(target + dir * combo.radius * 0.8f, 3f, 6f) + Vector3.up * 0.2f, 0.3f, 0.3f, false);
             }
             Util.PlaySound(SasukeSounds.chidoriBlast, gameObject);
             Util.PlaySound(SasukeSounds.fireBlast, gameObject);

@@ -108,8 +108,8 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds
                 Vector3 hand = Hand();
                 Transform rasengan = PartnerChild("RasenganPoint");
                 Vector3 end = rasengan ? rasengan.position : hand + forward * 1.2f;
-                LightningBolt.Create(hand, end, arcInterval, 0.1f, true);
-                LightningBolt.Create(hand, hand + forward * 1.2f + Random.insideUnitSphere * 0.6f, domeBoltInterval, 0.08f, false);
+                LightningBolt.Create(hand, end, 0.06f, 0.1f, true);
+                LightningBolt.Create(hand, hand + forward * 1.2f + Random.insideUnitSphere * 0.6f, 0.04f, 0.08f, false);
             }
             if (fixedAge >= combo["thrust"] && fixedAge < combo["burst"] && fixedAge >= nextArc)
             {
@@ -121,7 +121,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds
                 Vector3 dome = target + Vector3.up * 1.2f;
                 float reach = combo.radius * Mathf.Lerp(0.15f, 0.85f, p);
                 LightningBolt.Create(dome, dome + Random.onUnitSphere * reach,
-                    0.08f + 0.25f * p, lightAt, false);
+                    0.08f + 0.25f * p, 0.12f, false);
             }
         }
         private Vector3 Hand()
@@ -145,7 +145,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds
         private void Charge()
         {
             PlayCrossfade("FullBody, Override", "PairCharge", "Roll.playbackRate",
-                (combo["clash"] - combo["charge"]) * 1.1f, arcInterval);
+                (combo["clash"] - combo["charge"]) * 1.1f, 0.06f);
             Util.PlaySound(SasukeSounds.chidoriDash, gameObject);
             Transform chest = FindModelChild("Chest");
             if (chest && SasukeAssets.dashTrailPrefab)

@@ -152,7 +152,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds
                     victimObject = report.victim.gameObject,
                     dotIndex = DotController.DotIndex.Burn,
                     damageMultiplier = 1f,
-                    duration = electrifiedDuration
+                    duration = 3f
                 };
                 DotController.InflictDot(ref dot);
             }

@@ -50,7 +50,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds
             // is 0.85.
             float radius = Mathf.Lerp(0.5f, 1.2f, share) * scale;
             LightningBolt.Create(core, core + Random.onUnitSphere * radius,
-                (0.03f + arcInterval * share) * scale, 0.1f, false, false);
+                (0.03f + 0.05f * share) * scale, 0.1f, false, false);
         }
 
         protected override void Burst()

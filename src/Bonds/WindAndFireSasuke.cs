@@ -80,7 +80,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds
             Util.PlaySound(SasukeSounds.fireBreath, gameObject);
             if (SasukeAssets.mouthFireEffect)
                 EffectManager.SimpleMuzzleFlash(SasukeAssets.mouthFireEffect, gameObject, "MouthPoint", false);
-            ShakeEmitter.CreateSimpleShakeEmitter(characterBody.corePosition, new Wave { amplitude = 1.2f, frequency = 20f, cycleOffset = 0f }, sealsLead, 12f, true);
+            ShakeEmitter.CreateSimpleShakeEmitter(characterBody.corePosition, new Wave { amplitude = 1.2f, frequency = 20f, cycleOffset = 0f }, 0.2f, 12f, true);
 
             if (!isAuthority || !SasukeAssets.greatFireballProjectile) return;
             Transform mouth = FindModelChild("MouthPoint");
