@@ -120,7 +120,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Items
         internal static Material Flat(string name, Color color, float glow)
         {
             // A copy, so tinting never changes the base material shared by every part.
-            Material material = new Material(Modules.Materials.hotpoo);
+            Material material = new Material(Modules.Materials.standardMaterial);
             material.name = name;
             material.SetColor("_Color", color);
             if (glow > 0f)

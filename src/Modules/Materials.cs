@@ -9,7 +9,7 @@ namespace SasukeShippudenMod.Modules
     public static class Materials
     {
         // A plain material on the game's standard shader. Materials built in code copy it.
-        public static Material hotpoo = new Material(LegacyResourcesAPI.Load<Shader>("Shaders/Deferred/HGStandard"));
+        public static Material standardMaterial = new Material(LegacyResourcesAPI.Load<Shader>("Shaders/Deferred/HGStandard"));
 
         /// <summary>
         /// A material from the bundle, moved onto the game's shader. Unity's standard shader
@@ -28,7 +28,7 @@ namespace SasukeShippudenMod.Modules
             Texture emissionMap = material.GetTexture("_EmissionMap");
             Color emissionColor = material.GetColor("_EmissionColor");
 
-            material.shader = hotpoo.shader;
+            material.shader = standardMaterial.shader;
             material.SetTexture("_NormalTex", normalMap);
             material.SetTexture("_EmTex", emissionMap);
             material.SetColor("_EmColor", emissionColor);
