@@ -169,10 +169,10 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
                 {
                     shape.neck = shape.length * 0.07f;
                 }
-                Mesh baked3 = renderer.sharedMesh;
+                Mesh unbaked = renderer.sharedMesh;
                 // Weights come from the unbaked mesh and are used only when its vertex count
                 // matches, so index i is the same vertex in both.
-                BoneWeight[] weights = baked3 && baked3.vertexCount == count ? baked3.boneWeights : null;
+                BoneWeight[] weights = unbaked && unbaked.vertexCount == count ? unbaked.boneWeights : null;
                 Transform[] bones = renderer.bones;
                 if (weights != null && weights.Length == count && bones != null)
                 {
@@ -194,7 +194,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
                     SeatEyes(shape, weights, bones);
                 }
                 Object.Destroy(mesh);
-                // Must follow SeatEyes, which finds the dark line through bb on the atlas UVs that
+                // Must follow SeatEyes, which finds the dark line through OnDarkLine on the atlas UVs that
                 // SplitMouth rewrites for the mouth's vertices.
                 SplitMouth(shape);
                 Log.Info($"summoned snake read: {count} vertices, length {shape.length:0.00}, width {shape.width:0.00}, thickness {shape.thickness:0.00}, " +
@@ -209,7 +209,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
         }
 
         // Whether a UV lies in the atlas strip of the dark line beside each eye.
-        internal static bool bb(Vector2 uv)
+        internal static bool OnDarkLine(Vector2 uv)
         {
             // Example: uv (1.2, 0.99) wraps to u 0.2 and v 0.01, that is 51.2/256 and 5.12/512,
             // just inside the strip.
@@ -245,19 +245,19 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
                 {
                     // Positions here hold (along, side, up) in x, y, z, so eyeCenter.y below is
                     // the side offset.
-                    var lidPos = new Vector3(shape.along[i], shape.side[i], shape.up[i]);
+                    var position = new Vector3(shape.along[i], shape.side[i], shape.up[i]);
                     // Eye vertices need over half their weight on the eye bone, while the lid
                     // takes anything above 0.02, weighted by how much.
                     if (Weight(weights[i], eyeBone) > 0.5f)
                     {
                         onEye.Add(i);
-                        eyeCenter += lidPos;
+                        eyeCenter += position;
                     }
                     float lidWeight = Weight(weights[i], lidBone);
                     if (lidWeight > 0.02f)
                     {
                         onLid.Add(i);
-                        socket += lidPos * lidWeight;
+                        socket += position * lidWeight;
                         lidNormalSum += new Vector3(shape.normalAlong[i], shape.normalSide[i], shape.normalUp[i]) * lidWeight;
                         lidMass += lidWeight;
                     }
@@ -280,7 +280,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
                 // Strip vertices must lie more than 0.05 off the centreline and within 0.12 along
                 // of the seat, in scale-1 units.
                 List<int> gasket = Enumerable.Range(0, shape.along.Length)
-                    .Where(i => bb(shape.uv[i]) && Mathf.Sign(shape.side[i]) == sideSign
+                    .Where(i => OnDarkLine(shape.uv[i]) && Mathf.Sign(shape.side[i]) == sideSign
                                 && Mathf.Abs(shape.side[i]) > 0.05f && Mathf.Abs(shape.along[i] - seat.x) < 0.12f)
                     .ToList();
                 if (gasket.Count > 0)
@@ -329,10 +329,10 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
                 return u > 35f / 128f && u < 51f / 128f && v > 32f / 128f && v < 48f / 128f;
             }
             int count = shape.uv.Length;
-            var isM = new bool[count];
+            var inMouth = new bool[count];
             for (int i = 0; i < count; i++)
             {
-                isM[i] = InSwatch(shape.uv[i]);
+                inMouth[i] = InSwatch(shape.uv[i]);
             }
             var body = new List<int>();
             var mouth = new List<int>();
@@ -341,7 +341,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
             {
                 // A triangle is mouth only if all three corners are in the swatch, and both lists
                 // keep indexing the same vertex arrays.
-                var into = isM[t[i]] && isM[t[i + 1]] && isM[t[i + 2]] ? mouth : body;
+                var into = inMouth[t[i]] && inMouth[t[i + 1]] && inMouth[t[i + 2]] ? mouth : body;
                 into.Add(t[i]);
                 into.Add(t[i + 1]);
                 into.Add(t[i + 2]);
@@ -561,18 +561,18 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
                 point = at[0] + way * s;
                 return;
             }
-            float at2 = s / step;
-            if (at2 >= last)
+            float index = s / step;
+            if (index >= last)
             {
                 way = ahead[last];
                 up = back[last];
-                point = at[last] + way * ((at2 - last) * step);
+                point = at[last] + way * ((index - last) * step);
                 return;
             }
             // Example: s = 0.25 is index 2 with t 0.5. way and up are interpolated without
             // renormalizing, so between points they can fall short of unit length.
-            int i = (int)at2;
-            float t = at2 - i;
+            int i = (int)index;
+            float t = index - i;
             point = Vector3.LerpUnclamped(at[i], at[i + 1], t);
             way = Vector3.LerpUnclamped(ahead[i], ahead[i + 1], t);
             up = Vector3.LerpUnclamped(back[i], back[i + 1], t);
