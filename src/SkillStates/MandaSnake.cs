@@ -570,7 +570,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
                 Vector3 tan; // Along the head's own neck base/mouth axis.
                 Vector3 outward;
                 Vector3 side;
-                float along2;
+                float normalAlongScale;
                 if (along < shape.neck)
                 {
                     // The whole head uses the path's tangent at the neck.
@@ -578,12 +578,12 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
                     tan = t;
                     outward = h;
                     side = bodySide;
-                    along2 = 1;
+                    normalAlongScale = 1;
                 }
                 else
                 {
                     path.Sample(back - (along - shape.neck) * scale, out pos, out tan, out outward);
-                    along2 = girth;
+                    normalAlongScale = girth;
                     side = Vector3.Cross(outward, -tan);
                 }
                 Vector3 p = pos + side * (shape.side[k] * cross) + outward * (up * cross);
@@ -591,7 +591,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
                 // Along the body, length is scaled by scale but the cross-section by scale *
                 // girth. The along part of the normal is therefore multiplied by girth to undo the
                 // uneven stretch. The head is scaled evenly and needs no correction.
-                normals[k] = (-tan * (shape.normalAlong[k] * along2)
+                normals[k] = (-tan * (shape.normalAlong[k] * normalAlongScale)
                     + side * shape.normalSide[k] + outward * shape.normalUp[k]).normalized;
                 min = Vector3.Min(min, p);
                 max = Vector3.Max(max, p);
