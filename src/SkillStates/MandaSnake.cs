@@ -78,9 +78,9 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
             s.shape = shape;
             s.scale = 1.5f;
             s.girth = 1.25f;
-            s.headLength = shape.neck * 1.5f * 1.25f; // The path starts at the collar.
-            s.length = (shape.length - shape.neck) * 1.5f + s.headLength;
-            s.thickness = shape.thickness * 1.5f * 1.25f;
+            s.headLength = shape.neck * s.scale * s.girth; // The path starts at the collar.
+            s.length = (shape.length - shape.neck) * s.scale + s.headLength;
+            s.thickness = shape.thickness * s.scale * s.girth;
             s.feet = owner.footPosition;
             s.aimFrom = owner.aimOrigin;
             s.facing = facing.normalized;
