@@ -53,10 +53,10 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
             BladeNature.Set(this.gameObject, false);
 
             this.PlayCrossfade("FullBody, Override", "ChidoriStart", "Roll.playbackRate", this.gather * 1.4f, 0.04f);
-            Transform hand2 = this.FindModelChild("ChidoriPoint");
-            if (hand2 && SasukeAssets.chidoriPrefab)
+            Transform chidoriPoint = this.FindModelChild("ChidoriPoint");
+            if (chidoriPoint && SasukeAssets.chidoriPrefab)
             {
-                this.handLightning = Object.Instantiate(SasukeAssets.chidoriPrefab, hand2);
+                this.handLightning = Object.Instantiate(SasukeAssets.chidoriPrefab, chidoriPoint);
                 this.handLightning.transform.localPosition = Vector3.zero;
                 this.handLightning.transform.localRotation = Quaternion.identity;
                 this.handLightning.transform.localScale = Vector3.one * 1.6f;
@@ -82,13 +82,13 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
                 if (this.fixedAge >= this.nextCrackle)
                 {
                     this.nextCrackle = this.fixedAge + crackleInterval;
-                    Transform cue = this.FindModelChild("ChidoriPoint");
-                    if (cue)
+                    Transform hand = this.FindModelChild("ChidoriPoint");
+                    if (hand)
                     {
                         // Crackle reach grows from 0.5 to 1.4 over the gather. Lerp clamps, so it
                         // stays at 1.4 afterwards.
                         float radius = Mathf.Lerp(0.5f, 1.4f, this.fixedAge / this.gather);
-                        LightningBolt.Create(cue.position, cue.position + (Random.onUnitSphere * radius), crackleInterval, 0.09f, false, false);
+                        LightningBolt.Create(hand.position, hand.position + (Random.onUnitSphere * radius), crackleInterval, 0.09f, false, false);
                     }
                 }
 
@@ -304,7 +304,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
         {
             // Keyed by health because a body can have several hurtboxes. Only its best score is
             // kept.
-            Dictionary<HealthComponent, KeyValuePair<float, Vector3>> reach = new Dictionary<HealthComponent, KeyValuePair<float, Vector3>>();
+            Dictionary<HealthComponent, KeyValuePair<float, Vector3>> best = new Dictionary<HealthComponent, KeyValuePair<float, Vector3>>();
             int mask = LayerIndex.entityPrecise.mask;
             // A 10-unit capsule around the spear plus a sphere 10 beyond the burst. Colliders
             // found by both are merged by the dictionary.
@@ -330,16 +330,16 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
                     far += 1000f; // already struck by the spear or the burst: branches go to the others first
                 }
 
-                if (!reach.TryGetValue(health, out KeyValuePair<float, Vector3> seen) || far < seen.Key)
+                if (!best.TryGetValue(health, out KeyValuePair<float, Vector3> seen) || far < seen.Key)
                 {
                     // The branch leaps from the nearest point on the spear when the enemy is
                     // nearer the line than the burst edge, and from the burst center otherwise.
-                    reach[health] = new KeyValuePair<float, Vector3>(far, wire <= after ? nearest : at);
+                    best[health] = new KeyValuePair<float, Vector3>(far, wire <= after ? nearest : at);
                 }
             }
 
             // Lowest score first, so enemies already struck come last.
-            return reach.OrderBy(pair => pair.Value.Key).Select(pair => new KeyValuePair<HealthComponent, Vector3>(pair.Key, pair.Value.Value)).ToList();
+            return best.OrderBy(pair => pair.Value.Key).Select(pair => new KeyValuePair<HealthComponent, Vector3>(pair.Key, pair.Value.Value)).ToList();
         }
 
         public override void OnExit()
