@@ -157,9 +157,9 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
 
             // Order matters: a boss ahead wins over a wall, and the timer ends the dash only when
             // neither is found. The timed burst lands one unit ahead of the core.
-            if (this.BossAhead(out Vector3 seal))
+            if (this.BossAhead(out Vector3 bossPoint))
             {
-                this.Burst(seal, onBoss: true);
+                this.Burst(bossPoint, onBoss: true);
             }
             else if (this.TouchesWorld(out Vector3 point))
             {
@@ -176,9 +176,9 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
         {
             // Probes where the body will be after one tick, e.g. 54 × 0.02 = 1.08 units ahead at a
             // 0.02 s step.
-            Vector3 span = this.characterBody.corePosition + (this.direction * (54f * Time.fixedDeltaTime));
+            Vector3 ahead = this.characterBody.corePosition + (this.direction * (54f * Time.fixedDeltaTime));
             TeamIndex team = this.GetTeam();
-            foreach (Collider collider in Physics.OverlapSphere(span, 2f, LayerIndex.entityPrecise.mask, QueryTriggerInteraction.Collide))
+            foreach (Collider collider in Physics.OverlapSphere(ahead, 2f, LayerIndex.entityPrecise.mask, QueryTriggerInteraction.Collide))
             {
                 HurtBox hurtBox = collider.GetComponent<HurtBox>();
                 HealthComponent health = hurtBox ? hurtBox.healthComponent : null;
