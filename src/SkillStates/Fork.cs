@@ -95,10 +95,10 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
         public Fork Branch(Transform owner, float along, float degrees, float lengthShare,
             float widthShare = 0.6f)
         {
-            Vector3 along_ = end - origin;
+            Vector3 way = end - origin;
             Vector3 point = Vector3.Lerp(origin, end, along);
             Vector3 tip = point
-                + Jag.Off(along_, degrees) * (along_.magnitude * lengthShare);
+                + Jag.Off(way, degrees) * (way.magnitude * lengthShare);
 
             var branch = Make(owner, point, tip, width * widthShare,
                 appear + grow * along, Mathf.Lerp(appear, die, Random.Range(0.6f, 0.95f)));
