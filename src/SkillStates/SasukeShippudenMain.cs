@@ -174,12 +174,12 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
 
             // The cast runs only while jump is held in the air, so a grounded body never sticks.
             RaycastHit wall = default;
-            bool again = wantsWall && FindWall(chestHeight, WallDirection(), out wall);
+            bool onWall = wantsWall && FindWall(chestHeight, WallDirection(), out wall);
 
             // The handed-over wall is for the first frame only.
             resumeWall = Vector3.zero;
 
-            if (again)
+            if (onWall)
             {
                 Climb(wall);
                 return;
@@ -188,11 +188,11 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
             if (climbing)
             {
                 // Climbing upward off the top of a wall lifts him over the ledge.
-                bool kept = wallVelocity.y > 0.5f;
+                bool rising = wallVelocity.y > 0.5f;
                 Vector3 was = intoWall;
                 StopClimbing();
 
-                if (wantsWall && kept && FindWall(shinHeight, was, out _))
+                if (wantsWall && rising && FindWall(shinHeight, was, out _))
                 {
                     // At least 9 m/s upward plus half his move speed forward over the lip, e.g. 7
                     // m/s gives 3.5 m/s forward.
@@ -204,17 +204,17 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
 
         private void Climb(RaycastHit wall)
         {
-            Vector3 idea = WallInto(wall);
+            Vector3 into = WallInto(wall);
 
             if (!climbing)
             {
                 climbing = true;
-                intoWall = idea;
+                intoWall = into;
                 wallVelocity = Vector3.zero;
                 targetHeading = 0;
                 snapHeading = true;
             }
-            else intoWall = Vector3.Slerp(intoWall, idea,
+            else intoWall = Vector3.Slerp(intoWall, into,
                 1f - Mathf.Exp(-wallTurnRate * Time.fixedDeltaTime)).normalized;
 
             SetGravity(false);
@@ -338,10 +338,10 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
                 {
                     climbing = true;
 
-                    Vector3 idea = WallInto(wall);
+                    Vector3 into = WallInto(wall);
                     intoWall = hold
-                        ? Vector3.Slerp(intoWall, idea, 1f - Mathf.Exp(-wallTurnRate * Time.fixedDeltaTime)).normalized
-                        : idea;
+                        ? Vector3.Slerp(intoWall, into, 1f - Mathf.Exp(-wallTurnRate * Time.fixedDeltaTime)).normalized
+                        : into;
 
                     // The measured rate, not the motor's velocity: that is zero for a simulated body.
                     wallVelocity = base.estimatedVelocity - intoWall * Vector3.Dot(base.estimatedVelocity, intoWall);
@@ -431,13 +431,13 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
         {
             Animator animator = base.modelAnimator;
 
-            bool climb = wallVelocity.magnitude > 0.5f;
+            bool moving = wallVelocity.magnitude > 0.5f;
 
             string state = null;
             if (climbing)
             {
-                UpdateHeading(climb);
-                string wanted = climb ? runState : hangState;
+                UpdateHeading(moving);
+                string wanted = moving ? runState : hangState;
                 if (HasState(animator, wanted)) state = wanted;
             }
 
@@ -453,7 +453,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
             }
 
             // The run clip's rate follows the wall speed relative to the climb speed.
-            if (state != null && climb && animator)
+            if (state != null && moving && animator)
             {
                 float cycle = Mathf.Max(1f, ClimbSpeed());
                 // Speed relative to the climb speed, clamped to 0.3..2; the divisor is at least 1
@@ -540,9 +540,9 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
                 {
                     Vector3 aim = base.inputBank.aimDirection;
                     Vector3 aimHorizontal = new Vector3(aim.x, 0f, aim.z);
-                    bool entered = aimHorizontal.sqrMagnitude > 0.0001f
+                    bool awayFromAim = aimHorizontal.sqrMagnitude > 0.0001f
                         && Vector3.Dot(aimHorizontal.normalized, stick.normalized) < -0.1f;
-                    planar.y = aim.y * (entered ? -1f : 1f) * stick.magnitude * speed * remoteFallMargin;
+                    planar.y = aim.y * (awayFromAim ? -1f : 1f) * stick.magnitude * speed * remoteFallMargin;
                 }
                 velocity = Vector3.MoveTowards(velocity, planar, 30f * dt);
             }
@@ -608,20 +608,20 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
         {
             bool airborne = winged && hasCharacterMotor && !base.characterMotor.isGrounded;
 
-            bool flying = airborne && base.characterBody && base.characterBody.isSprinting;
+            bool dashing = airborne && base.characterBody && base.characterBody.isSprinting;
 
             Vector3 velocity = !hasCharacterMotor ? Vector3.zero : isAuthority
                 ? base.characterMotor.velocity
                 : remoteVelocity;
             float lateral = new Vector2(velocity.x, velocity.z).magnitude;
             // Hysteresis: the loop starts above 3 m/s sideways and stops only below 1.5 m/s.
-            bool fallingFree = airborne && !flying && lateral > (flightLoop == "SealHoverMove" ? remoteFallMargin : 3f);
+            bool fallingFree = airborne && !dashing && lateral > (flightLoop == "SealHoverMove" ? remoteFallMargin : 3f);
 
-            SetFastFlight(flying);
-            SetFlightLoop(flying ? "SealFlyFast" : fallingFree ? "SealHoverMove" : null);
+            SetFastFlight(dashing);
+            SetFlightLoop(dashing ? "SealFlyFast" : fallingFree ? "SealHoverMove" : null);
 
             // Only the dash tilts the body.
-            if (flying) ModelTilt.Set(gameObject,
+            if (dashing) ModelTilt.Set(gameObject,
                 velocity.sqrMagnitude > 1f ? ModelTilt.PitchOf(velocity) * 0.8f : 0f);
 
             // Resume the loop if something else released the full-body layer.
