@@ -431,7 +431,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
         {
             Animator animator = base.modelAnimator;
 
-            bool moving = wallVelocity.magnitude > 0.5f;
+            bool moving = wallVelocity.magnitude > stillSpeed;
 
             string state = null;
             if (climbing)
