@@ -202,7 +202,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
             if (SasukeAssets.kirinCloudEffect)
                 EffectManager.SpawnEffect(SasukeAssets.kirinCloudEffect, new EffectData
                 {
-                    origin = clouds, scale = 6f, genericFloat = duration,
+                    origin = clouds, scale = stormRadius, genericFloat = duration,
                 }, false);
 
             if (SasukeAssets.kirinMarkEffect)
