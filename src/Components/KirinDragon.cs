@@ -44,10 +44,6 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Components
         /// </summary>
         const float bodyLength = 0.85f;
 
-        /// <summary>
-        /// Also reused as the chance each arc is shown per reshape, so about 3 of 5 arcs are
-        /// visible at once.
-        /// </summary>
         const float spiralTurns = 3f / 5f;
         const float spiralRadius = 0.9f;
         const float neckBehind = 0.45f;
@@ -291,7 +287,8 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Components
                                        + (i > 0 && i < 3 ? Random.insideUnitSphere * (length * 0.3f) : Vector3.zero);
                 }
                 // Arcs are null when BuildLines did not run, for example with no material.
-                if (arcs != null) arcs[k].enabled = Random.value < spiralTurns;
+                // About 3 of 5 arcs are shown at once.
+                if (arcs != null) arcs[k].enabled = Random.value < 3f / 5f;
             }
         }
 

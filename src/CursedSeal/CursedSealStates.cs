@@ -57,7 +57,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
             // full 0.45 s has passed, it has already played out.
             if (fixedAge < CursedSealStaticValues.exitDuration)
             {
-                PlayCrossfade("FullBody, Override", "BufferEmpty", minimumAge);
+                PlayCrossfade("FullBody, Override", "BufferEmpty", 0.15f);
             }
             base.OnExit();
         }
@@ -623,9 +623,9 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
         {
             if (characterMotor)
             {
-                // liftOff doubles as the speed kept after the burst: a 60-unit rush leaves the
+                // A tenth of the speed is kept after the burst: a 60-unit rush leaves the
                 // body moving at 6.
-                characterMotor.velocity *= liftOff;
+                characterMotor.velocity *= 0.1f;
             }
             float radius = dive ? CursedSealStaticValues.chidoriCraterRadius : CursedSealStaticValues.chidoriBurstRadius;
             DamageTypeCombo dtc = DamageTypeCombo.GenericSecondary;

@@ -88,7 +88,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
                         // Crackle reach grows from 0.5 to 1.4 over the gather. Lerp clamps, so it
                         // stays at 1.4 afterwards.
                         float radius = Mathf.Lerp(0.5f, 1.4f, this.fixedAge / this.gather);
-                        LightningBolt.Create(hand.position, hand.position + (Random.onUnitSphere * radius), crackleInterval, 0.09f, false, false);
+                        LightningBolt.Create(hand.position, hand.position + (Random.onUnitSphere * radius), 0.05f, 0.09f, false, false);
                     }
                 }
 

@@ -40,7 +40,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
                 forward.y = 0f;
                 // Flat forward times 0.45 plus straight down, so the dive drops more than it
                 // advances, about 66 degrees below level.
-                direction = (forward.normalized * landDuration + Vector3.down)
+                direction = (forward.normalized * 0.45f + Vector3.down)
                     .normalized;
                 SkillCancel.CancelCombo(gameObject);
             }
@@ -182,7 +182,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
             // Leaving before landing, as by interruption, fades the dive pose out.
             if (!landed)
                 PlayCrossfade("FullBody, Override", "BufferEmpty",
-                    minimumRecover);
+                    0.15f);
 
             // The trail fades at once on exit.
             SasukeShippudenMod.Survivors.SasukeShippuden.Components.BladeTrail.Stop(gameObject);

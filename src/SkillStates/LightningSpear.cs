@@ -109,7 +109,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
             // the tip.
             AnimationCurve curve = new AnimationCurve(
                 new Keyframe(0f, 0.5f),
-                new Keyframe(spearPush, 1f),
+                new Keyframe(0.05f, 1f),
                 new Keyframe(0.86f, 1.1f),
                 new Keyframe(1f, 0.15f));
             glow.widthCurve = haze.widthCurve = curve;
@@ -252,7 +252,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
 
             // The channel runs from the blade to the target point with only a slight zigzag,
             // so at full reach the end is a straight shot at the target.
-            Jag.Fill(channel, from, to, spearPush,
+            Jag.Fill(channel, from, to, 0.05f,
                 null, 0, spearPush * thickness);
 
             // The line is not allowed to cover a point that is not there yet.
@@ -300,7 +300,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
                 Jag.Fill(arcAt, Vector3.Lerp(from, to, startShare),
                     Vector3.Lerp(from, to, endShare), 0.25f, null, 0,
                     arcPush * thickness);
-                Paint(arc, arcAt, 0.12f * swollen, coreColor, lifetime * fade * flicker, spearPush);
+                Paint(arc, arcAt, 0.12f * swollen, coreColor, 0.85f * fade * flicker, 0.05f);
                 arc.enabled = true;
             }
 
@@ -334,7 +334,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
             {
                 new GradientAlphaKey(0f, 0f),
                 new GradientAlphaKey(alpha, fadeIn),
-                new GradientAlphaKey(alpha * lifetime, 0.96f),
+                new GradientAlphaKey(alpha * 0.85f, 0.96f),
                 new GradientAlphaKey(0f, 1f),
             });
             line.colorGradient = gradient;

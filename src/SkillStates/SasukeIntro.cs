@@ -185,7 +185,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
                     }, false);
                 ShakeEmitter.CreateSimpleShakeEmitter(feet,
                     new Wave { amplitude = 1.2f, frequency = 25.0f, cycleOffset = 0f },
-                    dragonAt, 20f, true);
+                    0.2f, 20f, true);
             }
 
             // The effects above run on every machine; only the authority decides when the state
@@ -279,7 +279,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
             if (NetworkServer.active)
                 characterBody.RemoveBuff(RoR2Content.Buffs.HiddenInvincibility);
 
-            PlayCrossfade("FullBody, Override", "BufferEmpty", dragonAt);
+            PlayCrossfade("FullBody, Override", "BufferEmpty", 0.2f);
 
             base.OnExit();
         }

@@ -28,10 +28,6 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
         private const float headingTurnRate = 720f;    // deg/s at which the run animation's blend is slewed
         private const float aimAlongWall = 0.35f;      // Aim along the wall at least this far to pose a run
         private const float remoteStickSpeed = 2f;     // Fall speed a remote body may have when it first sticks
-        /// <summary>
-        /// Also reused as the hover climb gain and as the lateral speed that keeps the hover-move
-        /// loop playing.
-        /// </summary>
         private const float remoteFallMargin = 1.5f;   // How far past the climb speed a remote body must be falling before let go
 
         private const string wallLayer = "Wall, Override";
@@ -542,7 +538,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
                     Vector3 aimHorizontal = new Vector3(aim.x, 0f, aim.z);
                     bool awayFromAim = aimHorizontal.sqrMagnitude > 0.0001f
                         && Vector3.Dot(aimHorizontal.normalized, stick.normalized) < -0.1f;
-                    planar.y = aim.y * (awayFromAim ? -1f : 1f) * stick.magnitude * speed * remoteFallMargin;
+                    planar.y = aim.y * (awayFromAim ? -1f : 1f) * stick.magnitude * speed * 1.5f;
                 }
                 velocity = Vector3.MoveTowards(velocity, planar, 30f * dt);
             }
@@ -597,7 +593,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
             Vector3 measured = characterMotor.Motor.TransientPosition;
             if (remoteMeasured)
                 remoteVelocity = Vector3.Lerp(remoteVelocity, (measured - remotePosition) / dt,
-                    1f - Mathf.Exp(-wallTurnRate * dt));
+                    1f - Mathf.Exp(-12f * dt));
             remotePosition = measured;
             remoteMeasured = true;
         }
@@ -615,7 +611,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
                 : remoteVelocity;
             float lateral = new Vector2(velocity.x, velocity.z).magnitude;
             // Hysteresis: the loop starts above 3 m/s sideways and stops only below 1.5 m/s.
-            bool fallingFree = airborne && !dashing && lateral > (flightLoop == "SealHoverMove" ? remoteFallMargin : 3f);
+            bool fallingFree = airborne && !dashing && lateral > (flightLoop == "SealHoverMove" ? 1.5f : 3f);
 
             SetFastFlight(dashing);
             SetFlightLoop(dashing ? "SealFlyFast" : fallingFree ? "SealHoverMove" : null);
