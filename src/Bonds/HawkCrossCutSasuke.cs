@@ -169,7 +169,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Bonds
             {
                 Vector3 a = target - axis * reach + Vector3.up;
                 Vector3 b = target + axis * reach + Vector3.up;
-                SkyBolt.Spawn(a, b, HawkCrossCutSasuke.cutClipDuration, 0.5f, HawkCrossCutSasuke.cutClipDuration,
+                SkyBolt.Spawn(a, b, 0.45f, 0.5f, HawkCrossCutSasuke.cutClipDuration,
                     0.8f, HawkCrossCutSasuke.lightning);
                 LightningBolt.Create(a, b, 0.2f, 0.4f);
             }

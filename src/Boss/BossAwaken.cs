@@ -173,7 +173,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss {
             // Scales the push to gravity. For example, with gravity 30, lift is 0.8. At arena
             // radius 40 and distance 10, strength is (40 + 12 − 10) / 0.8 = 52.5, inside the 20–60
             // clamp.
-            float lift = reach / gravity;
+            float lift = 24f / gravity;
             bool swept = false;
             foreach (var body in Foes()) {
                 var health = body.healthComponent;

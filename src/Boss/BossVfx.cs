@@ -432,7 +432,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss
                         break;
                     case Shape.Strip:
                         outlineMesh = Flat(StripOutline(size, width), new Vector2(0f, size * 0.5f), 0.45f, here, there);
-                        fillMesh = Flat(StripOutline(size, width), new Vector2(0f, size * 0.5f), flash, pale, edge);
+                        fillMesh = Flat(StripOutline(size, width), new Vector2(0f, size * 0.5f), 0.3f, pale, edge);
                         break;
                     // for a sector, width is the half angle in degrees, not a distance; the anchor
                     // sits 0.4 of the way out because the apex itself lies on the outline.

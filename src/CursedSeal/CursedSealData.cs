@@ -111,8 +111,8 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
         public const float phoenixSpeed = 55f;
         public const float phoenixDuration = 0.5f;
         /// <summary>
-        /// Share 0.2 sets both the first throw, a fifth into the state, and the length of the
-        /// spread that follows.
+        /// The first throw comes a fifth into the state; the rest spread over the next fifth
+        /// (phoenixSpread).
         /// </summary>
         public const float phoenixFireShare = 0.2f;
         public const float phoenixSpread = 0.2f;

@@ -506,7 +506,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
                 }
                 // Only an upward aim steeper than 0.1 leaves the ground, so a level rush stays
                 // grounded and TouchesWorld can ignore the floor under it.
-                if (characterMotor && direction.y > liftOff)
+                if (characterMotor && direction.y > 0.1f)
                 {
                     characterMotor.Motor.ForceUnground(liftOff);
                 }

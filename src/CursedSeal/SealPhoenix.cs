@@ -72,7 +72,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.CursedSeal
 
             // six shuriken, the first a fifth of the way in, the rest spread over the next fifth
             float firstAt = duration * CursedSealStaticValues.phoenixFireShare;
-            float interval = duration * CursedSealStaticValues.phoenixFireShare / Mathf.Max(1, CursedSealStaticValues.phoenixShuriken - 1);
+            float interval = duration * CursedSealStaticValues.phoenixSpread / Mathf.Max(1, CursedSealStaticValues.phoenixShuriken - 1);
 
             // A loop rather than an if, so a long fixed step that skips past several throw times
             // still throws each shuriken once, in order.

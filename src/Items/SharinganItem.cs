@@ -63,14 +63,14 @@ public static class SharinganItem {
         float a = degrees * Mathf.Deg2Rad;
         shape.Disc(1, new Vector2(Mathf.Cos(a), Mathf.Sin(a)) * 0.55f, 0.17f, z, 18);
         const int steps = 10; const float sweep = 80f; const float center = 0.55f;
-        const float radius = 0.17f; const float width = 0.07f;
+        const float radius = 0.17f; const float drift = 0.07f;
         Vector3 left = Vector3.zero, right = Vector3.zero;
         for (int i = 0; i <= steps; i++) {
             float t = i / (float)steps;
             float phi = (degrees + t * sweep) * Mathf.Deg2Rad;
             // The tail drifts out from 0.55 to 0.62 while its half-width narrows from 0.17 to 0.
             // At t = 0.5, r = 0.585 and w ≈ 0.094.
-            float r = center + width * t;
+            float r = center + drift * t;
             float w = radius * Mathf.Pow(1f - t, 0.85f);
             Vector3 axis = new Vector3(Mathf.Cos(phi), Mathf.Sin(phi), 0f);
             Vector3 inner = axis * (r - w) + Vector3.forward * z;

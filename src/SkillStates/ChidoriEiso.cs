@@ -16,7 +16,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
     public class ChidoriEiso : BaseSkillState
     {
         /// <summary>
-        /// Seconds between crackle bolts during the gather. Each bolt also lasts this long.
+        /// Seconds between crackle bolts during the gather.
         /// </summary>
         private const float crackleInterval = 0.05f;
 

@@ -44,7 +44,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
         float[] slashSince;
         int[] slashTries;
 
-        //Minimum gap between two Kirin refunds, also extends the trail.
+        //Minimum gap between two Kirin refunds.
         const float refundWindowGap = 0.08f;
         /// <summary>
         /// Starts at negative infinity so the first hit always refunds.
@@ -95,8 +95,8 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
 
             //The blade trail lasts past the last window.
             float end = windowEnds.Length > 0 ? System.Linq.Enumerable.Max(windowEnds) : attackEndPercentTime;
-            // The trail covers the latest window end plus the refund gap, and 0.1 seconds more.
-            BladeTrail.Emit(gameObject, duration * (end + refundWindowGap) + 0.1f, dark);
+            // The trail covers the latest window end plus 0.08 of the blow, and 0.1 seconds more.
+            BladeTrail.Emit(gameObject, duration * (end + 0.08f) + 0.1f, dark);
 
             if (!dark)
             {

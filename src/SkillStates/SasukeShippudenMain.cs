@@ -365,8 +365,8 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.SkillStates
             }
 
             Vector3 chest = characterBody.footPosition + Vector3.up * height;
-            // The reach is the capsule radius plus 0.6 m, a distance reusing the steepness limit.
-            float reach = characterMotor.capsuleRadius + maxWallNormalUp;
+            // The reach is the capsule radius plus the climb's wall distance, 0.6 m.
+            float reach = characterMotor.capsuleRadius + SasukeStaticValues.climbWallDistance;
 
             return Physics.Raycast(chest, direction.normalized, out hit, reach, LayerIndex.world.mask, QueryTriggerInteraction.Ignore)
                 && Mathf.Abs(hit.normal.y) < maxWallNormalUp;
