@@ -246,7 +246,6 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Items
         public const float moveSpeed = 0.25f;
         public const int jumps = 2;
 
-        // Holding jump while falling slows the descent to a fixed rate.
         private const float climb = 11f;
         private const float airSpeed = 1.15f;
         private const float diveSpeed = 48f;
@@ -258,11 +257,12 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Items
         public static BuffDef diveBuff;
         public static BuffDef landBuff;
         public static BuffDef strikeBuff;
-        // The animation polls this rather than reading the physics state.
+        // Holding jump while falling slows the descent to a fixed rate.
         private const float glideFall = 3.5f;
         private const float glideBrake = 70f;
         private const float glideSignal = 0.3f;
         private const float signalEvery = 0.15f;
+        // The animation polls this rather than reading the physics state.
         public static BuffDef glideBuff;
 
         // One mesh per side, mirrored in code rather than authored twice.
