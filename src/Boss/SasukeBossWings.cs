@@ -43,7 +43,7 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Boss {
             // skipped. The first half belong to the left wing and the second half to the right.
             int total = 2 * SasukeBossValues.wingSpots.Length;
             for (int i = 0; i < total; i++) {
-                Transform hurtbox = model ? model.Find("SasukeBossWingHurtBox" + i) : null;
+                Transform hurtbox = model ? model.Find(SasukeBossMechanics.wingName + i) : null;
                 HurtBox box = hurtbox ? hurtbox.GetComponent<HurtBox>() : null;
                 if (box) {
                     boxes.Add(box);

@@ -6,7 +6,6 @@ using UnityEngine.Networking;
 using RoR2;
 using RoR2.Audio;
 using RoR2.Orbs;
-using SasukeShippudenMod.Modules;
 using SasukeShippudenMod.Survivors.SasukeShippuden;
 using SasukeShippudenMod.Survivors.SasukeShippuden.Bonds;
 using SasukeShippudenMod.Survivors.SasukeShippuden.Nature;
