@@ -26,9 +26,11 @@ namespace SasukeShippudenMod.Tests
             Game.Strike(player, enemy, 10f);
             Assert.Equal(before - 10f * 2f * 100f / (100f + enemy.armor), enemy.healthComponent.health, 3);
 
-            // The dodge's burst has settled to its full size (a tenth under the base for his radius) and is not yet fading.
+            // The dodge's burst has settled to its full size (a tenth under the base for his radius)
+            // and is not yet fading.
             Game.Tick(0.35f);
-            Transform burst = System.Array.Find(Object.FindObjectsOfType<Transform>(), part => part.name == "Symbol" && part.parent.name.StartsWith("SasukeShippudenSharinganDodge"));
+            Transform burst = System.Array.Find(Object.FindObjectsOfType<Transform>(),
+                part => part.name == "Symbol" && part.parent.name.StartsWith("SasukeShippudenSharinganDodge"));
             Assert.Equal((0.3f + player.radius * 0.25f) * 0.9f, burst.localScale.x, 3);
 
             // Past the 0.2 s grace the next blow lands (12 armor): 30 × 100 / 112.
