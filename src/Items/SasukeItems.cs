@@ -566,8 +566,9 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden.Items
                 if (down != wasDiving || down)
                 {
                     // Set on each tick the dive buff is present, ahead of the 48 per second
-                    // impact.
+                    // impact, and cleared when it lapses unless the form or a launch flight holds it.
                     if (down) { body.bodyFlags |= CharacterBody.BodyFlags.IgnoreFallDamage; }
+                    else if (!Survivors.SasukeShippuden.CursedSeal.CursedSealContent.IsTransformed(body) && !GetComponent<Components.LaunchFlight>()) { body.bodyFlags &= ~CharacterBody.BodyFlags.IgnoreFallDamage; }
                     wasDiving = down;
                 }
                 if (!NetworkServer.active || !landBuff || !body.HasBuff(landBuff) || !body.teamComponent) { return; }

@@ -53,7 +53,8 @@ namespace SasukeShippudenMod.Tests
             Assert.Equal(7.5f * 1.25f, player.moveSpeed, 3);
         }
 
-        // With three Wings, a dive (jump held, looking down) lands a blast of 20× his damage on the enemy, not on him.
+        // With three Wings, a dive (jump held, looking down) lands a blast of 20× his damage on the enemy, not on him,
+        // and shields him from fall damage only while it lasts.
         [Fact]
         public void SealWingsDiveBlastsTheEnemyAndSparesHim()
         {
@@ -66,6 +67,8 @@ namespace SasukeShippudenMod.Tests
             Game.Tick(2f);
             Assert.Equal(enemy.maxHealth - 12f * 20f * 100f / (100f + enemy.armor), enemy.healthComponent.health, 2);
             Assert.Equal(120f, player.healthComponent.health);
+            // Once the dive's buff lapses after the landing, falls hurt him again.
+            Assert.False(player.bodyFlags.HasFlag(CharacterBody.BodyFlags.IgnoreFallDamage));
         }
     }
 
