@@ -44,12 +44,12 @@ namespace SasukeShippudenMod.Survivors.SasukeShippuden
         }
 
         /// <summary>
-        /// The struct is passed by value, so the caller's copy is left unchanged. Silent is added
+        /// The struct is passed by value, so the caller's copy is left unchanged. Ignite is added
         /// on top, while the original flags are kept.
         /// </summary>
         public static DamageTypeCombo Burning(DamageTypeCombo type)
         {
-            type.damageType |= DamageType.Silent;
+            type.damageType |= DamageType.IgniteOnHit;
             return type;
         }
 
