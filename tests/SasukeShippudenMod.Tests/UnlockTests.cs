@@ -55,11 +55,13 @@ namespace SasukeShippudenMod.Tests
             return new[] { "SasukeShippudenBody", "SasukeSkinBody", "SasukeSkinHebi" }.Where(name => children.FindChild(name).gameObject.activeSelf).ToArray();
         }
 
-        // The lobby's next run, ticked through the intro.
+        // The lobby's next run, ticked through the intro, with no crit rolls as in Game.Fresh.
         static CharacterBody NewRun()
         {
             Host.Submit("new_run");
             Game.Tick(4f);
+            Host.player.baseCrit = 0f;
+            Host.player.RecalculateStats();
             return Host.player;
         }
 
